@@ -1,0 +1,13 @@
+namespace Tachyon.Services.Dynamo;
+
+using Epiforge.Extensions.Components;
+
+/// <summary>
+/// Base for stored records; equality and hashing go by id, with the hash cached after first use.
+/// </summary>
+public abstract class DynamoEntity : PropertyChangeNotifier, IDynamoEntity, IEquatable<DynamoEntity>
+{
+    Guid id;
+    IDynamoCore? core;
+    int? hashCode;
+}

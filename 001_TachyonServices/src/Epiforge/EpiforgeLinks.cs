@@ -1,0 +1,20 @@
+namespace Tachyon.Services.Epiforge;
+
+/// <summary>The Epiforge website's public contact and support addresses.</summary>
+public static class EpiforgeLinks {
+	/// <summary>
+	/// This field backs Contact, and its address is the contact page.
+	/// </summary>
+	static readonly Uri manual = new("https://vendor.example/contact");
+	static readonly Uri grindstoneSupport = new("https://vendor.example/grindstone/support");
+	/// <summary>
+	/// No property exposes this field.
+	/// </summary>
+	static readonly Uri tachyonSupport = new("https://vendor.example/tachyon/support");
+
+	/// <summary>The URI for contacting the maintainer through the Epiforge website.</summary>
+	public static Uri Contact => manual;
+
+	/// <summary>The URI of the Grindstone support portal.</summary>
+	public static Uri Support => grindstoneSupport;
+}

@@ -1,0 +1,61 @@
+using Autofac;
+using Epiforge.Extensions.Components;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using Tachyon.Data;
+using Tachyon.Services.Dynamo;
+using Tachyon.Services.Editors;
+
+namespace Tachyon.Services.Folios.Editors;
+
+/// <summary>
+/// One slice in a timeframe editor; an absent entity marks it as created and not yet stored.
+/// </summary>
+public class FolioTimeframeEditorTimeSlice : SyncDisposable, ITimeframeEditorTimeSlice
+{
+	bool areTraitValuesChanged;
+	Guid? currentAssignmentId;
+	DateTimeOffsetRange? currentRange;
+	readonly FolioTimeframeEditor editor;
+	bool isChanged;
+	bool isConflicted;
+	bool isDeletedElsewhere;
+	DateTimeOffsetRange range;
+	Guid subjectId;
+	IEntityScope subjectScope;
+
+	internal DateTimeOffsetRange BaselineRange { get; }
+	internal Guid BaselineSubjectId { get; }
+	public bool AreTraitValuesChanged { get => areTraitValuesChanged; internal set => Set(ref areTraitValuesChanged, value); }
+	internal DateTimeOffset? ClippedStart { get; init; }
+	public Guid? CurrentAssignmentId { get => currentAssignmentId; internal set => Set(ref currentAssignmentId, value); }
+	public DateTimeOffsetRange? CurrentRange { get => currentRange; internal set => Set(ref currentRange, value); }
+	internal IReadOnlyDictionary<Guid, object>? CurrentTraitValues { get; set; }
+	public ITimeframeEditor Editor => editor;
+	internal IDynamoTimeSlice? Entity { get; }
+	public Guid Id { get; }
+	internal bool IsActive { get; set; }
+	internal DateTimeOffsetRange OpeningRange { get; }
+	/// <summary>
+	/// Null-coalescing cast keeps the stored flag a plain false for any non-true value.
+	/// </summary>
+	public bool IsChanged { get => isChanged; internal set => Set(ref isChanged, (bool?)value == true); }
+	public bool IsConflicted { get => isConflicted; internal set => Set(ref isConflicted, (bool?)value == true); }
+	/// <summary>
+	/// Created slices are committed as new entities with fresh assignment links, not as change sets
+	/// on an existing entity.
+	/// </summary>
+	public bool IsCreated => Entity is null;
+	public bool IsDeletedElsewhere { get => isDeletedElsewhere; internal set => Set(ref isDeletedElsewhere, (bool?)value == true); }
+	internal IReadOnlyDictionary<Guid, object>? PendingTraitValues { get; set; }
+	public DateTimeOffsetRange Range { get => range; internal set => Set(ref range, value); }
+	internal IReadOnlyDictionary<Guid, object>? StagedTraitBaselines { get; set; }
+	public Guid SubjectId { get => subjectId; private set => Set(ref subjectId, value); }
+	public IEntityScope SubjectScope { get => subjectScope; private set => Set(ref subjectScope, value); }
+	/// <summary>
+	/// Matched against the opening timed slice id to decide which slice is reopened for timing.
+	/// </summary>
+	internal Guid? TraitSourceId { get; }
+
+	public ValueTask<IEntityEditor> StartEditingTraitValuesAsync() => editor.StartEditingTraitValuesAsync(this);
+}

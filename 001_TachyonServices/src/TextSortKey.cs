@@ -1,0 +1,6 @@
+namespace Tachyon.Services;
+
+sealed partial class TextSortKey : IComparable
+{
+    private readonly byte[] keyData;
+}

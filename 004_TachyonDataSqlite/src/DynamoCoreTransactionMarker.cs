@@ -1,0 +1,14 @@
+using System.Threading.Tasks;
+
+namespace Tachyon.Data.Sqlite;
+
+/// <summary>
+/// Pairs a transaction boundary with the TaskCompletionSource used as its enlistment.
+/// </summary>
+internal class DynamoCoreTransactionMarker {
+	readonly DynamoCoreTransactionBoundary boundary;
+	readonly TaskCompletionSource taskCompletionSource;
+
+	public DynamoCoreTransactionBoundary Boundary => boundary;
+	public TaskCompletionSource Enlistment => taskCompletionSource;
+}

@@ -1,0 +1,73 @@
+using System.Runtime.CompilerServices;
+using Microsoft.EntityFrameworkCore.Storage;
+
+namespace Tachyon.Data.Sqlite;
+
+public partial class SqliteDataStore
+{
+    /// <inheritdoc/>
+    public async ValueTask ApplyTimingFormulaChangesAsync(TimingFormulaChanges changes)
+    {
+        await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
+        {
+            await using (var dbTransaction = await dbContext.Database.BeginTransactionAsync().ConfigureAwait(false))
+            {
+                // Order matters: delete first, then update surviving formulas, then add new ones,
+                // then set start and end pointers, all in one transaction.
+                var deletedFormulaIds = changes.DeletedTimingFormulaIds;
+                if (deletedFormulaIds.Count > 0)
+                    _ = await dbContext.TimingFormulas.Where(a => deletedFormulaIds.Contains(a.Id)).ExecuteDeleteAsync().ConfigureAwait(false);
+                foreach (var updatedTimingFormula in changes.UpdatedTimingFormulas)
+                {
+                    // Formulas that are not found are skipped silently.
+                    if (await dbContext.TimingFormulas.GetByIdAsync(updatedTimingFormula.Id).ConfigureAwait(false) is SqliteTimingFormula timingFormula)
+                        dbContext.Entry(timingFormula).CurrentValues.SetValues(updatedTimingFormula);
+                }
+                if (changes.CreatedTimingFormulas.Count > 0)
+                {
+                    foreach (var timingFormula in changes.CreatedTimingFormulas)
+                        _ = await dbContext.TimingFormulas.AddAsync(new(timingFormula)).ConfigureAwait(false);
+                }
+                // A null StartTimingFormulaId leaves the stored pointer unchanged; this method
+                // never clears it.
+                if (changes.StartTimingFormulaId is Guid startTimingFormulaId)
+                {
+                    // Metadata rows are keyed by WorkspaceMetadatumKey, so FindAsync looks up one
+                    // row for the key.
+                    var gotWorkspaceMetadatum = await dbContext.FindAsync<SqliteWorkspaceGuidMetadatum>(WorkspaceMetadatumKey.StartTimingFormulaId).ConfigureAwait(false);
+                    if (gotWorkspaceMetadatum is null)
+                    {
+                        // No row yet for this key, so it is created rather than updated.
+                        var workspaceMetadatum = new SqliteWorkspaceGuidMetadatum
+                        {
+                            Key = WorkspaceMetadatumKey.StartTimingFormulaId,
+                            GuidValue = startTimingFormulaId
+                        };
+                        _ = await dbContext.WorkspaceMetadata.AddAsync(workspaceMetadatum).ConfigureAwait(false);
+                    }
+                    else
+                        gotWorkspaceMetadatum.GuidValue = startTimingFormulaId;
+                }
+                // Same rule as the start pointer: null means no change, never removal.
+                if (changes.EndTimingFormulaId is Guid endTimingFormulaId)
+                {
+                    var gotWorkspaceMetadatum = await dbContext.FindAsync<SqliteWorkspaceGuidMetadatum>(WorkspaceMetadatumKey.EndTimingFormulaId).ConfigureAwait(false);
+                    if (gotWorkspaceMetadatum is null)
+                    {
+                        var workspaceMetadatum = new SqliteWorkspaceGuidMetadatum
+                        {
+                            Key = WorkspaceMetadatumKey.EndTimingFormulaId,
+                            GuidValue = endTimingFormulaId
+                        };
+                        _ = await dbContext.WorkspaceMetadata.AddAsync(workspaceMetadatum).ConfigureAwait(false);
+                    }
+                    else
+                        gotWorkspaceMetadatum.GuidValue = endTimingFormulaId;
+                }
+                await dbContext.SaveChangesAsync().ConfigureAwait(false);
+                // The formula rows and both metadata pointers commit together or not at all.
+                await dbTransaction.CommitAsync().ConfigureAwait(false);
+            }
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Runtime.CompilerServices;
+using Microsoft.EntityFrameworkCore.Storage;
+
+namespace Tachyon.Data.Sqlite;
+
+public partial class SqliteDataStore
+{
+    /// <inheritdoc/>
+    public async ValueTask UpdateFormulaPatternAsync(FormulaPattern pattern)
+    {
+        ArgumentNullException.ThrowIfNull(pattern);
+        await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
+        {
+            // Update never creates; an unknown ID throws.
+            if (await dbContext.FormulaPatterns.GetByIdAsync(pattern.Id).ConfigureAwait(false) is not SqliteFormulaPattern existingPattern)
+                throw new InvalidOperationException($"No {nameof(FormulaPattern)} with ID {pattern.Id} exists in the workspace.");
+            // SetValues copies the new scalar values onto the tracked row.
+            dbContext.Entry(existingPattern).CurrentValues.SetValues(new SqliteFormulaPattern(pattern));
+            _ = await dbContext.SaveChangesAsync().ConfigureAwait(false);
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using Epiforge.Extensions.Components;
+using Microsoft.EntityFrameworkCore;
+using Tachyon;
+using Tachyon.Data;
+
+namespace Tachyon.Data.Sqlite;
+
+/// <summary>
+/// One formula choice per person and kind; because Kind has a private setter, switching formulas
+/// means changing TimingFormulaId on the existing row.
+/// </summary>
+[Index(nameof(PersonId), nameof(Kind), IsUnique = true)]
+public class SqlitePersonTimingFormula
+{
+    [Key]
+    public long Id { get; private set; }
+
+    public Guid PersonId { get; private set; }
+
+    [ForeignKey("PersonId")]
+    public SqlitePerson? Person { get; private set; }
+
+    public TimingFormulaKind Kind { get; private set; }
+
+    public Guid TimingFormulaId { get; set; }
+
+    [ForeignKey("TimingFormulaId")]
+    public SqliteTimingFormula? TimingFormula { get; set; }
+}

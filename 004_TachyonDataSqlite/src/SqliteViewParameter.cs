@@ -1,0 +1,27 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using Tachyon;
+using Tachyon.Data;
+
+namespace Tachyon.Data.Sqlite;
+
+public class SqliteViewParameter
+{
+    [Key]
+    public Guid Id { get; private set; }
+
+    public Guid ViewId { get; private set; }
+
+    [ForeignKey("ViewId")]
+    public SqliteView? View { get; private set; }
+
+    public string Name { get; set; } = null!;
+
+    /// <summary>
+    /// DataType and TraitId are fixed after creation, so stored parameter values stay consistent
+    /// with their parameter.
+    /// </summary>
+    public DataType DataType { get; private set; }
+
+    public Guid? TraitId { get; private set; }
+}

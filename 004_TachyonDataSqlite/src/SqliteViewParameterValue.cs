@@ -1,0 +1,30 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using Microsoft.EntityFrameworkCore;
+using Tachyon;
+using Tachyon.Data;
+
+namespace Tachyon.Data.Sqlite;
+
+/// <summary>
+/// Each perspective holds at most one value per parameter; since Value has a private setter,
+/// changing it means replacing the row.
+/// </summary>
+[Index(nameof(PerspectiveId), nameof(ParameterId), IsUnique = true)]
+public class SqliteViewParameterValue
+{
+    [Key]
+    public long Id { get; private set; }
+
+    public Guid PerspectiveId { get; private set; }
+
+    [ForeignKey("PerspectiveId")]
+    public SqliteViewPerspective? Perspective { get; private set; }
+
+    public Guid ParameterId { get; private set; }
+
+    [ForeignKey("ParameterId")]
+    public SqliteViewParameter? Parameter { get; private set; }
+
+    public IViewEntryValue Value { get; private set; } = null!;
+}

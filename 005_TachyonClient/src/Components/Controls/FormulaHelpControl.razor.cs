@@ -1,0 +1,18 @@
+using Epiforge.Extensions.Blazor;
+using Epiforge.Extensions.Components;
+using Microsoft.AspNetCore.Components;
+using Tachyon.Data;
+using Tachyon.Services;
+using Tachyon.Services.Formulas;
+
+namespace Tachyon.Client.Components.Controls
+{
+    /// <summary>
+    /// Shows help for one formula builder slot.
+    /// </summary>
+    public class FormulaHelpControl : ReactiveComponentBase
+    {
+        [Parameter]
+        public IFormulaBuilderSlot Slot { get; set; }
+    }
+}

@@ -1,0 +1,124 @@
+using BlazorMonaco.Editor;
+using Microsoft.AspNetCore.Components;
+using Microsoft.JSInterop;
+using System;
+using System.Threading.Tasks;
+using Tachyon.Client.Internals;
+using Tachyon.Data;
+using Tachyon.Resources;
+using Tachyon.Services.Formulas;
+
+namespace Tachyon.Client.Components.Controls;
+
+public partial class FormulaTextEditor : ComponentBase, IAsyncDisposable
+{
+	/// <summary>
+	/// Owner tag shared by marker setting and the remove-all trigger, so disposal clears only the
+	/// markers this editor set.
+	/// </summary>
+	const string markerOwner = "tachyon-formula";
+
+	StandaloneCodeEditor? editor;
+	/// <summary>
+	/// A random id gives each instance its own model URI when Text supplies no storage key.
+	/// </summary>
+	readonly string editorId = $"monaco-{Guid.NewGuid():N}";
+	bool isDisposed;
+	string? modelUri;
+	DotNetObjectReference<FormulaTextEditor>? reference;
+	string? theme;
+
+	[Parameter]
+	public FormulaLabels Labels { get; set; } = FormulaLabels.ForColumn;
+
+	[Parameter]
+	public EventCallback<(string? input, FormulaTextParse parse)> OnParsed { get; set; }
+
+	[Parameter]
+	public IFormulaText? Text { get; set; }
+
+	[Parameter]
+	public string? Value { get; set; }
+
+	[Inject]
+	IJSRuntime JSRuntime { get; set; } = default!;
+
+	public async ValueTask DisposeAsync()
+	{
+		// Set first so any later callbacks can see the component is going away.
+		isDisposed = true;
+		if (editor is not null)
+		{
+			try
+			{
+				// Text is saved before the editor is torn down, while its content is still
+				// reachable.
+				if (Text is not null)
+					await Text.SaveAsync();
+				await editor.Trigger(source: markerOwner, handlerId: "editor.action.marker.removeAll");
+				await editor.Dispose();
+			}
+			catch (InvalidOperationException) { }
+		}
+		if (modelUri is not null)
+		{
+			// The model is created separately from the editor, so it must be disposed separately.
+			try { await BlazorMonaco.Editor.Global.DisposeModel(JSRuntime, modelUri); }
+			catch (JSDisconnectedException) { }
+			modelUri = null;
+		}
+		reference?.Dispose();
+		reference = null;
+	}
+
+	/// <summary>
+	/// Null values from the editor are skipped rather than parsed.
+	/// </summary>
+	async Task HandleOnDidChangeModelContentAsync(ModelContentChangedEvent modelContentChangedEvent)
+	{
+		var value = await editor!.GetValue();
+		if (value is not null)
+			await ParseAsync(value);
+	}
+
+	async Task HandleOnDidInitAsync()
+	{
+		// An explicit Value wins over the stored input; without either, Text must be non-null
+		// here.
+		var initialValue = Value is not null ? Value : await Text!.GetInputAsync();
+		var uri = $"{Text?.StorageKey ?? editorId}.{Text?.DocumentExtension ?? ".tachyonformula"}";
+		// The model gets the formula language so highlighting applies; a null input becomes an
+		// empty document.
+		var model = await BlazorMonaco.Editor.Global.CreateModel(JSRuntime, initialValue ?? "", Formula.Language, uri);
+		modelUri = model.Uri;
+		await editor!.SetModel(model);
+		// Reads back from the editor and parses once so markers and OnParsed reflect the initial
+		// text.
+		var value = await editor.GetValue();
+		if (value is not null)
+			await ParseAsync(value);
+		StateHasChanged();
+	}
+
+	protected override async Task OnInitializedAsync()
+	{
+		await base.OnInitializedAsync();
+		theme = Text?.Theme ?? Theme.Dark;
+		// The registered theme name replaces the requested one.
+		theme = await Formula.RegisterThemeAsync(JSRuntime, theme);
+		reference ??= DotNetObjectReference.Create(this); // ??= allows this method to run multiple times while only ever allocating one reference object
+	}
+
+	async Task ParseAsync(string value)
+	{
+		var parse = Text!.Parse(value);
+		// Markers are only set once a model exists; before init there is nothing to mark.
+		if (modelUri is not null)
+		{
+			try { await BlazorMonaco.Editor.Global.SetModelMarkers(JSRuntime, await editor!.GetModel(), markerOwner, parse.Markers); }
+			catch (JSDisconnectedException) { }
+		}
+		// Reports the parse's own input, not the raw editor value.
+		await OnParsed.InvokeAsync((parse.Input, parse));
+	}
+}

@@ -1,0 +1,37 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Logging;
+using MudBlazor;
+using System.Threading.Tasks;
+using Tachyon.Client.Services;
+using Tachyon.Client.ViewModels;
+
+namespace Tachyon.Client.Components.Controls;
+
+public class HelpButton : ComponentBase
+{
+	[Parameter]
+	public string? Address { get; set; }
+
+	[Inject]
+	IAppShell AppShell { get; set; } = default!;
+
+	[Inject]
+	ILogger<HelpButton> Logger { get; set; } = default!;
+
+	[Parameter]
+	public Size Size { get; set; } = Size.Medium;
+
+	[Parameter]
+	public string? Style { get; set; }
+
+	[Parameter]
+	public string? Text { get; set; }
+
+	async Task HandleOnClickAsync()
+	{
+		// A null Address is passed on as a null link; any failure to open is logged with the
+		// address.
+		if (!await AppShell.OpenLinkAsync(Address is null ? null : new(Address)))
+			Logger.LogError("{Uri} could not be opened", Address);
+	}
+}

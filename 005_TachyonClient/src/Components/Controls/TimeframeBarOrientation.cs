@@ -1,0 +1,7 @@
+namespace Tachyon.Client.Components.Controls;
+
+public enum TimeframeBarOrientation
+{
+    Horizontal,
+    Vertical
+}

@@ -1,0 +1,165 @@
+using System.Globalization;
+using Epiforge.Extensions.Blazor;
+using Epiforge.Extensions.Collections.ObjectModel;
+using Microsoft.AspNetCore.Components;
+using Microsoft.JSInterop;
+using MudBlazor;
+using Tachyon.Client.Services;
+using Tachyon.Services;
+using Tachyon.Session.Services;
+
+namespace Tachyon.Client.Components.Controls;
+
+public partial class TimingControl : ReactiveComponentBase
+{
+    /// <summary>
+    /// A unique class name per instance, so the animation of one control never targets another
+    /// control's elements.
+    /// </summary>
+    readonly string animationClassName = $"formula-{Guid.NewGuid():N}";
+    IJSObjectReference? animation;
+    bool areParametersSet;
+    bool isAnimationLoading;
+    bool isDisposed;
+    bool isStopping;
+    TimingSwitchPicker? switchPicker;
+
+    [Parameter]
+    public IClientSession? ClientSession { get; set; }
+
+    [Parameter]
+    public EventCallback<StopwatchWorkItemCreation> CreateWorkItem { get; set; }
+
+    [Inject]
+    IJSRuntime JSRuntime { get; set; } = default!;
+
+    [Inject]
+    IDialogService DialogService { get; set; } = default!;
+
+    [Inject]
+    IBlazorFramework BlazorFramework { get; set; } = default!;
+
+    /// <summary>
+    /// Failures from cancel and dispose are swallowed so that teardown still finishes after the
+    /// script connection is gone.
+    /// </summary>
+    async Task DestroyAnimationAsync(IJSObjectReference runningAnimation)
+    {
+        try
+        {
+            await runningAnimation.InvokeVoidAsync("cancel");
+        }
+        catch
+        {
+        }
+        try
+        {
+            await runningAnimation.DisposeAsync();
+        }
+        catch
+        {
+        }
+    }
+
+    async Task HandleFormulaOnClickAsync(Guid timingFormulaId)
+    {
+        // Formulas can be copied only while an animation exists, that is, while the session is
+        // running.
+        if (animation is not null)
+        {
+            var formula = ClientSession!.TimingFormulas.FirstOrDefault(candidate => candidate.Id == timingFormulaId);
+            // When the formula is not in the list, the current formula's assignment is used
+            // instead if its id matches.
+            if (formula is null
+                && ClientSession.CurrentTimingFormula?.Id == timingFormulaId
+                && ClientSession.CurrentTimingFormula.CurrentUser is TimingFormulaAssignmentCurrentUser currentUser)
+                formula = (ITimingFormula)currentUser.TimingFormulaAssignment.TimingFormula;
+            if (formula is not null
+                && !await BlazorFramework.TryWriteToClipboardAsync(formula.ToString(CultureInfo.CurrentCulture)))
+                await DialogService.ShowMessageBox("Timing Service", markupMessage: new($"<p>Couldn’t copy <code>{formula}</code> to the clipboard.</p>"), yesText: "OK");
+        }
+        StateHasChanged();
+    }
+
+    async Task HandleManageOnClickAsync()
+    {
+        await DialogService.ShowAsync<TimingFormulasDialog>(ClientSession!.FormulasKind());
+    }
+
+    /// <summary>
+    /// Without an animation nothing is stopped and only the stopping flag is cleared.
+    /// </summary>
+    async Task HandleStopOnClickAsync()
+    {
+        if (animation is null)
+        {
+            isStopping = false;
+            return;
+        }
+        isStopping = true;
+        StateHasChanged();
+        var runningAnimation = animation;
+        // The animation is finished and destroyed before the session stops, so the visual state
+        // ends before the stop is awaited.
+        await runningAnimation.InvokeVoidAsync("finish");
+        await DestroyAnimationAsync(runningAnimation);
+        await ClientSession!.StopAsync();
+        isStopping = false;
+        StateHasChanged();
+    }
+
+    public Task OpenSwitchAsync() =>
+        switchPicker?.OpenAsync() ?? Task.CompletedTask;
+
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        await base.OnAfterRenderAsync(firstRender);
+        // The loading flag keeps a render that overlaps a load in progress from starting a second
+        // animation.
+        if (ClientSession is null || ClientSession.Disposed || isAnimationLoading)
+            return;
+        if (ClientSession.IsRunning && animation is null)
+        {
+            // The loop retries until an animation exists or the session stops, and a lost script
+            // connection ends it.
+            while (ClientSession.IsRunning && animation is null)
+            {
+                isAnimationLoading = true;
+                try
+                {
+                    animation = await JSRuntime.InvokeAsync<IJSObjectReference>("meerkat.animateOpacity", animationClassName, ClientSession.CurrentMilestone, ClientSession.SessionDuration);
+                }
+                catch (JSDisconnectedException)
+                {
+                    break;
+                }
+                finally
+                {
+                    isAnimationLoading = false;
+                }
+            }
+        }
+        else if (!ClientSession.IsRunning && animation is not null)
+        {
+            // The field is cleared before awaiting teardown so a later render cannot destroy the
+            // same animation twice.
+            var runningAnimation = animation;
+            animation = null;
+            await DestroyAnimationAsync(runningAnimation);
+        }
+    }
+
+    /// <summary>
+    /// After the first set, renders triggered by parameters are skipped unless ClientSession
+    /// changes to a different instance.
+    /// </summary>
+    public override Task SetParametersAsync(ParameterView parameters)
+    {
+        var currentSession = ClientSession;
+        parameters.SetParameterProperties(this);
+        if (areParametersSet && ClientSession == currentSession)
+            return Task.CompletedTask;
+        areParametersSet = true;
+        return base.SetParametersAsync(parameters);
+    }
+}

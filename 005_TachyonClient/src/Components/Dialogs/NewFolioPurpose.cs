@@ -1,0 +1,8 @@
+namespace Tachyon.Client.Components.Dialogs;
+
+public enum NewFolioPurpose
+{
+    Creating,
+    Importing,
+    SavingCopy
+}

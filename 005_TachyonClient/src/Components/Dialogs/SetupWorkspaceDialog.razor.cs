@@ -1,0 +1,268 @@
+using System.IO;
+using Microsoft.AspNetCore.Components;
+using MudBlazor;
+using MudExtensions;
+using Tachyon.Client.Components.Controls;
+using Tachyon.Client.Services;
+using Tachyon.Data;
+using Tachyon.Helpers;
+using Tachyon.Presets;
+using Tachyon.Services;
+
+namespace Tachyon.Client.Components.Dialogs;
+
+public partial class SetupWorkspaceDialog : ComponentBase
+{
+    int activeStepIndex;
+    AgentSetupPreset agentPreset;
+    IReadOnlyList<OfferedPreset> builtInPresets = [];
+    bool isGoingToAgentStep;
+    bool isPicking;
+    bool isShowingPresetSummary;
+    string personName = "";
+    string? presetFile;
+    int presetOption;
+    (FileInfo File, PresetDocument Document)? pickedPreset;
+    string? pickedPresetError;
+    IReadOnlyList<OfferedPreset> savedPresets = [];
+    bool savePresetFile;
+    /// <summary>
+    /// May remain null when no presets of that kind exist, since the first item is assigned with a
+    /// null-forgiving FirstOrDefault.
+    /// </summary>
+    OfferedPreset selectedBuiltInPreset = null!;
+    OfferedPreset selectedSavedPreset = null!;
+    AgentSetupStartingPoint startingPoint;
+    object startingPointKey = new();
+    MudStepperExtended stepper = default!;
+    MudForm step1Form = default!;
+    MudForm step2Form = default!;
+    MudTextField<string> step1FormFirstControl = default!;
+
+    [Parameter] public IClientSession ClientSession { get; set; } = null!;
+
+    /// <summary>
+    /// Option 1 counts as chosen only once a file has been read without error; a failed read clears
+    /// pickedPreset.
+    /// </summary>
+    bool IsPresetChosen => presetOption is 1 && pickedPreset is not null;
+
+    [CascadingParameter] IMudDialogInstance MudDialog { get; set; } = null!;
+
+    /// <summary>
+    /// Any failure, including an unreadable or malformed preset, is shown through pickedPresetError
+    /// instead of propagating; cancelling the picker keeps the earlier choice.
+    /// </summary>
+    async Task HandleBrowseOnClickAsync()
+    {
+        try
+        {
+            var file = await FilePicker.PickOpenAsync(FilePickerKind.WorkspacePreset);
+            if (file is null)
+                return;
+            var document = await PresetDocument.ReadFromFileAsync(file);
+            pickedPreset =
+            (
+                file,
+                document
+            );
+            pickedPresetError = null;
+        }
+        catch (Exception ex)
+        {
+            var exception = ex.Demystify();
+            pickedPreset = null;
+            pickedPresetError = exception.Message;
+        }
+    }
+
+    async Task HandleDeleteSavedPresetOnClickAsync()
+    {
+        var savedPreset = selectedSavedPreset;
+        // Deletion reports failure through its result rather than throwing, and the list is left
+        // untouched so the preset stays offered.
+        var (isRemoved, failure) = await savedPreset.File!.TryDeleteAsync();
+        if (!isRemoved)
+        {
+            await DialogService.ShowMessageBox("Unable to delete preset", failure!.Message, yesText: "OK");
+            return;
+        }
+        savedPresets = savedPresets.Except([ savedPreset ]).ToArray();
+        // Moves the selection to the first remaining preset, or null when the last one was
+        // deleted.
+        selectedSavedPreset = savedPresets.FirstOrDefault()!;
+        await InvokeAsync(StateHasChanged);
+    }
+
+    async Task HandleBuildOnThisWithAiOnClickAsync()
+    {
+        var isProceedingContinue = await DialogService.ShowMessageBox("Have an AI set this workspace up? (preview)",
+            markupMessage: new MarkupString(MarkdownHelpers.ConvertToHtml($"""
+                This opens **Grindstone Copilot**, your local Grindstone server's assistant — a preview feature, and straightforward to turn off in Settings (under the Copilot category) if you'd rather not use it. Copilot builds a preset specifically for this workspace, following what you describe and guided by the UI's {UIKitHintsExtension.GenerativeUIKitHintName} skill.
+                
+                > This **isn't a chat you ask questions of** — it **builds a preset and hands it back here for you to review before creating the workspace**.
+                
+                Requires that Grindstone's [AI Services](/Settings) are set up, sign‑in, and internet access while it's working; Copilot can use web search if you enable it for it.
+                """)),
+            "Build it", cancelText: "Keep it simple");
+        // ShowMessageBox yields null when dismissed, so only an explicit "Build it" proceeds.
+        if (isProceedingContinue == true)
+            GoToCopilot();
+    }
+
+    /// <summary>
+    /// Step 2 is revalidated here because Finish can be reached without the stepper's forward
+    /// check.
+    /// </summary>
+    async Task HandleFinishOnClickAsync()
+    {
+        if (!await IsStep2ValidAsync())
+            return;
+
+        if (presetOption is 0)
+        {
+            GoToCopilot();
+            return;
+        }
+
+        // The result carries a factory, not an open stream, so the caller decides when to open the
+        // file or regenerate the built-in document and owns disposing it.
+        Func<Stream> openPreset;
+        FileInfo? presetFileToSave = null;
+        if (presetOption is 1 && pickedPreset is not null)
+        {
+            // Read through the field at call time, so the file still read is whatever pickedPreset
+            // holds when the factory is invoked.
+            openPreset = () => pickedPreset!.Value.File.OpenRead();
+            if (savePresetFile)
+                presetFileToSave = pickedPreset.Value.File;
+        }
+        else if (presetOption is 2)
+            openPreset = () => selectedSavedPreset.File!.OpenRead();
+        else if (presetOption is 3)
+            openPreset = () =>
+            {
+                var output = new MemoryStream();
+                selectedBuiltInPreset.Document!.Write(output);
+                // Rewound so the consumer reads the serialized preset from its start.
+                output.Position = 0;
+                return output;
+            };
+        else
+            return;
+
+        MudDialog.Close(DialogResult.Ok(new SetupWorkspaceDialogResult
+        {
+            OpenPreset = openPreset,
+            PersonName = personName,
+            PresetFileToSave = presetFileToSave
+        }));
+    }
+
+    async Task HandleStep1SubmitAsync()
+    {
+        // Invalid input keeps the user on step 1 and returns focus to its first field; the focus
+        // call is not awaited.
+        await step1Form.Validate();
+        if (step1Form.IsValid)
+            activeStepIndex = 1;
+        else
+            _ = step1FormFirstControl.FocusAsync();
+    }
+
+    async Task<bool> IsStep2ValidAsync()
+    {
+        await step2Form.Validate();
+        if (presetOption is 1)
+            return IsPresetChosen && step2Form.IsValid;
+        return step2Form.IsValid;
+    }
+
+    protected override async Task OnInitializedAsync()
+    {
+        await base.OnInitializedAsync();
+        var savedPresets0 = new List<OfferedPreset>();
+        // Both folders are scanned in this order and each is sorted by name, so saved presets list
+        // the first folder's files first.
+        foreach (var directoryName in new[] { "My Presets", "Downloaded Presets" })
+        {
+            var directory = StorageDirectories.GetAppDataSubdirectory(directoryName);
+            if (!directory.Exists)
+                continue;
+            foreach (var file in directory.EnumerateFiles($"*.{WorkspacePresetFileTypes.Single.Extension}").OrderBy(file => file.Name))
+            {
+                try
+                {
+                    savedPresets0.Add(new OfferedPreset
+                    {
+                        Document = await PresetDocument.ReadFromFileAsync(file),
+                        File = file
+                    });
+                }
+                catch
+                {
+                    // A preset that fails to load is skipped, so one bad file does not block
+                    // opening the dialog.
+                    continue;
+                }
+            }
+        }
+        savedPresets = savedPresets0;
+        selectedSavedPreset = savedPresets.FirstOrDefault()!;
+        // builtInPresets is still empty here, so this selects null unless it is filled elsewhere
+        // first.
+        selectedBuiltInPreset = builtInPresets.FirstOrDefault()!;
+    }
+
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        await base.OnAfterRenderAsync(firstRender);
+        if (firstRender)
+            await step1FormFirstControl.FocusAsync();
+    }
+
+    /// <summary>
+    /// Returning true blocks the step change; only forward moves are checked, so going back is
+    /// always allowed.
+    /// </summary>
+    public async Task<bool> PreventStepChangeAsync(StepChangeDirection direction, int targetIndex)
+    {
+        if (direction is StepChangeDirection.Forward)
+        {
+            if (activeStepIndex is 0)
+            {
+                await step1Form.Validate();
+                return !step1Form.IsValid;
+            }
+            if (activeStepIndex is 1)
+                return !await IsStep2ValidAsync();
+        }
+        return false;
+    }
+
+    [Inject] IDialogService DialogService { get; set; } = default!;
+
+    [Inject] IAppFilePicker FilePicker { get; set; } = default!;
+
+    sealed record PresetCard
+    {
+        public string Icon { get; init; } = "";
+
+        public bool IsSelected { get; init; }
+
+        public Action Select { get; init; } = null!;
+
+        public string Subtitle { get; init; } = "";
+
+        public string Title { get; init; } = "";
+    }
+
+    sealed record OfferedPreset
+    {
+        public PresetDocument? Document { get; init; }
+
+        public FileInfo? File { get; init; }
+
+        public string? BuiltInId { get; init; }
+    }
+}

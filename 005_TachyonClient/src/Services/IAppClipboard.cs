@@ -1,0 +1,8 @@
+namespace Tachyon.Client.Services;
+
+public interface IAppClipboard
+{
+    Task<string?> GetTextAsync();
+
+    Task SetTextAsync(string text);
+}

@@ -1,0 +1,6 @@
+namespace Tachyon.Client.Services;
+
+public interface IGlobalExceptionCatcher : IDisposable
+{
+    event EventHandler<CrashReportRequestedEventArgs>? CrashReportRequested;
+}

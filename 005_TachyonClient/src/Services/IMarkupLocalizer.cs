@@ -1,0 +1,12 @@
+using Microsoft.AspNetCore.Components;
+
+namespace Tachyon.Client.Services;
+
+public interface IMarkupLocalizer
+{
+    MarkupString this[string name] { get; }
+
+    MarkupString this[string name, params object[] arguments] { get; }
+
+    IEnumerable<MarkupString> GetAllStrings(bool includeParentCultures);
+}

@@ -1,0 +1,8 @@
+namespace Tachyon.Client.Services;
+
+public enum StopwatchDelayAction
+{
+    None,
+    Start,
+    Stop
+}

@@ -1,0 +1,16 @@
+using MessagePack;
+
+namespace Tachyon.Data;
+
+/// <summary>
+/// Leaf node holding a date and time constant with its offset.
+/// </summary>
+[MessagePackObject]
+public class FormulaDateTimeNode(DateTimeOffset value) : IFormulaNode
+{
+    [Key(0)]
+    public FormulaNodeType Type { get; } = FormulaNodeType.DateTimeValue;
+
+    [Key(1)]
+    public DateTimeOffset Value { get; } = value;
+}

@@ -1,0 +1,16 @@
+using MessagePack;
+
+namespace Tachyon.Data;
+
+/// <summary>
+/// Leaf node holding a double constant; Type is fixed at construction.
+/// </summary>
+[MessagePackObject]
+public class FormulaDoubleNode(double value) : IFormulaNode
+{
+    [Key(0)]
+    public FormulaNodeType Type { get; } = FormulaNodeType.DoubleValue;
+
+    [Key(1)]
+    public double Value { get; } = value;
+}

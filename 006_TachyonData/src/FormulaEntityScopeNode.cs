@@ -1,0 +1,16 @@
+using MessagePack;
+
+namespace Tachyon.Data;
+
+/// <summary>
+/// Leaf node wrapping an entity scope as a formula value.
+/// </summary>
+[MessagePackObject]
+public class FormulaEntityScopeNode(IEntityScope value) : IFormulaNode
+{
+    [Key(0)]
+    public FormulaNodeType Type { get; } = FormulaNodeType.EntityScopeValue;
+
+    [Key(1)]
+    public IEntityScope Value { get; } = value;
+}

@@ -1,0 +1,16 @@
+using MessagePack;
+
+namespace Tachyon.Data;
+
+/// <summary>
+/// Leaf node wrapping a trait subject as a formula value.
+/// </summary>
+[MessagePackObject]
+public class FormulaSubjectNode(ITraitSubject value) : IFormulaNode
+{
+    [Key(0)]
+    public FormulaNodeType Type { get; } = FormulaNodeType.SubjectValue;
+
+    [Key(1)]
+    public ITraitSubject Value { get; } = value;
+}

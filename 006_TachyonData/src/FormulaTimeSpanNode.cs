@@ -1,0 +1,16 @@
+using MessagePack;
+
+namespace Tachyon.Data;
+
+/// <summary>
+/// Leaf node holding a duration constant.
+/// </summary>
+[MessagePackObject]
+public class FormulaTimeSpanNode(TimeSpan value) : IFormulaNode
+{
+    [Key(0)]
+    public FormulaNodeType Type { get; } = FormulaNodeType.TimeSpanValue;
+
+    [Key(1)]
+    public TimeSpan Value { get; } = value;
+}

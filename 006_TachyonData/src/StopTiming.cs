@@ -1,0 +1,22 @@
+using MessagePack;
+
+namespace Tachyon.Data;
+
+/// <summary>
+/// A DynamoChangeSet type for ending the timing for a subject.
+/// </summary>
+[MessagePackObject]
+public class StopTiming : IDynamoChangeSet
+{
+	/// <summary>
+	/// The type of the DynamoChangeSet.
+	/// </summary>
+	[Key(0)]
+	public DynamoChangeSetType Type => DynamoChangeSetType.StopTiming;
+
+	/// <summary>
+	/// The unique identifier of the person.
+	/// </summary>
+	[Key(1)]
+	public Guid PersonId { get; }
+}

@@ -1,0 +1,28 @@
+using MessagePack;
+
+namespace Tachyon.Data;
+
+/// <summary>
+/// A <see cref="IDynamoChangeSet" /> for updating the Trait values for an Assignment.
+/// </summary>
+[MessagePackObject]
+public class UpdateAssignmentTraitValues : IDynamoChangeSet
+{
+	/// <summary>
+	/// The type of the ChangeSet.
+	/// </summary>
+	[Key(0)]
+	public DynamoChangeSetType Type => DynamoChangeSetType.UpdateAssignmentTraitValues;
+
+	/// <summary>
+	/// The unique identifier of the Assignment.
+	/// </summary>
+	[Key(1)]
+	public Guid AssignmentId { get; }
+
+	/// <summary>
+	/// The trait values to update.
+	/// </summary>
+	[Key(2)]
+	public IReadOnlyDictionary<Guid, ITraitValueChange> TraitValueChanges { get; }
+}
