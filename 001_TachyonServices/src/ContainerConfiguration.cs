@@ -1,3 +1,5 @@
+using Autofac;
+
 namespace Tachyon.Services;
 
 /// <summary>
@@ -5,4 +7,15 @@ namespace Tachyon.Services;
 /// </summary>
 public static class ContainerConfiguration
 {
+    /// <summary>Registers the app-wide services (single instances shared by every workspace).</summary>
+    public static ContainerBuilder RegisterTachyonServices(this ContainerBuilder builder)
+    {
+        return builder;
+    }
+
+    /// <summary>Registers the services of one open workspace; apply it to the workspace's child lifetime scope.</summary>
+    public static ContainerBuilder RegisterWorkspace(this ContainerBuilder builder)
+    {
+        return builder;
+    }
 }
