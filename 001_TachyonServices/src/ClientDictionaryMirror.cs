@@ -1,3 +1,5 @@
+using Epiforge.Extensions.Collections.ObjectModel;
+using Epiforge.Extensions.Collections.Specialized;
 namespace Tachyon.Services;
 
 using System;
@@ -6,8 +8,6 @@ using System.Collections.Immutable;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Epiforge.Extensions.Collections.ObjectModel;
-using Epiforge.Extensions.Collections.Specialized;
 using Nito.AsyncEx;
 
 /// <summary>

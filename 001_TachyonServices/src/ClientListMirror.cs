@@ -1,3 +1,4 @@
+using Epiforge.Extensions.Collections.ObjectModel;
 namespace Tachyon.Services;
 
 using System;
@@ -7,7 +8,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Epiforge.Extensions.Collections.ObjectModel;
 using Nito.AsyncEx;
 
 /// <summary>

@@ -4,8 +4,6 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using Autofac;
 using Epiforge.Extensions.Collections.ObjectModel;
-using Epiforge.Extensions.Components;
-using Epiforge.Extensions.Expressions;
 using Microsoft.Extensions.Logging;
 using Microsoft.VisualStudio.Threading;
 using Nito.AsyncEx;

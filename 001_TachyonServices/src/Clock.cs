@@ -1,9 +1,9 @@
+using Epiforge.Extensions.Components;
 namespace Tachyon.Services;
 
 using System;
 using System.ComponentModel;
 using System.Threading;
-using Epiforge.Extensions.Components;
 
 /// <summary>
 /// Provides a clock that returns the current time in the specified time zone.

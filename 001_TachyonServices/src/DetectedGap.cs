@@ -2,7 +2,6 @@ namespace Tachyon.Services;
 
 using System;
 using System.Collections.Immutable;
-using Epiforge.Extensions.Components;
 using Tachyon.Data;
 
 /// <summary>

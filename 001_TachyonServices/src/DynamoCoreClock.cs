@@ -1,7 +1,7 @@
+using Epiforge.Extensions.Components;
 namespace Tachyon.Services;
 
 using System;
-using Epiforge.Extensions.Components;
 using Tachyon.Services.Dynamo;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Epiforge.Extensions.Components;
 using Microsoft.EntityFrameworkCore;
 using Tachyon;
 using Tachyon.Data;

@@ -1,6 +1,5 @@
 using System.Collections.Immutable;
 using Epiforge.Extensions.Components;
-using Epiforge.Extensions.Expressions;
 using Tachyon.Data;
 using Tachyon.Services.Formulas;
 

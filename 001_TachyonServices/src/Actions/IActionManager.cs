@@ -1,10 +1,7 @@
 using System.Collections.ObjectModel;
 using Autofac;
-using Epiforge.Extensions.Components;
 using Microsoft.Extensions.Logging;
 using Microsoft.VisualStudio.Threading;
-using Epiforge.Extensions.Collections;
-using Epiforge.Extensions.Collections.Immutable;
 using System.Runtime.CompilerServices;
 using System.Collections.Immutable;
 using Tachyon.Data;

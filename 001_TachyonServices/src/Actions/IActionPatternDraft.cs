@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Epiforge.Extensions.Collections.Immutable;
 using Tachyon.Data;
 using Tachyon.Services.Formulas;
 using static OneOf.Functions;

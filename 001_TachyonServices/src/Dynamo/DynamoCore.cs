@@ -6,11 +6,8 @@ using System.Runtime.CompilerServices;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Autofac;
-using Epiforge.Extensions.Collections;
 using Epiforge.Extensions.Collections.ObjectModel;
 using Epiforge.Extensions.Components;
-using Epiforge.Extensions.Expressions;
-using Epiforge.Extensions.Expressions.Linq;
 using Epiforge.Extensions.Expressions.Observable;
 using Epiforge.Extensions.Expressions.Observable.Query;
 using Linq.Expression.Optimizer;
@@ -24,7 +21,6 @@ namespace Tachyon.Services.Dynamo;
 #pragma warning disable S101
 
 using System.Collections.Immutable;
-using Epiforge.Extensions.Components.Diagnostics;
 using Humanizer;
 using Microsoft.Extensions.Logging;
 

@@ -1,8 +1,7 @@
+using Epiforge.Extensions.Components;
+using Epiforge.Extensions.Expressions.Observable.Query;
 namespace Tachyon.Services.Dynamo;
 
-using Epiforge.Extensions.Components;
-using Epiforge.Extensions.Collections;
-using Epiforge.Extensions.Expressions.Observable.Query;
 using System.Collections.Specialized;
 using System.ComponentModel;
 

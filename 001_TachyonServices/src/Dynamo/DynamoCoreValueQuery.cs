@@ -1,7 +1,7 @@
-namespace Tachyon.Services.Dynamo;
-
 using Epiforge.Extensions.Components;
 using Epiforge.Extensions.Expressions.Observable.Query;
+namespace Tachyon.Services.Dynamo;
+
 using System.ComponentModel;
 
 /// <summary>

@@ -1,9 +1,8 @@
-namespace Tachyon.Services.Dynamo;
-
 using Epiforge.Extensions.Components;
-using Epiforge.Extensions.Collections;
 using Epiforge.Extensions.Expressions.Observable;
 using Epiforge.Extensions.Expressions.Observable.Query;
+namespace Tachyon.Services.Dynamo;
+
 using Tachyon.Data;
 using Tachyon.Services;
 using System.ComponentModel;

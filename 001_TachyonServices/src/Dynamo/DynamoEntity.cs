@@ -1,6 +1,6 @@
+using Epiforge.Extensions.Components;
 namespace Tachyon.Services.Dynamo;
 
-using Epiforge.Extensions.Components;
 
 /// <summary>
 /// Base for stored records; equality and hashing go by id, with the hash cached after first use.

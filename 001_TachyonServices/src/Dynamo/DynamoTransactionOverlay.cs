@@ -1,7 +1,6 @@
 namespace Tachyon.Services.Dynamo;
 
 using Tachyon.Data;
-using Epiforge.Extensions.Expressions;
 
 /// <summary>
 /// Scratch view of pending changes while a transaction is checked, so creations, removals and new

@@ -1,6 +1,6 @@
+using Epiforge.Extensions.Components;
 namespace Tachyon.Services.Dynamo;
 
-using Epiforge.Extensions.Components;
 using Tachyon.Data;
 
 /// <summary>

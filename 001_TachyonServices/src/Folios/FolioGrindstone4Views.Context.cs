@@ -1,5 +1,4 @@
 using System.Text.Json.Nodes;
-using Epiforge.Extensions.Expressions;
 using Tachyon.Data;
 
 namespace Tachyon.Services.Folios;

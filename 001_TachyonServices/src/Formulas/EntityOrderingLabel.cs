@@ -1,6 +1,5 @@
 using System;
 using System.Linq.Expressions;
-using Epiforge.Extensions.Expressions;
 using Tachyon.Data;
 using Tachyon.Services.Dynamo;
 

@@ -1,8 +1,8 @@
+using Epiforge.Extensions.Components;
 namespace Tachyon.Services.Formulas;
 
 using System.Collections.Immutable;
 using System.Linq.Expressions;
-using Epiforge.Extensions.Components;
 using Optimizely;
 using Tachyon.Data;
 

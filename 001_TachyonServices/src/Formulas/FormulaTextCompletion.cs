@@ -2,8 +2,6 @@ namespace Tachyon.Services.Formulas;
 
 using System.Collections.Immutable;
 using System.Linq.Expressions;
-using Epiforge.Extensions.Components.LinqExpressions;
-using Epiforge.Extensions.Expressions;
 using Optimizely;
 using Tachyon.Data;
 

@@ -1,5 +1,4 @@
 using Tachyon.Data;
-using DC = Epiforge.Extensions.Collections;
 
 namespace Tachyon.Services.Formulas;
 

@@ -1,3 +1,4 @@
+using Epiforge.Extensions.Collections.Specialized;
 namespace Tachyon.Services.Formulas;
 
 using System.Collections.Immutable;
@@ -6,9 +7,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using Artel;
 using DependencyInjection;
-using Epiforge.Extensions.Collections.Specialized;
-using Epiforge.Extensions.Expressions;
-using Epiforge.Extensions.Expressions.LinqExpressions;
 using Tachyon.Data;
 using Tachyon.Services.Dynamo;
 

@@ -7,7 +7,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Autofac;
-using Epiforge.Extensions.Expressions;
 using Tachyon.Data;
 using Tachyon.Services.Dynamo;
 

@@ -1,10 +1,10 @@
+using Epiforge.Extensions.Expressions.Observable;
 namespace Tachyon.Services.Statuses;
 
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using Epiforge.Extensions.Expressions.Observable;
 using Tachyon.Data;
 
 /// <summary>

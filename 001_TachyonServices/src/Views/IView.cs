@@ -1,12 +1,12 @@
+using Epiforge.Extensions.Collections.ObjectModel;
+using Epiforge.Extensions.Expressions.Observable;
+using Epiforge.Extensions.Expressions.Observable.Query;
 namespace Tachyon.Services.Views;
 
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Threading.Tasks;
-using Epiforge.Extensions.Collections.ObjectModel;
-using Epiforge.Extensions.Expressions.Observable;
-using Epiforge.Extensions.Expressions.Observable.Query;
 using OneOf;
 using Tachyon.Data;
 

@@ -1,7 +1,7 @@
+using Epiforge.Extensions.Expressions.Observable.Query;
 namespace Tachyon.Services.Views;
 
 using System;
-using Epiforge.Extensions.Expressions.Observable.Query;
 using Tachyon.Data;
 
 /// <summary>

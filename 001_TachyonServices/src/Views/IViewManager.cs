@@ -1,11 +1,11 @@
+using Epiforge.Extensions.Expressions.Observable;
+using Epiforge.Extensions.Expressions.Observable.Query;
 namespace Tachyon.Services.Views;
 
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using Epiforge.Extensions.Expressions.Observable;
-using Epiforge.Extensions.Expressions.Observable.Query;
 using Tachyon.Data;
 
 /// <summary>

@@ -1,3 +1,4 @@
+using Epiforge.Extensions.Collections.ObjectModel;
 namespace Tachyon.Services.Views;
 
 using System;
@@ -6,7 +7,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
 using System.Threading.Tasks;
-using Epiforge.Extensions.Collections.ObjectModel;
 using Tachyon.Data;
 
 /// <summary>

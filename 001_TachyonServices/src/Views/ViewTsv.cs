@@ -1,7 +1,6 @@
 namespace Tachyon.Services.Views;
 
 using System.Buffers;
-using Epiforge.Extensions.Collections;
 using Tachyon.Data;
 using Tachyon.Services.Dynamo;
 

@@ -2,7 +2,6 @@ using Autofac;
 using Epiforge.Extensions.Components;
 using MudBlazor;
 using Tachyon.Services;
-using DisposableObject = Epiforge.Extensions.Components.DisposableObject;
 
 namespace Tachyon.Client.Services;
 

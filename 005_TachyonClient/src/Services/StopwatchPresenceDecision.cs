@@ -1,4 +1,3 @@
-using Epiforge.Extensions.Components;
 
 namespace Tachyon.Client.Services;
 

@@ -1,4 +1,3 @@
-using Epiforge.Extensions.Components;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
 

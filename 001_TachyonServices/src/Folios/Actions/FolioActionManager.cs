@@ -2,7 +2,6 @@ using System.Buffers;
 using System.Collections.ObjectModel;
 using Autofac;
 using Epiforge.Extensions.Components;
-using Epiforge.Extensions.Expressions;
 using Epiforge.Extensions.Expressions.Observable;
 using Nito.AsyncEx;
 using OneOf;

@@ -8,7 +8,6 @@ using System.Threading;
 using Autofac;
 using Epiforge.Extensions.Collections.ObjectModel;
 using Epiforge.Extensions.Components;
-using Epiforge.Extensions.Expressions;
 using Microsoft.Extensions.Logging;
 using Nito.AsyncEx;
 using OneOf;

@@ -1,8 +1,8 @@
+using Epiforge.Extensions.Components;
 namespace Tachyon.Services.Folios.Editors;
 
 using Dynamo;
 using Tachyon.Services.Editors;
-using Epiforge.Extensions.Components;
 using Views;
 
 /// <summary>Choice for picking a reference value in a <see cref="FolioEntityEditorField" />.</summary>

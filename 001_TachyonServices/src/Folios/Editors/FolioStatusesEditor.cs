@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using Autofac;
-using Epiforge.Extensions.Collections.ObjectModel;
 using Epiforge.Extensions.Components;
 using Tachyon.Data;
 using Tachyon.Services.Editors;

@@ -1,3 +1,4 @@
+using Epiforge.Extensions.Components;
 namespace Tachyon.Services.Folios.Editors;
 
 using System;
@@ -5,7 +6,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Autofac;
 using Dynamo;
-using Epiforge.Extensions.Components;
 using Tachyon.Data;
 using Tachyon.Services.Editors;
 

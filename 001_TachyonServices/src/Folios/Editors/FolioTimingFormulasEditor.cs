@@ -1,6 +1,7 @@
 using System.Collections.Frozen;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
+using Epiforge.Extensions.Components;
 
 namespace Tachyon.Services.Folios.Editors;
 

@@ -1,3 +1,5 @@
+using Epiforge.Extensions.Components;
+
 namespace Tachyon.Services.Folios.Editors;
 
 /// <summary>

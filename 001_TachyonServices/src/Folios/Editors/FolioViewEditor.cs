@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using Epiforge.Extensions.Components;
 
 namespace Tachyon.Services.Folios.Editors;
 

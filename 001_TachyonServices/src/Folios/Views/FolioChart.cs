@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Threading.Channels;
 using Epiforge.Extensions.Components;
-using Epiforge.Extensions.Expressions;
 using Epiforge.Extensions.Expressions.Observable;
 using Microsoft.Extensions.Logging;
 using Tachyon.Data;

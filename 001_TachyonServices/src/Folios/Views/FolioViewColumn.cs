@@ -1,6 +1,5 @@
 using Autofac;
 using Epiforge.Extensions.Components;
-using Epiforge.Extensions.Expressions;
 using Nito.AsyncEx;
 using System.ComponentModel;
 using Tachyon.Data;

@@ -1,6 +1,5 @@
 using Epiforge.Extensions.Collections.ObjectModel;
 using Epiforge.Extensions.Components;
-using Epiforge.Extensions.Expressions;
 using Epiforge.Extensions.Expressions.Observable;
 using Epiforge.Extensions.Expressions.Observable.Query;
 using System.Linq.Expressions;

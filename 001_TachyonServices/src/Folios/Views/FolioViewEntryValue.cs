@@ -1,5 +1,4 @@
 using Epiforge.Extensions.Components;
-using Epiforge.Extensions.Expressions;
 using Epiforge.Extensions.Expressions.Observable;
 using Tachyon.Data;
 using Tachyon.Services.Dynamo;

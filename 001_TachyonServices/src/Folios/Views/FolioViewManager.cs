@@ -4,7 +4,6 @@ using System.Threading.Channels;
 using Autofac;
 using Epiforge.Extensions.Collections.ObjectModel;
 using Epiforge.Extensions.Components;
-using Epiforge.Extensions.Components.Logging;
 using Epiforge.Extensions.Expressions.Observable;
 using Epiforge.Extensions.Expressions.Observable.Query;
 using Nito.AsyncEx;
@@ -17,8 +16,6 @@ using Tachyon.Services.Views;
 
 namespace Tachyon.Services.Folios.Views;
 
-using Epiforge.Extensions.Expressions;
-using Epiforge.Extensions.Expressions.Observable;
 
 public partial class FolioViewManager
     : SyncDisposable, IActiveAssignments, IViewManager

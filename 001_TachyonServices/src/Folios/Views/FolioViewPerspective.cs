@@ -2,7 +2,6 @@ using Autofac;
 using Epiforge.Extensions.Collections;
 using Epiforge.Extensions.Collections.ObjectModel;
 using Epiforge.Extensions.Components;
-using Epiforge.Extensions.Expressions;
 using Epiforge.Extensions.Expressions.Observable;
 using Epiforge.Extensions.Expressions.Observable.Query;
 using Nito.AsyncEx;

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Epiforge.Extensions.Blazor;
-using Epiforge.Extensions.Components;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
 using Tachyon.Client.Models;

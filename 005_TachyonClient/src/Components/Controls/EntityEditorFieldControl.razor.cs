@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Epiforge.Extensions.Blazor;
-using Epiforge.Extensions.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;

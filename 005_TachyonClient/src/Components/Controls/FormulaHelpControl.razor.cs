@@ -1,5 +1,4 @@
 using Epiforge.Extensions.Blazor;
-using Epiforge.Extensions.Components;
 using Microsoft.AspNetCore.Components;
 using Tachyon.Data;
 using Tachyon.Services;

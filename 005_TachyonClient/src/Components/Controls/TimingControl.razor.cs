@@ -1,6 +1,5 @@
 using System.Globalization;
 using Epiforge.Extensions.Blazor;
-using Epiforge.Extensions.Collections.ObjectModel;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using MudBlazor;

@@ -23,8 +23,6 @@ using Tachyon.Services.Presets;
 using Tachyon.Services.Presets.Parameters;
 using Tachyon.Services.Views;
 using Epiforge.Extensions.Blazor;
-using Epiforge.Extensions.Components;
-using Epiforge.Extensions.Expressions.Observable;
 using Epiforge.Extensions.Expressions.Observable.Query;
 
 namespace Tachyon.Client.Components.Controls;

@@ -1,5 +1,4 @@
 using Epiforge.Extensions.Blazor;
-using Epiforge.Extensions.Expressions;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
 using System.Diagnostics;

@@ -6,7 +6,6 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
-using Epiforge.Extensions.Components;
 using Humanizer;
 using MudBlazor;
 using Tachyon.Client.Components.Controls;

@@ -4,7 +4,6 @@ using MudBlazor;
 using System;
 using System.Collections.Generic;
 using Epiforge.Extensions.Blazor;
-using Epiforge.Extensions.Collections;
 using Nito.AsyncEx;
 using Tachyon.Client.Components.Controls;
 using Tachyon.Client.Services;
