@@ -13,7 +13,7 @@ public class BuiltInTraitSubject(
     IEquatable<ITraitSubject>,
     IEquatable<BuiltInTraitSubject>
 {
-    [Key(0)] public TraitSubjectType Type => TraitSubjectType.BuiltInSubject;
+    [Key(0)] public TraitSubjectType Type => TraitSubjectType.BuiltIn;
     [Key(1)] public BuiltInType BuiltInType => builtInType;
 
     /// <summary>

@@ -19,15 +19,10 @@ public sealed class ChartData(
 )
 {
     /// <summary>
-    /// Shared instance: zero grand total formatted as "0", no groups, valid and nothing excluded.
+    /// Shared instance: zero grand total, no groups, valid and nothing excluded.
     /// Callers share it, so it must not be changed.
     /// </summary>
-    private static readonly ChartData empty = new([], [], [], [], [], new ViewEntryValue(0, DataType.Decimal)
-    {
-        Value = 0m,
-        AsShaded = 0m,
-        Markup = "0"
-    }, ChartInvalidity.Valid, 0);
+    private static readonly ChartData empty = new([], [], [], [], [], new ViewEntryDecimalValue(0m), ChartInvalidity.None, 0);
 
     /// <summary>The chart data for a chart with no groups or cells.</summary>
     public static ChartData Empty => empty;

@@ -39,14 +39,14 @@ public sealed record ChartDefinition
     /// <summary>How the chart is shown: a bar chart, a line chart, a pie, or a table.</summary>
     [Key(0)] public ChartKind Kind { get; init; } = ChartKind.Bar;
 
-    /// <summary>What is measured: quantity, timing, cost (quantity x cost rate), or how many rows and assignments.</summary>
-    [Key(5)] public ChartMeasure Measure { get; init; } = ChartMeasure.Quantity;
+    /// <summary>What is measured: how many rows, or the sum, average, median, minimum or maximum of the measure column.</summary>
+    [Key(5)] public ChartMeasure Measure { get; init; } = ChartMeasure.Count;
 
-    /// <summary>The quantity stat (numeric when Measure is Quantity); required when Measure is Quantity.</summary>
+    /// <summary>The column measured (numeric); required unless Measure is Count.</summary>
     [Key(6)] public Guid? MeasureColumnId { get; init; }
 
     /// <summary>How the grouped categories are ordered, such as by total or alphabetically.</summary>
-    [Key(7)] public ChartOrder Order { get; init; } = ChartOrder.ByTotal;
+    [Key(7)] public ChartOrder Order { get; init; } = ChartOrder.Largest;
 
     /// <summary>The most series shown as distinct legend groups; the rest fold into one Other group. Null shows them all.</summary>
     [Key(9)] public int? SeriesLimit { get; init; }
@@ -58,5 +58,5 @@ public sealed record ChartDefinition
     [Key(10)] public bool IsStacked { get; init; }
 
     /// <summary>How the chart's lines are smoothed.</summary>
-    [Key(11)] public ChartSmoothing Smoothing { get; init; } = ChartSmoothing.Off;
+    [Key(11)] public ChartSmoothing Smoothing { get; init; } = ChartSmoothing.None;
 }

@@ -14,7 +14,7 @@ public sealed record DashboardStatusTile(
     /// <summary>
     /// Fixed discriminator that DashboardTileJsonConverter reads to pick this type.
     /// </summary>
-    [Key(0)] public DashboardTileType Type => DashboardTileType.StatusBar;
+    [Key(0)] public DashboardTileType Type => DashboardTileType.Status;
 
     [Key(1)] public Guid Id { get; } = Id;
 

@@ -19,7 +19,7 @@ public class DashboardTileJsonConverter : JsonConverter<IDashboardTile>
         return GetValue<DashboardTileType>(element, nameof(IDashboardTile.Type), options) switch
         {
             DashboardTileType.Chart => element.Deserialize<DashboardChartTile>(options),
-            DashboardTileType.StatusBar => element.Deserialize<DashboardStatusTile>(options),
+            DashboardTileType.Status => element.Deserialize<DashboardStatusTile>(options),
             var type => throw new JsonException($"Unknown dashboard tile type '{type}'.")
         };
     }

@@ -9,6 +9,7 @@ namespace Tachyon.Data;
 /// A start/end pair of offsets. Start is not required to precede End, so Length can be negative.
 /// </summary>
 [MessagePackObject]
+[JsonConverter(typeof(DateTimeOffsetRangeJsonConverter))]
 public readonly struct DateTimeOffsetRange(
     DateTimeOffset start,
     DateTimeOffset end

@@ -13,7 +13,7 @@ public class DateTimeRangeTraitValue(
     /// </summary>
     [IgnoreMember] private DateTimeOffsetRange value = new(start, end);
 
-    [Key(0)] public DataType Type => DataType.DateTime;
+    [Key(0)] public DataType Type => DataType.DateTimeRange;
     [Key(1)] public DateTimeOffset Start => value.Start;
     [Key(2)] public DateTimeOffset End => value.End;
     [IgnoreMember] public DateTimeOffsetRange Value => value;

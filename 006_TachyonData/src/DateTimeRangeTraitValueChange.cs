@@ -20,7 +20,7 @@ public class DateTimeRangeTraitValueChange(
     [IgnoreMember] private readonly DateTimeOffsetRange? fromValue = fromStart is not null && fromEnd is not null ? new DateTimeOffsetRange(fromStart.Value, fromEnd.Value) : null;
     [IgnoreMember] private readonly DateTimeOffsetRange? toValue = toStart is not null && toEnd is not null ? new DateTimeOffsetRange(toStart.Value, toEnd.Value) : null;
 
-    [Key(0)] public DataType Type => DataType.DateTime;
+    [Key(0)] public DataType Type => DataType.DateTimeRange;
     [Key(1)] public DateTimeOffset? FromStart => fromValue?.Start;
     [Key(2)] public DateTimeOffset? FromEnd => fromValue?.End;
     [Key(3)] public DateTimeOffset? ToStart => toValue?.Start;

@@ -3,7 +3,7 @@ using MessagePack;
 namespace Tachyon.Data;
 
 /// <summary>
-/// Single timestamp value of a trait; shares Type DateTime with the range value.
+/// Single timestamp value of a trait.
 /// </summary>
 [MessagePackObject]
 public class DateTimeTraitValue(

@@ -3,14 +3,13 @@ using MessagePack;
 namespace Tachyon.Data;
 
 /// <summary>
-/// Double value that still reports Type Decimal, so readers can't tell it from DecimalTraitValue by
-/// Type.
+/// Double value of a trait; Type Float tells it from DecimalTraitValue.
 /// </summary>
 [MessagePackObject]
 public class DoubleTraitValue(
     double value
 ) : ITraitValue
 {
-    [Key(0)] public DataType Type => DataType.Decimal;
+    [Key(0)] public DataType Type => DataType.Float;
     [Key(1)] public double Value => value;
 }

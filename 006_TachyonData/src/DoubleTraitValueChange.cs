@@ -3,7 +3,7 @@ using MessagePack;
 namespace Tachyon.Data;
 
 /// <summary>
-/// Reports Type Decimal although it holds doubles.
+/// Holds doubles, so it reports Type Float.
 /// </summary>
 [MessagePackObject]
 public class DoubleTraitValueChange(
@@ -11,7 +11,7 @@ public class DoubleTraitValueChange(
     double? toValue
 ) : ITraitValueChange
 {
-    [Key(0)] public DataType Type => DataType.Decimal;
+    [Key(0)] public DataType Type => DataType.Float;
     [Key(1)] public double? FromValue => fromValue;
     [Key(2)] public double? ToValue => toValue;
 }

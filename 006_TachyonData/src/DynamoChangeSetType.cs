@@ -31,4 +31,5 @@ public enum DynamoChangeSetType
     StopTiming,
     ChangeTiming,
     UpdatePersonAway,
+    DeleteEntities,
 }

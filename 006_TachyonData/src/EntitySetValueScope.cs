@@ -12,5 +12,5 @@ public class EntitySetValueScope(IEntityScope entityScope) : IValueScope
     public IEntityScope EntityScope { get; } = entityScope;
 
     [Key(0)]
-    public ValueScopeType Type { get; } = ValueScopeType.EntitySetValue;
+    public ValueScopeType Type { get; } = ValueScopeType.EntitySet;
 }

@@ -15,5 +15,5 @@ public class EntityValueScope(BuiltInType builtInType, Guid id) : IValueScope
     public Guid Id { get; } = id;
 
     [Key(0)]
-    public ValueScopeType Type { get; } = ValueScopeType.EntityValue;
+    public ValueScopeType Type { get; } = ValueScopeType.Entity;
 }

@@ -9,7 +9,7 @@ namespace Tachyon.Data;
 public class FormulaBooleanNode(bool value) : IFormulaNode
 {
     [Key(0)]
-    public FormulaNodeType Type { get; } = FormulaNodeType.BooleanValue;
+    public FormulaNodeType Type { get; } = FormulaNodeType.Boolean;
 
     [Key(1)]
     public bool Value { get; } = value;

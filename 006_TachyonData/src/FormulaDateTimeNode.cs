@@ -9,7 +9,7 @@ namespace Tachyon.Data;
 public class FormulaDateTimeNode(DateTimeOffset value) : IFormulaNode
 {
     [Key(0)]
-    public FormulaNodeType Type { get; } = FormulaNodeType.DateTimeValue;
+    public FormulaNodeType Type { get; } = FormulaNodeType.DateTime;
 
     [Key(1)]
     public DateTimeOffset Value { get; } = value;

@@ -15,7 +15,7 @@ public class FormulaDateTimeRangeNode(DateTimeOffset start, DateTimeOffset end) 
     public DateTimeOffset Start { get; } = start;
 
     [Key(0)]
-    public FormulaNodeType Type { get; } = FormulaNodeType.DateTimeRangeValue;
+    public FormulaNodeType Type { get; } = FormulaNodeType.DateTimeRange;
 
     /// <summary>
     /// Derived from the constructor arguments and excluded from MessagePack to avoid storing it

@@ -9,7 +9,7 @@ namespace Tachyon.Data;
 public class FormulaDecimalNode(decimal value) : IFormulaNode
 {
     [Key(0)]
-    public FormulaNodeType Type { get; } = FormulaNodeType.DecimalValue;
+    public FormulaNodeType Type { get; } = FormulaNodeType.Decimal;
 
     [Key(1)]
     public decimal Value { get; } = value;

@@ -9,7 +9,7 @@ namespace Tachyon.Data;
 public class FormulaDoubleNode(double value) : IFormulaNode
 {
     [Key(0)]
-    public FormulaNodeType Type { get; } = FormulaNodeType.DoubleValue;
+    public FormulaNodeType Type { get; } = FormulaNodeType.Double;
 
     [Key(1)]
     public double Value { get; } = value;

@@ -9,7 +9,7 @@ namespace Tachyon.Data;
 public class FormulaEntityScopeNode(IEntityScope value) : IFormulaNode
 {
     [Key(0)]
-    public FormulaNodeType Type { get; } = FormulaNodeType.EntityScopeValue;
+    public FormulaNodeType Type { get; } = FormulaNodeType.EntityScope;
 
     [Key(1)]
     public IEntityScope Value { get; } = value;

@@ -9,7 +9,7 @@ namespace Tachyon.Data;
 public class FormulaFormulaNode(IFormulaNode value) : IFormulaNode
 {
     [Key(0)]
-    public FormulaNodeType Type { get; } = FormulaNodeType.FormulaValue;
+    public FormulaNodeType Type { get; } = FormulaNodeType.Formula;
 
     [Key(1)]
     public IFormulaNode Value { get; } = value;

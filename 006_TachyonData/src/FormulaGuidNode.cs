@@ -12,7 +12,7 @@ public class FormulaGuidNode(BuiltInType? builtInType, Guid guid) : IFormulaNode
     public BuiltInType? BuiltInType { get; } = builtInType;
 
     [Key(0)]
-    public FormulaNodeType Type { get; } = FormulaNodeType.GuidValue;
+    public FormulaNodeType Type { get; } = FormulaNodeType.Guid;
 
     [Key(2)]
     public Guid Guid { get; } = guid;

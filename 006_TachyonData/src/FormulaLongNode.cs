@@ -9,7 +9,7 @@ namespace Tachyon.Data;
 public class FormulaLongNode(long value) : IFormulaNode
 {
     [Key(0)]
-    public FormulaNodeType Type { get; } = FormulaNodeType.LongValue;
+    public FormulaNodeType Type { get; } = FormulaNodeType.Long;
 
     [Key(1)]
     public long Value { get; } = value;

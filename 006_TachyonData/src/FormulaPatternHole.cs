@@ -15,8 +15,8 @@ public sealed record FormulaPatternHole
     public static readonly IReadOnlyDictionary<DataType, FormulaFunction> ParameterFunctions = new Dictionary<DataType, FormulaFunction>
     {
         [DataType.DateTime] = FormulaFunction.DateTimeParameter,
-        [DataType.Guid] = FormulaFunction.GuidParameter,
-        [DataType.String] = FormulaFunction.StringParameter
+        [DataType.Id] = FormulaFunction.GuidParameter,
+        [DataType.SingleLineText] = FormulaFunction.StringParameter
     };
 
     /// <summary>Stable identifier, doubling as the placeholder node's guid value.</summary>
@@ -24,7 +24,7 @@ public sealed record FormulaPatternHole
     public Guid Id { get; init; }
 
     /// <summary>
-    /// Kind drives the reference node chosen for Formula and Guid holes.
+    /// What the user fills the hole with: a choice, a trait, a value or a parameter.
     /// </summary>
     [Key(1)]
     public FormulaPatternHoleKind Kind { get; init; }
@@ -73,26 +73,5 @@ public sealed record FormulaPatternHole
     /// </summary>
     [IgnoreMember]
     [JsonIgnore]
-    public IFormulaNode Reference => DataType switch
-    {
-        DataType.Boolean => new FormulaBooleanPatternReferenceNode(Id),
-        DataType.DateTime => new FormulaDateTimePatternReferenceNode(Id),
-        DataType.Decimal => new FormulaDecimalPatternReferenceNode(Id),
-        DataType.Double => new FormulaDoublePatternReferenceNode(Id),
-        DataType.EntityScope => new FormulaEntityScopePatternReferenceNode(Id),
-        DataType.Formula => Kind == FormulaPatternHoleKind.ParameterFunction
-            ? new FormulaFormulaParameterPatternReferenceNode(ParameterName!, Id)
-            : new FormulaFormulaPatternReferenceNode(Id),
-        DataType.Guid when Kind == FormulaPatternHoleKind.AttributeValue && ListTraitId is null => 
-            new FormulaAttributeValuePatternReferenceNode(Id),
-        DataType.Guid when ListTraitId is not null =>
-            new FormulaAttributeRelativeToListTraitPatternReferenceNode(ListTraitId.Value, Id),
-        DataType.Guid => new FormulaGuidPatternReferenceNode(Id),
-        DataType.Integer => new FormulaIntegerPatternReferenceNode(Id),
-        DataType.IntegerRange => new FormulaIntegerRangePatternReferenceNode(Id),
-        DataType.String => new FormulaStringPatternReferenceNode(Id),
-        DataType.Subject => new FormulaSubjectPatternReferenceNode(Id),
-        DataType.TimeSpan => new FormulaTimeSpanPatternReferenceNode(Id),
-        _ => throw new InvalidOperationException("Unknown data type.")
-    };
+    public IFormulaNode Reference => new FormulaGuidNode(null, Id);
 }

@@ -9,7 +9,7 @@ namespace Tachyon.Data;
 public class FormulaStringNode(string value) : IFormulaNode
 {
     [Key(0)]
-    public FormulaNodeType Type { get; } = FormulaNodeType.StringValue;
+    public FormulaNodeType Type { get; } = FormulaNodeType.String;
 
     [Key(1)]
     public string Value { get; } = value;

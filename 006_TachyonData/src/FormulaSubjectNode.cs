@@ -9,7 +9,7 @@ namespace Tachyon.Data;
 public class FormulaSubjectNode(ITraitSubject value) : IFormulaNode
 {
     [Key(0)]
-    public FormulaNodeType Type { get; } = FormulaNodeType.SubjectValue;
+    public FormulaNodeType Type { get; } = FormulaNodeType.Subject;
 
     [Key(1)]
     public ITraitSubject Value { get; } = value;

@@ -9,7 +9,7 @@ namespace Tachyon.Data;
 public class FormulaTimeSpanNode(TimeSpan value) : IFormulaNode
 {
     [Key(0)]
-    public FormulaNodeType Type { get; } = FormulaNodeType.TimeSpanValue;
+    public FormulaNodeType Type { get; } = FormulaNodeType.TimeSpan;
 
     [Key(1)]
     public TimeSpan Value { get; } = value;

@@ -22,10 +22,11 @@ namespace Tachyon.Data;
 public interface IViewEntryValue
 {
     /// <summary>
-    /// Excluded from serialization because it is derived from the typed payload.
+    /// Excluded from serialization because it is derived from the typed payload; null for a value
+    /// with no payload.
     /// </summary>
     [IgnoreMember]
-    object AsObject { get; }
+    object? AsObject => null;
 
     ViewEntryValueType Type { get; }
 }

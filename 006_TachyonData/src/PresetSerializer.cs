@@ -18,6 +18,7 @@ public static class PresetSerializer
 
 		MaxDepth = maximumDepth,
 
+		Converters = { new PresetEnumConverter() },
 	};
 
 	private static readonly JsonSerializerOptions unindentedOptions = new()
@@ -26,6 +27,7 @@ public static class PresetSerializer
 
 		MaxDepth = maximumDepth,
 
+		Converters = { new PresetEnumConverter() },
 	};
 
 
@@ -35,7 +37,7 @@ public static class PresetSerializer
 	/// </summary>
 	public static async Task<PresetDocument> ReadAsync(Stream stream, CancellationToken cancellationToken = default)
 	{
-		(PresetDocument document, PresetFault fault) = await TryReadAsync(stream, cancellationToken).ConfigureAwait(false);
+		(PresetDocument document, PresetFault? fault) = await TryReadAsync(stream, cancellationToken).ConfigureAwait(false);
 
 		// A file that fails to read yields an empty document here rather than an exception.
 		return document;
@@ -46,7 +48,7 @@ public static class PresetSerializer
 	/// <summary>
 	/// Attempts to deserialize a preset document from a stream, without throwing on a malformed file.
 	/// </summary>
-	public static async Task<(PresetDocument Document, PresetFault Fault)> TryReadAsync(Stream stream, CancellationToken cancellationToken = default)
+	public static async Task<(PresetDocument Document, PresetFault? Fault)> TryReadAsync(Stream stream, CancellationToken cancellationToken = default)
 	{
 		// Only malformed JSON and unknown time zones become faults; cancellation, I/O and other
 		// errors still propagate to the caller.
@@ -56,18 +58,23 @@ public static class PresetSerializer
 
 			// The time zone lookup that can throw below happens while this document is built from
 			// the parsed JSON.
-			PresetDocument document = new(json, unindentedOptions);
+			PresetDocument document = json.Deserialize<PresetDocument>(unindentedOptions)!;
 
-			return (document, PresetFault.Ok);
+			return (document, null);
 		}
-		catch (JsonException)
+		catch (JsonException exception)
 		{
 			// An empty document goes with every fault, so callers never receive null.
-			return (new PresetDocument(), PresetFault.InvalidFormat);
+			return (new PresetDocument { Name = string.Empty }, new PresetFault
+			{
+				Location = exception.Path + (exception as PresetJsonException)?.RelativePath,
+				Problem = PresetJsonException.WithoutPosition(exception.Message),
+				ValidInstead = (exception as PresetJsonException)?.ValidInstead ?? []
+			});
 		}
-		catch (TimeZoneNotFoundException)
+		catch (TimeZoneNotFoundException exception)
 		{
-			return (new PresetDocument(), PresetFault.InvalidTimeZone);
+			return (new PresetDocument { Name = string.Empty }, new PresetFault { Location = "$", Problem = exception.Message, ValidInstead = [] });
 		}
 	}
 
@@ -81,7 +88,7 @@ public static class PresetSerializer
 		// Flushing first writes any bytes already buffered in the stream ahead of the JSON.
 		await stream.FlushAsync(cancellationToken).ConfigureAwait(false);
 
-		await JsonSerializer.SerializeAsync(stream, document.Root, options, cancellationToken).ConfigureAwait(false);
+		await JsonSerializer.SerializeAsync(stream, document, options, cancellationToken).ConfigureAwait(false);
 	}
 
 
@@ -93,6 +100,6 @@ public static class PresetSerializer
 	{
 		await stream.FlushAsync(cancellationToken).ConfigureAwait(false);
 
-		await JsonSerializer.SerializeAsync(stream, document.Root, unindentedOptions, cancellationToken).ConfigureAwait(false);
+		await JsonSerializer.SerializeAsync(stream, document, unindentedOptions, cancellationToken).ConfigureAwait(false);
 	}
 }

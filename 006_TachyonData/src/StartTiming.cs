@@ -8,6 +8,15 @@ namespace Tachyon.Data;
 [MessagePackObject]
 public class StartTiming : IDynamoChangeSet
 {
+	public StartTiming(Guid personId, BuiltInType subjectType, Guid subjectId, Guid timeSliceId, Guid assignmentId)
+	{
+		PersonId = personId;
+		SubjectType = subjectType;
+		SubjectId = subjectId;
+		TimeSliceId = timeSliceId;
+		AssignmentId = assignmentId;
+	}
+
 	/// <summary>
 	/// The type of the DynamoChangeSet.
 	/// </summary>

@@ -8,6 +8,13 @@ namespace Tachyon.Data;
 [MessagePackObject]
 public class StatusChanges
 {
+	public StatusChanges(IReadOnlyList<StatusDefinition>? createdStatuses, IReadOnlyList<StatusDefinition>? updatedStatuses, IReadOnlyList<Guid>? deletedStatusIds)
+	{
+		CreatedStatuses = createdStatuses;
+		UpdatedStatuses = updatedStatuses;
+		DeletedStatusIds = deletedStatusIds;
+	}
+
 	/// <summary>
 	/// StatusDefinitions created by this change. 
 	/// </summary>

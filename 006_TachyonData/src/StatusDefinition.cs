@@ -8,6 +8,15 @@ namespace Tachyon.Data;
 [MessagePackObject]
 public class StatusDefinition
 {
+	public StatusDefinition(Guid id, string name, IFormulaNode formula, IFormulaNode? visibility, bool isAlertingByDefault)
+	{
+		Id = id;
+		Name = name;
+		Formula = formula;
+		Visibility = visibility;
+		IsAlertingByDefault = isAlertingByDefault;
+	}
+
 	/// <summary>
 	/// The unique identifier.
 	/// </summary>

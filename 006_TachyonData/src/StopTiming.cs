@@ -8,6 +8,11 @@ namespace Tachyon.Data;
 [MessagePackObject]
 public class StopTiming : IDynamoChangeSet
 {
+	public StopTiming(Guid personId)
+	{
+		PersonId = personId;
+	}
+
 	/// <summary>
 	/// The type of the DynamoChangeSet.
 	/// </summary>

@@ -9,6 +9,15 @@ namespace Tachyon.Data;
 public class StringTraitValue : ITraitValue
 {
 	/// <summary>
+	/// Type is stored, so the value says whether it is single-line or multi-line text.
+	/// </summary>
+	public StringTraitValue(DataType type, string value)
+	{
+		Type = type;
+		Value = value;
+	}
+
+	/// <summary>
 	/// The <see cref="DataType" />.
 	/// </summary>
 	[Key(0)]

@@ -8,6 +8,13 @@ namespace Tachyon.Data;
 [MessagePackObject]
 public class StringTraitValueChange : ITraitValueChange
 {
+	public StringTraitValueChange(DataType type, string? fromValue, string? toValue)
+	{
+		Type = type;
+		FromValue = fromValue;
+		ToValue = toValue;
+	}
+
 	/// <summary>
 	/// The original value; or <see langword="null" /> if the value was null.
 	/// </summary>

@@ -8,6 +8,14 @@ namespace Tachyon.Data;
 [MessagePackObject]
 public class TimeSlice : IEntity
 {
+	public TimeSlice(Guid id, Guid assignmentId, DateTimeOffsetRange range, IReadOnlyDictionary<Guid, ITraitValue> traitValues)
+	{
+		Id = id;
+		AssignmentId = assignmentId;
+		Range = range;
+		TraitValues = traitValues;
+	}
+
 	/// <summary>
 	/// The unique identifier.
 	/// </summary>

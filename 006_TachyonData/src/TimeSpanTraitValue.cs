@@ -8,6 +8,11 @@ namespace Tachyon.Data;
 [MessagePackObject]
 public class TimeSpanTraitValue : ITraitValue
 {
+	public TimeSpanTraitValue(TimeSpan value)
+	{
+		Value = value;
+	}
+
 	/// <summary>
 	/// The <see cref="DataType" />.
 	/// </summary>

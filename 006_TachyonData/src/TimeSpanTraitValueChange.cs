@@ -8,6 +8,12 @@ namespace Tachyon.Data;
 [MessagePackObject]
 public class TimeSpanTraitValueChange : ITraitValueChange
 {
+	public TimeSpanTraitValueChange(TimeSpan? fromValue, TimeSpan? toValue)
+	{
+		FromValue = fromValue;
+		ToValue = toValue;
+	}
+
 	/// <summary>
 	/// The original value; or <see langword="null" /> if the value was null.
 	/// </summary>

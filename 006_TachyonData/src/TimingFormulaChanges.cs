@@ -8,6 +8,14 @@ namespace Tachyon.Data;
 [MessagePackObject]
 public class TimingFormulaChanges
 {
+	public TimingFormulaChanges(IReadOnlyList<TimingFormulaDefinition>? createdFormulas, IReadOnlyList<TimingFormulaDefinition>? updatedFormulas, IReadOnlyList<Guid>? deletedFormulaIds, IReadOnlyDictionary<TimingFormulaKind, Guid>? defaultFormulaIds)
+	{
+		CreatedFormulas = createdFormulas;
+		UpdatedFormulas = updatedFormulas;
+		DeletedFormulaIds = deletedFormulaIds;
+		DefaultFormulaIds = defaultFormulaIds;
+	}
+
 	/// <summary>
 	/// Timing formulas created by this change.
 	/// </summary>

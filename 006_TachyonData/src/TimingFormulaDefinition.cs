@@ -8,6 +8,14 @@ namespace Tachyon.Data;
 [MessagePackObject]
 public class TimingFormulaDefinition
 {
+	public TimingFormulaDefinition(Guid id, TimingFormulaKind kind, string name, IFormulaNode formula)
+	{
+		Id = id;
+		Kind = kind;
+		Name = name;
+		Formula = formula;
+	}
+
 	/// <summary>
 	/// The unique identifier.
 	/// </summary>

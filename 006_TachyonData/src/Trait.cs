@@ -8,6 +8,14 @@ namespace Tachyon.Data;
 [MessagePackObject]
 public class Trait : IEntity
 {
+	public Trait(Guid id, ITraitSubject subject, DataType dataType, IReadOnlyDictionary<Guid, ITraitValue> traitValues)
+	{
+		Id = id;
+		Subject = subject;
+		DataType = dataType;
+		TraitValues = traitValues;
+	}
+
 	/// <summary>
 	/// The unique identifier.
 	/// </summary>

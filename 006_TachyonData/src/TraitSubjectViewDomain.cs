@@ -8,6 +8,11 @@ namespace Tachyon.Data;
 [MessagePackObject]
 public class TraitSubjectViewDomain : IViewDomain
 {
+	public TraitSubjectViewDomain(ITraitSubject traitSubject)
+	{
+		TraitSubject = traitSubject;
+	}
+
 	/// <summary>
 	/// The type of the IViewDomain.
 	/// </summary>

@@ -8,6 +8,12 @@ namespace Tachyon.Data;
 [MessagePackObject]
 public class UpdateAssignmentTraitValues : IDynamoChangeSet
 {
+	public UpdateAssignmentTraitValues(Guid assignmentId, IReadOnlyDictionary<Guid, ITraitValueChange> traitValueChanges)
+	{
+		AssignmentId = assignmentId;
+		TraitValueChanges = traitValueChanges;
+	}
+
 	/// <summary>
 	/// The type of the ChangeSet.
 	/// </summary>

@@ -8,6 +8,12 @@ namespace Tachyon.Data;
 [MessagePackObject]
 public class UpdateListValueTraitValues : IDynamoChangeSet
 {
+	public UpdateListValueTraitValues(Guid listValueId, IReadOnlyDictionary<Guid, ITraitValueChange> traitValueChanges)
+	{
+		ListValueId = listValueId;
+		TraitValueChanges = traitValueChanges;
+	}
+
 	/// <summary>
 	/// The type of the ChangeSet.
 	/// </summary>

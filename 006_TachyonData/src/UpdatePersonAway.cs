@@ -8,6 +8,13 @@ namespace Tachyon.Data;
 [MessagePackObject]
 public class UpdatePersonAway : IDynamoChangeSet
 {
+	public UpdatePersonAway(Guid personId, PersonAway fromValue, PersonAway toValue)
+	{
+		PersonId = personId;
+		FromValue = fromValue;
+		ToValue = toValue;
+	}
+
 	/// <summary>
 	/// The type to emit to the stream.
 	/// </summary>

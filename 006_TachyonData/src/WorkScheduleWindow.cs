@@ -1,4 +1,5 @@
 using MessagePack;
+using System.Text.Json.Serialization;
 
 namespace Tachyon.Data;
 
@@ -18,6 +19,7 @@ public readonly struct WorkScheduleWindow : IEquatable<WorkScheduleWindow>
 {
     /// <param name="start"><see cref="Start" />.</param>
     /// <param name="end"><see cref="End" />.</param>
+    [JsonConstructor]
     public WorkScheduleWindow(TimeSpan start, TimeSpan end)
     {
         // Start and end are stored without any check here. Ordering and the one-day bounds are
