@@ -3,52 +3,6 @@ using System.ComponentModel;
 namespace Tachyon.Services.Epiforge;
 
 /// <summary>
-///   The outcome of one Epiforge API call.
-/// </summary>
-public enum EpiforgeApiOutcome
-{
-    /// <summary>
-    ///   The request was stored durably, or with this request ID already had been.
-    /// </summary>
-    Accepted,
-
-    /// <summary>
-    ///   Epiforge rejected the request as malformed. Retrying it cannot help.
-    /// </summary>
-    InvalidRequest,
-
-    /// <summary>
-    ///   The request ID belongs to a different request of the same kind.
-    /// </summary>
-    RequestIdReused,
-
-    /// <summary>
-    ///   The client is too old. It must ask the person to upgrade before sending anything again.
-    /// </summary>
-    Gone,
-
-    /// <summary>
-    ///   The request body exceeded the payload limit.
-    /// </summary>
-    RequestTooLarge,
-
-    /// <summary>
-    ///   The request was not of the <c>application/json</c> media type.
-    /// </summary>
-    UnsupportedMediaType,
-
-    /// <summary>
-    ///   Epiforge throttled the request or is temporarily unavailable. The same request may be retried later.
-    /// </summary>
-    TooManyRequests,
-
-    /// <summary>
-    ///   A failure prevented the request from being accepted. The same request may be retried later.
-    /// </summary>
-    NotAccepted
-}
-
-/// <summary>
 ///   Stable help addresses that keep working across documentation rewrites.
 /// </summary>
 public static class HelpAddresses
@@ -257,6 +211,11 @@ public interface IEpiforgeApi
 public interface IEpiforgeSettings : INotifyPropertyChanged
 {
     /// <summary>
+    ///   Gets or sets whether this install may send support requests and crash reports to Epiforge.
+    /// </summary>
+    bool IsEpiforgeCommunicationEnabled { get; set; }
+
+    /// <summary>
     ///   Gets or sets whether this install has shown its first-run statement.
     /// </summary>
     bool IsFirstRunComplete { get; set; }
@@ -274,10 +233,10 @@ public interface IEpiforgeSettings : INotifyPropertyChanged
     /// <summary>
     ///   Gets or sets the identifier this install sends with every usage ping.
     /// </summary>
-    string UsageInstallId { get; set; }
+    string? UsageInstallId { get; set; }
 
     /// <summary>
     ///   Gets or sets the pending usage ping record.
     /// </summary>
-    UsagePingRecord? UsagePingRecord { get; set; }
+    UsagePingRecord UsagePingRecord { get; set; }
 }

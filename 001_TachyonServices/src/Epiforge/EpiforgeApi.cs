@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
+using System.Runtime.InteropServices;
 using System.Text.Json;
 
 namespace Tachyon.Services.Epiforge;
@@ -28,6 +29,17 @@ public sealed class EpiforgeApi : IEpiforgeApi {
 	readonly string appVersion;
 	readonly HttpClient httpClient;
 	readonly TimeProvider timeProvider;
+
+	/// <summary>A client that sends through <paramref name="httpClient"/>, whose base address is <see cref="BaseAddress"/>
+	/// or a stand-in for it.</summary>
+	/// <param name="httpClient">The HTTP client; relative paths resolve under its base address.</param>
+	/// <param name="appVersion">The application's version, sent in the User-Agent header.</param>
+	/// <param name="timeProvider">The time provider behind <see cref="RequestTimeout"/>.</param>
+	public EpiforgeApi (HttpClient httpClient, string appVersion, TimeProvider timeProvider) {
+		this.httpClient = httpClient;
+		this.appVersion = appVersion;
+		this.timeProvider = timeProvider;
+	}
 
 	/// <summary>The Epiforge API's base address.</summary>
 	public static Uri BaseAddress => baseAddress;
@@ -103,5 +115,14 @@ public sealed class EpiforgeApi : IEpiforgeApi {
 		ArgumentNullException.ThrowIfNull(ping);
 		// Pings count as accepted only on 204.
 		return PostAsync("usage/pings", ping.ToJson(), HttpStatusCode.NoContent, cancellationToken);
+	}
+
+	/// <summary>The name Windows gives a processor architecture: <c>x64</c>, <c>x86</c>, <c>arm64</c>, and so on.</summary>
+	public static string WindowsArchitecture (Architecture architecture) =>
+		architecture.ToString().ToLowerInvariant();
+
+	/// <summary>The body of a 400 answer: per-field error messages, keyed by field name (<c>*</c> for the whole request).</summary>
+	sealed record ErrorResponse {
+		public IReadOnlyDictionary<string, IReadOnlyList<string>>? Errors { get; init; }
 	}
 }

@@ -8,7 +8,7 @@ public static class EpiforgeLinks {
 	static readonly Uri manual = new("https://vendor.example/contact");
 	static readonly Uri grindstoneSupport = new("https://vendor.example/grindstone/support");
 	/// <summary>
-	/// No property exposes this field.
+	/// Help pages are addressed under this field's address.
 	/// </summary>
 	static readonly Uri tachyonSupport = new("https://vendor.example/tachyon/support");
 
@@ -17,4 +17,7 @@ public static class EpiforgeLinks {
 
 	/// <summary>The URI of the Grindstone support portal.</summary>
 	public static Uri Support => grindstoneSupport;
+
+	/// <summary>The URI of a help page, from one of the <see cref="HelpAddresses"/>.</summary>
+	public static Uri GetHelpUrl (string address) => new($"{tachyonSupport}/{address}");
 }

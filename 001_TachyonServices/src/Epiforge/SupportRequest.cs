@@ -1,3 +1,6 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Text.Json;
+
 namespace Tachyon.Services.Epiforge;
 
 /// <summary>The kind of a support request.</summary>
@@ -49,6 +52,7 @@ public sealed record SupportRequest {
 	/// <remarks>
 	/// <see cref="RequestId"/> is generated once, at construction, so the same request keeps its id across retries.
 	/// </remarks>
+	[SetsRequiredMembers]
 	public SupportRequest (SupportRequestKind kind) {
 		// The identifier is fixed at construction so every retry of the same request carries the
 		// same id.
@@ -84,4 +88,7 @@ public sealed record SupportRequest {
 	/// <summary>The crash signature for <see cref="SupportRequestKind.Crash"/> requests, or
 	/// <see langword="null"/> otherwise.</summary>
 	public string? CrashSignature { get; init; }
+
+	/// <summary>The request as the API's JSON body.</summary>
+	public string ToJson () => JsonSerializer.Serialize(this, EpiforgeJson.Options);
 }

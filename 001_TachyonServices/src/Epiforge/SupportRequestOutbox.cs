@@ -70,6 +70,7 @@ public sealed partial class SupportRequestOutbox : IDisposable {
 	readonly string appVersion;
 	ITimer? checkTimer;
 	readonly DirectoryInfo directory;
+	readonly CrashRedaction redaction;
 	readonly CancellationTokenSource disposal = new();
 	readonly Lock gate = new();
 	/// <summary>
@@ -82,6 +83,17 @@ public sealed partial class SupportRequestOutbox : IDisposable {
 	readonly Dictionary<string, ITimer> retryTimers = [];
 	readonly IEpiforgeSettings settings;
 	readonly TimeProvider timeProvider;
+
+	/// <summary>An outbox that keeps its requests under the app data directory named by <paramref name="options"/>.</summary>
+	public SupportRequestOutbox (IEpiforgeApi api, AppDescription app, CrashRedaction redaction, EpiforgeOptions options, IEpiforgeSettings settings, ILogger<SupportRequestOutbox> logger, TimeProvider timeProvider) {
+		this.api = api;
+		appVersion = app.Version;
+		directory = new(Path.Join(options.AppDataDirectory, "SupportRequests"));
+		this.redaction = redaction;
+		this.settings = settings;
+		this.logger = logger;
+		this.timeProvider = timeProvider;
+	}
 
 	/// <summary>Raised from a background thread when a pending support request cannot be delivered to the Epiforge API.
 	/// The request is left on disk as a dead-letter record; resend it explicitly with <see cref="SendAsync"/> after
@@ -99,6 +111,11 @@ public sealed partial class SupportRequestOutbox : IDisposable {
 	/// reflects the queue after this attempt.
 	/// </summary>
 	async Task<SupportRequestSendResult> AttemptAsync (PendingSupportRequest pending) {
+		// Nothing is sent while submission is not attemptable: the request stays queued.
+		if (!CanSend) {
+			UpdateCheckTimer();
+			return new() { Outcome = SupportRequestSendOutcome.Failed };
+		}
 		var result = await api.PostSupportRequestAsync(pending.Request).ConfigureAwait(false);
 		switch (result.Outcome) {
 			case EpiforgeApiOutcome.Accepted:
@@ -127,7 +144,6 @@ public sealed partial class SupportRequestOutbox : IDisposable {
 					// between the two steps cannot lose the request.
 					File.WriteAllText(DirectoryFor("abandoned", pending), JsonSerializer.Serialize(pending, EpiforgeJson.Options));
 					Remove(pending);
-					PendingCrashReport.UpdateHasPending(directory, settings);
 					NotifyAbandoned(pending);
 					return new() { Outcome = outcome };
 				}
@@ -150,7 +166,125 @@ public sealed partial class SupportRequestOutbox : IDisposable {
 		// Forbidden and BadRequest also raise Delivered, because the request left the queue with a
 		// final answer.
 		if (result.Outcome is SupportRequestSendOutcome.Accepted or SupportRequestSendOutcome.Forbidden or SupportRequestSendOutcome.BadRequest)
-			NotifyDelivered(pending);
+			NotifyDelivered(pending, result);
+	}
+
+	/// <summary>The delay before the next attempt: the quick retries first, then the check interval, or the server's
+	/// Retry-After where that is longer.</summary>
+	static TimeSpan BackoffDelay (int failures, TimeSpan? retryAfter) {
+		var delay = failures < quickRetries.Length ? quickRetries[failures] : checkInterval;
+		return retryAfter > delay ? retryAfter.Value : delay;
+	}
+
+	/// <summary>
+	/// Gives up the queued requests older than <see cref="giveUpAfter"/>, and schedules an attempt of the others that
+	/// have none scheduled or running, while submission is attemptable.
+	/// </summary>
+	void Check () {
+		var now = timeProvider.GetUtcNow();
+		foreach (var file in directory.CreateSubdirectory("pending").EnumerateFiles("*.json")) {
+			try {
+				var pending = JsonSerializer.Deserialize<PendingSupportRequest>(File.ReadAllText(file.FullName), EpiforgeJson.Options)!;
+				var id = pending.Request.RequestId;
+				lock (gate) {
+					if (isDisposed || inFlight.Contains(id))
+						continue;
+					if (now < pending.CreatedAt + giveUpAfter) {
+						if (CanSend && !retryTimers.ContainsKey(id))
+							ScheduleRetry(pending);
+						continue;
+					}
+					if (retryTimers.Remove(id, out var timer))
+						timer.Dispose();
+				}
+				File.WriteAllText(DirectoryFor("abandoned", pending), JsonSerializer.Serialize(pending, EpiforgeJson.Options));
+				Remove(pending);
+				NotifyAbandoned(pending);
+			} catch (Exception exception) when (exception is IOException or UnauthorizedAccessException or JsonException) {
+				logger.LogWarning(exception, "Could not check the queued support request {File}", file.Name);
+			}
+		}
+	}
+
+	/// <summary>The file that holds <paramref name="pending"/> in one of the outbox's folders.</summary>
+	string DirectoryFor (string folder, PendingSupportRequest pending) =>
+		Path.Join(directory.CreateSubdirectory(folder).FullName, $"{pending.Request.RequestId}.json");
+
+	/// <summary>Stops the checks and the scheduled retries.</summary>
+	public void Dispose () {
+		lock (gate) {
+			if (isDisposed)
+				return;
+			isDisposed = true;
+			checkTimer?.Dispose();
+			foreach (var timer in retryTimers.Values)
+				timer.Dispose();
+			retryTimers.Clear();
+		}
+		disposal.Cancel();
+		disposal.Dispose();
+	}
+
+	void NotifyAbandoned (PendingSupportRequest pending) =>
+		Abandoned?.Invoke(this, new() { Request = pending.Request, Result = new() { Outcome = SupportRequestSendOutcome.AbandonedDowntime } });
+
+	void NotifyDelivered (PendingSupportRequest pending, SupportRequestSendResult result) =>
+		Delivered?.Invoke(this, new() { Request = pending.Request, Result = result });
+
+	void Remove (PendingSupportRequest pending) =>
+		File.Delete(DirectoryFor("pending", pending));
+
+	/// <summary>Attempts a queued request in the background, unless it is already being attempted.</summary>
+	async Task RetryAsync (PendingSupportRequest pending) {
+		var id = pending.Request.RequestId;
+		lock (gate) {
+			if (retryTimers.Remove(id, out var timer))
+				timer.Dispose();
+			if (isDisposed || !inFlight.Add(id))
+				return;
+		}
+		try {
+			await AttemptInBackgroundAsync(pending).ConfigureAwait(false);
+		} catch (Exception exception) when (exception is IOException or UnauthorizedAccessException) {
+			logger.LogWarning(exception, "Could not attempt the queued support request {RequestId}", id);
+		} finally {
+			lock (gate)
+				inFlight.Remove(id);
+		}
+	}
+
+	void Save (PendingSupportRequest pending) =>
+		File.WriteAllText(DirectoryFor("pending", pending), JsonSerializer.Serialize(pending, EpiforgeJson.Options));
+
+	/// <summary>Schedules the next attempt of a queued request at its <see cref="PendingSupportRequest.NextAttemptAt"/>,
+	/// or at once.</summary>
+	void ScheduleRetry (PendingSupportRequest pending) {
+		lock (gate) {
+			if (isDisposed)
+				return;
+			if (retryTimers.Remove(pending.Request.RequestId, out var earlier))
+				earlier.Dispose();
+			var dueTime = (pending.NextAttemptAt ?? timeProvider.GetUtcNow()) - timeProvider.GetUtcNow();
+			retryTimers[pending.Request.RequestId] = timeProvider.CreateTimer(_ => _ = Task.Run(() => RetryAsync(pending)), null, dueTime > TimeSpan.Zero ? dueTime : TimeSpan.Zero, Timeout.InfiniteTimeSpan);
+		}
+	}
+
+	/// <summary>Starts the periodic check of the queue, and takes up the requests an earlier run left queued.</summary>
+	public void Start () {
+		lock (gate) {
+			if (isStarted || isDisposed)
+				return;
+			isStarted = true;
+		}
+		UpdateCheckTimer();
+		Check();
+	}
+
+	/// <summary>Starts the periodic check of the queue unless it runs already.</summary>
+	void UpdateCheckTimer () {
+		lock (gate)
+			if (!isDisposed)
+				checkTimer ??= timeProvider.CreateTimer(_ => Check(), null, checkInterval, checkInterval);
 	}
 
 	/// <summary>Sends a caller's request.</summary>
@@ -160,13 +294,23 @@ public sealed partial class SupportRequestOutbox : IDisposable {
 	/// The request is persisted before the first attempt, so it survives process exit.
 	/// </remarks>
 	public async Task<SupportRequestSendResult> SendAsync (SupportRequest request) {
+		// A crash report's diagnostics are redacted before they are saved or sent.
+		if (request.Kind == SupportRequestKind.Crash)
+			request = request with { Diagnostics = CrashReport.Redact(request.Diagnostics, redaction) };
 		var pending = new PendingSupportRequest {
 			CreatedAt = timeProvider.GetUtcNow(),
 			Request = request,
 		};
-		// The request is saved before the first attempt, so it survives a crash during the send.
-		Save(pending);
-		return await AttemptAsync(pending).ConfigureAwait(false);
+		lock (gate)
+			inFlight.Add(request.RequestId);
+		try {
+			// The request is saved before the first attempt, so it survives a crash during the send.
+			Save(pending);
+			return await AttemptAsync(pending).ConfigureAwait(false);
+		} finally {
+			lock (gate)
+				inFlight.Remove(request.RequestId);
+		}
 	}
 }
 

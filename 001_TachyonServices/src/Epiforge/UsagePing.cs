@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Runtime.InteropServices;
+using System.Text.Json;
 
 namespace Tachyon.Services.Epiforge;
 
@@ -9,7 +10,7 @@ namespace Tachyon.Services.Epiforge;
 /// </remarks>
 public sealed record UsagePing {
 
-	/// <summary>The ping's product-hash pepper.</summary>
+	/// <summary>The application's delivery channel.</summary>
 	public required string Channel { get; init; }
 
 	/// <summary>The processor architecture the receiving application runs as.</summary>
@@ -39,15 +40,14 @@ public sealed record UsagePing {
 	/// <summary>Creates a ping for the host operating system.</summary>
 	public static UsagePing Create (string installationId, AppDescription app) =>
 		new() {
-			Channel = app.UsagePingPepper,
+			Channel = app.Channel,
 			Architecture = EpiforgeApi.WindowsArchitecture(RuntimeInformation.ProcessArchitecture),
 			InstallId = installationId,
 			Language = CultureInfo.CurrentUICulture.Name,
 			OsArchitecture = GetOsArchitecture(),
 			OsVersion = Environment.OSVersion.VersionString,
 			Platform = GetOperatingSystem(),
-			Product = app.UsagePingProduct,
-			Version = AppDescription.Entry.Version,
+			Version = app.Version,
 		};
 
 	/// <summary>
@@ -78,6 +78,9 @@ public sealed record UsagePing {
 											: OperatingSystem.IsFreeBSD() ? "freebsd"
 												: OperatingSystem.IsOSPlatform("solaris") ? "solaris"
 													: RuntimeInformation.OSDescription;
+
+	/// <summary>The ping as the API's JSON body.</summary>
+	public string ToJson () => JsonSerializer.Serialize(this, EpiforgeJson.Options);
 }
 
 /// <summary>What a ping client remembers about its past usage pings, consulted before deciding to send another.</summary>
@@ -103,4 +106,7 @@ public sealed record UsagePingRecord {
 
 	/// <summary>The version a same-day suppression was recorded for.</summary>
 	public string? SuppressedVersion { get; init; }
+
+	/// <summary>The record as JSON, for the settings that keep it.</summary>
+	public string Serialize () => JsonSerializer.Serialize(this);
 }

@@ -28,6 +28,17 @@ public sealed class UsageTracker : IDisposable {
 	readonly IEpiforgeSettings settings;
 	readonly TimeProvider timeProvider;
 
+	/// <summary>A tracker that pings for <paramref name="app"/> through <paramref name="api"/>.</summary>
+	public UsageTracker (IEpiforgeApi api, AppDescription app, IEpiforgeSettings settings, ILogger<UsageTracker> logger, TimeProvider timeProvider) {
+		this.api = api;
+		this.app = app;
+		this.settings = settings;
+		this.logger = logger;
+		this.timeProvider = timeProvider;
+		// The time left until the next UTC midnight.
+		dayChangeDelay = () => TimeSpan.FromDays(1) - timeProvider.GetUtcNow().TimeOfDay;
+	}
+
 	/// <summary>
 	/// "Today" is the UTC date, so the once-a-day limit rolls over at UTC midnight, not local
 	/// midnight.
@@ -77,6 +88,18 @@ public sealed class UsageTracker : IDisposable {
 		}
 	}
 
+	/// <summary>Stops the checks and cancels a running send.</summary>
+	public void Dispose () {
+		lock (gate) {
+			if (isDisposed)
+				return;
+			isDisposed = true;
+			checkTimer?.Dispose();
+			delayedCheckTimer?.Dispose();
+			sendCancellation?.Cancel();
+		}
+	}
+
 	/// <summary>
 	/// The send happens outside the lock; only the record update takes it.
 	/// </summary>
@@ -100,6 +123,17 @@ public sealed class UsageTracker : IDisposable {
 					SuppressedVersion = app.Version,
 				};
 			}
+		}
+	}
+
+	/// <summary>Checks at once, every <see cref="checkInterval"/> after that, and as each UTC day begins.</summary>
+	public void Start () {
+		lock (gate) {
+			if (isStarted || isDisposed)
+				return;
+			isStarted = true;
+			checkTimer = timeProvider.CreateTimer(_ => _ = CheckAsync(), null, TimeSpan.Zero, checkInterval);
+			delayedCheckTimer = timeProvider.CreateTimer(_ => _ = CheckAsync(), null, dayChangeDelay(), TimeSpan.FromDays(1));
 		}
 	}
 }
