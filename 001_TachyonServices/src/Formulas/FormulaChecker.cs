@@ -5,32 +5,6 @@ using Tachyon.Data;
 namespace Tachyon.Services.Formulas;
 
 /// <summary>
-///   Fault in a formula function call.
-/// </summary>
-public enum FormulaCheckFault
-{
-    /// <summary>
-    ///   No fault has been detected.
-    /// </summary>
-    None,
-
-    /// <summary>
-    ///   The number of arguments is wrong.
-    /// </summary>
-    ArgumentCount,
-
-    /// <summary>
-    ///   The number of arguments is correct but no overload matches.
-    /// </summary>
-    NoMatchingOverload,
-
-    /// <summary>
-    ///   A parameter name is not a parameter of the overload.
-    /// </summary>
-    UnknownParameter
-}
-
-/// <summary>
 ///   Determines the outcome of checking formulas against a context.
 /// </summary>
 public partial class FormulaChecker : IFormulaChecker
@@ -47,26 +21,26 @@ public partial class FormulaChecker : IFormulaChecker
 
     static readonly IReadOnlyDictionary<DataType, BuiltInType> entityTypesByDataType = new Dictionary<DataType, BuiltInType>
     {
-        [PrimitiveDataTypes.Person] = PrimitiveBuiltInTypes.Person,
-        [PrimitiveDataTypes.Position] = PrimitiveBuiltInTypes.Position,
-        [PrimitiveDataTypes.Status] = PrimitiveBuiltInTypes.Status,
-        [PrimitiveDataTypes.Timeframe] = PrimitiveBuiltInTypes.Timeframe,
-        [PrimitiveDataTypes.WorkItem] = PrimitiveBuiltInTypes.WorkItem,
+        [DataType.Person] = BuiltInType.Person,
+        [DataType.Assignment] = BuiltInType.Assignment,
+        [DataType.ListValue] = BuiltInType.ListValue,
+        [DataType.TimeSlice] = BuiltInType.TimeSlice,
+        [DataType.WorkItem] = BuiltInType.WorkItem,
+        [DataType.Trait] = BuiltInType.Trait,
     };
 
     /// <summary>
-    /// ISubjectable maps to Position, the same as IParentedPosition, so a position argument can
-    /// fill either parameter.
+    /// Each entity parameter takes the id of an entity of its built-in type, such as an entity
+    /// reference of that type.
     /// </summary>
     static readonly IReadOnlyDictionary<FormulaFunctionOverloadParameterType, BuiltInType> entityParameterTypes = new Dictionary<FormulaFunctionOverloadParameterType, BuiltInType>
     {
-        [FormulaFunctionOverloadParameterType.IParentedPosition] = PrimitiveBuiltInTypes.Position,
-        [FormulaFunctionOverloadParameterType.ISubjectable] = PrimitiveBuiltInTypes.Position,
-        [FormulaFunctionOverloadParameterType.Person] = PrimitiveBuiltInTypes.Person,
-        [FormulaFunctionOverloadParameterType.Position] = PrimitiveBuiltInTypes.Position,
-        [FormulaFunctionOverloadParameterType.Status] = PrimitiveBuiltInTypes.Status,
-        [FormulaFunctionOverloadParameterType.Timeframe] = PrimitiveBuiltInTypes.Timeframe,
-        [FormulaFunctionOverloadParameterType.WorkItem] = PrimitiveBuiltInTypes.WorkItem,
+        [FormulaFunctionOverloadParameterType.AssignmentEntity] = BuiltInType.Assignment,
+        [FormulaFunctionOverloadParameterType.TraitEntity] = BuiltInType.Trait,
+        [FormulaFunctionOverloadParameterType.PersonEntity] = BuiltInType.Person,
+        [FormulaFunctionOverloadParameterType.ListValueEntity] = BuiltInType.ListValue,
+        [FormulaFunctionOverloadParameterType.TimeSliceEntity] = BuiltInType.TimeSlice,
+        [FormulaFunctionOverloadParameterType.WorkItemEntity] = BuiltInType.WorkItem,
     };
 
     /// <summary>
@@ -75,66 +49,68 @@ public partial class FormulaChecker : IFormulaChecker
     /// </summary>
     static readonly IReadOnlyDictionary<FormulaFunctionOverloadParameterType, DataType> traitReferenceParameterTypes = new Dictionary<FormulaFunctionOverloadParameterType, DataType>
     {
-        [FormulaFunctionOverloadParameterType.PersonTrait] = PrimitiveDataTypes.Person,
-        [FormulaFunctionOverloadParameterType.PositionTrait] = PrimitiveDataTypes.Position,
-        [FormulaFunctionOverloadParameterType.StatusTrait] = PrimitiveDataTypes.Status,
-        [FormulaFunctionOverloadParameterType.TimeframeTrait] = PrimitiveDataTypes.Timeframe,
-        [FormulaFunctionOverloadParameterType.WorkItemTrait] = PrimitiveDataTypes.WorkItem,
+        [FormulaFunctionOverloadParameterType.PersonTrait] = DataType.Person,
+        [FormulaFunctionOverloadParameterType.AssignmentTrait] = DataType.Assignment,
+        [FormulaFunctionOverloadParameterType.ListValueTrait] = DataType.ListValue,
+        [FormulaFunctionOverloadParameterType.TimeSliceTrait] = DataType.TimeSlice,
+        [FormulaFunctionOverloadParameterType.WorkItemTrait] = DataType.WorkItem,
+        [FormulaFunctionOverloadParameterType.TraitTrait] = DataType.Trait,
     };
 
     /// <summary>
-    /// Plain, list and dictionary shapes of an intrinsic value all map to one entity type. A lookup
-    /// by parameter type yields only that entity, not the shape.
+    /// Each intrinsic value parameter takes an intrinsic value of one entity type. A lookup by
+    /// parameter type yields that entity type.
     /// </summary>
     static readonly IReadOnlyDictionary<FormulaFunctionOverloadParameterType, BuiltInType> intrinsicValueParameterTypes = new Dictionary<FormulaFunctionOverloadParameterType, BuiltInType>
     {
-        [FormulaFunctionOverloadParameterType.IPositionValue] = PrimitiveBuiltInTypes.Position,
-        [FormulaFunctionOverloadParameterType.IPositionValueList] = PrimitiveBuiltInTypes.Position,
-        [FormulaFunctionOverloadParameterType.IPositionValueListValue] = PrimitiveBuiltInTypes.Position,
-        [FormulaFunctionOverloadParameterType.IStatusValue] = PrimitiveBuiltInTypes.Status,
-        [FormulaFunctionOverloadParameterType.IStatusValueList] = PrimitiveBuiltInTypes.Status,
-        [FormulaFunctionOverloadParameterType.IStatusValueListValue] = PrimitiveBuiltInTypes.Status,
-        [FormulaFunctionOverloadParameterType.IStatusValueSubjectAlertDictionary] = PrimitiveBuiltInTypes.Status,
-        [FormulaFunctionOverloadParameterType.IStatusValueSubjectAlertDictionaryValue] = PrimitiveBuiltInTypes.Status,
+        [FormulaFunctionOverloadParameterType.AssignmentIntrinsicValue] = BuiltInType.Assignment,
+        [FormulaFunctionOverloadParameterType.PersonIntrinsicValue] = BuiltInType.Person,
+        [FormulaFunctionOverloadParameterType.TimeSliceIntrinsicValue] = BuiltInType.TimeSlice,
+        [FormulaFunctionOverloadParameterType.TraitIntrinsicValue] = BuiltInType.Trait,
+        [FormulaFunctionOverloadParameterType.WorkItemIntrinsicValue] = BuiltInType.WorkItem,
     };
 
     static readonly IReadOnlyDictionary<FormulaFunctionOverloadParameterType, BuiltInType> quotedFormulaParameterTypes = new Dictionary<FormulaFunctionOverloadParameterType, BuiltInType>
     {
-        [FormulaFunctionOverloadParameterType.QuotedFormulaPerson] = PrimitiveBuiltInTypes.Person,
-        [FormulaFunctionOverloadParameterType.QuotedFormulaPosition] = PrimitiveBuiltInTypes.Position,
-        [FormulaFunctionOverloadParameterType.QuotedFormulaStatus] = PrimitiveBuiltInTypes.Status,
-        [FormulaFunctionOverloadParameterType.QuotedFormulaTimeframe] = PrimitiveBuiltInTypes.Timeframe,
-        [FormulaFunctionOverloadParameterType.QuotedFormulaWorkItem] = PrimitiveBuiltInTypes.WorkItem,
+        [FormulaFunctionOverloadParameterType.QuotedPersonFormula] = BuiltInType.Person,
+        [FormulaFunctionOverloadParameterType.QuotedAssignmentFormula] = BuiltInType.Assignment,
+        [FormulaFunctionOverloadParameterType.QuotedListValueFormula] = BuiltInType.ListValue,
+        [FormulaFunctionOverloadParameterType.QuotedTimeSliceFormula] = BuiltInType.TimeSlice,
+        [FormulaFunctionOverloadParameterType.QuotedWorkItemFormula] = BuiltInType.WorkItem,
+        [FormulaFunctionOverloadParameterType.QuotedTraitFormula] = BuiltInType.Trait,
     };
 
     /// <summary>
-    /// This table starts empty and is read-only through its declared type, so lookups in it find
-    /// nothing unless it is filled elsewhere.
+    /// Read once from the attributes on the members of IntrinsicValue, and read-only through its
+    /// declared type.
     /// </summary>
-    static readonly IReadOnlyDictionary<IntrinsicValue, IntrinsicValueTypeAttribute> intrinsicValueTypes = new Dictionary<IntrinsicValue, IntrinsicValueTypeAttribute>();
+    static readonly IReadOnlyDictionary<IntrinsicValue, IntrinsicValueTypeAttribute> intrinsicValueTypes = Enum.GetValues<IntrinsicValue>().ToDictionary(value => value, value => (IntrinsicValueTypeAttribute)Attribute.GetCustomAttribute(typeof(IntrinsicValue).GetField(value.ToString())!, typeof(IntrinsicValueTypeAttribute))!);
 
     /// <summary>
-    /// Unknown maps to a OneOf over every value type, so an argument of unknown type can stand in
-    /// for any of them. Each list data type maps to its reference-list type, not to the interface
-    /// listed in the OneOf.
+    /// None maps to object, so a value of unknown type can stand in for any of them. Each entity
+    /// data type maps to Guid, the id its trait values hold.
     /// </summary>
     static readonly IReadOnlyDictionary<DataType, Type> valueTypesByDataType = new Dictionary<DataType, Type>
     {
-        [PrimitiveDataTypes.Boolean] = typeof(bool),
-        [PrimitiveDataTypes.DateTimeOffset] = typeof(DateTimeOffset),
-        [PrimitiveDataTypes.Double] = typeof(double),
-        [PrimitiveDataTypes.Person] = typeof(PersonReference),
-        [PrimitiveDataTypes.Position] = typeof(PositionReference),
-        [PrimitiveDataTypes.Status] = typeof(StatusReference),
-        [PrimitiveDataTypes.Text] = typeof(string),
-        [PrimitiveDataTypes.Timeframe] = typeof(TimeframeReference),
-        [PrimitiveDataTypes.WorkItem] = typeof(WorkItemReference),
-        [PrimitiveDataTypes.PersonList] = typeof(PersonReferenceList),
-        [PrimitiveDataTypes.PositionList] = typeof(PositionReferenceList),
-        [PrimitiveDataTypes.StatusList] = typeof(StatusReferenceList),
-        [PrimitiveDataTypes.TimeframeList] = typeof(TimeframeReferenceList),
-        [PrimitiveDataTypes.Unknown] = typeof(OneOf<PersonReference, PositionReference, StatusReference, TimeframeReference, WorkItemReference, bool, DateTimeOffset, double, string, IPersonList, IPositionList, IStatusList, ITimeframeList>),
-        [PrimitiveDataTypes.WorkItemList] = typeof(WorkItemReferenceList),
+        [DataType.Boolean] = typeof(bool),
+        [DataType.DateTime] = typeof(DateTimeOffset),
+        [DataType.Float] = typeof(double),
+        [DataType.Person] = typeof(Guid),
+        [DataType.Assignment] = typeof(Guid),
+        [DataType.ListValue] = typeof(Guid),
+        [DataType.SingleLineText] = typeof(string),
+        [DataType.TimeSlice] = typeof(Guid),
+        [DataType.WorkItem] = typeof(Guid),
+        [DataType.MultiLineText] = typeof(string),
+        [DataType.Id] = typeof(Guid),
+        [DataType.Integer] = typeof(long),
+        [DataType.Decimal] = typeof(decimal),
+        [DataType.None] = typeof(object),
+        [DataType.TimeSpan] = typeof(TimeSpan),
+        [DataType.DateTimeRange] = typeof(DateTimeOffsetRange),
+        [DataType.Subject] = typeof(ITraitSubject),
+        [DataType.DataType] = typeof(DataType),
+        [DataType.Trait] = typeof(Guid),
     };
 
     readonly HashSet<IRuntimeFormulaFunctionOverloadParameter> booleanCoercingParameters = [];

@@ -27,6 +27,17 @@ public class RuntimeFormulaFunctionOverload : IRuntimeFormulaFunctionOverload
     /// </summary>
     IRuntimeFormulaFunctionOverloadParameter? returnTypeFromParameter;
 
+    public RuntimeFormulaFunctionOverload(FormulaFunction formulaFunction, int index, Type returnType, DataType dataType, IReadOnlyList<IRuntimeFormulaFunctionOverloadParameter> parameters, IReadOnlyList<IRuntimeFormulaFunctionOverloadParameter> parametersMustBeSameType, IRuntimeFormulaFunctionOverloadParameter? returnTypeFromParameter)
+    {
+        FormulaFunction = this.formulaFunction = formulaFunction;
+        Index = this.index = index;
+        ReturnType = this.returnType = returnType;
+        DataType = this.dataType = dataType;
+        Parameters = this.parameters = parameters;
+        ParametersMustBeSameType = this.parametersMustBeSameType = parametersMustBeSameType;
+        ReturnTypeFromParameter = this.returnTypeFromParameter = returnTypeFromParameter;
+    }
+
     /// <summary>
     /// The formula function.
     /// </summary>

@@ -9,13 +9,20 @@ public class RuntimeFormulaFunctionOverloadParameter
     : IRuntimeFormulaFunctionOverloadParameter
 {
     /// <summary>
-    /// Fields are never assigned in this class, so every getter returns the default unless
-    /// something outside it sets them; Type and Name are declared non-null regardless.
+    /// The constructor sets every field, and the getters read them.
     /// </summary>
     int index;
     Type type = null!;
     FormulaFunctionOverloadParameterType formulaFunctionOverloadParameterType;
     string name = null!;
+
+    public RuntimeFormulaFunctionOverloadParameter(int index, Type type, FormulaFunctionOverloadParameterType formulaFunctionOverloadParameterType, string name)
+    {
+        this.index = index;
+        this.type = type;
+        this.formulaFunctionOverloadParameterType = formulaFunctionOverloadParameterType;
+        this.name = name;
+    }
 
     /// <inheritdoc/>
     public FormulaFunctionOverloadParameterType FormulaFunctionOverloadParameterType { get => formulaFunctionOverloadParameterType; }
