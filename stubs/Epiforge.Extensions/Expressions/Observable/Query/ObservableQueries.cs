@@ -654,3 +654,50 @@ sealed class ToDictionaryQuery<TSource, TKey, TValue> : ObservableDictionaryQuer
         valueObservations.Clear();
     }
 }
+
+/// <summary>
+/// One value worked out from the elements of a query, worked out again each time the query changes.
+/// </summary>
+sealed class AggregateQuery<TSource, TResult> : ObservableQuery, IObservableScalarQuery<TResult>
+{
+    static readonly PropertyChangedEventArgs evaluationChanged = new(nameof(Evaluation));
+    static readonly PropertyChangingEventArgs evaluationChanging = new(nameof(Evaluation));
+
+    readonly Func<IReadOnlyList<TSource>, TResult> aggregate;
+    (Exception? Fault, TResult Result) evaluation;
+    readonly IObservableCollectionQuery<TSource> source;
+
+    public AggregateQuery(IObservableCollectionQuery<TSource> source, Func<IReadOnlyList<TSource>, TResult> aggregate) : base((source as ObservableQuery)?.Observer ?? new ExpressionObserver(), source)
+    {
+        this.source = source;
+        this.aggregate = aggregate;
+        Start(source);
+    }
+
+    public (Exception? Fault, TResult Result) Evaluation
+    {
+        get
+        {
+            lock (Observation.Gate)
+                return evaluation;
+        }
+    }
+
+    protected override void Apply()
+    {
+        (Exception? Fault, TResult Result) next;
+        try
+        {
+            next = (null, aggregate([.. source]));
+        }
+        catch (Exception ex)
+        {
+            next = (ex, default!);
+        }
+        if (Equals(next.Fault, evaluation.Fault) && EqualityComparer<TResult>.Default.Equals(next.Result, evaluation.Result))
+            return;
+        OnPropertyChanging(evaluationChanging);
+        evaluation = next;
+        OnPropertyChanged(evaluationChanged);
+    }
+}

@@ -32,6 +32,13 @@ public static class ObservableQueryExtensions
     }
 
     /// <summary>
+    /// Observes one value worked out from the elements of a query by <paramref name="aggregate"/>,
+    /// worked out again each time the query changes; what it throws becomes the evaluation's fault.
+    /// </summary>
+    public static IObservableScalarQuery<TResult> ObserveAggregate<TSource, TResult>(this IObservableCollectionQuery<TSource> source, Func<IReadOnlyList<TSource>, TResult> aggregate) =>
+        new AggregateQuery<TSource, TResult>(source, aggregate);
+
+    /// <summary>
     /// Observes the elements of a query, cast to <typeparamref name="TResult"/>.
     /// </summary>
     public static IObservableCollectionQuery<TResult> ObserveCast<TResult>(this IObservableQuery source) =>
