@@ -31,6 +31,17 @@ abstract class ObservableQuery(IExpressionObserver observer, IObservableQuery? u
     public IObservableQuery? Upstream { get; } = upstream;
 
     /// <summary>
+    /// Gets whether the query is working out its result again, while the elements it reports are
+    /// partway between the old result and the new one.
+    /// </summary>
+    public bool IsRefreshing => isRefreshing;
+
+    /// <summary>
+    /// Raised, under <see cref="Observation.Gate"/>, each time the query has worked out its result again.
+    /// </summary>
+    public event Action? Refreshed;
+
+    /// <summary>
     /// Gets the expressions this query observes for each element.
     /// </summary>
     protected virtual IEnumerable<LambdaExpression> Expressions => [];
@@ -96,6 +107,7 @@ abstract class ObservableQuery(IExpressionObserver observer, IObservableQuery? u
             {
                 isRefreshing = false;
             }
+            Refreshed?.Invoke();
         }
     }
 
@@ -671,6 +683,9 @@ sealed class AggregateQuery<TSource, TResult> : ObservableQuery, IObservableScal
     {
         this.source = source;
         this.aggregate = aggregate;
+        // The source's elements are taken once it has finished a refresh, not at each step of one.
+        if (source is ObservableQuery query)
+            query.Refreshed += Refresh;
         Start(source);
     }
 
@@ -685,6 +700,8 @@ sealed class AggregateQuery<TSource, TResult> : ObservableQuery, IObservableScal
 
     protected override void Apply()
     {
+        if (source is ObservableQuery { IsRefreshing: true })
+            return;
         (Exception? Fault, TResult Result) next;
         try
         {
@@ -699,5 +716,12 @@ sealed class AggregateQuery<TSource, TResult> : ObservableQuery, IObservableScal
         OnPropertyChanging(evaluationChanging);
         evaluation = next;
         OnPropertyChanged(evaluationChanged);
+    }
+
+    protected override void Stop()
+    {
+        base.Stop();
+        if (source is ObservableQuery query)
+            query.Refreshed -= Refresh;
     }
 }
