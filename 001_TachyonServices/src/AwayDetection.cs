@@ -24,6 +24,21 @@ public sealed partial class AwayDetection : PropertyChangeNotifier, IDisposable
     private AwayTracker? tracker;
 
     /// <summary>
+    /// How often the detector's last input time is read.
+    /// </summary>
+    static AwayDetection() => pollInterval = TimeSpan.FromSeconds(5);
+
+    public AwayDetection(IAwaySettings settings, ILogger<AwayDetection> logger, TimeProvider timeProvider, IAwayDetector? detector = null)
+    {
+        this.settings = settings;
+        this.logger = logger;
+        this.timeProvider = timeProvider;
+        this.detector = detector;
+        CanDetectIdleness = detector?.CanDetectIdleness ?? false;
+        SupportedReasons = detector?.SupportedReasons ?? new HashSet<AwayReason>();
+    }
+
+    /// <summary>
     /// Whether this client can detect idleness.
     /// </summary>
     public bool CanDetectIdleness { get; }
@@ -41,6 +56,70 @@ public sealed partial class AwayDetection : PropertyChangeNotifier, IDisposable
     /// The away reasons this process can report on.
     /// </summary>
     public IReadOnlySet<AwayReason> SupportedReasons { get; }
+
+    /// <summary>Stops tracking.</summary>
+    public void Dispose() => Stop();
+
+    /// <summary>
+    /// Starts tracking the person of the session, with the settings' idle threshold and reasons:
+    /// polling the detector's last input time and taking its signals, and reporting to the session
+    /// when the person leaves and returns.
+    /// </summary>
+    public void Start(IClientSession session)
+    {
+        using (gate.EnterScope())
+        {
+            clientSession = session;
+            tracker = new AwayTracker { IdleThreshold = settings.AwayIdleThreshold, Reasons = settings.AwayReasons };
+            if (timer is not null)
+                return;
+            timer = timeProvider.CreateTimer(_ => PollAsync(), null, pollInterval, pollInterval);
+        }
+        if (detector is not null)
+        {
+            detector.Signaled += HandleDetectorSignaled;
+            detector.Start();
+        }
+    }
+
+    /// <summary>
+    /// Stops tracking; reports already under way still complete.
+    /// </summary>
+    public void Stop()
+    {
+        using (gate.EnterScope())
+        {
+            if (timer is null)
+                return;
+            timer.Dispose();
+            timer = null;
+            tracker = null;
+            clientSession = null;
+        }
+        if (detector is not null)
+        {
+            detector.Signaled -= HandleDetectorSignaled;
+            detector.Stop();
+        }
+    }
+
+    private void HandleDetectorSignaled(object? sender, AwayDetectorSignaledEventArgs e) => Track(tracker => tracker.Observe(e));
+
+    /// <summary>Tells the session the person left or returned; a failure is logged, not passed on.</summary>
+    private async Task ReportAsync(IClientSession session, AwayTrackerTransition transition, DateTimeOffset at, AwayReason reason)
+    {
+        try
+        {
+            if (transition is AwayTrackerTransition.Left)
+                await session.LeaveAsync(at, reason).ConfigureAwait(false);
+            else
+                await session.ReturnAsync(at).ConfigureAwait(false);
+        }
+        catch (Exception ex)
+        {
+            logger.LogError(ex, "Reporting that the person {Transition} at {At} failed", transition, at);
+        }
+    }
 
     /// <summary>Feeds the detector's last input time through the tracker.</summary>
     public Task PollAsync() { var lastInput = detector?.GetLastInput(); var now = timeProvider.GetUtcNow(); return Track(tracker => tracker.Observe(now, lastInput)); }

@@ -67,4 +67,54 @@ public sealed class AwayTracker
     /// When the person returned, when determined.
     /// </summary>
     public DateTimeOffset? Returned { get; private set; }
+
+    /// <summary>
+    /// Takes in a reading of the last input: with <see cref="AwayReason.Idle"/> tracked, the person
+    /// is away once there has been no input for <see cref="IdleThreshold"/> (having left at the last
+    /// input, or at their return if that came later), and is back with the first input after that.
+    /// </summary>
+    public AwayTrackerTransition Observe(DateTimeOffset now, DateTimeOffset? lastInput)
+    {
+        if (!Reasons.Contains(AwayReason.Idle) || lastInput is not { } input)
+            return AwayTrackerTransition.None;
+        if (IsAway)
+            // Input within the resolution of the reading is the input the person left at.
+            return Reason is AwayReason.Idle && input - Left > inputResolution ? Return(input) : AwayTrackerTransition.None;
+        var lastPresent = presence > input ? presence.Value : input;
+        return now - lastPresent >= IdleThreshold ? Leave(lastPresent, AwayReason.Idle) : AwayTrackerTransition.None;
+    }
+
+    /// <summary>
+    /// Takes in a detector's signal for a tracked reason: the person is away from the first signal
+    /// that begins, and back when the last signal in force ends.
+    /// </summary>
+    public AwayTrackerTransition Observe(AwayDetectorSignaledEventArgs signal)
+    {
+        if (!Reasons.Contains(signal.Reason))
+            return AwayTrackerTransition.None;
+        if (signal.IsBeginning)
+        {
+            signals[signal.Reason] = signal.At;
+            return IsAway ? AwayTrackerTransition.None : Leave(signal.At, signal.Reason);
+        }
+        signals.Remove(signal.Reason);
+        return IsAway && Reason is not AwayReason.Idle && signals.Count == 0 ? Return(signal.At) : AwayTrackerTransition.None;
+    }
+
+    AwayTrackerTransition Leave(DateTimeOffset at, AwayReason reason)
+    {
+        IsAway = true;
+        Left = at;
+        Reason = reason;
+        Returned = null;
+        return AwayTrackerTransition.Left;
+    }
+
+    AwayTrackerTransition Return(DateTimeOffset at)
+    {
+        IsAway = false;
+        Returned = at;
+        presence = at;
+        return AwayTrackerTransition.Returned;
+    }
 }

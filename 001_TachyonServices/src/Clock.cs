@@ -21,13 +21,54 @@ public class Clock : SyncDisposable, IClock
     static readonly PropertyChangingEventArgs utcNowChanging = new(nameof(UtcNow));
 
     /// <summary>
+    /// Starts the clock at the provider's current time, moving it on every second until disposed.
+    /// </summary>
+    public Clock(ClockOptions options, TimeProvider timeProvider)
+    {
+        this.timeProvider = timeProvider;
+        localOffset = options.LocalOffset;
+        TimeZone = options.TimeZone ?? (options.LocalOffset is { } offset ? TimeZoneInfo.CreateCustomTimeZone(offset.ToString(), offset, offset.ToString(), offset.ToString()) : timeProvider.LocalTimeZone);
+        Tick();
+        _ = TickEverySecondAsync();
+    }
+
+    readonly TimeSpan? localOffset;
+    readonly TimeProvider timeProvider;
+
+    /// <summary>
+    /// Reads the provider's time; Now is it in the time zone, or at the local offset when one is set.
+    /// </summary>
+    void Tick()
+    {
+        var utcNow = timeProvider.GetUtcNow();
+        UtcNow = utcNow;
+        Now = localOffset is { } offset ? utcNow.ToOffset(offset) : TimeZoneInfo.ConvertTime(utcNow, TimeZone);
+    }
+
+    async Task TickEverySecondAsync()
+    {
+        using var timer = new PeriodicTimer(TimeSpan.FromSeconds(1), timeProvider);
+        try
+        {
+            while (await timer.WaitForNextTickAsync(cts.Token).ConfigureAwait(false))
+                Tick();
+        }
+        catch (Exception ex) when (ex is OperationCanceledException or ObjectDisposedException)
+        {
+        }
+    }
+
+    /// <summary>
     /// Releases resources held by the clock.
     /// </summary>
     protected override bool Dispose(bool disposing)
     {
         // The token source is disposed only on explicit disposal, not from a finalizer.
         if (disposing)
+        {
+            cts.Cancel();
             cts.Dispose();
+        }
         return true;
     }
 

@@ -1,5 +1,7 @@
 using Autofac;
+using Epiforge.Extensions.Expressions.Observable;
 using Microsoft.Extensions.Logging;
+using Tachyon.Services.Dynamo;
 using Tachyon.Services.Epiforge;
 
 namespace Tachyon.Services;
@@ -21,12 +23,30 @@ public static class ContainerConfiguration
         builder.Register(c => new CrashRedaction { AppDataDirectory = c.Resolve<EpiforgeOptions>().AppDataDirectory, HomeDirectory = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), MachineName = Environment.MachineName, UserName = Environment.UserName }).SingleInstance();
         builder.RegisterType<SupportRequestOutbox>().SingleInstance();
         builder.RegisterType<UsageTracker>().SingleInstance();
+        // Observers, the clock, and away detection (which needs the host's IAwaySettings, and takes
+        // its IAwayDetector when there is one); a host registering its own ClockOptions replaces these.
+        builder.RegisterType<ExpressionObserver>().As<IExpressionObserver>().SingleInstance();
+        builder.RegisterType<CollectionObserver>().As<ICollectionObserver>().SingleInstance();
+        builder.RegisterInstance(new ClockOptions());
+        builder.RegisterType<Clock>().AsSelf().As<IClock>().SingleInstance();
+        builder.RegisterType<AwayDetection>().AsSelf().SingleInstance();
         return builder;
     }
 
     /// <summary>Registers the services of one open workspace; apply it to the workspace's child lifetime scope.</summary>
     public static ContainerBuilder RegisterWorkspace(this ContainerBuilder builder)
     {
+        // The entity graph, and the entities it makes from their init args.
+        builder.RegisterType<DynamoCore>().As(typeof(IDynamoCore), typeof(IDynamoTransactor), typeof(IDynamoEntityLookup), typeof(IDynamoQueryable)).InstancePerLifetimeScope();
+        builder.RegisterType<DynamoAssignment>().As<IDynamoAssignment>().InstancePerDependency();
+        builder.RegisterType<DynamoListValue>().As<IDynamoListValue>().InstancePerDependency();
+        builder.RegisterType<DynamoPerson>().As<IDynamoPerson>().InstancePerDependency();
+        builder.RegisterType<DynamoTimeSlice>().As<IDynamoTimeSlice>().InstancePerDependency();
+        builder.RegisterType<DynamoTrait>().As<IDynamoTrait>().InstancePerDependency();
+        builder.RegisterType<DynamoTraitValue>().As<IDynamoTraitValue>().InstancePerDependency();
+        builder.RegisterType<DynamoWorkItem>().As<IDynamoWorkItem>().InstancePerDependency();
+        // Within a workspace the clock moves with the time slices being timed.
+        builder.Register(context => new DynamoCoreClock(context.Resolve<Clock>(), context.Resolve<IDynamoCore>())).As<IClock>().InstancePerLifetimeScope();
         return builder;
     }
 }

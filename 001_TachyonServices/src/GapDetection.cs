@@ -36,4 +36,10 @@ sealed partial class OrderingKey(bool descending, IComparable value) : IComparab
 {
     private readonly bool descending = descending;
     private readonly IComparable value = value;
+
+    /// <summary>
+    /// Orders by the value, reversed when descending; a key with no value to compare comes first.
+    /// </summary>
+    public int CompareTo(object? obj) =>
+        obj is OrderingKey other ? (descending ? -1 : 1) * Comparer<object>.Default.Compare(value, other.value) : 1;
 }

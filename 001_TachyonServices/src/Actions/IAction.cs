@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Tachyon.Data;
-using Tachyon.Data.Search;
 
 namespace Tachyon.Services.Actions;
 

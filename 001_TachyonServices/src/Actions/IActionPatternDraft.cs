@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using Tachyon.Data;
 using Tachyon.Services.Formulas;
-using static OneOf.Functions;
 
 namespace Tachyon.Services.Actions;
 

@@ -23,6 +23,12 @@ public class DynamoAssignment : DynamoEntity, IDynamoAssignment {
     /// </summary>
     readonly IDynamoWorkItem workItem;
 
+    public DynamoAssignment(DynamoAssignmentInitArgs args) : base(args)
+    {
+        person = args.Person;
+        workItem = args.WorkItem;
+    }
+
     /// <summary>
     /// Gets the <see cref="IDynamoPerson"/>.
     /// </summary>

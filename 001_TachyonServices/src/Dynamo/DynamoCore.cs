@@ -10,7 +10,6 @@ using Epiforge.Extensions.Collections.ObjectModel;
 using Epiforge.Extensions.Components;
 using Epiforge.Extensions.Expressions.Observable;
 using Epiforge.Extensions.Expressions.Observable.Query;
-using Linq.Expression.Optimizer;
 using Microsoft.VisualStudio.Threading;
 using Nito.AsyncEx;
 using OneOf;
@@ -23,6 +22,7 @@ namespace Tachyon.Services.Dynamo;
 using System.Collections.Immutable;
 using Humanizer;
 using Microsoft.Extensions.Logging;
+using AsyncReaderWriterLock = Microsoft.VisualStudio.Threading.AsyncReaderWriterLock;
 
 /// <summary>
 /// The Dynamo core managing the entity graph, subscriptions performing live validation,
@@ -156,7 +156,7 @@ public partial class DynamoCore
         ApplyChangeSets(changeSets, suppressEvents: true);
     }
     /// <inheritdoc/>
-    public async Task<(DynamoTransactionRejection Rejection, int RejectedChangeOrdinal)> ValidateTransactionAsync(DynamoTransaction transaction, CancellationToken cancellationToken)
+    public async Task<(DynamoTransactionRejection Code, int TraitIndex)> ValidateTransactionAsync(DynamoTransaction transaction, CancellationToken cancellationToken)
     {
         using var readerLockHolder = await ReaderWriterLock.ReadLockAsync(cancellationToken);
         return ValidateTransactionIterative(transaction, cancellationToken);
@@ -244,13 +244,13 @@ public partial class DynamoCore
     public T Read<T>(Func<T> func)
     {
         ArgumentNullException.ThrowIfNull(func);
-        if (!ReaderWriterLock.CanBeHeldOnCurrentThread())
+        if (!ReaderWriterLock.IsAnyLockHeld)
             return Task.Run(async () =>
             {
                 using var readLockHolder = await ReaderWriterLock.ReadLockAsync();
                 return func();
             }).GetAwaiter().GetResult();
-        using var readerLockHold = ReaderWriterLock.ReaderLock();
+        using var readerLockHold = ReaderWriterLock.ReadLockAsync().GetAwaiter().GetResult();
         return func();
     }
 
@@ -306,74 +306,74 @@ public partial class DynamoCore
 
     /// <inheritdoc/>
     [return: DisposeWhenDiscarded]
-    public async Task<IDynamoValueQuery> QueryIntrinsicValueAsync(IValueScope scope, IntrinsicValue intrinsicValue, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.None)
+    public async Task<IDynamoValueQuery> QueryIntrinsicValueAsync(IValueScope scope, IntrinsicValue intrinsicValue, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.Values)
     {
         using var readLockHolder = await ReaderWriterLock.ReadLockAsync();
         return QueryIntrinsicValueInternal(scope, intrinsicValue, predicate, transformSelector, scalarMode);
     }
 
     [return: DisposeWhenDiscarded]
-    private Task<IDynamoValueQuery> QueryIntrinsicValueUnderLockAsync(IValueScope scope, IntrinsicValue intrinsicValue, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.None) =>
+    private Task<IDynamoValueQuery> QueryIntrinsicValueUnderLockAsync(IValueScope scope, IntrinsicValue intrinsicValue, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.Values) =>
         Task.FromResult<IDynamoValueQuery>(QueryIntrinsicValueInternal(scope, intrinsicValue, predicate, transformSelector, scalarMode));
 
     /// <inheritdoc/>
     [return: DisposeWhenDiscarded]
-    public async Task<IDynamoValueQuery> QueryIntrinsicValueAsync(IDynamoEntity entity, IntrinsicValue intrinsicValue, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.None)
+    public async Task<IDynamoValueQuery> QueryIntrinsicValueAsync(IDynamoEntity entity, IntrinsicValue intrinsicValue, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.Values)
     {
         using var readLockHolder = await ReaderWriterLock.ReadLockAsync();
         return QueryIntrinsicValueInternal(GetEntityValueScope(entity), intrinsicValue, predicate, transformSelector, scalarMode);
     }
 
     [return: DisposeWhenDiscarded]
-    private Task<IDynamoValueQuery> QueryIntrinsicValueUnderLockAsync(IDynamoEntity entity, IntrinsicValue intrinsicValue, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.None) =>
+    private Task<IDynamoValueQuery> QueryIntrinsicValueUnderLockAsync(IDynamoEntity entity, IntrinsicValue intrinsicValue, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.Values) =>
         Task.FromResult<IDynamoValueQuery>(QueryIntrinsicValueInternal(GetEntityValueScope(entity), intrinsicValue, predicate, transformSelector, scalarMode));
 
     /// <inheritdoc/>
     [return: DisposeWhenDiscarded]
-    public async Task<IDynamoValueQuery> QueryMeasureAsync(IValueScope scope, OneOf<Type, IDynamoTrait> subject, Expression<Func<IDynamoEntity, object?>> measure, DataType dataType, Expression<Func<IDynamoEntity, bool>>? predicate = null, QueryScalarMode scalarMode = QueryScalarMode.None)
+    public async Task<IDynamoValueQuery> QueryMeasureAsync(IValueScope scope, OneOf<Type, IDynamoTrait> subject, Expression<Func<IDynamoEntity, object?>> measure, DataType dataType, Expression<Func<IDynamoEntity, bool>>? predicate = null, QueryScalarMode scalarMode = QueryScalarMode.Values)
     {
         using var readLockHolder = await ReaderWriterLock.ReadLockAsync();
         return QueryMeasureInternal(scope, subject, measure, dataType, predicate, scalarMode);
     }
 
     [return: DisposeWhenDiscarded]
-    private Task<IDynamoValueQuery> QueryMeasureUnderLockAsync(IValueScope scope, OneOf<Type, IDynamoTrait> subject, Expression<Func<IDynamoEntity, object?>> measure, DataType dataType, Expression<Func<IDynamoEntity, bool>>? predicate = null, QueryScalarMode scalarMode = QueryScalarMode.None) =>
+    private Task<IDynamoValueQuery> QueryMeasureUnderLockAsync(IValueScope scope, OneOf<Type, IDynamoTrait> subject, Expression<Func<IDynamoEntity, object?>> measure, DataType dataType, Expression<Func<IDynamoEntity, bool>>? predicate = null, QueryScalarMode scalarMode = QueryScalarMode.Values) =>
         Task.FromResult<IDynamoValueQuery>(QueryMeasureInternal(scope, subject, measure, dataType, predicate, scalarMode));
 
     /// <inheritdoc/>
     [return: DisposeWhenDiscarded]
-    public async Task<IDynamoValueQuery> QueryMeasureAsync(IDynamoEntity entity, OneOf<Type, IDynamoTrait> subject, Expression<Func<IDynamoEntity, object?>> measure, DataType dataType, Expression<Func<IDynamoEntity, bool>>? predicate = null, QueryScalarMode scalarMode = QueryScalarMode.None)
+    public async Task<IDynamoValueQuery> QueryMeasureAsync(IDynamoEntity entity, OneOf<Type, IDynamoTrait> subject, Expression<Func<IDynamoEntity, object?>> measure, DataType dataType, Expression<Func<IDynamoEntity, bool>>? predicate = null, QueryScalarMode scalarMode = QueryScalarMode.Values)
     {
         using var readLockHolder = await ReaderWriterLock.ReadLockAsync();
         return QueryMeasureInternal(GetEntityValueScope(entity), subject, measure, dataType, predicate, scalarMode);
     }
 
     [return: DisposeWhenDiscarded]
-    private Task<IDynamoValueQuery> QueryMeasureUnderLockAsync(IDynamoEntity entity, OneOf<Type, IDynamoTrait> subject, Expression<Func<IDynamoEntity, object?>> measure, DataType dataType, Expression<Func<IDynamoEntity, bool>>? predicate = null, QueryScalarMode scalarMode = QueryScalarMode.None) =>
+    private Task<IDynamoValueQuery> QueryMeasureUnderLockAsync(IDynamoEntity entity, OneOf<Type, IDynamoTrait> subject, Expression<Func<IDynamoEntity, object?>> measure, DataType dataType, Expression<Func<IDynamoEntity, bool>>? predicate = null, QueryScalarMode scalarMode = QueryScalarMode.Values) =>
         Task.FromResult<IDynamoValueQuery>(QueryMeasureInternal(GetEntityValueScope(entity), subject, measure, dataType, predicate, scalarMode));
 
     /// <inheritdoc/>
     [return: DisposeWhenDiscarded]
-    public async Task<IDynamoValueQuery> QueryTraitValueAsync(IValueScope scope, IDynamoTrait trait, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.None)
+    public async Task<IDynamoValueQuery> QueryTraitValueAsync(IValueScope scope, IDynamoTrait trait, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.Values)
     {
         using var readLockHolder = await ReaderWriterLock.ReadLockAsync();
         return QueryTraitValueInternal(scope, trait, predicate, transformSelector, scalarMode);
     }
 
     [return: DisposeWhenDiscarded]
-    private Task<IDynamoValueQuery> QueryTraitValueUnderLockAsync(IValueScope scope, IDynamoTrait trait, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.None) =>
+    private Task<IDynamoValueQuery> QueryTraitValueUnderLockAsync(IValueScope scope, IDynamoTrait trait, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.Values) =>
         Task.FromResult<IDynamoValueQuery>(QueryTraitValueInternal(scope, trait, predicate, transformSelector, scalarMode));
 
     /// <inheritdoc/>
     [return: DisposeWhenDiscarded]
-    public async Task<IDynamoValueQuery> QueryTraitValueAsync(IDynamoEntity entity, IDynamoTrait trait, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.None)
+    public async Task<IDynamoValueQuery> QueryTraitValueAsync(IDynamoEntity entity, IDynamoTrait trait, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.Values)
     {
         using var readLockHolder = await ReaderWriterLock.ReadLockAsync();
         return QueryTraitValueInternal(GetEntityValueScope(entity), trait, predicate, transformSelector, scalarMode);
     }
 
     [return: DisposeWhenDiscarded]
-    private Task<IDynamoValueQuery> QueryTraitValueUnderLockAsync(IDynamoEntity entity, IDynamoTrait trait, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.None) =>
+    private Task<IDynamoValueQuery> QueryTraitValueUnderLockAsync(IDynamoEntity entity, IDynamoTrait trait, Expression<Func<IDynamoEntity, bool>>? predicate = null, Expression<Func<object?, object?>>? transformSelector = null, QueryScalarMode scalarMode = QueryScalarMode.Values) =>
         Task.FromResult<IDynamoValueQuery>(QueryTraitValueInternal(GetEntityValueScope(entity), trait, predicate, transformSelector, scalarMode));
 
     #region Time Tracking

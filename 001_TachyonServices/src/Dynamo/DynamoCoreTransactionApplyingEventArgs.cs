@@ -14,4 +14,33 @@ public class DynamoCoreTransactionApplyingEventArgs : DynamoCoreTransactionEvent
     /// Once set, the arguments are treated as closed to further enlistments.
     /// </summary>
     bool isSealed;
+
+    /// <summary>
+    /// Enlists in the transaction being applied: the core's apply completes once the returned
+    /// source is signalled. Only handlers of the applying event can enlist.
+    /// </summary>
+    public TaskCompletionSource Enlist()
+    {
+        lock (enlistments)
+        {
+            if (isSealed)
+                throw new InvalidOperationException("The transaction is already being applied; enlist while handling the applying event.");
+            var enlistment = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+            enlistments.Add(enlistment);
+            return enlistment;
+        }
+    }
+
+    /// <summary>
+    /// Closes the arguments to enlistments, returning a task that completes when every enlistment
+    /// has been signalled.
+    /// </summary>
+    internal Task Seal()
+    {
+        lock (enlistments)
+        {
+            isSealed = true;
+            return Task.WhenAll(enlistments.Select(enlistment => enlistment.Task));
+        }
+    }
 }

@@ -14,4 +14,35 @@ public class DynamoCoreValueQuery : SyncDisposable, IDynamoValueQuery
 
     readonly DynamoCore core;
     readonly IObservableScalarQuery<object?> observable;
+
+    /// <summary>
+    /// Takes ownership of the live scalar query, passing on its changes as changes of Value.
+    /// </summary>
+    public DynamoCoreValueQuery(DynamoCore core, IObservableScalarQuery<object?> observable)
+    {
+        this.core = core;
+        this.observable = observable;
+        observable.PropertyChanging += HandleObservablePropertyChanging;
+        observable.PropertyChanged += HandleObservablePropertyChanged;
+    }
+
+    /// <summary>
+    /// The value, or null while working it out faults.
+    /// </summary>
+    public object? Value => observable.Evaluation.Result;
+
+    protected override bool Dispose(bool disposing)
+    {
+        if (disposing)
+        {
+            observable.PropertyChanging -= HandleObservablePropertyChanging;
+            observable.PropertyChanged -= HandleObservablePropertyChanged;
+            observable.Dispose();
+        }
+        return true;
+    }
+
+    void HandleObservablePropertyChanged(object? sender, PropertyChangedEventArgs e) => OnPropertyChanged(valueChanged);
+
+    void HandleObservablePropertyChanging(object? sender, PropertyChangingEventArgs e) => OnPropertyChanging(valueChanging);
 }

@@ -13,4 +13,6 @@ public readonly record struct DynamoListValueInitArgs
 public class DynamoListValue(DynamoListValueInitArgs args) : DynamoEntity(args), IDynamoListValue
 {
     readonly IDynamoTrait trait = args.Trait;
+
+    public IDynamoTrait Trait => trait;
 }

@@ -29,12 +29,46 @@ public partial class DynamoTimeSlice(DynamoTimeSliceInitArgs args) : DynamoEntit
     static readonly PropertyChangingEventArgs startChangingEventArgs = new(nameof(Start));
 
     /// <summary>
-    /// Given a value only by the setters; null until first set.
+    /// Taken from the init args, then given a value only by the setters.
     /// </summary>
-    IDynamoAssignment assignment = null!;
-    DateTimeOffsetRange range = null!;
+    IDynamoAssignment assignment = args.Assignment;
+    DateTimeOffsetRange range = args.Range;
 
     public IDynamoAssignment Assignment { get => assignment; internal set => Set(assignmentChangingEventArgs, assignmentChangedEventArgs, ref assignment, value); }
 
-    public DateTimeOffsetRange Range { get => range; internal set => Set(rangeChangingEventArgs, rangeChangedEventArgs, ref range, value); }
+    /// <summary>
+    /// Changing the range also changes its start, end and duration, so those are announced with it.
+    /// </summary>
+    public DateTimeOffsetRange Range
+    {
+        get => range;
+        internal set
+        {
+            var previous = range;
+            if (previous == value)
+                return;
+            var startChanges = previous.Start != value.Start;
+            var endChanges = previous.End != value.End;
+            var durationChanges = previous.Length != value.Length;
+            if (startChanges)
+                OnPropertyChanging(startChangingEventArgs);
+            if (endChanges)
+                OnPropertyChanging(endChangingEventArgs);
+            if (durationChanges)
+                OnPropertyChanging(durationChangingEventArgs);
+            Set(rangeChangingEventArgs, rangeChangedEventArgs, ref range, value);
+            if (durationChanges)
+                OnPropertyChanged(durationChangedEventArgs);
+            if (endChanges)
+                OnPropertyChanged(endChangedEventArgs);
+            if (startChanges)
+                OnPropertyChanged(startChangedEventArgs);
+        }
+    }
+
+    public TimeSpan Duration => range.Length;
+
+    public DateTimeOffset End => range.End;
+
+    public DateTimeOffset Start => range.Start;
 }

@@ -17,6 +17,10 @@ public readonly record struct DynamoTraitInitArgs
 
 public class DynamoTrait(DynamoTraitInitArgs args) : DynamoEntity(args), IDynamoTrait
 {
-    readonly OneOf<Type, IDynamoTrait> subject;
-    readonly DataType dataType;
+    readonly OneOf<Type, IDynamoTrait> subject = args.Subject;
+    readonly DataType dataType = args.DataType;
+
+    public DataType DataType => dataType;
+
+    public OneOf<Type, IDynamoTrait> Subject => subject;
 }

@@ -10,6 +10,13 @@ public readonly record struct DynamoTraitValueInitArgs
     public IDynamoTrait Trait { get; init; }
 
     public object? Value { get; init; }
+
+    public DynamoTraitValueInitArgs(IDynamoEntity entity, IDynamoTrait trait, object? value)
+    {
+        Entity = entity;
+        Trait = trait;
+        Value = value;
+    }
 }
 
 /// <summary>
@@ -21,7 +28,7 @@ public class DynamoTraitValue(DynamoTraitValueInitArgs args) : PropertyChangeNot
     static readonly PropertyChangingEventArgs valueChangingEventArgs = new(nameof(Value));
 
     readonly DynamoTraitValueInitArgs args = args;
-    object? value;
+    object? value = args.Value;
 
     public IDynamoEntity Entity => args.Entity;
 

@@ -10,6 +10,13 @@ public class DynamoTransactionRejectedException : Exception
     readonly DynamoTransactionRejection rejection;
     readonly int offendingChangeSetIndex;
 
+    public DynamoTransactionRejectedException(DynamoTransactionRejection rejection, int offendingChangeSetIndex)
+        : base($"The transaction was rejected ({rejection}) at change set {offendingChangeSetIndex}.")
+    {
+        this.rejection = rejection;
+        this.offendingChangeSetIndex = offendingChangeSetIndex;
+    }
+
     public int OffendingChangeSetIndex => offendingChangeSetIndex;
 
     public DynamoTransactionRejection Rejection => rejection;

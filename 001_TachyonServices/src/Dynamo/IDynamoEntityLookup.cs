@@ -69,7 +69,7 @@ public partial interface IDynamoQueryable {
     /// <param name="transformSelector">An optional transform applied to each calculated value after querying.</param>
     /// <param name="scalarMode">Indicates whether the query is not a scalar or if it supports an anchored grading scalar.</param>
     [return: global::Epiforge.Extensions.Expressions.Observable.DisposeWhenDiscarded]
-    global::Tachyon.Services.Dynamo.IDynamoValueQuery QueryIntrinsicValue(Tachyon.Data.IValueScope scope, Tachyon.Data.IntrinsicValue intrinsicValue, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Off);
+    global::Tachyon.Services.Dynamo.IDynamoValueQuery QueryIntrinsicValue(Tachyon.Data.IValueScope scope, Tachyon.Data.IntrinsicValue intrinsicValue, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Values);
     /// <summary>
     /// Streams the calculated result of the specified <see cref="Tachyon.Data.IntrinsicValue"/> for a single entity, optionally filtered by <paramref name="predicate"/> and transformed by <paramref name="transformSelector"/>.
     ///             </summary>
@@ -79,7 +79,7 @@ public partial interface IDynamoQueryable {
     /// <param name="transformSelector">An optional transform applied to the calculated value after querying.</param>
     /// <param name="scalarMode">Indicates whether the query is not a scalar or if it supports an anchored grading scalar.</param>
     [return: global::Epiforge.Extensions.Expressions.Observable.DisposeWhenDiscarded]
-    global::Tachyon.Services.Dynamo.IDynamoValueQuery QueryIntrinsicValue(global::Tachyon.Services.Dynamo.IDynamoEntity entity, Tachyon.Data.IntrinsicValue intrinsicValue, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Off);
+    global::Tachyon.Services.Dynamo.IDynamoValueQuery QueryIntrinsicValue(global::Tachyon.Services.Dynamo.IDynamoEntity entity, Tachyon.Data.IntrinsicValue intrinsicValue, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Values);
     /// <summary>
     /// Asynchronously calculates the result of the specified <see cref="Tachyon.Data.IntrinsicValue"/> for all entities within the specified value scope, optionally filtered by <paramref name="predicate"/> and transformed by <paramref name="transformSelector"/>.
     ///             </summary>
@@ -89,7 +89,7 @@ public partial interface IDynamoQueryable {
     /// <param name="transformSelector">An optional transform applied to each calculated value after querying.</param>
     /// <param name="scalarMode">Indicates whether the query is not a scalar or if it supports an anchored grading scalar.</param>
     [return: global::Epiforge.Extensions.Expressions.Observable.DisposeWhenDiscarded]
-    global::System.Threading.Tasks.Task<global::Tachyon.Services.Dynamo.IDynamoValueQuery> QueryIntrinsicValueAsync(Tachyon.Data.IValueScope scope, Tachyon.Data.IntrinsicValue intrinsicValue, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Off);
+    global::System.Threading.Tasks.Task<global::Tachyon.Services.Dynamo.IDynamoValueQuery> QueryIntrinsicValueAsync(Tachyon.Data.IValueScope scope, Tachyon.Data.IntrinsicValue intrinsicValue, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Values);
     /// <summary>
     /// Asynchronously calculates the result of the specified <see cref="Tachyon.Data.IntrinsicValue"/> for a single entity, optionally filtered by <paramref name="predicate"/> and transformed by <paramref name="transformSelector"/>.
     ///             </summary>
@@ -99,7 +99,7 @@ public partial interface IDynamoQueryable {
     /// <param name="transformSelector">An optional transform applied to the calculated value after querying.</param>
     /// <param name="scalarMode">Indicates whether the query is not a scalar or if it supports an anchored grading scalar.</param>
     [return: global::Epiforge.Extensions.Expressions.Observable.DisposeWhenDiscarded]
-    global::System.Threading.Tasks.Task<global::Tachyon.Services.Dynamo.IDynamoValueQuery> QueryIntrinsicValueAsync(global::Tachyon.Services.Dynamo.IDynamoEntity entity, Tachyon.Data.IntrinsicValue intrinsicValue, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Off);
+    global::System.Threading.Tasks.Task<global::Tachyon.Services.Dynamo.IDynamoValueQuery> QueryIntrinsicValueAsync(global::Tachyon.Services.Dynamo.IDynamoEntity entity, Tachyon.Data.IntrinsicValue intrinsicValue, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Values);
     /// <summary>
     /// Streams a sum of <paramref name="intrinsicValue"/> for all entities within the specified value scope, optionally filtered by <paramref name="predicate"/>, where each entity within the inclusive <paramref name="window"/> of <paramref name="windowEntity"/> contributes once.
     ///             </summary>
@@ -130,7 +130,7 @@ public partial interface IDynamoQueryable {
     /// <param name="predicate">An optional expression that limits which entities are included in the query.</param>
     /// <param name="scalarMode">Indicates whether the query is not a scalar or if it supports an anchored grading scalar.</param>
     [return: global::Epiforge.Extensions.Expressions.Observable.DisposeWhenDiscarded]
-    global::Tachyon.Services.Dynamo.IDynamoValueQuery QueryMeasure(Tachyon.Data.IValueScope scope, global::OneOf.OneOf<global::System.Type, global::Tachyon.Services.Dynamo.IDynamoTrait> subject, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, object>> measure, Tachyon.Data.DataType dataType, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Off);
+    global::Tachyon.Services.Dynamo.IDynamoValueQuery QueryMeasure(Tachyon.Data.IValueScope scope, global::OneOf.OneOf<global::System.Type, global::Tachyon.Services.Dynamo.IDynamoTrait> subject, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, object>> measure, Tachyon.Data.DataType dataType, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Values);
     /// <summary>
     /// Streams the calculated result of the specified <paramref name="measure"/> for a single entity, optionally filtered by <paramref name="predicate"/>.
     ///             </summary>
@@ -142,7 +142,7 @@ public partial interface IDynamoQueryable {
     /// <param name="predicate">An optional expression that limits whether the result is included in the query.</param>
     /// <param name="scalarMode">Indicates whether the query is not a scalar or if it supports an anchored grading scalar.</param>
     [return: global::Epiforge.Extensions.Expressions.Observable.DisposeWhenDiscarded]
-    global::Tachyon.Services.Dynamo.IDynamoValueQuery QueryMeasure(global::Tachyon.Services.Dynamo.IDynamoEntity entity, global::OneOf.OneOf<global::System.Type, global::Tachyon.Services.Dynamo.IDynamoTrait> subject, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, object>> measure, Tachyon.Data.DataType dataType, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Off);
+    global::Tachyon.Services.Dynamo.IDynamoValueQuery QueryMeasure(global::Tachyon.Services.Dynamo.IDynamoEntity entity, global::OneOf.OneOf<global::System.Type, global::Tachyon.Services.Dynamo.IDynamoTrait> subject, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, object>> measure, Tachyon.Data.DataType dataType, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Values);
     /// <summary>
     /// Asynchronously calculates the result of the specified <paramref name="measure"/> for all entities within the specified value scope, optionally filtered by <paramref name="predicate"/>.
     ///             </summary>
@@ -154,7 +154,7 @@ public partial interface IDynamoQueryable {
     /// <param name="predicate">An optional expression that limits which entities are included in the query.</param>
     /// <param name="scalarMode">Indicates whether the query is not a scalar or if it supports an anchored grading scalar.</param>
     [return: global::Epiforge.Extensions.Expressions.Observable.DisposeWhenDiscarded]
-    global::System.Threading.Tasks.Task<global::Tachyon.Services.Dynamo.IDynamoValueQuery> QueryMeasureAsync(Tachyon.Data.IValueScope scope, global::OneOf.OneOf<global::System.Type, global::Tachyon.Services.Dynamo.IDynamoTrait> subject, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, object>> measure, Tachyon.Data.DataType dataType, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Off);
+    global::System.Threading.Tasks.Task<global::Tachyon.Services.Dynamo.IDynamoValueQuery> QueryMeasureAsync(Tachyon.Data.IValueScope scope, global::OneOf.OneOf<global::System.Type, global::Tachyon.Services.Dynamo.IDynamoTrait> subject, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, object>> measure, Tachyon.Data.DataType dataType, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Values);
     /// <summary>
     /// Asynchronously calculates the result of the specified <paramref name="measure"/> for a single entity, optionally filtered by <paramref name="predicate"/>.
     ///             </summary>
@@ -166,7 +166,7 @@ public partial interface IDynamoQueryable {
     /// <param name="predicate">An optional expression that limits whether the result is included in the query.</param>
     /// <param name="scalarMode">Indicates whether the query is not a scalar or if it supports an anchored grading scalar.</param>
     [return: global::Epiforge.Extensions.Expressions.Observable.DisposeWhenDiscarded]
-    global::System.Threading.Tasks.Task<global::Tachyon.Services.Dynamo.IDynamoValueQuery> QueryMeasureAsync(global::Tachyon.Services.Dynamo.IDynamoEntity entity, global::OneOf.OneOf<global::System.Type, global::Tachyon.Services.Dynamo.IDynamoTrait> subject, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, object>> measure, Tachyon.Data.DataType dataType, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Off);
+    global::System.Threading.Tasks.Task<global::Tachyon.Services.Dynamo.IDynamoValueQuery> QueryMeasureAsync(global::Tachyon.Services.Dynamo.IDynamoEntity entity, global::OneOf.OneOf<global::System.Type, global::Tachyon.Services.Dynamo.IDynamoTrait> subject, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, object>> measure, Tachyon.Data.DataType dataType, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Values);
     /// <summary>
     /// Streams the calculated result of the specified <paramref name="trait"/> for all entities within the specified value scope, optionally filtered by <paramref name="predicate"/> and transformed by <paramref name="transformSelector"/>.
     ///             </summary>
@@ -176,7 +176,7 @@ public partial interface IDynamoQueryable {
     /// <param name="transformSelector">An optional transform applied to each calculated value after querying.</param>
     /// <param name="scalarMode">Indicates whether the query is not a scalar or if it supports an anchored grading scalar.</param>
     [return: global::Epiforge.Extensions.Expressions.Observable.DisposeWhenDiscarded]
-    global::Tachyon.Services.Dynamo.IDynamoValueQuery QueryTraitValue(Tachyon.Data.IValueScope scope, global::Tachyon.Services.Dynamo.IDynamoTrait trait, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Off);
+    global::Tachyon.Services.Dynamo.IDynamoValueQuery QueryTraitValue(Tachyon.Data.IValueScope scope, global::Tachyon.Services.Dynamo.IDynamoTrait trait, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Values);
     /// <summary>
     /// Streams the calculated result of the specified <paramref name="trait"/> for a single entity, optionally filtered by <paramref name="predicate"/> and transformed by <paramref name="transformSelector"/>
     ///             .</summary>
@@ -186,7 +186,7 @@ public partial interface IDynamoQueryable {
     /// <param name="transformSelector">An optional transform applied to the calculated value after querying.</param>
     /// <param name="scalarMode">Indicates whether the query is not a scalar or if it supports an anchored grading scalar.</param>
     [return: global::Epiforge.Extensions.Expressions.Observable.DisposeWhenDiscarded]
-    global::Tachyon.Services.Dynamo.IDynamoValueQuery QueryTraitValue(global::Tachyon.Services.Dynamo.IDynamoEntity entity, global::Tachyon.Services.Dynamo.IDynamoTrait trait, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Off);
+    global::Tachyon.Services.Dynamo.IDynamoValueQuery QueryTraitValue(global::Tachyon.Services.Dynamo.IDynamoEntity entity, global::Tachyon.Services.Dynamo.IDynamoTrait trait, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Values);
     /// <summary>
     /// Asynchronously calculates the result of the specified <paramref name="trait"/> for all entities within the specified value scope, optionally filtered by <paramref name="predicate"/> and transformed by <paramref name="transformSelector"/>.
     ///             </summary>
@@ -196,7 +196,7 @@ public partial interface IDynamoQueryable {
     /// <param name="transformSelector">An optional transform applied to each calculated value after querying.</param>
     /// <param name="scalarMode">Indicates whether the query is not a scalar or if it supports an anchored grading scalar.</param>
     [return: global::Epiforge.Extensions.Expressions.Observable.DisposeWhenDiscarded]
-    global::System.Threading.Tasks.Task<global::Tachyon.Services.Dynamo.IDynamoValueQuery> QueryTraitValueAsync(Tachyon.Data.IValueScope scope, global::Tachyon.Services.Dynamo.IDynamoTrait trait, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Off);
+    global::System.Threading.Tasks.Task<global::Tachyon.Services.Dynamo.IDynamoValueQuery> QueryTraitValueAsync(Tachyon.Data.IValueScope scope, global::Tachyon.Services.Dynamo.IDynamoTrait trait, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Values);
     /// <summary>
     /// Asynchronously calculates the result of the specified <paramref name="trait"/> for a single entity, optionally filtered by <paramref name="predicate"/> and transformed by <paramref name="transformSelector"/>.
     ///             </summary>
@@ -206,7 +206,7 @@ public partial interface IDynamoQueryable {
     /// <param name="transformSelector">An optional transform applied to the calculated value after querying.</param>
     /// <param name="scalarMode">Indicates whether the query is not a scalar or if it supports an anchored grading scalar.</param>
     [return: global::Epiforge.Extensions.Expressions.Observable.DisposeWhenDiscarded]
-    global::System.Threading.Tasks.Task<global::Tachyon.Services.Dynamo.IDynamoValueQuery> QueryTraitValueAsync(global::Tachyon.Services.Dynamo.IDynamoEntity entity, global::Tachyon.Services.Dynamo.IDynamoTrait trait, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Off);
+    global::System.Threading.Tasks.Task<global::Tachyon.Services.Dynamo.IDynamoValueQuery> QueryTraitValueAsync(global::Tachyon.Services.Dynamo.IDynamoEntity entity, global::Tachyon.Services.Dynamo.IDynamoTrait trait, global::System.Linq.Expressions.Expression<global::System.Func<global::Tachyon.Services.Dynamo.IDynamoEntity, bool>> predicate = null, global::System.Linq.Expressions.Expression<global::System.Func<object, object>> transformSelector = null, Tachyon.Data.QueryScalarMode scalarMode = Tachyon.Data.QueryScalarMode.Values);
     /// <summary>
     /// Streams a sum of <paramref name="trait"/> for all entities within the specified value scope, optionally filtered by <paramref name="predicate"/>, where each entity within the inclusive <paramref name="window"/> of <paramref name="windowEntity"/> contributes once.
     ///             </summary>

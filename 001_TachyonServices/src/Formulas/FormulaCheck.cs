@@ -7,8 +7,8 @@ namespace Tachyon.Services.Formulas;
 
 public sealed record FormulaCheck
 {
-    public IFormulaNode Node { get; init; } = NilNode.Instance;
-    public FormulaCheckFault Fault { get; init; } = FormulaCheckFaults.Valid;
+    public required IFormulaNode Node { get; init; }
+    public FormulaCheckFault Fault { get; init; } = FormulaCheckFault.None;
     public Type? ResultType { get; init; }
     public BuiltInType? ResultEntityType { get; init; }
     public IRuntimeFormulaFunctionOverload? Overload { get; init; }
@@ -17,5 +17,5 @@ public sealed record FormulaCheck
     /// A check is valid only when this node has no fault and every argument check is valid, all the
     /// way down.
     /// </summary>
-    public bool IsValid => Fault == FormulaCheckFaults.Valid && Arguments.All(argument => argument.IsValid);
+    public bool IsValid => Fault == FormulaCheckFault.None && Arguments.All(argument => argument.IsValid);
 }

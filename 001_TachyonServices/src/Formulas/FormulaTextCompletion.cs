@@ -2,7 +2,6 @@ namespace Tachyon.Services.Formulas;
 
 using System.Collections.Immutable;
 using System.Linq.Expressions;
-using Optimizely;
 using Tachyon.Data;
 
 /// <summary>

@@ -9,7 +9,7 @@ namespace Tachyon.Services.Folios.Editors;
 /// One column being edited; baseline values come from the view column and live state is pushed in
 /// by the editor through internal setters.
 /// </summary>
-public class FolioViewEditorColumn(FolioViewEditor editor, ViewEditorColumn viewColumn, BindingKind binding) : SyncDisposable, IViewEditorColumn
+public class FolioViewEditorColumn(FolioViewEditor editor, ViewColumnDefinition viewColumn, BindingKind binding) : SyncDisposable, IViewEditorColumn
 {
     string? currentName;
     readonly FolioViewEditor editor = editor;
@@ -37,7 +37,7 @@ public class FolioViewEditorColumn(FolioViewEditor editor, ViewEditorColumn view
     /// Single throws unless the column has exactly one Display-role formula; the formula is marked
     /// required only when the binding is Bound.
     /// </summary>
-    readonly FolioViewEditorFormula folioDisplay = new(editor, viewColumn.Formulas.Single(formula => formula.Role == ViewColumnFormulaRole.Display), binding == BindingKind.Bound);
+    readonly FolioViewEditorFormula folioDisplay = new(editor, viewColumn.Display, binding == BindingKind.Bound);
 
     public IViewEditorFormula Display => folioDisplay;
 

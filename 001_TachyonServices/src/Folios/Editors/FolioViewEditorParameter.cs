@@ -9,7 +9,7 @@ namespace Tachyon.Services.Folios.Editors;
 /// One view parameter being edited, mirroring the column's tracking of name, change, conflict,
 /// deletion and validity.
 /// </summary>
-public class FolioViewEditorParameter(FolioViewEditor editor, ViewEditorParameter viewParameter, BindingKind binding) : SyncDisposable, IViewEditorParameter
+public class FolioViewEditorParameter(FolioViewEditor editor, ViewParameterDefinition viewParameter, BindingKind binding) : SyncDisposable, IViewEditorParameter
 {
     string? currentName;
     readonly FolioViewEditor editor = editor;

@@ -11,7 +11,7 @@ public class ViewParameterOptions
     /// <summary>
     /// The data type of the parameter value
     /// </summary>
-    public DataType DataType { get; init; } = DataType.String;
+    public DataType DataType { get; init; } = DataType.SingleLineText;
 
     /// <summary>
     /// The ID of the parameter
