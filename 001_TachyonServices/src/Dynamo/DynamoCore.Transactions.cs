@@ -366,7 +366,7 @@ public partial class DynamoCore
     private DynamoTransactionRejection ValidateTraitValues(IDynamoEntity entity, IReadOnlyDictionary<Guid, ITraitValue> traitValues, DynamoTransactionOverlay overlay)
     {
         foreach (var (traitId, traitValue) in traitValues)
-            if (ValidateTraitValue(entity, traitId, traitValue.Type, TraitValueConversions.ValueOf(traitValue), overlay) is var rejection && rejection is not DynamoTransactionRejection.None)
+            if (ValidateTraitValue(entity, traitId, TraitValueConversions.ValueOf(traitValue), overlay) is var rejection && rejection is not DynamoTransactionRejection.None)
                 return rejection;
         return DynamoTransactionRejection.None;
     }
@@ -378,23 +378,24 @@ public partial class DynamoCore
             var (from, to) = TraitValueConversions.ValuesOf(change);
             if (overlay.GetTrait(traitId, this) is { } trait && !Equals(overlay.GetTraitValue(entity, trait, this), ToDynamoValue(trait, from, id => overlay.GetListValue(id, this))))
                 return DynamoTransactionRejection.ConcurrencyViolation;
-            if (ValidateTraitValue(entity, traitId, change.Type, to, overlay) is var rejection && rejection is not DynamoTransactionRejection.None)
+            if (ValidateTraitValue(entity, traitId, to, overlay) is var rejection && rejection is not DynamoTransactionRejection.None)
                 return rejection;
         }
         return DynamoTransactionRejection.None;
     }
 
     /// <summary>
-    /// A trait value needs a trait that can describe the entity, the trait's data type, and (for a
-    /// list value) a list value of the trait; no value at all clears it.
+    /// A trait value needs a trait that can describe the entity, a value that fits the trait's data
+    /// type (an id, for a data type that is an entity), and (for a list value) a list value of the
+    /// trait; no value at all clears it.
     /// </summary>
-    private DynamoTransactionRejection ValidateTraitValue(IDynamoEntity entity, Guid traitId, DataType dataType, object? value, DynamoTransactionOverlay overlay)
+    private DynamoTransactionRejection ValidateTraitValue(IDynamoEntity entity, Guid traitId, object? value, DynamoTransactionOverlay overlay)
     {
         if (overlay.GetTrait(traitId, this) is not { } trait)
             return DynamoTransactionRejection.TraitNotFound;
         if (!IsSubjectOf(trait, entity))
             return DynamoTransactionRejection.TraitSubjectInvalid;
-        if (dataType != trait.DataType || value is not null && !TraitValueConversions.Fits(trait.DataType, value))
+        if (value is not null && !TraitValueConversions.Fits(trait.DataType, value))
             return DynamoTransactionRejection.TraitValueInvalid;
         var dynamoValue = ToDynamoValue(trait, value, id => overlay.GetListValue(id, this));
         if (trait.DataType is DataType.ListValue && value is not null && (dynamoValue is not IDynamoListValue listValue || !listValue.Trait.Equals(trait)))

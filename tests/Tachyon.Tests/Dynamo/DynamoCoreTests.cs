@@ -139,4 +139,22 @@ public sealed class DynamoCoreTests : IDisposable
         Assert.Null(core.TryGetTimeSlice(timeSliceId));
         Assert.Empty(core.GetAssignmentIds(personId, workItemId));
     }
+
+    [Fact]
+    public async Task DeletingAListValueClearsTheValuesThatNameIt()
+    {
+        Guid categoryTraitId = Guid.NewGuid(), clientWorkId = Guid.NewGuid();
+        await core.ApplyTransactionAsync(new DynamoTransaction(
+        [
+            new CreateTraits([new Trait(categoryTraitId, new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.ListValue, none)]),
+            new CreateListValues([new ListValue(clientWorkId, categoryTraitId, none)]),
+            new CreateWorkItems([new WorkItem(workItemId, new Dictionary<Guid, ITraitValue> { [categoryTraitId] = new GuidTraitValue(clientWorkId) })]),
+        ], "categories", null));
+        using var category = await core.QueryTraitValueAsync(core.TryGetWorkItem(workItemId)!, core.TryGetTrait(categoryTraitId)!);
+        Assert.Equal(clientWorkId, ((IDynamoListValue)category.Value).Id);
+
+        await core.ApplyTransactionAsync(new DynamoTransaction([new DeleteEntities([clientWorkId])], "delete", null));
+
+        Assert.Null(category.Value);
+    }
 }
