@@ -31,6 +31,17 @@ abstract class ObservableQuery(IExpressionObserver observer, IObservableQuery? u
     public IObservableQuery? Upstream { get; } = upstream;
 
     /// <summary>
+    /// Gets whether the query is working out its result again, while the elements it reports are
+    /// partway between the old result and the new one.
+    /// </summary>
+    public bool IsRefreshing => isRefreshing;
+
+    /// <summary>
+    /// Raised, under <see cref="Observation.Gate"/>, each time the query has worked out its result again.
+    /// </summary>
+    public event Action? Refreshed;
+
+    /// <summary>
     /// Gets the expressions this query observes for each element.
     /// </summary>
     protected virtual IEnumerable<LambdaExpression> Expressions => [];
@@ -96,6 +107,7 @@ abstract class ObservableQuery(IExpressionObserver observer, IObservableQuery? u
             {
                 isRefreshing = false;
             }
+            Refreshed?.Invoke();
         }
     }
 
@@ -652,5 +664,64 @@ sealed class ToDictionaryQuery<TSource, TKey, TValue> : ObservableDictionaryQuer
     {
         keyObservations.Clear();
         valueObservations.Clear();
+    }
+}
+
+/// <summary>
+/// One value worked out from the elements of a query, worked out again each time the query changes.
+/// </summary>
+sealed class AggregateQuery<TSource, TResult> : ObservableQuery, IObservableScalarQuery<TResult>
+{
+    static readonly PropertyChangedEventArgs evaluationChanged = new(nameof(Evaluation));
+    static readonly PropertyChangingEventArgs evaluationChanging = new(nameof(Evaluation));
+
+    readonly Func<IReadOnlyList<TSource>, TResult> aggregate;
+    (Exception? Fault, TResult Result) evaluation;
+    readonly IObservableCollectionQuery<TSource> source;
+
+    public AggregateQuery(IObservableCollectionQuery<TSource> source, Func<IReadOnlyList<TSource>, TResult> aggregate) : base((source as ObservableQuery)?.Observer ?? new ExpressionObserver(), source)
+    {
+        this.source = source;
+        this.aggregate = aggregate;
+        // The source's elements are taken once it has finished a refresh, not at each step of one.
+        if (source is ObservableQuery query)
+            query.Refreshed += Refresh;
+        Start(source);
+    }
+
+    public (Exception? Fault, TResult Result) Evaluation
+    {
+        get
+        {
+            lock (Observation.Gate)
+                return evaluation;
+        }
+    }
+
+    protected override void Apply()
+    {
+        if (source is ObservableQuery { IsRefreshing: true })
+            return;
+        (Exception? Fault, TResult Result) next;
+        try
+        {
+            next = (null, aggregate([.. source]));
+        }
+        catch (Exception ex)
+        {
+            next = (ex, default!);
+        }
+        if (Equals(next.Fault, evaluation.Fault) && EqualityComparer<TResult>.Default.Equals(next.Result, evaluation.Result))
+            return;
+        OnPropertyChanging(evaluationChanging);
+        evaluation = next;
+        OnPropertyChanged(evaluationChanged);
+    }
+
+    protected override void Stop()
+    {
+        base.Stop();
+        if (source is ObservableQuery query)
+            query.Refreshed -= Refresh;
     }
 }
