@@ -3,6 +3,7 @@ using Epiforge.Extensions.Expressions.Observable;
 using Microsoft.Extensions.Logging;
 using Tachyon.Services.Dynamo;
 using Tachyon.Services.Epiforge;
+using Tachyon.Services.Formulas;
 
 namespace Tachyon.Services;
 
@@ -30,6 +31,12 @@ public static class ContainerConfiguration
         builder.RegisterInstance(new ClockOptions());
         builder.RegisterType<Clock>().AsSelf().As<IClock>().SingleInstance();
         builder.RegisterType<AwayDetection>().AsSelf().SingleInstance();
+        // Formulas: the function catalog and the checker; text and builders are made for each use from
+        // their options (resolve Func<FormulaTextOptions, IFormulaText> or Func<FormulaBuilderOptions, IFormulaBuilder>).
+        builder.RegisterType<RuntimeFormulaFunctionCatalog>().As<IRuntimeFormulaFunctionCatalog>().SingleInstance();
+        builder.RegisterType<FormulaChecker>().AsSelf().As<IFormulaChecker>().SingleInstance();
+        builder.RegisterType<FormulaText>().As<IFormulaText>().InstancePerDependency();
+        builder.RegisterType<FormulaBuilder>().As<IFormulaBuilder>().InstancePerDependency();
         return builder;
     }
 
@@ -47,6 +54,8 @@ public static class ContainerConfiguration
         builder.RegisterType<DynamoWorkItem>().As<IDynamoWorkItem>().InstancePerDependency();
         // Within a workspace the clock moves with the time slices being timed.
         builder.Register(context => new DynamoCoreClock(context.Resolve<Clock>(), context.Resolve<IDynamoCore>())).As<IClock>().InstancePerLifetimeScope();
+        // Formulas evaluated live against the workspace's graph.
+        builder.RegisterType<RuntimeFormulaTranscoder>().As<IRuntimeFormulaTranscoder>().InstancePerLifetimeScope();
         return builder;
     }
 }

@@ -194,13 +194,13 @@ public partial class DynamoCore
     /// through the entity's observed list for the trait, so a value created, changed or deleted later
     /// is seen.
     /// </summary>
-    private Expression<Func<IDynamoEntity, object?>> TraitValueSelector(IDynamoTrait trait) =>
+    internal Expression<Func<IDynamoEntity, object?>> TraitValueSelector(IDynamoTrait trait) =>
         entity => observedTraitValuesByEntityAndTrait.Get(ValueTuple.Create(entity, trait)).OfType<IDynamoTraitValue>().Select(traitValue => traitValue.Value).FirstOrDefault();
 
     /// <summary>
     /// The steps from entities of a type to the related entities of a measure's subject.
     /// </summary>
-    private IEnumerable<Expression<Func<IDynamoEntity, IEnumerable<IDynamoEntity>>>> MeasurePath(Type from, OneOf<Type, IDynamoTrait> subject)
+    internal IEnumerable<Expression<Func<IDynamoEntity, IEnumerable<IDynamoEntity>>>> MeasurePath(Type from, OneOf<Type, IDynamoTrait> subject)
     {
         if (subject.TryPickT1(out var trait, out var to))
         {

@@ -180,6 +180,8 @@ public partial class FormulaChecker
     int Score(IRuntimeFormulaFunctionOverload overload, IRuntimeFormulaFunctionOverloadParameter parameter, FormulaCheck argument, IFormulaCheckingContext context)
     {
         var parameterType = parameter.FormulaFunctionOverloadParameterType;
+        if (argument.Node is FormulaGuidNode { Guid: var placeholder } && placeholder == Guid.Empty)
+            return unknownMatch;
         if (parameterType is FormulaFunctionOverloadParameterType.Parameter or FormulaFunctionOverloadParameterType.AnyParameter)
             return argument.Node is FormulaGuidNode { BuiltInType: null, Guid: var parameterId } && context.GetParameterDataType(parameterId) is { } dataType
                 && (parameterType is FormulaFunctionOverloadParameterType.AnyParameter || GetValueType(dataType) == overload.ReturnType)

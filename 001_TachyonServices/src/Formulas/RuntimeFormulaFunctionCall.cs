@@ -5,8 +5,6 @@ using System.Collections.Immutable;
 using System.Globalization;
 using System.Linq.Expressions;
 using System.Reflection;
-using Artel;
-using DependencyInjection;
 using Tachyon.Data;
 using Tachyon.Services.Dynamo;
 
@@ -77,7 +75,7 @@ public partial class RuntimeFormulaFunctionCall : RuntimeFormulaNode, IRuntimeFo
             var contextArg = argumentExpressions[0];
             if (typeof(IDynamoEntity).IsAssignableFrom(contextArg.Type) && argumentExpressions[1] is ConstantExpression { Value: IRuntimeFormulaNode interactionQuery })
             {
-                var interactionQueryExpression = interactionQuery.BuildExpression<IDynamoEntity, object>(options);
+                var interactionQueryExpression = interactionQuery.BuildExpression(options!);
                 // The context entity goes through RequireEntity before the query is invoked, so
                 // that check applies before the query sees the entity.
                 var contextEntity = Expression.Invoke
