@@ -1,6 +1,7 @@
 using Autofac;
 using Epiforge.Extensions.Expressions.Observable;
 using Microsoft.Extensions.Logging;
+using Tachyon.Services.Actions;
 using Tachyon.Services.Dynamo;
 using Tachyon.Services.Epiforge;
 using Tachyon.Services.Formulas;
@@ -37,6 +38,9 @@ public static class ContainerConfiguration
         builder.RegisterType<FormulaChecker>().AsSelf().As<IFormulaChecker>().SingleInstance();
         builder.RegisterType<FormulaText>().As<IFormulaText>().InstancePerDependency();
         builder.RegisterType<FormulaBuilder>().As<IFormulaBuilder>().InstancePerDependency();
+        // The built-in and workspace formula and action patterns.
+        builder.RegisterType<FormulaPatterns>().As<IFormulaPatterns>().SingleInstance();
+        builder.RegisterType<ActionPatterns>().As<IActionPatterns>().SingleInstance();
         return builder;
     }
 

@@ -14,6 +14,33 @@ public sealed class ActionPatternDraft : PropertyChangeNotifier, IActionPatternD
 {
     readonly FormulaPatternDraft draft;
 
+    internal ActionPatternDraft(FormulaPatternDraft draft)
+    {
+        this.draft = draft;
+        draft.PropertyChanging += (_, e) => OnPropertyChanging(e);
+        draft.PropertyChanged += (_, e) => OnPropertyChanged(e);
+    }
+
+    /// <summary>
+    /// Builds the action pattern from the formula pattern the inner draft builds over the predicate
+    /// and the writes.
+    /// </summary>
+    public ActionPattern Build()
+    {
+        var built = draft.Build() ?? throw new InvalidOperationException("The draft is not complete.");
+        var parts = ((FormulaFunctionCallNode)built.Root).Parameters;
+        return new()
+        {
+            Id = built.Id,
+            Name = built.Name,
+            Description = built.Description,
+            Subjects = built.Subjects,
+            Predicate = parts[0],
+            Writes = [.. parts.Skip(1).Chunk(2).Select(write => new ActionWrite { TraitId = ((FormulaGuidNode)write[0]).Guid, Value = write[1] })],
+            Holes = built.Holes
+        };
+    }
+
     public string? Description
     {
         get => draft.Description;

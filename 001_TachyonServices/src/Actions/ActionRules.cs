@@ -1,6 +1,4 @@
 using Tachyon.Data;
-using Tachyon.Data.Search;
-using static OneOf.Functions;
 
 namespace Tachyon.Services.Actions;
 
@@ -13,16 +11,17 @@ static partial class ActionRules
     {
         [DataType.Boolean] = typeof(bool),
         [DataType.DateTime] = typeof(DateTimeOffset),
-        [DataType.DayOfWeek] = typeof(DayOfWeek),
+        [DataType.DateTimeRange] = typeof(DateTimeOffsetRange),
         [DataType.Float] = typeof(double),
         [DataType.Integer] = typeof(long),
-        [DataType.Reference] = typeof(Guid),
-        [DataType.Text] = typeof(string),
+        [DataType.Id] = typeof(Guid),
+        [DataType.SingleLineText] = typeof(string),
         [DataType.TimeSpan] = typeof(TimeSpan),
         [DataType.None] = typeof(void),
-        [DataType.Maybe] = typeof(void),
-        [DataType.Owner] = typeof(void),
-        [DataType.Void] = typeof(void)
+        [DataType.Subject] = typeof(void),
+        [DataType.DataType] = typeof(void),
+        [DataType.MultiLineText] = typeof(string),
+        [DataType.Decimal] = typeof(decimal)
     };
 
     /// <summary>
@@ -39,18 +38,15 @@ static partial class ActionRules
     };
 
     /// <summary>
-    /// Types an action formula may target; Settings and User are targets here although they are not
-    /// entity data types above.
+    /// Types an action formula may target: the entity types above.
     /// </summary>
     private static readonly IReadOnlySet<BuiltInType> formulaTargetTypes = new HashSet<BuiltInType>
     {
         BuiltInType.Assignment,
         BuiltInType.ListValue,
         BuiltInType.Person,
-        BuiltInType.Settings,
         BuiltInType.TimeSlice,
         BuiltInType.Trait,
-        BuiltInType.User,
         BuiltInType.WorkItem
     };
 }

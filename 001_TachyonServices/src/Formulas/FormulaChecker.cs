@@ -88,7 +88,7 @@ public partial class FormulaChecker : IFormulaChecker
 
     /// <summary>
     /// None maps to object, so a value of unknown type can stand in for any of them. Each entity
-    /// data type maps to Guid, the id its trait values hold.
+    /// data type maps to Guid, the id its trait values hold, but a list value is the entity itself.
     /// </summary>
     static readonly IReadOnlyDictionary<DataType, Type> valueTypesByDataType = new Dictionary<DataType, Type>
     {
@@ -97,7 +97,7 @@ public partial class FormulaChecker : IFormulaChecker
         [DataType.Float] = typeof(double),
         [DataType.Person] = typeof(Guid),
         [DataType.Assignment] = typeof(Guid),
-        [DataType.ListValue] = typeof(Guid),
+        [DataType.ListValue] = typeof(object),
         [DataType.SingleLineText] = typeof(string),
         [DataType.TimeSlice] = typeof(Guid),
         [DataType.WorkItem] = typeof(Guid),

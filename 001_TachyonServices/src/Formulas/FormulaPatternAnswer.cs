@@ -13,10 +13,10 @@ public sealed class FormulaPatternAnswer : PropertyChangeNotifier, IFormulaPatte
     /// </summary>
     private static readonly IReadOnlyDictionary<DataType, Type> valueTypes = new Dictionary<DataType, Type>
     {
-        [DataType.Bool] = typeof(bool),
+        [DataType.Boolean] = typeof(bool),
         [DataType.Decimal] = typeof(decimal),
-        [DataType.String] = typeof(string),
-        [DataType.Long] = typeof(long),
+        [DataType.SingleLineText] = typeof(string),
+        [DataType.Integer] = typeof(long),
         [DataType.TimeSpan] = typeof(TimeSpan)
     };
 
@@ -25,11 +25,12 @@ public sealed class FormulaPatternAnswer : PropertyChangeNotifier, IFormulaPatte
     /// </summary>
     private static readonly IReadOnlyDictionary<DataType, BuiltInType> entityTypes = new Dictionary<DataType, BuiltInType>
     {
-        [DataType.Application] = BuiltInType.Application,
-        [DataType.Entity] = BuiltInType.Entity,
-        [DataType.Event] = BuiltInType.Event,
-        [DataType.Place] = BuiltInType.Place,
-        [DataType.Task] = BuiltInType.Task
+        [DataType.Person] = BuiltInType.Person,
+        [DataType.WorkItem] = BuiltInType.WorkItem,
+        [DataType.Assignment] = BuiltInType.Assignment,
+        [DataType.TimeSlice] = BuiltInType.TimeSlice,
+        [DataType.Trait] = BuiltInType.Trait,
+        [DataType.ListValue] = BuiltInType.ListValue
     };
 
     private readonly FormulaPatternApplication application;
@@ -43,6 +44,115 @@ public sealed class FormulaPatternAnswer : PropertyChangeNotifier, IFormulaPatte
     private Guid? traitId;
     private string? traitName;
     private IFormulaNode? value;
+    private readonly FormulaPatternHole hole;
+
+    internal FormulaPatternAnswer(FormulaPatternApplication application, FormulaPatternHole hole)
+    {
+        this.application = application;
+        this.hole = hole;
+        listTraitId = hole.ListTraitId;
+    }
+
+    /// <summary>
+    /// The hole the answer fills.
+    /// </summary>
+    internal FormulaPatternHole Hole => hole;
+
+    /// <summary>
+    /// What the answer puts in its hole: the answer, or else the hole's default.
+    /// </summary>
+    internal IFormulaNode? Fill => IsAnswered ? Value : hole.DefaultValue;
+
+    /// <summary>
+    /// The answer as words, for the name of the formula.
+    /// </summary>
+    internal string? Text => Option?.NameText ?? Option?.Text ?? TraitName ?? ParameterName ?? Fill switch
+    {
+        FormulaStringNode node => node.Value,
+        FormulaLongNode node => node.Value.ToString(System.Globalization.CultureInfo.CurrentCulture),
+        FormulaDoubleNode node => node.Value.ToString(System.Globalization.CultureInfo.CurrentCulture),
+        FormulaDecimalNode node => node.Value.ToString(System.Globalization.CultureInfo.CurrentCulture),
+        FormulaDateTimeNode node => node.Value.ToString(System.Globalization.CultureInfo.CurrentCulture),
+        FormulaTimeSpanNode node => node.Value.ToString(),
+        FormulaBooleanNode node => node.Value.ToString(),
+        _ => null
+    };
+
+    public bool CanChoose(FormulaPatternOption option) => hole.Kind is FormulaPatternHoleKind.Choice && hole.Options.Contains(option);
+
+    /// <summary>
+    /// A trait fits when the context knows it, it is of one of the hole's data types (if the hole
+    /// names any), and it is about a type within the hole's reach of the subject.
+    /// </summary>
+    public bool CanSetTrait(Guid traitId) =>
+        hole.Kind is FormulaPatternHoleKind.Trait
+        && application.Context.GetTraitDataType(traitId) is { } dataType
+        && (hole.TraitDataTypes is not { Count: > 0 } traitDataTypes || traitDataTypes.Contains(dataType))
+        && application.IsWithinReach(traitId, hole.TraitReach);
+
+    public void Choose(FormulaPatternOption option)
+    {
+        if (!CanChoose(option))
+            throw new ArgumentException("The option is not one of the question's.", nameof(option));
+        Answer(option.Fragment, option: option);
+    }
+
+    public void Clear() => Answer(null);
+
+    public void CreateParameter(string name)
+    {
+        if (hole.Kind is not FormulaPatternHoleKind.Parameter || !application.CanCreateParameters)
+            throw new InvalidOperationException("The question takes no new parameter.");
+        var parameterId = Guid.NewGuid();
+        Answer(ParameterCall(parameterId), parameterId: parameterId, parameterName: name, isParameterCreated: true);
+    }
+
+    public void SetTrait(Guid traitId, string? traitName = null)
+    {
+        if (!CanSetTrait(traitId))
+            throw new ArgumentException("The trait does not fit the question.", nameof(traitId));
+        Answer(new FormulaGuidNode(BuiltInType.Trait, traitId), traitId: traitId, traitName: traitName);
+    }
+
+    /// <summary>
+    /// Sets the value, which must give the hole's data type.
+    /// </summary>
+    public void SetValue(IFormulaNode value)
+    {
+        var valueCheck = application.FormulaChecker.Check(value, application.Context);
+        var valueType = valueTypes.TryGetValue(hole.DataType, out var type) ? type : FormulaChecker.GetValueType(hole.DataType);
+        var fits = hole.Kind is FormulaPatternHoleKind.Value && valueCheck.IsValid && (entityTypes.TryGetValue(hole.DataType, out var entityType)
+            ? valueCheck.ResultEntityType == entityType
+            : valueType is not null && valueType.IsAssignableFrom(valueCheck.ResultType));
+        if (!fits)
+            throw new ArgumentException($"The value does not give {hole.DataType}.", nameof(value));
+        Answer(value);
+    }
+
+    public void UseParameter(Guid parameterId)
+    {
+        if (hole.Kind is not FormulaPatternHoleKind.Parameter || application.Parameters.GetValueOrDefault(parameterId) != hole.DataType)
+            throw new ArgumentException("The parameter does not fit the question.", nameof(parameterId));
+        Answer(ParameterCall(parameterId), parameterId: parameterId);
+    }
+
+    IFormulaNode ParameterCall(Guid parameterId) =>
+        FormulaPatternHole.ParameterFunctions.TryGetValue(hole.DataType, out var parameterFunction)
+            ? new FormulaFunctionCallNode(parameterFunction, [new FormulaGuidNode(null, parameterId)])
+            : throw new InvalidOperationException($"No parameter function reads {hole.DataType}.");
+
+    void Answer(IFormulaNode? fill, FormulaPatternOption? option = null, Guid? traitId = null, string? traitName = null, Guid? parameterId = null, string? parameterName = null, bool isParameterCreated = false)
+    {
+        Value = fill;
+        Option = option;
+        TraitId = traitId;
+        TraitName = traitName;
+        ParameterId = parameterId;
+        ParameterName = parameterName;
+        IsParameterCreated = isParameterCreated;
+        IsAnswered = fill is not null;
+        application.Update();
+    }
 
     public IFormulaPatternApplication Application => application;
 

@@ -3,7 +3,6 @@ namespace Tachyon.Services.Formulas;
 
 using System.Collections.Immutable;
 using System.Linq.Expressions;
-using Optimizely;
 using Tachyon.Data;
 
 /// <summary>
@@ -43,6 +42,18 @@ public sealed class FormulaPatternApplication : PropertyChangeNotifier, IFormula
     {
         IFormulaCheckingContext baseContext;
         IReadOnlyDictionary<Guid, DataType> parameters;
+
+        public CheckingContext(IFormulaCheckingContext baseContext, IReadOnlyDictionary<Guid, DataType> parameters)
+        {
+            this.baseContext = baseContext;
+            this.parameters = parameters;
+        }
+
+        public DataType? GetParameterDataType(Guid parameterId) => parameters.TryGetValue(parameterId, out var dataType) ? dataType : baseContext.GetParameterDataType(parameterId);
+
+        public DataType? GetTraitDataType(Guid traitId) => baseContext.GetTraitDataType(traitId);
+
+        public ITraitSubject? GetTraitSubject(Guid traitId) => baseContext.GetTraitSubject(traitId);
     }
 
     /// <summary>
@@ -106,4 +117,154 @@ public sealed class FormulaPatternApplication : PropertyChangeNotifier, IFormula
     /// The subject entity type used by subject interpretations, if any.
     /// </summary>
     public BuiltInType? Subject { get; }
+
+    static FormulaPatternApplication()
+    {
+        TypesAbove = new Dictionary<BuiltInType, IReadOnlyList<BuiltInType>>
+        {
+            [BuiltInType.Person] = [],
+            [BuiltInType.WorkItem] = [],
+            [BuiltInType.Assignment] = [BuiltInType.Person, BuiltInType.WorkItem],
+            [BuiltInType.TimeSlice] = [BuiltInType.Assignment, BuiltInType.Person, BuiltInType.WorkItem],
+            [BuiltInType.Trait] = [],
+            [BuiltInType.ListValue] = [BuiltInType.Trait]
+        };
+        TypesBelow = Enum.GetValues<BuiltInType>().ToDictionary(type => type, type => (IReadOnlyList<BuiltInType>)[.. TypesAbove.Where(pair => pair.Value.Contains(type)).Select(pair => pair.Key)]);
+    }
+
+    internal FormulaPatternApplication(FormulaPattern pattern, IFormulaCheckingContext context, IReadOnlyDictionary<Guid, DataType> parameters, IFormulaChecker formulaChecker, bool canCreateParameters, BuiltInType? subject)
+    {
+        Pattern = pattern;
+        Subject = subject;
+        CanCreateParameters = canCreateParameters;
+        Parameters = this.parameters = parameters;
+        Context = this.context = new CheckingContext(context, createdParameterDataTypes);
+        FormulaChecker = this.formulaChecker = formulaChecker;
+        CreatedParameters = createdParameters = [];
+        Check = check = new() { Node = pattern.Root };
+        Answers = answers = [.. pattern.Holes.Select(hole => new FormulaPatternAnswer(this, hole))];
+        Update();
+    }
+
+    /// <summary>
+    /// The data types of the parameters the answers create, which the formula is checked with.
+    /// </summary>
+    readonly Dictionary<Guid, DataType> createdParameterDataTypes = [];
+
+    /// <summary>
+    /// Whether a trait is about a type the reach allows from the subject (any type, when there is no
+    /// subject or the context does not know what the trait is about).
+    /// </summary>
+    internal bool IsWithinReach(Guid traitId, FormulaPatternTraitReach reach)
+    {
+        if (reach is FormulaPatternTraitReach.Any || Subject is not { } subject || context.GetTraitSubject(traitId) is not { } traitSubject)
+            return true;
+        var type = traitSubject is BuiltInTraitSubject { BuiltInType: var builtInType } ? builtInType : BuiltInType.ListValue;
+        return reach switch
+        {
+            FormulaPatternTraitReach.ThisOrAbove => type == subject || TypesAbove[subject].Contains(type),
+            FormulaPatternTraitReach.ThisOrBelow => type == subject || TypesBelow[subject].Contains(type),
+            _ => TypesBelow[subject].Contains(type)
+        };
+    }
+
+    /// <summary>
+    /// Answers the questions from what recognizing a formula bound to the holes; false when some
+    /// binding does not answer its question.
+    /// </summary>
+    internal bool TryAnswer(IReadOnlyDictionary<Guid, object> bindings)
+    {
+        IsRecognizing = true;
+        try
+        {
+            foreach (var answer in answers)
+            {
+                if (!bindings.TryGetValue(answer.Hole.Id, out var bound))
+                    continue;
+                switch (answer.Hole.Kind, bound)
+                {
+                    case (FormulaPatternHoleKind.Choice, FormulaPatternOption option):
+                        answer.Choose(option);
+                        break;
+                    case (FormulaPatternHoleKind.Trait, FormulaGuidNode { BuiltInType: BuiltInType.Trait or null, Guid: var traitId }) when answer.CanSetTrait(traitId):
+                        answer.SetTrait(traitId);
+                        break;
+                    case (FormulaPatternHoleKind.Parameter, FormulaFunctionCallNode { Parameters: [FormulaGuidNode { Guid: var parameterId }] }) when parameters.GetValueOrDefault(parameterId) == answer.Hole.DataType:
+                        answer.UseParameter(parameterId);
+                        break;
+                    case (FormulaPatternHoleKind.Value, IFormulaNode value):
+                        try
+                        {
+                            answer.SetValue(value);
+                        }
+                        catch (ArgumentException)
+                        {
+                            return false;
+                        }
+                        break;
+                    default:
+                        return false;
+                }
+            }
+        }
+        finally
+        {
+            IsRecognizing = false;
+        }
+        Update();
+        return true;
+    }
+
+    /// <summary>
+    /// Puts the answers in the pattern's holes (recursively, as a chosen option may hold further
+    /// holes, whose questions become relevant), and checks what comes of it.
+    /// </summary>
+    internal void Update()
+    {
+        if (isUpdating || IsRecognizing)
+            return;
+        isUpdating = true;
+        try
+        {
+            var answersByHoleId = answers.ToDictionary(answer => answer.Hole.Id);
+            var relevant = new HashSet<Guid>();
+            var isFilled = true;
+            IFormulaNode Fill(IFormulaNode node)
+            {
+                switch (node)
+                {
+                    case FormulaGuidNode { BuiltInType: null, Guid: var holeId } when answersByHoleId.TryGetValue(holeId, out var answer):
+                        relevant.Add(holeId);
+                        if (answer.Fill is { } fill)
+                            return Fill(fill);
+                        isFilled = false;
+                        return FormulaBuilder.Placeholder;
+                    case FormulaFunctionCallNode call:
+                        return new FormulaFunctionCallNode(call.FormulaFunction, [.. call.Parameters.Select(Fill)]);
+                    case FormulaFormulaNode quote:
+                        return new FormulaFormulaNode(Fill(quote.Value));
+                    default:
+                        return node;
+                }
+            }
+            var filled = Fill(Pattern.Root);
+            foreach (var answer in answers)
+                answer.IsRelevant = relevant.Contains(answer.Hole.Id);
+            createdParameterDataTypes.Clear();
+            foreach (var answer in answers.Where(answer => answer is { IsRelevant: true, IsParameterCreated: true }))
+                createdParameterDataTypes[answer.ParameterId!.Value] = answer.Hole.DataType;
+            CreatedParameters = createdParameters = [.. answers.Where(answer => answer is { IsRelevant: true, IsParameterCreated: true }).Select(answer => new ViewParameterDefinition(answer.ParameterId!.Value, answer.ParameterName!, answer.Hole.DataType, answer.ListTraitId))];
+            Check = check = formulaChecker.Check(filled, context);
+            Formula = formula = isFilled ? filled : null;
+            IsComplete = isComplete = isFilled;
+            IsValid = isValid = isFilled && check.IsValid;
+            Name = name = Pattern.NameFormat is { } nameFormat ? string.Format(System.Globalization.CultureInfo.CurrentCulture, nameFormat, [.. answers.Select(answer => answer.Text)]) : Pattern.Name;
+        }
+        finally
+        {
+            isUpdating = false;
+        }
+        foreach (var propertyName in (string[])[nameof(Check), nameof(CreatedParameters), nameof(Formula), nameof(IsComplete), nameof(IsValid), nameof(Name)])
+            OnPropertyChanged(propertyName);
+    }
 }

@@ -62,4 +62,34 @@ public sealed class FormulaPatternDraftQuestion : PropertyChangeNotifier, IFormu
     /// An optional question posed to the analyst when checking formulas that match the pattern.
     /// </summary>
     public string? Question { get; set; }
+
+    internal FormulaPatternDraftQuestion(FormulaPatternDraft draft, IFormulaNode original, FormulaPatternHoleKind kind, DataType dataType, string? parameterName)
+    {
+        this.draft = draft;
+        Original = original;
+        Kind = kind;
+        DataType = dataType;
+        HoleId = Guid.NewGuid();
+        IsAlwaysAsked = kind is FormulaPatternHoleKind.Parameter;
+        IsAsked = kind is FormulaPatternHoleKind.Parameter or FormulaPatternHoleKind.Trait;
+        ParameterName = parameterName ?? string.Empty;
+        label = question = string.Empty;
+    }
+
+    /// <summary>
+    /// The hole the question becomes; a value's original is its default.
+    /// </summary>
+    internal FormulaPatternHole ToHole() => new()
+    {
+        Id = HoleId,
+        Kind = Kind,
+        Question = Question ?? Label,
+        DataType = DataType,
+        Options = [],
+        DefaultValue = Kind is FormulaPatternHoleKind.Value ? Original : null,
+        ParameterName = Kind is FormulaPatternHoleKind.Parameter ? ParameterName : null,
+        TraitDataTypes = Kind is FormulaPatternHoleKind.Trait ? [DataType] : [],
+        TraitReach = FormulaPatternTraitReach.Any,
+        ListTraitId = ListTraitId
+    };
 }

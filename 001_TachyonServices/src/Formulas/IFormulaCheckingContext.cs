@@ -16,4 +16,9 @@ public interface IFormulaCheckingContext
     ///   Gets the data type of the trait with the specified ID in the context.
     /// </summary>
     DataType? GetTraitDataType(Guid traitId);
+
+    /// <summary>
+    ///   Gets the subject of the trait with the specified ID in the context, when the context knows it.
+    /// </summary>
+    ITraitSubject? GetTraitSubject(Guid traitId) => null;
 }

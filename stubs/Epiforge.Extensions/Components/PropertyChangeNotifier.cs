@@ -62,6 +62,10 @@ public abstract class PropertyChangeNotifier : INotifyPropertyChanged, INotifyPr
         SetBackedProperty(ref backingField, in value, propertyName);
 
     /// <inheritdoc cref="SetBackedProperty{TValue}(ref TValue, in TValue, string?)"/>
+    protected bool SetValue<TValue>(ref TValue backingField, in TValue value, [CallerMemberName] string? propertyName = null) =>
+        SetBackedProperty(ref backingField, in value, propertyName);
+
+    /// <inheritdoc cref="SetBackedProperty{TValue}(ref TValue, in TValue, string?)"/>
     protected bool SetProperty<TValue>(ref TValue backingField, in TValue value, [CallerMemberName] string? propertyName = null) =>
         SetBackedProperty(ref backingField, in value, propertyName);
 
