@@ -9,6 +9,11 @@ internal class DynamoCoreTransactionMarker {
 	readonly DynamoCoreTransactionBoundary boundary;
 	readonly TaskCompletionSource taskCompletionSource;
 
+	public DynamoCoreTransactionMarker(DynamoCoreTransactionBoundary boundary, TaskCompletionSource taskCompletionSource) {
+		this.boundary = boundary;
+		this.taskCompletionSource = taskCompletionSource;
+	}
+
 	public DynamoCoreTransactionBoundary Boundary => boundary;
 	public TaskCompletionSource Enlistment => taskCompletionSource;
 }

@@ -23,11 +23,11 @@ public class SqliteViewPerspective
     readonly ICollection<SqliteViewPerspectiveColumn> columns = [];
     bool orderingDescending;
     [Key]
-    public Guid Id { get; private set; }
+    public Guid Id { get; init; }
     public Guid ViewId { get; private set; }
     [ForeignKey(nameof(ViewId))]
-    public SqliteView View { get; private set; } = null!;
-    public Guid PersonId { get; private set; }
+    public SqliteView View { get; init; } = null!;
+    public Guid PersonId { get; init; }
     public ChartDefinition Chart { get => chart; set => chart = value; }
     public IFormulaNode OrderingFormula { get => orderingFormula; set => orderingFormula = value; }
     public bool OrderingDescending { get => orderingDescending; set => orderingDescending = value; }
@@ -53,10 +53,10 @@ public class SqliteViewPerspectiveColumn
     public long Id { get; private set; }
     public Guid PerspectiveId { get; private set; }
     [ForeignKey(nameof(PerspectiveId))]
-    public SqliteViewPerspective Perspective { get; private set; } = null!;
+    public SqliteViewPerspective Perspective { get; init; } = null!;
     public Guid ColumnId { get; private set; }
     [ForeignKey(nameof(ColumnId))]
-    public SqliteViewColumn Column { get; private set; } = null!;
+    public SqliteViewColumn Column { get; init; } = null!;
     /// <summary>
     /// Column position within the perspective; nothing here keeps values unique or gapless, so sort
     /// by it rather than assume 0..n-1.

@@ -17,13 +17,13 @@ public partial class SqliteDataStore
                 // Deletes run first and straight away, so an update for a deleted ID fails in
                 // SingleAsync and the transaction is rolled back.
                 if (deletedActionIds.Count > 0)
-                    _ = await dbContext.Actions.Where(a => deletedActionIds.Contains(a.Id)).ExecuteDeleteAsync().ConfigureAwait(false);
+                    _ = await dbContext.Actions.Where(a => deletedActionIds.Contains(a.ActionId)).ExecuteDeleteAsync().ConfigureAwait(false);
                 foreach (var updatedAction in changes.UpdatedActions)
                 {
                     // SingleAsync throws when the action does not exist, unlike the status and
                     // formula versions, which skip missing IDs.
-                    var gotUpdatedAction = await dbContext.Actions.SingleAsync(a => a.Id == updatedAction.Id).ConfigureAwait(false);
-                    dbContext.Entry(gotUpdatedAction).CurrentValues.SetValues(updatedAction);
+                    var gotUpdatedAction = await dbContext.Actions.SingleAsync(a => a.ActionId == updatedAction.Id).ConfigureAwait(false);
+                    dbContext.Entry(gotUpdatedAction).CurrentValues.SetValues(new { updatedAction.Name, updatedAction.Scope, updatedAction.Target, updatedAction.Predicate, updatedAction.Writes });
                 }
                 if (changes.CreatedActions.Count > 0)
                 {

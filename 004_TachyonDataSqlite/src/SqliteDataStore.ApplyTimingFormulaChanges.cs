@@ -14,55 +14,55 @@ public partial class SqliteDataStore
             {
                 // Order matters: delete first, then update surviving formulas, then add new ones,
                 // then set start and end pointers, all in one transaction.
-                var deletedFormulaIds = changes.DeletedTimingFormulaIds;
+                var deletedFormulaIds = changes.DeletedFormulaIds ?? [];
                 if (deletedFormulaIds.Count > 0)
                     _ = await dbContext.TimingFormulas.Where(a => deletedFormulaIds.Contains(a.Id)).ExecuteDeleteAsync().ConfigureAwait(false);
-                foreach (var updatedTimingFormula in changes.UpdatedTimingFormulas)
+                foreach (var updatedTimingFormula in changes.UpdatedFormulas ?? [])
                 {
                     // Formulas that are not found are skipped silently.
                     if (await dbContext.TimingFormulas.GetByIdAsync(updatedTimingFormula.Id).ConfigureAwait(false) is SqliteTimingFormula timingFormula)
                         dbContext.Entry(timingFormula).CurrentValues.SetValues(updatedTimingFormula);
                 }
-                if (changes.CreatedTimingFormulas.Count > 0)
+                if (changes.CreatedFormulas?.Count > 0)
                 {
-                    foreach (var timingFormula in changes.CreatedTimingFormulas)
+                    foreach (var timingFormula in changes.CreatedFormulas)
                         _ = await dbContext.TimingFormulas.AddAsync(new(timingFormula)).ConfigureAwait(false);
                 }
                 // A null StartTimingFormulaId leaves the stored pointer unchanged; this method
                 // never clears it.
-                if (changes.StartTimingFormulaId is Guid startTimingFormulaId)
+                if (changes.DefaultFormulaIds?.TryGetValue(TimingFormulaKind.Readout, out var startTimingFormulaId) is true)
                 {
                     // Metadata rows are keyed by WorkspaceMetadatumKey, so FindAsync looks up one
                     // row for the key.
-                    var gotWorkspaceMetadatum = await dbContext.FindAsync<SqliteWorkspaceGuidMetadatum>(WorkspaceMetadatumKey.StartTimingFormulaId).ConfigureAwait(false);
+                    var gotWorkspaceMetadatum = await dbContext.FindAsync<SqliteWorkspaceGuidMetadatum>(WorkspaceMetadatumKey.DefaultTimingReadoutId).ConfigureAwait(false);
                     if (gotWorkspaceMetadatum is null)
                     {
                         // No row yet for this key, so it is created rather than updated.
                         var workspaceMetadatum = new SqliteWorkspaceGuidMetadatum
                         {
-                            Key = WorkspaceMetadatumKey.StartTimingFormulaId,
-                            GuidValue = startTimingFormulaId
+                            Key = WorkspaceMetadatumKey.DefaultTimingReadoutId,
+                            Value = startTimingFormulaId
                         };
                         _ = await dbContext.WorkspaceMetadata.AddAsync(workspaceMetadatum).ConfigureAwait(false);
                     }
                     else
-                        gotWorkspaceMetadatum.GuidValue = startTimingFormulaId;
+                        gotWorkspaceMetadatum.Value = startTimingFormulaId;
                 }
                 // Same rule as the start pointer: null means no change, never removal.
-                if (changes.EndTimingFormulaId is Guid endTimingFormulaId)
+                if (changes.DefaultFormulaIds?.TryGetValue(TimingFormulaKind.Label, out var endTimingFormulaId) is true)
                 {
-                    var gotWorkspaceMetadatum = await dbContext.FindAsync<SqliteWorkspaceGuidMetadatum>(WorkspaceMetadatumKey.EndTimingFormulaId).ConfigureAwait(false);
+                    var gotWorkspaceMetadatum = await dbContext.FindAsync<SqliteWorkspaceGuidMetadatum>(WorkspaceMetadatumKey.DefaultTimingLabelId).ConfigureAwait(false);
                     if (gotWorkspaceMetadatum is null)
                     {
                         var workspaceMetadatum = new SqliteWorkspaceGuidMetadatum
                         {
-                            Key = WorkspaceMetadatumKey.EndTimingFormulaId,
-                            GuidValue = endTimingFormulaId
+                            Key = WorkspaceMetadatumKey.DefaultTimingLabelId,
+                            Value = endTimingFormulaId
                         };
                         _ = await dbContext.WorkspaceMetadata.AddAsync(workspaceMetadatum).ConfigureAwait(false);
                     }
                     else
-                        gotWorkspaceMetadatum.GuidValue = endTimingFormulaId;
+                        gotWorkspaceMetadatum.Value = endTimingFormulaId;
                 }
                 await dbContext.SaveChangesAsync().ConfigureAwait(false);
                 // The formula rows and both metadata pointers commit together or not at all.

@@ -13,9 +13,9 @@ public partial class SqliteDataStore
         {
             // Checking existence first gives a clear error in place of a key violation. The check
             // and insert are not atomic.
-            if (await dbContext.FormulaPatterns.AnyAsync(p => p.Id == pattern.Id).ConfigureAwait(false))
+            if (await dbContext.FormulaPatterns.AnyAsync(p => p.PatternId == pattern.Id).ConfigureAwait(false))
                 throw new InvalidOperationException($"A {nameof(FormulaPattern)} with ID {pattern.Id} already exists in the workspace.");
-            _ = await dbContext.FormulaPatterns.AddAsync(new SqliteFormulaPattern(pattern)).ConfigureAwait(false);
+            _ = await dbContext.FormulaPatterns.AddAsync(new SqliteFormulaPattern(default, pattern)).ConfigureAwait(false);
             _ = await dbContext.SaveChangesAsync().ConfigureAwait(false);
         }
     }

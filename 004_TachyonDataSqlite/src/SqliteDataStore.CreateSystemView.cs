@@ -16,7 +16,8 @@ public partial class SqliteDataStore
             {
                 Id = id,
                 Name = name,
-                Discriminator = WellKnown.ViewDiscriminators.ActiveAssignmentsViewId
+                ViewDomain = new ActiveAssignmentsViewDomain(),
+                IsSystem = true
             };
             _ = await dbContext.Views.AddAsync(view).ConfigureAwait(false);
             _ = await dbContext.SaveChangesAsync().ConfigureAwait(false);
@@ -35,8 +36,8 @@ public partial class SqliteDataStore
             {
                 Id = id,
                 Name = name,
-                Discriminator = WellKnown.ViewDiscriminators.EntityScopeViewId,
-                EntityScope = entityScope
+                ViewDomain = new EntityScopeViewDomain(entityScope),
+                IsSystem = true
             };
             _ = await dbContext.Views.AddAsync(view).ConfigureAwait(false);
             _ = await dbContext.SaveChangesAsync().ConfigureAwait(false);
@@ -54,8 +55,8 @@ public partial class SqliteDataStore
             {
                 Id = id,
                 Name = name,
-                Discriminator = WellKnown.ViewDiscriminators.TraitSubjectViewId,
-                TraitSubject = traitSubject
+                ViewDomain = new TraitSubjectViewDomain(traitSubject),
+                IsSystem = true
             };
             _ = await dbContext.Views.AddAsync(view).ConfigureAwait(false);
             _ = await dbContext.SaveChangesAsync().ConfigureAwait(false);

@@ -17,8 +17,7 @@ public partial class SqliteDataStore
             {
                 Id = id,
                 Name = name,
-                Discriminator = WellKnown.ViewDiscriminators.UserId,
-                EntityScope = entityScope,
+                ViewDomain = new EntityScopeViewDomain(entityScope),
                 Predicate = predicate,
                 Visibility = visibility
             };

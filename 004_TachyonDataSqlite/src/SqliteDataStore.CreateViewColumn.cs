@@ -19,7 +19,6 @@ public partial class SqliteDataStore
             var column = new SqliteViewColumn
             {
                 Id = id,
-                Discriminator = WellKnown.ViewAxisEntryDiscriminators.ColumnId,
                 Name = name,
                 Display = display,
                 View = view

@@ -17,7 +17,6 @@ public partial class SqliteDataStore
             var parameter = new SqliteViewParameter
             {
                 Id = id,
-                Discriminator = WellKnown.ViewAxisEntryDiscriminators.ParameterId,
                 Name = name,
                 DataType = dataType,
                 TraitId = traitId,

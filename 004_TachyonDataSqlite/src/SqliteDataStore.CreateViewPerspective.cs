@@ -16,7 +16,7 @@ public partial class SqliteDataStore
             var perspective = new SqliteViewPerspective
             {
                 Id = id,
-                PerspectivePersonId = perspectivePersonId,
+                PersonId = perspectivePersonId,
                 View = view
             };
             // A repeated ID or pairing fails only in SaveChanges.

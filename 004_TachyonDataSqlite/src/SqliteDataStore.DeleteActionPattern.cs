@@ -11,7 +11,7 @@ public partial class SqliteDataStore
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
         {
             // An unknown ID is a no-op, not an error.
-            if (await dbContext.ActionPatterns.GetByIdAsync(id).ConfigureAwait(false) is SqliteActionPattern pattern)
+            if (await dbContext.ActionPatterns.FirstOrDefaultAsync(pattern => pattern.PatternId == id).ConfigureAwait(false) is SqliteActionPattern pattern)
                 _ = dbContext.ActionPatterns.Remove(pattern);
             _ = await dbContext.SaveChangesAsync().ConfigureAwait(false);
         }

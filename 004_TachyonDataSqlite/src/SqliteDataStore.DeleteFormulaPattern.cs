@@ -11,7 +11,7 @@ public partial class SqliteDataStore
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
         {
             // An unknown ID is a no-op, not an error.
-            if (await dbContext.FormulaPatterns.GetByIdAsync(id).ConfigureAwait(false) is SqliteFormulaPattern pattern)
+            if (await dbContext.FormulaPatterns.FirstOrDefaultAsync(pattern => pattern.PatternId == id).ConfigureAwait(false) is SqliteFormulaPattern pattern)
                 _ = dbContext.FormulaPatterns.Remove(pattern);
             _ = await dbContext.SaveChangesAsync().ConfigureAwait(false);
         }

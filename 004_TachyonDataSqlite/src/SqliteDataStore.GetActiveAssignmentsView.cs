@@ -10,8 +10,10 @@ public partial class SqliteDataStore
     {
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
         {
-            // The view is looked up by a fixed well-known ID, so it must be created with that ID.
-            if (await dbContext.Views.GetByIdAsync(WellKnown.Views.ActiveAssignmentsViewId).ConfigureAwait(false) is not SqliteView view)
+            // The view is looked up by its domain, compared as stored, so there is one active
+            // assignments view.
+            IViewDomain activeAssignmentsViewDomain = new ActiveAssignmentsViewDomain();
+            if (await dbContext.Views.FirstOrDefaultAsync(view => view.ViewDomain == activeAssignmentsViewDomain).ConfigureAwait(false) is not SqliteView view)
                 throw new SqliteException($"Could not find Active {nameof(View)} in the workspace.", 19);
             return (view.Id, view.Name, view.Predicate, view.Visibility);
         }
@@ -24,7 +26,7 @@ public partial class SqliteDataStore
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
         {
             // The first match is taken, so one view per entity scope is assumed.
-            if (await dbContext.Views.FirstOrDefaultAsync(view => view.EntityScope == entityScope).ConfigureAwait(false) is not SqliteView view)
+            if (await dbContext.Views.FirstOrDefaultAsync(view => view.IsSystem && view.ViewDomain == (IViewDomain)new EntityScopeViewDomain(entityScope)).ConfigureAwait(false) is not SqliteView view)
                 throw new SqliteException($"Could not find {nameof(View)} with {nameof(EntityScope)} {entityScope} in the workspace.", 19);
             return (view.Id, view.Name, view.Predicate, view.Visibility);
         }
@@ -37,7 +39,7 @@ public partial class SqliteDataStore
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
         {
             // The first match is taken, so one view per trait subject is assumed.
-            if (await dbContext.Views.FirstOrDefaultAsync(view => view.TraitSubject == traitSubject).ConfigureAwait(false) is not SqliteView view)
+            if (await dbContext.Views.FirstOrDefaultAsync(view => view.ViewDomain == (IViewDomain)new TraitSubjectViewDomain(traitSubject)).ConfigureAwait(false) is not SqliteView view)
                 throw new SqliteException($"Could not find {nameof(View)} with {nameof(TraitSubject)} {traitSubject} in the workspace.", 19);
             return (view.Id, view.Name, view.Predicate, view.Visibility);
         }

@@ -6,7 +6,7 @@ namespace Tachyon.Data.Sqlite;
 public partial class SqliteDataStore
 {
     /// <inheritdoc/>
-    public async ValueTask<IReadOnlyList<IDashboardTile>> GetPersonDashboardAsync(Guid personId)
+    public async ValueTask<IReadOnlyList<IDashboardTile>?> GetPersonDashboardAsync(Guid personId)
     {
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
         {
@@ -16,14 +16,15 @@ public partial class SqliteDataStore
             var dashboard = new List<IDashboardTile>();
             foreach (var tile in tiles)
             {
-                // A tile with a chart becomes a chart tile; every other tile becomes a status
-                // tile, even if both IDs are null.
-                if (tile.Chart is ChartDefinition chart)
-                    dashboard.Add(new DashboardChartTile(tile.Id, chart, tile.ViewId is Guid viewId ? new View(viewId) : null));
-                else
-                    dashboard.Add(new DashboardStatusTile(tile.Id, tile.StatusId is Guid statusId ? new Status(statusId) : null));
+                // A tile with a view becomes a chart tile; a tile with a status becomes a status
+                // tile.
+                if (tile.ViewId is Guid viewId)
+                    dashboard.Add(new DashboardChartTile(tile.Id, viewId, tile.Chart));
+                else if (tile.StatusId is Guid statusId)
+                    dashboard.Add(new DashboardStatusTile(tile.Id, statusId));
             }
-            return dashboard;
+            // A person with no tiles stored has no dashboard.
+            return dashboard.Count > 0 ? dashboard : null;
         }
     }
 
@@ -53,9 +54,8 @@ public partial class SqliteDataStore
     {
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
         {
-            // The null-forgiving operator assumes stored rows always have a formula ID;
             // SetPersonTimingFormulaAsync removes rows in place of storing null.
-            return await dbContext.PersonTimingFormulas.Where(pa => pa.PersonId == personId).ToDictionaryAsync(pa => pa.Kind, pa => pa.TimingFormulaId!.Value).ConfigureAwait(false);
+            return await dbContext.PersonTimingFormulas.Where(pa => pa.PersonId == personId).ToDictionaryAsync(pa => pa.Kind, pa => pa.TimingFormulaId).ConfigureAwait(false);
         }
     }
 

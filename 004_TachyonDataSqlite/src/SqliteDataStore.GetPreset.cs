@@ -12,7 +12,7 @@ public partial class SqliteDataStore
         {
             // Ancestors are returned in stored Order, as written by SetPresetLineageAsync from
             // index 0.
-            return await dbContext.PresetLineage.OrderBy(pa => pa.Order).Select(pa => new { pa.Id, pa.Name }).Select(pa => new PresetAncestor(pa.Id, pa.Name)).ToListAsync().ConfigureAwait(false);
+            return await dbContext.PresetLineage.OrderBy(pa => pa.Ordinal).Select(pa => pa.Ancestor).ToListAsync().ConfigureAwait(false);
         }
     }
 }

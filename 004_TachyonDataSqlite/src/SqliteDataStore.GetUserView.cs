@@ -18,7 +18,7 @@ public partial class SqliteDataStore
     }
 
     /// <inheritdoc/>
-    public async ValueTask<(string Name, IFormulaNode? Predicate, IFormulaNode? Visibility, IReadOnlyList<(Guid Id, string Name, DataType DataType, Guid? TraitId)> Parameters)> GetUserViewAsync(Guid id)
+    public async ValueTask<(string Name, IFormulaNode? Predicate, IFormulaNode? Visibility, IReadOnlyList<(Guid Id, string Name, DataType Type, Guid? traitId)> Parameters)> GetUserViewAsync(Guid id)
     {
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
         {
@@ -36,26 +36,26 @@ public partial class SqliteDataStore
         // Returns an empty dictionary when no values are stored for this person and view.
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
             return (await dbContext.ViewParameterValues
-                .Where(value => value.ViewId == viewId && value.PerspectivePersonId == perspectivePersonId)
+                .Where(value => value.Perspective!.ViewId == viewId && value.Perspective.PersonId == perspectivePersonId)
                 .Select(value => new { value.ParameterId, value.Value })
                 .ToListAsync().ConfigureAwait(false))
                 .ToDictionary(value => value.ParameterId, value => value.Value);
     }
 
     /// <inheritdoc/>
-    public async ValueTask<(Guid Id, IFormulaNode? Predicate, bool IsSuppressed, IReadOnlyList<Guid> ColumnIds)> GetViewPerspectiveAsync(Guid viewId, Guid perspectivePersonId)
+    public async ValueTask<(Guid OrderingFormulaId, IFormulaNode OrderingFormula, bool OrderingDescending, IReadOnlyList<Guid> ColumnValueIds)> GetViewPerspectiveAsync(Guid viewId, Guid perspectivePersonId)
     {
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
         {
             // Column IDs are projected in Order, so the list matches what
             // UpdateViewPerspectiveColumnOrderAsync wrote.
             var viewPerspective = await dbContext.ViewPerspectives
-                .Where(viewPerspective => viewPerspective.ViewId == viewId && viewPerspective.PerspectivePersonId == perspectivePersonId)
+                .Where(viewPerspective => viewPerspective.ViewId == viewId && viewPerspective.PersonId == perspectivePersonId)
                 .Select(viewPerspective => new
                 {
                     viewPerspective.Id,
                     viewPerspective.OrderingFormula,
-                    viewPerspective.IsSuppressed,
+                    viewPerspective.OrderingDescending,
                     ColumnIds = viewPerspective.Columns.OrderBy(column => column.Order).Select(column => column.ColumnId)
                 })
                 .FirstOrDefaultAsync().ConfigureAwait(false)
@@ -63,7 +63,7 @@ public partial class SqliteDataStore
             return (
                 viewPerspective.Id,
                 viewPerspective.OrderingFormula,
-                viewPerspective.IsSuppressed,
+                viewPerspective.OrderingDescending,
                 viewPerspective.ColumnIds.ToList());
         }
     }

@@ -21,16 +21,17 @@ public partial class SqliteDataStore
             await using (var dbContext = await dbContextFactory.CreateDbContextAsync(cancellationToken).ConfigureAwait(false))
             {
                 // Timing ends are read before unused trait values are cleaned up; the change sets
-                // themselves are dropped here.
-                var (_, timingEnds) = await ReadCoreChangeSetsAsync(dbContext, cancellationToken).ConfigureAwait(false);
+                // go to the core below.
+                var (changeSets, timingEnds) = await ReadCoreChangeSetsAsync(dbContext, cancellationToken).ConfigureAwait(false);
                 foreach (var (personId, endsAt) in timingEnds)
                     timingEndsAtInitialization[personId] = endsAt;
                 await RemoveUnusedTraitValueAsync(dbContext).ConfigureAwait(false);
                 await dbContext.SaveChangesAsync(cancellationToken).ConfigureAwait(false);
+                await dynamoCore.InitializeAsync(changeSets, cancellationToken).ConfigureAwait(false);
             }
             // The event queue loop is started without being awaited and keeps running after this
             // method returns.
-            _ = ProcessDynamoCoreEventsQueueAsync();
+            processing = ProcessDynamoCoreEventsQueueAsync();
             logger.LogInformation("Initialized");
             // Set last, so a failure above leaves the store uninitialized and a later call tries
             // again.

@@ -6,11 +6,11 @@ namespace Tachyon.Data.Sqlite;
 public partial class SqliteDataStore
 {
     /// <inheritdoc/>
-    public async ValueTask SetPersonDashboardAsync(Guid personId, IReadOnlyList<IDashboardTile> tiles)
+    public async ValueTask SetPersonDashboardAsync(Guid personId, IReadOnlyList<IDashboardTile>? tiles)
     {
         // Replaces the whole dashboard: old tiles are deleted, then the given list is stored in
-        // order, in one transaction.
-        ArgumentNullException.ThrowIfNull(tiles);
+        // order, in one transaction. Null tiles leave none.
+        tiles ??= [];
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
         {
             await using (var dbTransaction = await dbContext.Database.BeginTransactionAsync().ConfigureAwait(false))
@@ -32,22 +32,22 @@ public partial class SqliteDataStore
                     switch (tiles[index])
                     {
                     case DashboardStatusTile statusTile:
-                        newTile = new SqliteDashboardStatusTile
+                        newTile = new SqliteDashboardTile
                         {
                             Id = statusTile.Id,
                             Order = newOrder,
                             Person = person,
-                            Status = statusTile.Status is not null ? await dbContext.Statuses.GetByIdAsync(statusTile.Status.Id).ConfigureAwait(false) : null
+                            Status = await dbContext.Statuses.GetByIdAsync(statusTile.StatusId).ConfigureAwait(false)
                         };
                         break;
                     case DashboardChartTile chartTile:
-                        newTile = new SqliteDashboardChartTile
+                        newTile = new SqliteDashboardTile
                         {
                             Id = chartTile.Id,
                             Order = newOrder,
                             Person = person,
                             Chart = chartTile.Chart,
-                            View = chartTile.View is not null ? await dbContext.Views.GetByIdAsync(chartTile.View.Id).ConfigureAwait(false) : null
+                            View = await dbContext.Views.GetByIdAsync(chartTile.ViewId).ConfigureAwait(false)
                         };
                         break;
                     default:
@@ -71,18 +71,18 @@ public partial class SqliteDataStore
             // The person must exist; code 19 mirrors a foreign key failure.
             var gotPerson = await dbContext.People.GetByIdAsync(personId).ConfigureAwait(false) ?? throw new SqliteException($"Could not find {nameof(Person)} with ID {personId} in the workspace.", 19);
             // The switch view is looked up by the person's ID, so each person has at most one.
-            if (await dbContext.PersonSwitchViews.GetByIdAsync(personId).ConfigureAwait(false) is SqlitePersonSwitchView switchView)
+            if (await dbContext.PersonSwitchViews.FirstOrDefaultAsync(psv => psv.PersonId == personId).ConfigureAwait(false) is SqlitePersonSwitchView switchView)
             {
                 // A Guid updates the row and null removes it, so null means the person has no
                 // switch view.
                 if (viewId is Guid guid)
-                    dbContext.Entry(switchView).CurrentValues.SetValues(new SqlitePersonSwitchView(personId, guid));
+                    switchView.ViewId = guid;
                 else
                     _ = dbContext.PersonSwitchViews.Remove(switchView);
             }
             else if (viewId is Guid guid1)
             {
-                switchView = new(personId, guid1);
+                switchView = new() { ViewId = guid1 };
                 switchView.Person = gotPerson;
                 // An unknown view ID leaves View null and the save decides.
                 switchView.View = await dbContext.Views.GetByIdAsync(guid1).ConfigureAwait(false);
@@ -131,10 +131,9 @@ public partial class SqliteDataStore
             // One row per person and kind; null removes it, so no row ever stores a null formula.
             if (await dbContext.PersonTimingFormulas.FirstOrDefaultAsync(pa => pa.PersonId == personId && pa.Kind == kind).ConfigureAwait(false) is SqlitePersonTimingFormula personTimingFormula)
             {
-                // A new entity carrying the same key is built so SetValues copies the new formula
-                // ID onto the tracked row.
+                // The tracked row takes the new formula ID.
                 if (timingFormulaId is Guid guid)
-                    dbContext.Entry(personTimingFormula).CurrentValues.SetValues(new SqlitePersonTimingFormula { PersonId = personId, Kind = kind, TimingFormulaId = guid, TimingFormula = await dbContext.TimingFormulas.GetByIdAsync(guid).ConfigureAwait(false) });
+                    personTimingFormula.TimingFormulaId = guid;
                 else
                     _ = dbContext.PersonTimingFormulas.Remove(personTimingFormula);
             }

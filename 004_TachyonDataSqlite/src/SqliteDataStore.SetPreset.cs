@@ -19,7 +19,7 @@ public partial class SqliteDataStore
                 // Order follows list position from 0; three ancestors get 0, 1 and 2.
                 var order = 0;
                 foreach (var ancestor in lineage)
-                    _ = await dbContext.PresetLineage.AddAsync(new SqlitePresetAncestor(ancestor) { Order = order++ }).ConfigureAwait(false);
+                    _ = await dbContext.PresetLineage.AddAsync(new SqlitePresetAncestor { Ordinal = order++, Ancestor = ancestor }).ConfigureAwait(false);
                 await dbContext.SaveChangesAsync().ConfigureAwait(false);
                 await dbTransaction.CommitAsync().ConfigureAwait(false);
             }

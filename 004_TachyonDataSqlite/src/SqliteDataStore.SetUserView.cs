@@ -13,19 +13,19 @@ public partial class SqliteDataStore
             // View and perspective must both exist before a value is stored.
             if (await dbContext.Views.GetByIdAsync(viewId).ConfigureAwait(false) is not SqliteView view)
                 throw new SqliteException($"Could not find {nameof(View)} with ID {viewId} in the workspace.", 19);
-            if (await dbContext.ViewPerspectives.FirstOrDefaultAsync(perspective => perspective.ViewId == viewId && perspective.PerspectivePersonId == perspectivePersonId).ConfigureAwait(false) is not SqliteViewPerspective perspective)
+            if (await dbContext.ViewPerspectives.FirstOrDefaultAsync(perspective => perspective.ViewId == viewId && perspective.PersonId == perspectivePersonId).ConfigureAwait(false) is not SqliteViewPerspective perspective)
                 throw new SqliteException($"Could not find {nameof(ViewPerspective)} for View with ID {viewId} and {nameof(Person)} with ID {perspectivePersonId}", 19);
-            // The lookup matches on person and parameter only, not view.
-            if (await dbContext.ViewParameterValues.FirstOrDefaultAsync(value => value.PerspectivePersonId == perspectivePersonId && value.ParameterId == parameterId).ConfigureAwait(false) is SqliteViewParameterValue parameterValue)
+            // The lookup matches on the view's perspective for the person, and the parameter.
+            if (await dbContext.ViewParameterValues.FirstOrDefaultAsync(value => value.PerspectiveId == perspective.Id && value.ParameterId == parameterId).ConfigureAwait(false) is SqliteViewParameterValue parameterValue)
             {
                 // Null removes the stored value; otherwise the tracked row takes the new value.
                 if (value is not null)
-                    dbContext.Entry(parameterValue).CurrentValues.SetValues(new SqliteViewParameterValue { ParameterId = parameterId, ViewId = viewId, PerspectivePersonId = perspectivePersonId, Value = value });
+                    parameterValue.Value = value;
                 else
                     _ = dbContext.ViewParameterValues.Remove(parameterValue);
             }
             else if (value is not null)
-                _ = await dbContext.ViewParameterValues.AddAsync(new SqliteViewParameterValue { View = view, Perspective = perspective, Parameter = await dbContext.ViewParameters.GetByIdAsync(parameterId).ConfigureAwait(false), Value = value }).ConfigureAwait(false);
+                _ = await dbContext.ViewParameterValues.AddAsync(new SqliteViewParameterValue { Perspective = perspective, Parameter = await dbContext.ViewParameters.GetByIdAsync(parameterId).ConfigureAwait(false), Value = value }).ConfigureAwait(false);
             _ = await dbContext.SaveChangesAsync().ConfigureAwait(false);
         }
     }

@@ -3,15 +3,20 @@ namespace Tachyon.Data.Sqlite;
 public partial class SqliteDataStore
 {
     /// <inheritdoc/>
-    public async ValueTask SetWorkScheduleAsync(Guid? personId, WorkSchedule schedule)
+    public async ValueTask SetWorkScheduleAsync(Guid? personId, WorkSchedule? schedule)
     {
-        ArgumentNullException.ThrowIfNull(schedule);
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
         {
             // A null personId matches the shared schedule row.
             if (await dbContext.WorkSchedules.FirstOrDefaultAsync(gotSchedule => gotSchedule.PersonId == personId).ConfigureAwait(false) is SqliteWorkSchedule existingSchedule)
-                existingSchedule.Schedule = schedule;
-            else
+            {
+                // A null schedule removes the row.
+                if (schedule is null)
+                    _ = dbContext.WorkSchedules.Remove(existingSchedule);
+                else
+                    existingSchedule.Schedule = schedule;
+            }
+            else if (schedule is not null)
             {
                 // With a null personId, or an unknown person, the schedule is stored with no
                 // person.

@@ -11,13 +11,14 @@ public partial class SqliteDataStore
     /// Terminates the <see cref="SqliteDataStore"/>.
     /// </summary>
     /// <returns> A <see cref="ValueTask"/> representing the asynchronous operation. </returns>
-    public ValueTask TerminateAsync()
+    public async ValueTask TerminateAsync()
     {
-        // Sets the terminated event for anything that waits on it. No database resource is
-        // released here.
+        // Sets the terminated event for anything that waits on it, then lets the writes already
+        // queued finish. No database resource is released here.
         terminatedEvent.Set();
+        dynamoCoreAppliedChangesQueue.CompleteAdding();
+        await (processing ?? Task.CompletedTask).ConfigureAwait(false);
         System.GC.SuppressFinalize(this);
         logger.LogInformation("Terminated");
-        return ValueTask.CompletedTask;
     }
 }

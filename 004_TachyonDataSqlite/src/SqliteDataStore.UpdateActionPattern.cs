@@ -12,11 +12,10 @@ public partial class SqliteDataStore
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
         {
             // Update never creates; an unknown ID throws.
-            if (await dbContext.ActionPatterns.GetByIdAsync(pattern.Id).ConfigureAwait(false) is not SqliteActionPattern existingPattern)
+            if (await dbContext.ActionPatterns.FirstOrDefaultAsync(gotPattern => gotPattern.PatternId == pattern.Id).ConfigureAwait(false) is not SqliteActionPattern existingPattern)
                 throw new InvalidOperationException($"No {nameof(ActionPattern)} with ID {pattern.Id} exists in the workspace.");
-            // A new entity built from the pattern supplies the values SetValues copies onto the
-            // tracked row.
-            dbContext.Entry(existingPattern).CurrentValues.SetValues(new SqliteActionPattern(pattern));
+            // SetValues copies the new pattern onto the tracked row.
+            dbContext.Entry(existingPattern).CurrentValues.SetValues(new { Pattern = pattern });
             _ = await dbContext.SaveChangesAsync().ConfigureAwait(false);
         }
     }

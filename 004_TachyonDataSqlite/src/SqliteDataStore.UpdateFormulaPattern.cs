@@ -12,10 +12,10 @@ public partial class SqliteDataStore
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
         {
             // Update never creates; an unknown ID throws.
-            if (await dbContext.FormulaPatterns.GetByIdAsync(pattern.Id).ConfigureAwait(false) is not SqliteFormulaPattern existingPattern)
+            if (await dbContext.FormulaPatterns.FirstOrDefaultAsync(gotPattern => gotPattern.PatternId == pattern.Id).ConfigureAwait(false) is not SqliteFormulaPattern existingPattern)
                 throw new InvalidOperationException($"No {nameof(FormulaPattern)} with ID {pattern.Id} exists in the workspace.");
             // SetValues copies the new scalar values onto the tracked row.
-            dbContext.Entry(existingPattern).CurrentValues.SetValues(new SqliteFormulaPattern(pattern));
+            dbContext.Entry(existingPattern).CurrentValues.SetValues(new { Pattern = pattern });
             _ = await dbContext.SaveChangesAsync().ConfigureAwait(false);
         }
     }

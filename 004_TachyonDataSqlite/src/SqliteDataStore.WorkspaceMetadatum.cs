@@ -15,7 +15,7 @@ public partial class SqliteDataStore
             if (await dbContext.FindAsync<SqliteWorkspaceGuidMetadatum>(key).ConfigureAwait(false) is SqliteWorkspaceGuidMetadatum metadatum)
             {
                 if (value is not null)
-                    metadatum.GuidValue = value;
+                    metadatum.Value = value.Value;
                 else
                     dbContext.Remove(metadatum);
             }
@@ -24,7 +24,7 @@ public partial class SqliteDataStore
                 metadatum = new()
                 {
                     Key = key,
-                    GuidValue = value
+                    Value = value.Value
                 };
                 _ = await dbContext.WorkspaceMetadata.AddAsync(metadatum).ConfigureAwait(false);
             }
@@ -38,7 +38,7 @@ public partial class SqliteDataStore
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
         {
             // Returns null when no entry exists for the key.
-            return (await dbContext.FindAsync<SqliteWorkspaceGuidMetadatum>(key).ConfigureAwait(false))?.GuidValue;
+            return (await dbContext.FindAsync<SqliteWorkspaceGuidMetadatum>(key).ConfigureAwait(false))?.Value;
         }
     }
 }

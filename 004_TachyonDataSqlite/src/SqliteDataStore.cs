@@ -9,7 +9,6 @@ using Microsoft.EntityFrameworkCore.Storage;
 using Nito.AsyncEx;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Tachyon.Services.Dynamo;
-using Tachyon.Scripting;
 
 namespace Tachyon.Data.Sqlite;
 
@@ -24,9 +23,9 @@ public partial class SqliteDataStore :
     /// SQLite primary result codes used to recognise busy, locked and I/O conditions; the extended
     /// codes share these low bits.
     /// </summary>
-    private const int sqliteBusyErrorCode = 5;
+    internal const int sqliteBusyErrorCode = 5;
     private const int sqliteIoErrorCode = 10;
-    private const int sqliteLockedErrorCode = 6;
+    internal const int sqliteLockedErrorCode = 6;
     /// <summary>
     /// Transient retries this many times after the first try, so an operation runs at most six
     /// times in all.
@@ -105,11 +104,12 @@ public partial class SqliteDataStore :
             "    );");
 
     /// <summary>
-    /// Applies trait changes keyed by trait ID and returns the tracked entities that were added or
-    /// updated. Nothing is saved here; the caller owns SaveChanges and any transaction. A null
-    /// value removes every value for that trait, and removed values are not part of the result.
+    /// Applies trait changes keyed by trait ID to the values of one entity and returns the tracked
+    /// entities that were added or updated. Nothing is saved here; the caller owns SaveChanges and
+    /// any transaction. A null value removes the entity's value for that trait, and removed values
+    /// are not part of the result.
     /// </summary>
-    internal static async ValueTask<IReadOnlyList<SqliteTraitValue>> ApplyTraitValueChangesAsync(SqliteDbContext dbContext, IReadOnlyDictionary<Guid, ITraitValue> changeSetTraitValues)
+    internal static async ValueTask<IReadOnlyList<SqliteTraitValue>> ApplyTraitValueChangesAsync(SqliteDbContext dbContext, BuiltInType entityType, Guid entityId, IReadOnlyDictionary<Guid, ITraitValue?> changeSetTraitValues)
     {
         var applied = new List<SqliteTraitValue>();
         foreach (var (traitId, traitValue) in changeSetTraitValues)
@@ -119,66 +119,34 @@ public partial class SqliteDataStore :
             var trait = await dbContext.Traits.FindAsync(traitId).ConfigureAwait(false) ?? throw new SqliteException($"Could not find Trait with ID {traitId}", 19);
             if (traitValue is null)
             {
-                // The lambda parameter hides the loop variable; the filter compares only
-                // AttributeId against traitId.
-                dbContext.TraitValues.RemoveRange(dbContext.TraitValues.Where(traitValue => traitValue.AttributeId == traitId));
+                dbContext.TraitValues.RemoveRange(dbContext.TraitValues.Where(traitValue => traitValue.OfTraitId == traitId && traitValue.ForEntityId == entityId));
                 continue;
             }
-            // Only the first existing value for the trait is taken, so one value per trait is
-            // assumed.
-            var gotTraitValue = dbContext.TraitValues.FirstOrDefault(gotTraitValue => gotTraitValue.AttributeId == trait.Id);
-            var updatedTraitValue = new SqliteTraitValue(traitValue, trait);
+            // The unique index allows one value per trait and entity.
+            var gotTraitValue = dbContext.TraitValues.FirstOrDefault(gotTraitValue => gotTraitValue.OfTraitId == trait.Id && gotTraitValue.ForEntityId == entityId);
+            var guidValue = (traitValue as GuidTraitValue)?.Value;
             if (gotTraitValue is null)
             {
-                // A new value must carry the field its type needs; derived values can never be
-                // stored.
-                switch (updatedTraitValue.ValueType)
+                var updatedTraitValue = new SqliteTraitValue
                 {
-                case TraitValueType.Derived:
-                    throw new InvalidOperationException($"Cannot create or update derived {nameof(TraitValue)}");
-                case TraitValueType.Guid:
-                    if (updatedTraitValue.GuidValue is null)
-                        throw new ArgumentNullException(nameof(traitValue));
-                    updatedTraitValue.ApplyValue(updatedTraitValue.GuidValue);
-                    break;
-                case TraitValueType.Number:
-                    // The pattern accepts only true or false, so a null NumberValue is rejected.
-                    if (updatedTraitValue.NumberValue is not true and not false)
-                        throw new ArgumentNullException(nameof(traitValue));
-                    updatedTraitValue.ApplyValue(updatedTraitValue.NumberValue);
-                    break;
-                case TraitValueType.Text:
-                    if (updatedTraitValue.TextValue is null)
-                        throw new ArgumentNullException(nameof(traitValue));
-                    updatedTraitValue.ApplyValue(updatedTraitValue.TextValue);
-                    break;
-                }
+                    OfTraitId = trait.Id,
+                    ForEntityId = entityId,
+                    ForTraitId = entityType is BuiltInType.Trait ? entityId : null,
+                    ForListValueId = entityType is BuiltInType.ListValue ? entityId : null,
+                    ForPersonId = entityType is BuiltInType.Person ? entityId : null,
+                    ForWorkItemId = entityType is BuiltInType.WorkItem ? entityId : null,
+                    ForAssignmentId = entityType is BuiltInType.Assignment ? entityId : null,
+                    ForTimeSliceId = entityType is BuiltInType.TimeSlice ? entityId : null,
+                    Value = traitValue,
+                    GuidValue = guidValue
+                };
                 applied.Add(dbContext.TraitValues.Add(updatedTraitValue).Entity);
             }
             else
             {
-                // On update a missing field is not an error: the existing row keeps its other
-                // columns and only the copied values change.
-                switch (updatedTraitValue.ValueType)
-                {
-                case TraitValueType.Derived:
-                    throw new InvalidOperationException($"Cannot create or update derived {nameof(TraitValue)}");
-                case TraitValueType.Guid:
-                    if (updatedTraitValue.GuidValue is not null)
-                        updatedTraitValue.ApplyValue(updatedTraitValue.GuidValue);
-                    break;
-                case TraitValueType.Number:
-                    if (updatedTraitValue.NumberValue is true or false)
-                        updatedTraitValue.ApplyValue(updatedTraitValue.NumberValue);
-                    break;
-                case TraitValueType.Text:
-                    if (updatedTraitValue.TextValue is not null)
-                        updatedTraitValue.ApplyValue(updatedTraitValue.TextValue);
-                    break;
-                }
-                // SetValues copies scalar properties onto the tracked entity, so the existing row
-                // keeps its identity and no second row is added.
-                dbContext.Entry(gotTraitValue).CurrentValues.SetValues(updatedTraitValue);
+                // The existing row keeps its identity and no second row is added.
+                gotTraitValue.Value = traitValue;
+                gotTraitValue.GuidValue = guidValue;
                 applied.Add(gotTraitValue);
             }
         }

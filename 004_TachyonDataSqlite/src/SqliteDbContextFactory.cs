@@ -8,7 +8,8 @@ namespace Tachyon.Data.Sqlite
     /// <summary>
     /// Creates <see cref="SqliteDbContext"/> instances which are configured with the directory of the current workspace.
     /// </summary>
-    public class SqliteDbContextFactory : IDbContextFactory<SqliteDbContext>
+    /// <param name="location"> The path of the workspace file. </param>
+    public class SqliteDbContextFactory(string location) : IDbContextFactory<SqliteDbContext>
     {
         /// <summary>
         /// Built once on the first call and reused, so the workspace location is read only then;
@@ -22,12 +23,15 @@ namespace Tachyon.Data.Sqlite
             if (options is null)
             {
                 var builder = new DbContextOptionsBuilder<SqliteDbContext>();
-                // A null workspace location is passed through as is when no workspace is open.
-                await TachyonSqlite.ConfigureDbContextOptionsBuilderAsync(builder, DynamoApplicationComponent.Workspace?.Location,
+                // The first call creates the workspace file and its schema when the file is new.
+                await TachyonSqlite.ConfigureDbContextOptionsBuilderAsync(builder, location,
                     cancellationToken).ConfigureAwait(false);
                 options = builder.Options;
             }
             return new(options);
         }
+
+        /// <inheritdoc/>
+        public SqliteDbContext CreateDbContext() => CreateDbContextAsync().GetAwaiter().GetResult();
     }
 }

@@ -20,6 +20,18 @@ public class SqliteAction {
 	IFormulaNode predicate;
 	IReadOnlyList<ActionWrite> writes;
 
+	public SqliteAction() {
+	}
+
+	public SqliteAction(ActionDefinition action) {
+		ActionId = action.Id;
+		Name = action.Name;
+		Scope = action.Scope;
+		Target = action.Target;
+		Predicate = action.Predicate;
+		Writes = action.Writes;
+	}
+
 	[Key]
 	public long Id { get; private set; }
 	public Guid ActionId { get; private set; }
@@ -38,6 +50,14 @@ public class SqliteActionPattern {
 	long id;
 	Guid patternId;
 	ActionPattern pattern;
+
+	public SqliteActionPattern() {
+	}
+
+	public SqliteActionPattern(ActionPattern pattern) {
+		PatternId = pattern.Id;
+		Pattern = pattern;
+	}
 
 	[Key]
 	public long Id { get; private set; }
@@ -60,10 +80,10 @@ public class SqliteAssignment {
 
 	[Key]
 	public Guid Id { get; set; }
-	public Guid WorkItemId { get; private set; }
+	public Guid WorkItemId { get; init; }
 	[ForeignKey(nameof(WorkItemId))]
 	public SqliteWorkItem WorkItem { get; private set; }
-	public Guid PersonId { get; private set; }
+	public Guid PersonId { get; init; }
 	[ForeignKey(nameof(PersonId))]
 	public SqlitePerson Person { get; private set; }
 	/// <summary>
@@ -105,11 +125,11 @@ public class SqliteDashboardTile {
 	ChartDefinition chartDefinition;
 
 	[Key]
-	public Guid Id { get; private set; }
+	public Guid Id { get; init; }
 	public Guid PersonId { get; private set; }
 	[ForeignKey(nameof(PersonId))]
-	public SqlitePerson Person { get; private set; }
-	public int Order { get; private set; }
+	public SqlitePerson Person { get; init; }
+	public int Order { get; init; }
 	public Guid? StatusId { get; private set; }
 	[ForeignKey(nameof(StatusId))]
 	public SqliteStatus Status { get; set; }

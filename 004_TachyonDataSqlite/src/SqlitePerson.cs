@@ -14,7 +14,7 @@ namespace Tachyon.Data.Sqlite
         /// Gets the item's unique <see cref="TachyonValueBase.Id"/>.
         /// </summary>
         [Key]
-        public Guid Id { get; private set; }
+        public Guid Id { get; init; }
 
         /// <summary>
         /// Gets assignments which correspond to the item.

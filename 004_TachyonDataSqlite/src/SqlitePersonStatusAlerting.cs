@@ -19,12 +19,12 @@ public class SqlitePersonStatusAlerting
     public Guid PersonId { get; private set; }
 
     [ForeignKey("PersonId")]
-    public SqlitePerson? Person { get; private set; }
+    public SqlitePerson? Person { get; set; }
 
     public Guid StatusId { get; private set; }
 
     [ForeignKey("StatusId")]
-    public SqliteStatus? Status { get; private set; }
+    public SqliteStatus? Status { get; set; }
 
     public bool IsAlerting { get; set; }
 }

@@ -19,7 +19,7 @@ public class SqlitePersonSwitchView
     public Guid PersonId { get; private set; }
 
     [ForeignKey("PersonId")]
-    public SqlitePerson? Person { get; private set; }
+    public SqlitePerson? Person { get; set; }
 
     public Guid ViewId { get; set; }
 

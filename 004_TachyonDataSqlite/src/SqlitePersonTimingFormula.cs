@@ -7,7 +7,7 @@ using Tachyon.Data;
 namespace Tachyon.Data.Sqlite;
 
 /// <summary>
-/// One formula choice per person and kind; because Kind has a private setter, switching formulas
+/// One formula choice per person and kind; because Kind is set only on creation, switching formulas
 /// means changing TimingFormulaId on the existing row.
 /// </summary>
 [Index(nameof(PersonId), nameof(Kind), IsUnique = true)]
@@ -19,9 +19,9 @@ public class SqlitePersonTimingFormula
     public Guid PersonId { get; private set; }
 
     [ForeignKey("PersonId")]
-    public SqlitePerson? Person { get; private set; }
+    public SqlitePerson? Person { get; init; }
 
-    public TimingFormulaKind Kind { get; private set; }
+    public TimingFormulaKind Kind { get; init; }
 
     public Guid TimingFormulaId { get; set; }
 

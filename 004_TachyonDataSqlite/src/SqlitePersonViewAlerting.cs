@@ -19,12 +19,12 @@ public class SqlitePersonViewAlerting
     public Guid PersonId { get; private set; }
 
     [ForeignKey("PersonId")]
-    public SqlitePerson? Person { get; private set; }
+    public SqlitePerson? Person { get; set; }
 
     public Guid ViewId { get; private set; }
 
     [ForeignKey("ViewId")]
-    public SqliteView? View { get; private set; }
+    public SqliteView? View { get; set; }
 
     public bool IsAlerting { get; set; }
 }

@@ -13,7 +13,7 @@ public class SqlitePresetAncestor
     /// </summary>
     [Key]
     [DatabaseGenerated(DatabaseGeneratedOption.None)]
-    public int Ordinal { get; private set; }
+    public int Ordinal { get; init; }
 
-    public PresetAncestor Ancestor { get; private set; } = null!;
+    public PresetAncestor Ancestor { get; init; } = null!;
 }

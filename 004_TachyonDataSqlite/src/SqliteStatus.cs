@@ -7,6 +7,19 @@ namespace Tachyon.Data.Sqlite;
 
 public class SqliteStatus
 {
+    public SqliteStatus()
+    {
+    }
+
+    public SqliteStatus(StatusDefinition status)
+    {
+        Id = status.Id;
+        Name = status.Name;
+        Formula = status.Formula;
+        Visibility = status.Visibility!;
+        IsAlertingByDefault = status.IsAlertingByDefault;
+    }
+
     [Key]
     public Guid Id { get; private set; }
 

@@ -8,7 +8,7 @@ namespace Tachyon.Data.Sqlite;
 public class SqliteTimeSlice
 {
     [Key]
-    public Guid Id { get; private set; }
+    public Guid Id { get; init; }
 
     public Guid AssignmentId { get; set; }
 

@@ -7,6 +7,18 @@ namespace Tachyon.Data.Sqlite;
 
 public class SqliteTimingFormula
 {
+    public SqliteTimingFormula()
+    {
+    }
+
+    public SqliteTimingFormula(TimingFormulaDefinition timingFormula)
+    {
+        Id = timingFormula.Id;
+        Kind = timingFormula.Kind;
+        Name = timingFormula.Name;
+        Formula = timingFormula.Formula;
+    }
+
     [Key]
     public Guid Id { get; private set; }
 

@@ -8,11 +8,11 @@ namespace Tachyon.Data.Sqlite;
 public class SqliteTrait
 {
     [Key]
-    public Guid Id { get; private set; }
+    public Guid Id { get; init; }
 
-    public DataType DataType { get; private set; }
+    public DataType DataType { get; init; }
 
-    public ITraitSubject Subject { get; private set; } = null!;
+    public ITraitSubject Subject { get; init; } = null!;
 
     /// <summary>
     /// OfTrait and ForTrait both point here, so each collection names its inverse to keep the two

@@ -16,7 +16,7 @@ public class SqliteTraitValue
     [Key]
     public long Id { get; private set; }
 
-    public Guid OfTraitId { get; private set; }
+    public Guid OfTraitId { get; init; }
 
     /// <summary>
     /// No ForeignKey attribute; OfTraitId is linked by naming convention through the

@@ -8,14 +8,14 @@ namespace Tachyon.Data.Sqlite;
 public class SqliteView
 {
     [Key]
-    public Guid Id { get; private set; }
+    public Guid Id { get; init; }
 
     /// <summary>
-    /// ViewDomain and IsSystem have private setters, so they are fixed once the view is created.
+    /// ViewDomain and IsSystem are init-only, so they are fixed once the view is created.
     /// </summary>
-    public IViewDomain ViewDomain { get; private set; } = null!;
+    public IViewDomain ViewDomain { get; init; } = null!;
 
-    public bool IsSystem { get; private set; }
+    public bool IsSystem { get; init; }
 
     public string Name { get; set; } = null!;
 

@@ -8,12 +8,12 @@ namespace Tachyon.Data.Sqlite;
 public class SqliteViewColumn
 {
     [Key]
-    public Guid Id { get; private set; }
+    public Guid Id { get; init; }
 
     public Guid ViewId { get; private set; }
 
     [ForeignKey("ViewId")]
-    public SqliteView? View { get; private set; }
+    public SqliteView? View { get; init; }
 
     public string Name { get; set; } = null!;
 

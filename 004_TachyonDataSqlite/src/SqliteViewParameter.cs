@@ -8,12 +8,12 @@ namespace Tachyon.Data.Sqlite;
 public class SqliteViewParameter
 {
     [Key]
-    public Guid Id { get; private set; }
+    public Guid Id { get; init; }
 
     public Guid ViewId { get; private set; }
 
     [ForeignKey("ViewId")]
-    public SqliteView? View { get; private set; }
+    public SqliteView? View { get; init; }
 
     public string Name { get; set; } = null!;
 
@@ -21,7 +21,7 @@ public class SqliteViewParameter
     /// DataType and TraitId are fixed after creation, so stored parameter values stay consistent
     /// with their parameter.
     /// </summary>
-    public DataType DataType { get; private set; }
+    public DataType DataType { get; init; }
 
-    public Guid? TraitId { get; private set; }
+    public Guid? TraitId { get; init; }
 }

@@ -7,8 +7,8 @@ using Tachyon.Data;
 namespace Tachyon.Data.Sqlite;
 
 /// <summary>
-/// Each perspective holds at most one value per parameter; since Value has a private setter,
-/// changing it means replacing the row.
+/// Each perspective holds at most one value per parameter; changing it sets Value on the existing
+/// row.
 /// </summary>
 [Index(nameof(PerspectiveId), nameof(ParameterId), IsUnique = true)]
 public class SqliteViewParameterValue
@@ -19,12 +19,12 @@ public class SqliteViewParameterValue
     public Guid PerspectiveId { get; private set; }
 
     [ForeignKey("PerspectiveId")]
-    public SqliteViewPerspective? Perspective { get; private set; }
+    public SqliteViewPerspective? Perspective { get; init; }
 
     public Guid ParameterId { get; private set; }
 
     [ForeignKey("ParameterId")]
-    public SqliteViewParameter? Parameter { get; private set; }
+    public SqliteViewParameter? Parameter { get; init; }
 
-    public IViewEntryValue Value { get; private set; } = null!;
+    public IViewEntryValue Value { get; set; } = null!;
 }

@@ -12,7 +12,7 @@ public class SqliteWorkItem
     readonly ICollection<SqliteAssignment> assignments = [];
     readonly ICollection<SqliteTraitValue> traitValues = [];
     [Key]
-    public Guid Id { get; private set; }
+    public Guid Id { get; init; }
     [InverseProperty(nameof(SqliteAssignment.WorkItem))]
     public ICollection<SqliteAssignment> Assignments => assignments;
     [InverseProperty(nameof(SqliteTraitValue.ForWorkItem))]

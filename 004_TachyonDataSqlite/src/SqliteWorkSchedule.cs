@@ -18,6 +18,6 @@ public class SqliteWorkSchedule
     public long Id { get; private set; }
     public Guid? PersonId { get; private set; }
     [ForeignKey(nameof(PersonId))]
-    public SqlitePerson? Person { get; private set; }
+    public SqlitePerson? Person { get; init; }
     public WorkSchedule Schedule { get => schedule; set => schedule = value; }
 }

@@ -9,6 +9,6 @@ public class SqliteWorkspaceGuidMetadatum
     /// The key is the primary key, so each metadatum key holds exactly one identifier.
     /// </summary>
     [Key]
-    public WorkspaceMetadatumKey Key { get; private set; }
+    public WorkspaceMetadatumKey Key { get; init; }
     public Guid Value { get => this.value; set => this.value = value; }
 }

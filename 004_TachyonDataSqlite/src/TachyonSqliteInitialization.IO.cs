@@ -8,6 +8,8 @@ using System.Threading.Tasks;
 using MessagePack;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Storage;
 
 namespace Tachyon.Data.Sqlite
 {
@@ -25,17 +27,6 @@ namespace Tachyon.Data.Sqlite
         /// SQLite error code for an invalid database file.
         /// </summary>
         private const int sqliteNotADatabaseErrorCode = 26;
-
-        /// <summary>
-        /// Change set types which indicate the value was known to be declared by the initialization file rather than a composition's recorded change set.
-        /// </summary>
-        private static readonly IReadOnlySet<DynamoChangeSetType> initializationChangeSetTypes = new HashSet<DynamoChangeSetType>
-        {
-            DynamoChangeSetType.CompositionInitialization,
-            DynamoChangeSetType.DirectoryInitialization,
-            DynamoChangeSetType.InitializationFile,
-            DynamoChangeSetType.WorkspaceInitialization,
-        };
 
         /// <summary>
         /// Reads all handler migration ids recorded by the migration history table.
@@ -153,9 +144,9 @@ namespace Tachyon.Data.Sqlite
             await VacuumIntoAsync(source, destinationPath, cancellationToken).ConfigureAwait(false);
             using var dbContext = new SqliteDbContext(new DbContextOptionsBuilder<SqliteDbContext>().UseSqlite(
                 new SqliteConnectionStringBuilder() { DataSource = destinationPath }.ConnectionString).Options);
-            // A file with no recognised applied migrations is rejected as not a workspace, even
-            // when SQLite itself can open it.
-            if ((await ReadAppliedMigrationsAsync(dbContext, cancellationToken).ConfigureAwait(false)).Count == 0)
+            // A file with no tables is rejected as not a workspace, even when SQLite itself can
+            // open it.
+            if (!await dbContext.Database.GetService<IRelationalDatabaseCreator>().HasTablesAsync(cancellationToken).ConfigureAwait(false))
                 throw new IOException(
                     $"Cannot import Tachyon workspace at '{source.FullName}' because it is not a valid Tachyon workspace.");
             // Switches the imported copy to rollback-journal mode so it stays a single
@@ -206,7 +197,7 @@ namespace Tachyon.Data.Sqlite
             if (snapshot is null)
                 throw new ArgumentNullException(nameof(snapshot));
             // Checked before any file is created, so a bad id leaves nothing behind.
-            if (!snapshot.Library.People.Any(person => person.Id == perspectivePersonId))
+            if (!snapshot.People.Any(person => person.Id == perspectivePersonId))
                 throw new ArgumentException($"'{nameof(perspectivePersonId)}' does not belong to a person in the snapshot's library.",
                     nameof(perspectivePersonId));
             if (!destination.CanWrite)
@@ -219,9 +210,8 @@ namespace Tachyon.Data.Sqlite
                 using (var dbContext = new SqliteDbContext(new DbContextOptionsBuilder<SqliteDbContext>().UseSqlite(
                     new SqliteConnectionStringBuilder() { DataSource = dbFile }.ConnectionString).Options))
                 {
-                    // Migrations create the schema and history table that import later relies on
-                    // to recognise a valid workspace.
-                    await dbContext.Database.MigrateAsync(cancellationToken).ConfigureAwait(false);
+                    // The schema is created as for a new workspace.
+                    await dbContext.Database.EnsureCreatedAsync(cancellationToken).ConfigureAwait(false);
                     using (var transaction = await dbContext.Database.BeginTransactionAsync(cancellationToken).ConfigureAwait(false))
                     {
                         await WriteSnapshotAsync(dbContext, snapshot, perspectivePersonId, cancellationToken).ConfigureAwait(false);
@@ -265,99 +255,66 @@ namespace Tachyon.Data.Sqlite
             // Rollback-journal mode keeps the result a single file, so the copied stream carries
             // the whole database with no side files.
             await dbContext.Database.ExecuteSqlAsync($"PRAGMA journal_mode=DELETE;", cancellationToken).ConfigureAwait(false);
-            dbContext.WorkspaceGuidMetadata.Add(new SqliteWorkspaceGuidMetadatum(perspectivePersonId));
-            // Patterned actions are left out of the Actions table.
-            foreach (var action in snapshot.Library.Actions)
-                if (action.Type != ActionType.Patterned)
-                    dbContext.Actions.Add(new SqliteAction(action.Id, action.Name, action.Type));
-            foreach (var pattern in snapshot.Library.ActionPatterns)
-                dbContext.ActionPatterns.Add(new SqliteActionPattern(pattern.Id, pattern.Name, pattern.Definition));
-            foreach (var pattern in snapshot.Library.FormulaPatterns)
+            dbContext.WorkspaceMetadata.Add(new SqliteWorkspaceGuidMetadatum { Key = WorkspaceMetadatumKey.PerspectivePersonId, Value = perspectivePersonId });
+            foreach (var (key, value) in snapshot.Metadata)
+                if (key is not WorkspaceMetadatumKey.PerspectivePersonId)
+                    dbContext.WorkspaceMetadata.Add(new SqliteWorkspaceGuidMetadatum { Key = key, Value = value });
+            foreach (var action in snapshot.Actions)
+                dbContext.Actions.Add(new SqliteAction(action));
+            foreach (var pattern in snapshot.ActionPatterns)
+                dbContext.ActionPatterns.Add(new SqliteActionPattern(pattern));
+            foreach (var pattern in snapshot.FormulaPatterns)
                 dbContext.FormulaPatterns.Add(new SqliteFormulaPattern(default, pattern));
             dbContext.Statuses.AddRange(
-                snapshot.Library.Statuses.Select(status => new SqliteStatus(status.Id, status.Name)));
-            dbContext.Traits.AddRange(snapshot.Library.Traits.Select(trait => new SqliteTrait(trait.Id, trait.Name)));
-            var traits = new Dictionary<Guid, SqliteTrait>();
-            // Each lookup is filled from the change tracker's Local view right after AddRange, so
-            // it holds exactly the entities just added; a duplicate id throws in Dictionary.Add.
-            foreach (var sqliteTrait in dbContext.Traits.Local)
-                traits.Add((Guid)sqliteTrait.Id, sqliteTrait);
-            dbContext.ListValues.AddRange(snapshot.Library.Traits.SelectMany(trait => trait.ListValues.Select(
-                listValue => new SqliteListValue(listValue.Id, (Guid)trait.Id))));
-            var listValues = new Dictionary<Guid, SqliteListValue>();
-            foreach (var sqliteListValue in dbContext.ListValues.Local)
-                listValues.Add((Guid)sqliteListValue.Id, sqliteListValue);
-            dbContext.People.AddRange(
-                snapshot.Library.People.Select(person => new SqlitePerson((Guid)person.Id)));
-            var people = new Dictionary<Guid, SqlitePerson>();
-            foreach (var sqlitePerson in dbContext.People.Local)
-                people.Add((Guid)sqlitePerson.Id, sqlitePerson);
-            dbContext.WorkItems.AddRange(snapshot.Library.WorkItems.Select(
-                workItem => new SqliteWorkItem((Guid)workItem.Id, workItem.Index, workItem.Name, (Guid)workItem.Action.Id)));
-            var workItems = new Dictionary<Guid, SqliteWorkItem>();
-            foreach (var sqliteWorkItem in dbContext.WorkItems.Local)
-                workItems.Add((Guid)sqliteWorkItem.Id, sqliteWorkItem);
-            dbContext.Assignments.AddRange(snapshot.Library.WorkItems.SelectMany(
-                workItem => workItem.Assignments.Select(
-                    assignment => new SqliteAssignment((Guid)assignment.Person.Id, (Guid)workItem.Id))));
-            var assignments = new Dictionary<Guid, SqliteAssignment>();
-            foreach (var sqliteAssignment in dbContext.Assignments.Local)
-                assignments.Add((Guid)sqliteAssignment.AssignmentId, sqliteAssignment);
+                snapshot.Statuses.Select(status => new SqliteStatus(status)));
+            dbContext.TimingFormulas.AddRange(snapshot.TimingFormulas.Select(timingFormula => new SqliteTimingFormula(timingFormula)));
             // The index from Select records each predecessor's position, so lineage order is kept;
             // for example the third predecessor is stored with index 2.
             dbContext.PresetLineage.AddRange(
-                snapshot.Library.Actions.SelectMany(action => action.Predecessors.Select(
-                    (predecessor, index) => new SqlitePresetAncestor((Guid)action.Id, index, (Guid)predecessor.Id))));
-            dbContext.PresetLineage.AddRange(
-                snapshot.Library.Traits.SelectMany(trait => trait.Predecessors.Select(
-                    (ancestor, index) => new SqlitePresetAncestor((Guid)trait.Id, index, (Guid)ancestor.Id))));
-            dbContext.TimeSlices.AddRange(
-                snapshot.Library.WorkSchedules.SelectMany(schedule => schedule.TimeSlices.Select(slice => new SqliteTimeSlice((Guid)slice.Id,
-                    schedule.Assignment.Person, schedule.Assignment.Action, schedule.Assignment.WorkItem, schedule.Repeating, slice.StartTime,
-                    slice.StopTime))));
-            var timeSlices = new Dictionary<Guid, SqliteTimeSlice>();
-            foreach (var sqliteTimeSlice in dbContext.TimeSlices.Local)
-                timeSlices.Add((Guid)sqliteTimeSlice.Id, sqliteTimeSlice);
-            // These sequences are lazy; they are enumerated in the loop below, after every lookup
-            // is filled, and an id missing from its lookup throws KeyNotFoundException there.
-            var traitValueSets = snapshot.Library.Traits.Select(trait => (trait.Id, trait.Values,
-                new Action<SqliteTraitValue>(traits[trait.Id].TraitValues.Add)));
-            var listValueSets = snapshot.Library.ListValues.Select(listValue => (listValue.Id, listValue.Values,
-                new Action<SqliteTraitValue>(listValues[listValue.Id].TraitValues.Add)));
-            var personSets = snapshot.Library.People.Select(person => (person.Id, person.Values,
-                new Action<SqliteTraitValue>(people[person.Id].TraitValues.Add)));
-            var workItemSets = snapshot.Library.WorkItems.Select(workItem => (workItem.Id, workItem.Values,
-                new Action<SqliteTraitValue>(workItems[workItem.Id].TraitValues.Add)));
-            var assignmentSets = snapshot.Library.Assignments.Select(assignment => (assignment.Id, assignment.Values,
-                new Action<SqliteTraitValue>(assignments[assignment.Id].TraitValues.Add)));
-            var timeSliceSets = snapshot.Library.WorkSchedules.SelectMany(
-                schedule => schedule.TimeSlices.Select(timeSlice => (timeSlice.Id, timeSlice.Values,
-                    new Action<SqliteTraitValue>(timeSlices[timeSlice.Id].TraitValues.Add))));
-            // Owner ids are discarded; each tuple's delegate already adds to the right owner's
-            // TraitValues collection.
-            var traitValues = traitValueSets.Concat(listValueSets).Concat(personSets).Concat(workItemSets).Concat(assignmentSets).Concat(
-                timeSliceSets);
-            foreach (var (_, values, addTraitValue) in traitValues)
-            {
-                foreach (var (traitId, traitValue) in values)
-                    addTraitValue(new SqliteTraitValue(
-                        (Guid)traitValue.Id, traits[traitId], traitValue.SetExplicitly, traitValue.Value));
-            }
-            // Timing time slices are collected here and linked only after the first save, because
-            // people and time slices refer to each other and both rows must exist before the
+                snapshot.PresetLineage.Select((ancestor, index) => new SqlitePresetAncestor { Ordinal = index, Ancestor = ancestor }));
+            // The change sets create the entities one after another, each saved before the next,
+            // because people and time slices refer to each other and both rows must exist before the
             // person can point at its slice.
-            var personTimingTimeSlices = new List<(SqlitePerson personEntity, Guid timingTimeSliceId)>();
-            foreach (var person in snapshot.Library.People)
+            foreach (var changeSet in snapshot.ChangeSets)
             {
-                if (person.TimingTimeSlice is not null)
-                    personTimingTimeSlices.Add((people[person.Id], person.TimingTimeSlice.Id));
+                await SqliteDataStore.ApplyChangeSetAsync(dbContext, changeSet).ConfigureAwait(false);
+                await dbContext.SaveChangesAsync(cancellationToken).ConfigureAwait(false);
             }
-            // First save inserts all rows with no person-to-slice links set.
-            await dbContext.SaveChangesAsync(cancellationToken).ConfigureAwait(false);
-            foreach (var (personEntity, timingTimeSliceId) in personTimingTimeSlices)
-                personEntity.TimingTimeSliceId = timingTimeSliceId;
-            // Second save fills in the timing time slice ids; both saves run inside the caller's
-            // transaction, so a failure rolls back both.
+            foreach (var view in snapshot.Views)
+            {
+                var sqliteView = dbContext.Views.Add(new SqliteView { Id = view.Id, ViewDomain = view.Domain, IsSystem = view.IsSystem, Name = view.Name, Predicate = view.Predicate!, Visibility = view.Visibility!, IsAlertingByDefault = view.IsAlertingByDefault }).Entity;
+                var columns = view.Columns.ToDictionary(column => column.Id, column => dbContext.ViewColumns.Add(new SqliteViewColumn { Id = column.Id, View = sqliteView, Name = column.Name, Display = column.Display }).Entity);
+                var parameters = view.Parameters.ToDictionary(parameter => parameter.Id, parameter => dbContext.ViewParameters.Add(new SqliteViewParameter { Id = parameter.Id, View = sqliteView, Name = parameter.Name, DataType = parameter.DataType, TraitId = parameter.TraitId }).Entity);
+                foreach (var perspective in view.Perspectives)
+                {
+                    var sqlitePerspective = dbContext.ViewPerspectives.Add(new SqliteViewPerspective { Id = perspective.Id, View = sqliteView, PersonId = perspective.PersonId, OrderingFormula = perspective.OrderingFormula!, OrderingDescending = perspective.OrderingDescending, Chart = perspective.Chart! }).Entity;
+                    dbContext.ViewPerspectiveColumns.AddRange(perspective.OrderedColumnIds.Select((columnId, order) => new SqliteViewPerspectiveColumn { Perspective = sqlitePerspective, Column = columns[columnId], Order = order }));
+                    dbContext.ViewParameterValues.AddRange(perspective.ParameterValues.Select(value => new SqliteViewParameterValue { Perspective = sqlitePerspective, Parameter = parameters[value.Key], Value = value.Value }));
+                }
+            }
+            // The people were created by the change sets, so they are tracked here already.
+            foreach (var person in snapshot.People)
+            {
+                var sqlitePerson = dbContext.People.Find(person.Id)!;
+                if (person.WorkSchedule is not null)
+                    dbContext.WorkSchedules.Add(new SqliteWorkSchedule { Person = sqlitePerson, Schedule = person.WorkSchedule });
+                if (person.SwitchViewId is Guid switchViewId)
+                    dbContext.PersonSwitchViews.Add(new SqlitePersonSwitchView { Person = sqlitePerson, ViewId = switchViewId });
+                dbContext.PersonStatusAlerting.AddRange(person.StatusAlerting.Select(alerting => new SqlitePersonStatusAlerting { Person = sqlitePerson, Status = dbContext.Statuses.Find(alerting.Key), IsAlerting = alerting.Value }));
+                dbContext.PersonViewAlerting.AddRange(person.ViewAlerting.Select(alerting => new SqlitePersonViewAlerting { Person = sqlitePerson, View = dbContext.Views.Find(alerting.Key), IsAlerting = alerting.Value }));
+                dbContext.PersonTimingFormulas.AddRange(person.TimingFormulas.Select(timingFormula => new SqlitePersonTimingFormula { Person = sqlitePerson, Kind = timingFormula.Key, TimingFormulaId = timingFormula.Value }));
+                // Tiles are ordered in steps of 100, as SqliteDataStore.SetPersonDashboardAsync stores them.
+                dbContext.PersonDashboardTiles.AddRange(person.DashboardTiles.Select((tile, index) => new SqliteDashboardTile
+                {
+                    Id = tile.Id,
+                    Order = (index + 1) * 100,
+                    Person = sqlitePerson,
+                    Status = tile is DashboardStatusTile statusTile ? dbContext.Statuses.Find(statusTile.StatusId) : null!,
+                    View = tile is DashboardChartTile chartTile ? dbContext.Views.Find(chartTile.ViewId) : null!,
+                    Chart = (tile as DashboardChartTile)?.Chart!
+                }));
+            }
+            dbContext.WorkSchedules.Add(new SqliteWorkSchedule { Schedule = snapshot.DefaultWorkSchedule });
             await dbContext.SaveChangesAsync(cancellationToken).ConfigureAwait(false);
         }
     }
