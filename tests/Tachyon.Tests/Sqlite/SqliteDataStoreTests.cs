@@ -154,6 +154,32 @@ public sealed class SqliteDataStoreTests : IDisposable
     }
 
     [Fact]
+    public async Task AssignmentsAndTimeSlicesTheEngineMakesWhenTimingAreWritten()
+    {
+        var path = NewPath();
+        Guid otherWorkItemId = Guid.NewGuid(), otherAssignmentId = Guid.NewGuid(), otherTimeSliceId = Guid.NewGuid();
+        var (workspace, store, core) = await OpenAsync(path);
+        using (workspace)
+        {
+            await core.ApplyTransactionAsync(new DynamoTransaction([new CreatePeople([new Person(personId, none)]), new CreateWorkItems([new WorkItem(workItemId, none), new WorkItem(otherWorkItemId, none)])], "add", personId));
+            await core.ApplyTransactionAsync(new DynamoTransaction([new StartTiming(personId, BuiltInType.WorkItem, workItemId, timeSliceId, assignmentId)], "start", personId));
+            time.Advance(TimeSpan.FromMinutes(2));
+            await core.ApplyTransactionAsync(new DynamoTransaction([new StartTiming(personId, BuiltInType.WorkItem, otherWorkItemId, otherTimeSliceId, otherAssignmentId)], "switch", personId));
+            await core.ApplyTransactionAsync(new DynamoTransaction([new ChangeTiming(personId, otherTimeSliceId, workItemId, assignmentId, BuiltInType.WorkItem)], "change", personId));
+            await store.TerminateAsync();
+        }
+
+        (workspace, _, core) = await OpenAsync(path);
+        using (workspace)
+        {
+            Assert.Equal(new DateTimeOffsetRange(start, start.AddMinutes(2)), core.TryGetTimeSlice(timeSliceId)!.Range);
+            Assert.Equal(assignmentId, core.TryGetTimeSlice(otherTimeSliceId)!.Assignment.Id);
+            Assert.Equal(otherTimeSliceId, core.TryGetPerson(personId)!.TimedSlice!.Id);
+            Assert.Equal(otherWorkItemId, core.TryGetAssignment(otherAssignmentId)!.WorkItem.Id);
+        }
+    }
+
+    [Fact]
     public async Task FailedWriteFaultsTheStore()
     {
         var path = NewPath();
