@@ -14,12 +14,6 @@ public partial class FormulaChecker
     }
 
     /// <summary>
-    /// The functions some of whose arguments are quoted formulas, evaluated for other entities than
-    /// the one the formula is about.
-    /// </summary>
-    public IReadOnlySet<FormulaFunction> ScopedFunctions => scopedFunctions;
-
-    /// <summary>
     /// Gets the type of the values of a data type (<see langword="null" /> for one no value has).
     /// </summary>
     public static Type? GetValueType(DataType dataType) =>

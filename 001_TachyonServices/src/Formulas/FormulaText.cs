@@ -169,9 +169,8 @@ public class FormulaText : IFormulaText
                 completions.Add(new() { Kind = kind, Label = label, InsertText = insertText, Start = start, Length = length, EntityType = entityType, Description = description, ListTraitId = listTraitId });
         }
         foreach (var (name, function) in functionsByName)
-            foreach (var overload in runtimeFormulaFunctionCatalog!.FormulaFunctionOverloadsByFunction.GetValueOrDefault(function, []).Take(1))
-                if (runtimeFormulaFunctionCatalog.FormulaFunctionOverloadsByFunction[function].Any(overload => overload.ReturnTypeFromParameter is not null || fits(FormulaBuilderChoiceKind.Function, overload.ReturnType, FormulaChecker.GetEntityType(overload.DataType))))
-                    Offer(FormulaBuilderChoiceKind.Function, name, $"{name}(", null, null, runtimeFormulaFunctionCatalog.FormulaFunctionDescriptions.GetValueOrDefault(function));
+            if (runtimeFormulaFunctionCatalog!.FormulaFunctionOverloadsByFunction.GetValueOrDefault(function, []).Any(overload => overload.ReturnTypeFromParameter is not null || fits(FormulaBuilderChoiceKind.Function, overload.ReturnType, FormulaChecker.GetEntityType(overload.DataType))))
+                Offer(FormulaBuilderChoiceKind.Function, name, $"{name}(", null, null, runtimeFormulaFunctionCatalog.FormulaFunctionDescriptions.GetValueOrDefault(function));
         foreach (var (name, intrinsicValue) in intrinsicValuesByName)
             Offer(FormulaBuilderChoiceKind.IntrinsicValue, name, name, FormulaChecker.GetIntrinsicValueType(intrinsicValue).Type, FormulaChecker.GetIntrinsicValueType(intrinsicValue).EntityType);
         foreach (var type in completedScopeTypes)
@@ -193,7 +192,6 @@ public class FormulaText : IFormulaText
     public string Format(IFormulaNode formula) => formula switch
     {
         FormulaFunctionCallNode { FormulaFunction: var function, Parameters: [FormulaGuidNode { BuiltInType: null, Guid: var parameterId }] } when FormulaPatternHole.ParameterFunctions.Values.Contains(function) && names.GetName(null, parameterId) is { } name => "@" + Bracket(name),
-        FormulaFunctionCallNode { FormulaFunction: FormulaFunction.DecimalLiteral, Parameters: [FormulaStringNode { Value: var number }] } when ReadNumber(number).Count > 0 && number.All(character => char.IsAsciiDigit(character) || character is '.' or '-') => number,
         FormulaFunctionCallNode call => $"{FormulaBuilder.GetIdentifier(call.FormulaFunction)}({string.Join(", ", call.Parameters.Select(Format))})",
         FormulaBooleanNode { Value: var value } => value ? "True" : "False",
         FormulaLongNode { Value: var value } => value.ToString(CultureInfo.InvariantCulture),
