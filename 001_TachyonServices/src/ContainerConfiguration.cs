@@ -4,7 +4,10 @@ using Microsoft.Extensions.Logging;
 using Tachyon.Services.Actions;
 using Tachyon.Services.Dynamo;
 using Tachyon.Services.Epiforge;
+using Tachyon.Services.Folios;
+using Tachyon.Services.Folios.Views;
 using Tachyon.Services.Formulas;
+using Tachyon.Services.Views;
 
 namespace Tachyon.Services;
 
@@ -60,6 +63,19 @@ public static class ContainerConfiguration
         builder.Register(context => new DynamoCoreClock(context.Resolve<Clock>(), context.Resolve<IDynamoCore>())).As<IClock>().InstancePerLifetimeScope();
         // Formulas evaluated live against the workspace's graph.
         builder.RegisterType<RuntimeFormulaTranscoder>().As<IRuntimeFormulaTranscoder>().InstancePerLifetimeScope();
+        // Views: the manager (which also finds active assignments) reads the workspace's views when it opens;
+        // the views, their columns, pagers and charts are made for each use (a chart in a child scope that
+        // holds its definition), and their makers dispose them.
+        builder.Register(context => new FolioViewManager(context.Resolve<ILifetimeScope>(), context.Resolve<Tachyon.Data.IDataStore>(), context.Resolve<IDynamoCore>(), context.Resolve<IFormulaChecker>(), context.Resolve<IExpressionObserver>(), context.Resolve<IRuntimeFormulaTranscoder>())).As<IViewManager>().As<IActiveAssignments>().InstancePerLifetimeScope();
+        builder.RegisterType<FolioView>().ExternallyOwned().InstancePerDependency();
+        builder.RegisterType<FolioViewColumn>().ExternallyOwned().InstancePerDependency();
+        builder.RegisterType<FolioViewPerspectivePager>().ExternallyOwned().InstancePerDependency();
+        builder.RegisterType<FolioChart>().ExternallyOwned().InstancePerDependency();
+        builder.Register<Func<Tachyon.Data.ChartDefinition, ILifetimeScope>>(context =>
+        {
+            var scope = context.Resolve<ILifetimeScope>();
+            return definition => scope.BeginLifetimeScope(chart => chart.RegisterInstance(definition));
+        });
         return builder;
     }
 }

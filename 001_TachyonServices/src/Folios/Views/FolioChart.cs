@@ -18,7 +18,7 @@ namespace Tachyon.Services.Folios.Views;
 ///     dirty and reclassified, and the categories, series, and cells are cached as groups keyed by their distinct values. The measures are maintained by
 ///     per-group accumulators. Changes are queued and drained in order on the synchronization context current when <c>OpenAsync</c> was called.
 /// </remarks>
-public sealed class FolioChart : SyncDisposable, IChart
+public sealed partial class FolioChart : SyncDisposable, IChart
 {
     #region Nested Types
 
@@ -88,6 +88,12 @@ public sealed class FolioChart : SyncDisposable, IChart
         public IViewEntryValue? Total { get; set; }
 
         public IViewEntryValue? Value { get => this.value; set => this.value = value; }
+
+        public Group(string key)
+        {
+            Key = key;
+            Members = [];
+        }
     }
 
     /// <summary>
@@ -133,6 +139,12 @@ public sealed class FolioChart : SyncDisposable, IChart
         public string SeriesKey { get; set; } = "";
 
         public IViewEntryValue? SeriesValue { get => seriesValue; set => seriesValue = value; }
+
+        public Member(IDynamoEntity entity, FolioViewEntryValue[] observations)
+        {
+            Entity = entity;
+            Observations = observations;
+        }
     }
 
     /// <summary>An entity's numeric reading, with an exact view alongside the approximate one.</summary>

@@ -201,4 +201,22 @@ internal static class ViewCsv
     /// quotes doubled. For example, a"b is written as "a""b".
     /// </summary>
     static readonly char[] quotedCharacters = ['"', ',', '\n', '\r'];
+
+    /// <summary>
+    /// Writes the columns of a snapshot as a header line, then a line for each row.
+    /// </summary>
+    public static async Task WriteAsync(TextWriter writer, ViewPerspectiveSnapshot snapshot)
+    {
+        await writer.WriteLineAsync(Line(snapshot.Columns.Select(column => column.Name))).ConfigureAwait(false);
+        foreach (var row in snapshot.Rows)
+            await writer.WriteLineAsync(Line(row.Values.Select(value => Text(value, null)))).ConfigureAwait(false);
+    }
+
+    /// <summary>
+    /// One line of fields separated by commas.
+    /// </summary>
+    public static string Line(IEnumerable<string> fields) =>
+        string.Join(',', fields.Select(field => field.IndexOfAny(quotedCharacters) < 0 ? field : $"\"{field.Replace("\"", "\"\"")}\""));
+
+    public static string Text(IViewEntryValue value, TimeZoneInfo? timeZone) => value.ToText(timeZone);
 }

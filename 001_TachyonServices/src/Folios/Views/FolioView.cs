@@ -113,31 +113,31 @@ public partial class FolioView : SyncDisposable, IFolioView
 
 	public Task Initialization { get; }
 
-	public bool IsAlertingByDefault { get; private set; }
+	public bool IsAlertingByDefault { get => isAlertingByDefault; private set => Set(isAlertingByDefaultPropertyChangingEventArgs, isAlertingByDefaultPropertyChangedEventArgs, ref isAlertingByDefault, value); }
 
 	public (IFormulaNode Formula, bool Descending) InitialOrdering { get; }
 
 	public OneOf<UserViewKind, SelectionViewKind, TraitSubjectViewKind, ActiveAssignmentsViewKind> Kind { get; }
 
-	public string Name { get; private set; }
+	public string Name { get => name; private set => Set(namePropertyChangingEventArgs, namePropertyChangedEventArgs, ref name, value); }
 
 	public ReadOnlyObservableRangeDictionary<Guid, IViewParameter> Parameters { get; }
 
-	public IFormulaNode? Predicate { get; private set; }
+	public IFormulaNode? Predicate { get => predicateFormula; private set => Set(predicatePropertyChangingEventArgs, predicatePropertyChangedEventArgs, ref predicateFormula, value); }
 
 	public ReadOnlyObservableRangeDictionary<Guid, IViewColumn> RuntimeColumns { get; }
 
 	public ReadOnlyObservableRangeDictionary<Guid, IViewParameter> RuntimeParameters { get; }
 
-	public IRuntimeFormulaNode? RuntimePredicate { get; private set; }
+	public IRuntimeFormulaNode? RuntimePredicate { get => predicate; private set => Set(runtimePredicatePropertyChangingEventArgs, runtimePredicatePropertyChangedEventArgs, ref predicate, value); }
 
-	public IRuntimeFormulaNode? RuntimeVisibility { get; private set; }
+	public IRuntimeFormulaNode? RuntimeVisibility { get => visibility; private set => Set(runtimeVisibilityPropertyChangingEventArgs, runtimeVisibilityPropertyChangedEventArgs, ref visibility, value); }
 
 	public IViewManager ViewManager { get; }
 
 	public ReadOnlyObservableCollection<IViewPerspective> ViewPerspectives { get; }
 
-	public IFormulaNode? Visibility { get; private set; }
+	public IFormulaNode? Visibility { get => visibilityFormula; private set => Set(visibilityPropertyChangingEventArgs, visibilityPropertyChangedEventArgs, ref visibilityFormula, value); }
 
 	public ReadOnlyObservableRangeDictionary<Guid, string> VisibilityFaults { get; }
 

@@ -91,10 +91,10 @@ public class FolioViewColumn : SyncDisposable, IFolioViewColumn
                 RuntimeDisplay = runtimeDisplay;
                 // Display is derived from the runtime form, so a null runtime formula yields a
                 // null Display and a null DisplayDataType.
-                Display = runtimeDisplay is null ? null : runtimeFormulaTranscoder.Untranscode(runtimeDisplay);
+                Display = runtimeDisplay is null ? null : runtimeFormulaTranscoder.Dematerialize(runtimeDisplay);
                 // The data type depends on Display, so it must be computed after Display is
                 // assigned.
-                DisplayDataType = Display?.GetDataType(formulaChecker);
+                DisplayDataType = Display is null ? null : GetDataType(Display);
                 Name = name;
                 // Changed events follow only after every field is set, so a handler reading any
                 // property sees the whole new state.
@@ -118,7 +118,8 @@ public class FolioViewColumn : SyncDisposable, IFolioViewColumn
             {
                 var entity = await dynamoCoreEntityDeletedQueue.DequeueAsync().ConfigureAwait(false);
                 using (await displayLock.LockAsync().ConfigureAwait(false))
-                    RuntimeDisplay.DisposeCheckedIfNotNull(runtimeFormulaTranscoder.Untranscode(display!));
+                    if (RuntimeDisplay?.TryReplaceEntity(entity, lifetimeScope, out var replaced) is true)
+                        (RuntimeDisplay, Display) = (replaced, runtimeFormulaTranscoder.Dematerialize(replaced));
             }
         }
         finally
@@ -140,4 +141,75 @@ public class FolioViewColumn : SyncDisposable, IFolioViewColumn
     /// <inheritdoc/>
     public Task<bool> UpdateAsync(string name, IFormulaNode? display) =>
         View.UpdateColumnAsync(Id, name, display);
+
+    /// <summary>
+    /// A column of <see cref="ViewColumnOptions.View"/>; an entity the display names is replaced in it once the entity
+    /// is deleted.
+    /// </summary>
+    public FolioViewColumn(ViewColumnOptions options, IDataStore dataStore, IDynamoCore dynamoCore, IFormulaChecker formulaChecker, ILifetimeScope lifetimeScope, IRuntimeFormulaTranscoder runtimeFormulaTranscoder)
+    {
+        this.dataStore = dataStore;
+        this.dynamoCore = dynamoCore;
+        this.formulaChecker = formulaChecker;
+        this.lifetimeScope = lifetimeScope;
+        this.runtimeFormulaTranscoder = runtimeFormulaTranscoder;
+        Id = options.Id;
+        View = options.View;
+        name = options.Name;
+        display = options.Display;
+        displayFormula = runtimeFormulaTranscoder.Dematerialize(options.Display);
+        displayDataType = GetDataType(displayFormula);
+        dynamoCoreEntityDeletedQueue = new();
+        dynamoCoreEntityDeletedQueueTerminated = new();
+        dynamoCore.EntityDeleted += DynamoCoreEntityDeleted;
+        _ = ProcessDynamoCoreEntityDeletedQueueAsync();
+    }
+
+    void DynamoCoreEntityDeleted(object? sender, DynamoCoreEntityEventArgs e) =>
+        dynamoCoreEntityDeletedQueue.Enqueue(e.Entity);
+
+    protected override bool Dispose(bool disposing)
+    {
+        if (disposing)
+        {
+            dynamoCore.EntityDeleted -= DynamoCoreEntityDeleted;
+            dynamoCoreEntityDeletedQueue.CompleteAdding();
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// The data type of what a display gives, checked against the view's parameters and the graph's traits; null
+    /// when it does not check or gives no single data type.
+    /// </summary>
+    DataType? GetDataType(IFormulaNode formula)
+    {
+        var check = formulaChecker.Check(formula, new FolioView.CheckingContext(View, dynamoCore));
+        if (!check.IsValid)
+            return null;
+        if (check.ResultEntityType is BuiltInType entityType)
+            return entityType switch
+            {
+                BuiltInType.Person => DataType.Person,
+                BuiltInType.WorkItem => DataType.WorkItem,
+                BuiltInType.Assignment => DataType.Assignment,
+                BuiltInType.TimeSlice => DataType.TimeSlice,
+                BuiltInType.Trait => DataType.Trait,
+                _ => DataType.ListValue
+            };
+        return check.ResultType switch
+        {
+            var type when type == typeof(bool) => DataType.Boolean,
+            var type when type == typeof(DateTimeOffset) => DataType.DateTime,
+            var type when type == typeof(double) => DataType.Float,
+            var type when type == typeof(string) => DataType.SingleLineText,
+            var type when type == typeof(Guid) => DataType.Id,
+            var type when type == typeof(long) => DataType.Integer,
+            var type when type == typeof(decimal) => DataType.Decimal,
+            var type when type == typeof(TimeSpan) => DataType.TimeSpan,
+            var type when type == typeof(DateTimeOffsetRange) => DataType.DateTimeRange,
+            var type when type == typeof(DataType) => DataType.DataType,
+            _ => null
+        };
+    }
 }

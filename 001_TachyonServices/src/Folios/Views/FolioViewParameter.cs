@@ -11,7 +11,7 @@ namespace Tachyon.Services.Folios.Views;
 /// Represents a view parameter for a folio view.
 /// </summary>
 /// <seealso cref="IFolioViewParameter" />
-public class FolioViewParameter(IFolioViewParameter parameterModel, IDataStore dataStore, IView view) : PropertyChangeNotifier, IFolioViewParameter
+public class FolioViewParameter(ViewParameterDefinition parameterModel, IDataStore dataStore, IView view) : PropertyChangeNotifier, IFolioViewParameter
 {
     /// <summary>
     /// The event argument instances are built once and shared by every instance, so raising the
@@ -52,7 +52,7 @@ public class FolioViewParameter(IFolioViewParameter parameterModel, IDataStore d
     {
         get => name;
         // The setter is private, so Name changes only by way of UpdateNameAsync.
-        private set => Change(ref name, value, namePropertyChangedEventArgs, namePropertyChangingEventArgs);
+        private set => Set(namePropertyChangingEventArgs, namePropertyChangedEventArgs, ref name, value);
     }
 
     /// <summary>
@@ -79,20 +79,19 @@ public class FolioViewParameter(IFolioViewParameter parameterModel, IDataStore d
     /// <seealso cref="IFolioViewParameter.UpdateNameAsync" />
     public async Task<bool> UpdateNameAsync(string name)
     {
-        // A zero row count, such as when no stored parameter has this Id, leaves Name untouched
-        // and yields false.
-        if (await dataStore.DbConnection.ExecuteNonQueryAsync(@"UPDATE FolioViewParameters SET Name = @Name WHERE Id = @Id;", new()
+        // A rename the view does not apply, such as for a parameter it no longer has, leaves Name
+        // untouched and yields false.
+        if (await View.UpdateParameterAsync(Id, name))
         {
-            ["Name"] = (DbType.String, name),
-            ["Id"] = (DbType.Guid, Id)
-        }) > 0)
-        {
-            // The in-memory name changes only after the stored row reports at least one affected
-            // row, so listeners never see a rename the store did not accept.
+            // The in-memory name changes only after the view has stored the rename, so listeners
+            // never see a rename the store did not accept.
             Name = name;
             return true;
         }
         else
             return false;
     }
+
+    /// <inheritdoc/>
+    public void ApplyName(string name) => Name = name;
 }

@@ -31,7 +31,7 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
     private static readonly PropertyChangedEventArgs runtimeOrderingPropertyChangedEventArgs = new(nameof(RuntimeOrdering));
     private static readonly PropertyChangingEventArgs runtimeOrderingPropertyChangingEventArgs = new(nameof(RuntimeOrdering));
     private static readonly Expression<Func<IFolioViewColumn, KeyValuePair<Guid, IRuntimeFormulaNode>>> selectColumnDisplay = folioOrderedColumn =>
-        new(folioOrderedColumn.ColumnDefinition.Id, ((IRuntimeFormulaNodeHousing)folioOrderedColumn).FormulaNode);
+        new(folioOrderedColumn.Id, folioOrderedColumn.RuntimeDisplay);
 
     private bool? alertingChoice;
     private bool areEntityLabelsUsed;
@@ -150,39 +150,24 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
     public IView View => view;
     private readonly IFolioView view;
 
-    internal FolioViewPerspective(IView view, Guid perspectivePersonId, FolioViewPerspectiveModel model, ILifetimeScope lifetimeScope, IDataStore dataStore, IDynamoCore dynamoCore, IExpressionObserver expressionObserver, IRuntimeFormulaTranscoder runtimeFormulaTranscoder)
+    internal FolioViewPerspective(IView view, Guid perspectivePersonId, WorkspaceSnapshotViewPerspective model, bool? alertingChoice, ILifetimeScope lifetimeScope, IDataStore dataStore, IDynamoCore dynamoCore, IExpressionObserver expressionObserver, IRuntimeFormulaTranscoder runtimeFormulaTranscoder)
     {
         this.lifetimeScope = lifetimeScope;
         this.view = (IFolioView)view;
-        Id = model.PerspectiveViewId;
+        Id = model.Id;
         PerspectivePersonId = perspectivePersonId;
-        IReadOnlyDictionary<Guid, FolioViewPerspectiveModel.OrderedColumn> modelOrderedColumns = ((FolioViewModel)model.LoadedView!).Columns;
-        // Columns sharing a column definition and order form one group. A single entry binds
-        // straight to the view column for that (definition, order) pair and keeps its model key;
-        // duplicates fall through to the subset branch.
-        foreach (IGrouping<(Guid, int), KeyValuePair<Guid, FolioViewPerspectiveModel.OrderedColumn>> grouping in modelOrderedColumns.ToLookup(kvp => (kvp.Value.ColumnDefinitionId, kvp.Value.Order)))
-            if (grouping.Count() == 1)
-                _ = orderedColumns.ConnectToKeySource(((FolioView)view).OrderedColumnsByColumnDefinitionAndOrder[grouping.Key], column => grouping.Single().Key);
-            else
-            {
-                // Several perspective keys point at the same definition and order, so every key in
-                // the subset resolves to this one view column.
-                IViewColumn viewColumn = ((FolioView)view).ColumnsById[grouping.Key.Item1];
-                List<KeyValuePair<Guid, int>> keysWithOrders = grouping.Select(kvp => new KeyValuePair<Guid, int>(kvp.Key, kvp.Value.Order)).ToList();
-                // Sorting by stored order makes the subset yield keys in column order. With orders
-                // 3, 1, 2 the keys come out as those for 1, 2, 3.
-                keysWithOrders.Sort((x, y) => x.Value.CompareTo(y.Value));
-                _ = orderedColumns.ConnectToKeySource(new KeySubset<Guid>(((FolioView)view).OrderedColumnsByColumnId[grouping.Key.Item1], keysWithOrders.Select(kvp => kvp.Key), false), key => viewColumn);
-            }
+        // The view's columns come in the order the person gave them; those the person never
+        // ordered follow in the view's order.
+        orderedColumns.Reset(view.Columns.Values.OrderBy(column => model.OrderedColumnIds.ToList().IndexOf(column.Id) is var index and >= 0 ? index : int.MaxValue));
         RuntimeOrderedColumns = orderedColumns.AsReadOnly();
         // Both properties expose the same read-only wrapper, so runtime and stored column order
         // cannot drift apart.
         OrderedColumns = RuntimeOrderedColumns;
-        orderedColumnsMirror = new ClientListMirror<IViewColumn>((FolioView)view, this, this.view.IdAware, orderedColumns);
-        Ordering = model.Ordering;
+        orderedColumnsMirror = new ClientListMirror<IViewColumn>(orderedColumns, null);
+        Ordering = (model.OrderingFormula!, model.OrderingDescending);
         // The runtime form is always decoded from the stored formula, so the two halves of the
         // ordering describe the same sort.
-        RuntimeOrdering = (runtimeFormulaTranscoder.Decode(Ordering.Formula), Ordering.Descending);
+        RuntimeOrdering = (Ordering.Formula is null ? null! : runtimeFormulaTranscoder.Materialize(Ordering.Formula), Ordering.Descending);
         this.dataStore = dataStore;
         this.dynamoCore = dynamoCore;
         entities.Engage();
@@ -190,16 +175,33 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
         // No entity query runs yet; the collection stays empty until a query is built.
         isEntityQueryTerminated = true;
         this.expressionObserver = expressionObserver;
-        folioOrderedColumnsQuery = ((FolioView)view).OrderedColumns.ObserveQuery(expressionObserver);
+        folioOrderedColumnsQuery = orderedColumns.ObserveQuery(expressionObserver).ObserveCast<IFolioViewColumn>();
         columnDisplaysQuery = folioOrderedColumnsQuery.ObserveSelect(selectColumnDisplay);
-        formulaExpressionBuildingOptions = new(this.dataStore, this.dynamoCore, dynamoCore.LinkExpressionBuilder, entities, expressionObserver, runtimeFormulaTranscoder);
+        columnDisplays = [.. columnDisplaysQuery];
+        columnDisplaysQuery.CollectionChanged += (_, _) =>
+        {
+            columnDisplays = [.. columnDisplaysQuery];
+            ColumnDisplaysChanged?.Invoke(this, EventArgs.Empty);
+        };
+        formulaExpressionBuildingOptions = new(runtimeParameterValues.AsReadOnly(), dynamoCore.TryGetPerson(perspectivePersonId));
         runtimeParameterValuesReadOnly = new(runtimeParameterValues);
-        parameterValuesMirror = new ClientDictionaryMirror<Guid, IViewEntryValue>((FolioView)view, this, this.view.IdAware, parameterValues);
+        parameterValuesMirror = new ClientDictionaryMirror<Guid, IViewEntryValue>(parameterValues, null);
         ParameterValues = parameterValues.AsReadOnly();
-        predicateFaultsMirror = new ClientDictionaryMirror<Guid, string>((FolioView)view, this, this.view.IdAware, predicateFaults);
+        predicateFaultsMirror = new ClientDictionaryMirror<Guid, string>(predicateFaults, null);
         PredicateFaults = predicateFaults.AsReadOnly();
         this.runtimeFormulaTranscoder = runtimeFormulaTranscoder;
         collectionObserver = new CollectionObserver(expressionObserver);
+        // Each parameter of the view has a value, null until the person sets one.
+        foreach (var parameter in view.Parameters.Values)
+            runtimeParameterValues[parameter.Id] = null;
+        foreach (var (parameterId, value) in model.ParameterValues)
+        {
+            parameterValues[parameterId] = value;
+            runtimeParameterValues[parameterId] = RuntimeValueOf(value);
+        }
+        chart = model.Chart;
+        this.alertingChoice = alertingChoice;
+        isAlerting = alertingChoice ?? view.IsAlertingByDefault;
         // Construction starts initialization but does not await it. Callers must await
         // Initialization before relying on copied ordering, parameters or chart.
         Initialization = InitializeAsync();
@@ -225,17 +227,16 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
             // Ordering and RuntimeOrdering are set together under the ordering lock so readers
             // never see one updated without the other.
             Ordering = anotherPerspectiveOrdering;
-            RuntimeOrdering = (runtimeFormulaTranscoder.Decode(anotherPerspectiveOrdering.Formula), anotherPerspectiveOrdering.Descending);
+            RuntimeOrdering = (anotherPerspectiveOrdering.Formula is null ? null! : runtimeFormulaTranscoder.Materialize(anotherPerspectiveOrdering.Formula), anotherPerspectiveOrdering.Descending);
         }
         using (await parameterValuesLock.LockAsync().ConfigureAwait(false))
             foreach (KeyValuePair<Guid, IViewEntryValue> parameterValue in anotherPerspective.ParameterValues)
                 parameterValues[parameterValue.Key] = parameterValue.Value;
-        // The chart is deep copied under this perspective's Id rather than shared, so later edits
-        // to either chart stay separate. This cast requires the other perspective to be a
-        // FolioViewPerspective.
+        // The chart is copied and stored under this perspective's Id rather than shared. This cast
+        // requires the other perspective to be a FolioViewPerspective.
         if (((FolioViewPerspective)anotherPerspective).Chart is ChartDefinition other)
             using (await chartLock.LockAsync().ConfigureAwait(false))
-                Chart = await dataStore.Connection.DeepCopyChartDefinitionAsync(other, Id).ConfigureAwait(false);
+                await dataStore.UpdateViewPerspectiveChartAsync(Id, Chart = other with { }).ConfigureAwait(false);
     }
 
     public async Task<IDisposable> LockOrderedColumnsAsync()
@@ -254,11 +255,12 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
     {
         if (column is null)
             throw new ArgumentNullException(nameof(column));
-        // The column's order lock is taken before the column-list lock. If the move cannot be
-        // applied, the column is told of the order discrepancy instead.
-        using (await column.LockOrderAsync().ConfigureAwait(false))
+        // A column the perspective does not show cannot be moved.
         using (await LockOrderedColumnsAsync().ConfigureAwait(false))
-            return await MoveItemAsync(orderedColumns, column, order, columns => ColumnOrderChangedAsync(columns), onMoveBack: _ => column.NotifyOfOrderDiscrepancy()).ConfigureAwait(false);
+            if (MoveItem(orderedColumns, column, order) is false)
+                return false;
+        await SaveOrderedColumnsAsync().ConfigureAwait(false);
+        return true;
     }
 
     public async Task ObserveEntitiesAsync(NotifyCollectionChangedEventHandler handler)
@@ -286,12 +288,12 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
             throw new ArgumentNullException(nameof(definition));
         if (selectionPerspectives is null)
             throw new ArgumentNullException(nameof(selectionPerspectives));
-        // Each chart gets a child lifetime scope keyed by its definition, and the chart is built
+        // The chart reads the entities, so the entity query is made live first.
+        (await EnsureLiveAsync().ConfigureAwait(false)).Dispose();
+        // Each chart gets a child lifetime scope holding its definition, and the chart is built
         // from that scope's factory.
         FolioChart chart = lifetimeScope.Resolve<Func<ChartDefinition, ILifetimeScope>>()(definition).Resolve<FolioChart.Factory>()(this, selectionPerspectives, definition);
-        // The open-thread lock is taken on the definition, not the chart, before the chart is
-        // returned.
-        await definition.LockOpenThreadAsync().ConfigureAwait(false);
+        await chart.Opened.ConfigureAwait(false);
         return chart;
     }
 
@@ -300,8 +302,6 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
 
     public async Task<IViewPerspectivePager> OpenPagerAsync(bool isFirstColumnOnly, ViewPerspectivePagerPagination pagination, IReadOnlyDictionary<IEntityScope, IFolioViewPerspective> selectionPerspectives)
     {
-        if (pagination is null)
-            throw new ArgumentNullException(nameof(pagination));
         if (selectionPerspectives is null)
             throw new ArgumentNullException(nameof(selectionPerspectives));
         ((FolioView)view!).ThrowIfTerminatedOrDisposed();
@@ -309,7 +309,6 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
         using (await LockOrderedColumnsAsync().ConfigureAwait(false))
         {
             FolioViewPerspectivePager pager = lifetimeScope.Resolve<FolioViewPerspectivePager.Factory>()(this, isFirstColumnOnly, pagination, selectionPerspectives);
-            await pager.LockOpenThreadAsync().ConfigureAwait(false);
             return pager;
         }
     }
@@ -349,7 +348,7 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
             if (args.Action == NotifyCollectionChangedAction.Reset)
             {
                 using (await EnsureLiveOrLoanedAsync(entitiesLock).ConfigureAwait(false))
-                    entities.Reset(entityQuery!);
+                    entities.Reset(SortedEntities());
                 continue;
             }
             using (await EnsureLiveOrLoanedAsync(entitiesLock).ConfigureAwait(false))
@@ -378,7 +377,7 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
             areEntityLabelsUsed = false;
             try
             {
-                coreEntityQuery?.Rebuild();
+                RebuildCoreEntityQuery();
                 if (entityQuery is not null)
                     entityQuery.CollectionChanged -= entityQuery_CollectionChanged;
                 // The clear runs on the thread pool, not on the caller's context.
@@ -400,27 +399,12 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
 
     private async Task SaveOrderedColumnsAsync()
     {
-        HashSet<Guid> identifiers = [];
-        Dictionary<Guid, FolioViewPerspectiveModel.OrderedColumn> columnModels = [];
         using (await LockOrderingAsync().ConfigureAwait(false))
         using (await orderedColumnsLock.LockAsync().ConfigureAwait(false))
         {
-            // Columns are grouped by definition and order. A unique pair is stored by its
-            // definition id alone. Each duplicate gets a fresh Guid and its own row so that every
-            // copy survives a reload.
-            foreach (IGrouping<(Guid ColumnDefinitionId, int Order), IViewColumn> grouping in orderedColumns.ToLookup(viewColumn => (viewColumn.ColumnDefinition.Id, viewColumn.Order)))
-                if (grouping.Count() == 1)
-                    identifiers.Add(grouping.Key.ColumnDefinitionId);
-                else
-                    foreach (IViewColumn column in grouping)
-                    {
-                        Guid id = Guid.NewGuid();
-                        identifiers.Add(id);
-                        columnModels[id] = new FolioViewPerspectiveModel.OrderedColumn(Id, 0, grouping.Key.ColumnDefinitionId, id, grouping.Key.Order);
-                    }
             // The store runs while the ordering and column locks are held, so the saved columns
             // and ordering match each other.
-            await dataStore.StoreFolioViewPerspectiveAsync(Id, identifiers, columnModels, Ordering).ConfigureAwait(false);
+            await dataStore.UpdateViewPerspectiveColumnOrderAsync(Id, [.. orderedColumns.Select(column => column.Id)]).ConfigureAwait(false);
         }
     }
 
@@ -434,7 +418,7 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
         {
             // Persistence comes first; the in-memory state changes only if the transaction
             // succeeds.
-            await dataStore.ExecuteTransactionAsync(async connection => await connection.StoreSetIsForPersonFolioViewPerspectiveAlertingOperation.WriteAsync(connection, PerspectivePersonId, Id, isAlerting), asynchronous: true).ConfigureAwait(false);
+            await dataStore.SetPersonViewAlertingAsync(PerspectivePersonId, View.Id, isAlerting).ConfigureAwait(false);
             alertingChoice = isAlerting;
             // Null stores "no choice" but reads as not alerting.
             IsAlerting = isAlerting ?? false;
@@ -448,9 +432,8 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
         using (await chartLock.LockAsync().ConfigureAwait(false))
         {
             Chart = chart;
-            // The store writes the chart id under a fixed state key, or null when the chart is
-            // cleared.
-            await dataStore.Connection.StoreSetStateOperation.WriteAsync(dataStore.Connection, "TACHYON_FOLIO_VIEW_PERSPECTIVE_CHART_DEFINITION", Id, Chart?.Id).ConfigureAwait(false);
+            // The store writes the chart under this perspective, or null when the chart is cleared.
+            await dataStore.UpdateViewPerspectiveChartAsync(Id, Chart).ConfigureAwait(false);
         }
     }
 
@@ -458,29 +441,22 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
     {
         if (parameter is null)
             throw new ArgumentNullException(nameof(parameter));
-        if (!object.ReferenceEquals(parameter.Perspective, this))
+        if (!object.ReferenceEquals(parameter.View, View))
             throw new ArgumentException($"{nameof(parameter)} is not for the current perspective.");
         if (value is null)
             throw new ArgumentNullException(nameof(value));
-        if (value.EntryValueType != parameter.ParameterDefinition.ValueType)
+        if (!IsOfDataType(value, parameter.DataType))
             throw new ArgumentException("Incorrect value type.");
         using (await parameterValuesLock.LockAsync().ConfigureAwait(false))
         {
-            bool isBooleanPredicateParameter = parameter.ParameterDefinition is ParameterModel parameterModel && parameterModel.IsBooleanPredicateParameter;
-            object? runtimeValue = value.EntryValue;
+            object? runtimeValue = RuntimeValueOf(value);
             // An unchanged value returns false without storing anything or rebuilding the query.
-            if (parameterValues.TryGetValue(parameter.Id, out IViewEntryValue? originalParameterValue) && Equals(runtimeValue, originalParameterValue.EntryValue))
+            if (parameterValues.TryGetValue(parameter.Id, out IViewEntryValue? originalParameterValue) && Equals(runtimeValue, RuntimeValueOf(originalParameterValue)))
                 return false;
-            await dataStore.Connection.StoreEntryOperationAsync(new ViewModel.ViewParameterValueIsKnownOperation(parameter.EntryReference.ParsedModelReference, value)).ConfigureAwait(false);
+            await dataStore.SetUserViewParameterValueAsync(View.Id, PerspectivePersonId, parameter.Id, value).ConfigureAwait(false);
             parameterValues[parameter.Id] = value;
             runtimeParameterValues[parameter.Id] = runtimeValue;
-            bool clearPredicateFault = true;
-            if (isBooleanPredicateParameter)
-                clearPredicateFault = ((bool?)runtimeValue == true ? (bool?)true : null) == ((bool?)parameter.DefaultEntryValue.DynamicValue == true ? (bool?)true : null);
-            if (clearPredicateFault)
-                _ = predicateFaults.Remove(parameter.ParameterDefinition.Id);
-            else
-                predicateFaults[parameter.ParameterDefinition.Id] = parameter.ParameterDefinition.PredicateFaultDescription!;
+            _ = predicateFaults.Remove(parameter.Id);
             // The entity query is rebuilt while the parameter lock is still held, so each rebuild
             // sees one consistent set of values.
             return await RebuildEntityQueryLabeledByCurrentSourcesAsync().ConfigureAwait(false);
@@ -490,7 +466,7 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
     public async ValueTask TerminateAsync()
     {
         using (await EnsureLiveAsync().ConfigureAwait(false))
-            await Task.Run(() => ((Folios)lifetimeScope.Resolve<IFolios>()).ForgetPerspectiveOfFolioView((IFolioView)view, Id));
+            await Task.Run(() => ((FolioView)view).ForgetPerspective(this));
         await TermAsync().ConfigureAwait(false);
     }
 
@@ -512,16 +488,15 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
             }
             else
             {
-                ValidateFormulaResult validateFormulaResult = formula.Validate(view.FormulasFactory, view.HasDynamicInOutputParameters, ordering: true);
-                // The formula is rejected, with the ordering left unchanged, if it refers to
-                // parameters it cannot reach.
-                if (validateFormulaResult.UnreachedParameters.Any())
+                // The formula is rejected, with the ordering left unchanged, if it does not check
+                // against the view.
+                if (!await view.IsFormulaValidAsync(formula).ConfigureAwait(false))
                     return false;
                 Ordering = (formula, descending);
-                RuntimeOrdering = (runtimeFormulaTranscoder.Decode(formula), descending);
+                RuntimeOrdering = (runtimeFormulaTranscoder.Materialize(formula), descending);
             }
-            // The cleared faults are persisted before the entity query is rebuilt.
-            await dataStore.Connection.StoreEntryOperationAsync(new ViewPerspectiveModel.UpdatePredicateFaultsOperation(ParsedModelReference, predicateFaults)).ConfigureAwait(false);
+            // The ordering is stored before the entity query is rebuilt.
+            await dataStore.UpdateViewPerspectiveOrderingAsync(Id, Ordering.Formula, descending).ConfigureAwait(false);
             return await RebuildEntityQueryLabeledByCurrentSourcesAsync().ConfigureAwait(false);
         }
     }
