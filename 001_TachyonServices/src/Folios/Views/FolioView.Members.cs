@@ -28,6 +28,7 @@ public partial class FolioView
 	/// </summary>
 	readonly HashSet<Guid> createdPerspectiveIds = [];
 	Task? peopleQueryCollectionChangeQueueProcessing;
+	int isTerminated;
 
 	static FolioView()
 	{
@@ -411,6 +412,8 @@ public partial class FolioView
 	/// <inheritdoc/>
 	public async ValueTask TerminateAsync()
 	{
+		if (Interlocked.Exchange(ref isTerminated, 1) == 1)
+			return;
 		peopleQueryCollectionChangeQueueTerminated.Set();
 		dynamoCoreEntityDeletedQueueTerminated.Set();
 		dynamoCore.EntityDeleted -= DynamoCoreEntityDeleted;

@@ -102,6 +102,7 @@ public partial class FolioViewManager
                 foreach (var view in gone)
                     await view.TerminateAsync();
                 await Task.WhenAll(created.Select(InitializeSystemViewAsync));
+                UpdateSelectionPerspectives();
                 initialized.TrySetResult();
             }
         }
@@ -109,6 +110,24 @@ public partial class FolioViewManager
         {
             initialized.TrySetResult();
         }
+    }
+
+    /// <summary>
+    /// Gives each person the perspectives of the selection views by their entity scopes.
+    /// </summary>
+    void UpdateSelectionPerspectives()
+    {
+        var selectionViews = _views.OfType<FolioView>().Where(view => view.Kind.IsT1).ToList();
+        using (_selectionPerspectivesGate.EnterScope())
+            foreach (var perspective in selectionViews.SelectMany(view => view.ViewPerspectives).OfType<IFolioViewPerspective>())
+            {
+                if (!_selectionPerspectivesByPerson.TryGetValue(perspective.PerspectivePersonId, out var perspectives))
+                {
+                    var byScope = new ObservableConcurrentDictionary<IEntityScope, IFolioViewPerspective>();
+                    _selectionPerspectivesByPerson[perspective.PerspectivePersonId] = perspectives = (byScope, byScope);
+                }
+                perspectives.perspectivesByScope[((FolioView)perspective.View).EntityScope] = perspective;
+            }
     }
 
     /// <summary>

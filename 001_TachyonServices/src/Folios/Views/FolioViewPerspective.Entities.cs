@@ -140,6 +140,7 @@ public partial class FolioViewPerspective
         coreEntityQuery?.Dispose();
         coreEntityQuery = dynamoCore.QueryEntities(((FolioView)view).EntityScope, view.RuntimePredicate?.BuildPredicateExpression(formulaExpressionBuildingOptions));
         entityQuery = coreEntityQuery.ObserveQuery(expressionObserver);
+        entityQuery.CollectionChanged += entityQuery_CollectionChanged;
         orderingQuery = RuntimeOrdering.Formula is { } ordering ? entityQuery.ObserveToDictionary(entity => entity, ordering.BuildOrderingExpression(formulaExpressionBuildingOptions, RuntimeOrdering.Descending)) : null;
         if (orderingQuery is not null)
             orderingQuery.DictionaryChanged += (_, _) => entityQueryCollectionChangeQueue.Enqueue(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));

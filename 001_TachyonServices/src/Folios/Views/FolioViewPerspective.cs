@@ -231,7 +231,10 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
         }
         using (await parameterValuesLock.LockAsync().ConfigureAwait(false))
             foreach (KeyValuePair<Guid, IViewEntryValue> parameterValue in anotherPerspective.ParameterValues)
+            {
                 parameterValues[parameterValue.Key] = parameterValue.Value;
+                runtimeParameterValues[parameterValue.Key] = RuntimeValueOf(parameterValue.Value);
+            }
         // The chart is copied and stored under this perspective's Id rather than shared. This cast
         // requires the other perspective to be a FolioViewPerspective.
         if (((FolioViewPerspective)anotherPerspective).Chart is ChartDefinition other)
