@@ -257,6 +257,11 @@ public partial class FolioView
 	internal void ForgetPerspective(IViewPerspective perspective) =>
 		viewPerspectives.Remove(perspective);
 
+	/// <summary>
+	/// Whether the view is being terminated or was.
+	/// </summary>
+	internal bool IsTerminated => Volatile.Read(ref isTerminated) == 1;
+
 	internal void ThrowIfTerminatedOrDisposed() =>
 		ThrowIfDisposalStartedOrCompleted();
 

@@ -77,8 +77,7 @@ public partial class FolioViewManager
     /// </summary>
     readonly AsyncProducerConsumerQueue<object> _entityScopesCollectionChangeQueue = new();
     /// <summary>
-    /// TerminateAsync sets this event. InitializeAsync waits on it, which keeps Initialization
-    /// pending for the life of the manager.
+    /// TerminateAsync sets this event, which ends the processor of the queue.
     /// </summary>
     readonly AsyncManualResetEvent _entityScopesCollectionChangeQueueTerminated = new();
     readonly IExpressionObserver _expressionObserver;
@@ -560,6 +559,8 @@ public partial class FolioViewManager
             try { await Task.WhenAll(_views.ToList().Select(_ => _.TerminateAsync().AsTask())); }
             catch (Exception e) { _log.TerminatingViewTerminationException(viewManagerType: GetType().FullName!, e); }
         }
+        foreach (var query in new IDisposable[] { _builtInScopes, _builtInTraitSubjects, _listValueTraitsScopes, _listValueTraitsTraitSubjects, _listValueTraitsQuery, _listValueTraitsEntitiesQuery, _listValueTraits, _peopleQuery, _peopleEntitiesQuery, _people })
+            query.Dispose();
         _log.TerminatingCompleted(managerType: GetType().FullName!);
     }
 

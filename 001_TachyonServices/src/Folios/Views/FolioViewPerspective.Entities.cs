@@ -63,7 +63,7 @@ public partial class FolioViewPerspective
     private async Task<IDisposable> EnsureLiveAsync()
     {
         using (await entityQueryLock.LockAsync().ConfigureAwait(false))
-            if (isEntityQueryTerminated && !IsDisposed)
+            if (isEntityQueryTerminated && !IsDisposed && !((FolioView)view).IsTerminated)
             {
                 isEntityQueryTerminated = false;
                 RebuildCoreEntityQuery();
