@@ -1,4 +1,5 @@
 using Tachyon.Data;
+using Tachyon.Services.Dynamo;
 
 namespace Tachyon.Services.Folios;
 
@@ -13,16 +14,16 @@ public static class FolioDisplayDataTypes
     /// </summary>
     static readonly IReadOnlyDictionary<FormulaFunction, DataType> dataTypesByReferencingFunction = new Dictionary<FormulaFunction, DataType>
     {
-        [FormulaFunction.Person] = PrimitiveDataTypes.Person,
-        [FormulaFunction.Position] = PrimitiveDataTypes.Position,
-        [FormulaFunction.Status] = PrimitiveDataTypes.Status,
-        [FormulaFunction.TimeframeAfter] = PrimitiveDataTypes.Timeframe,
-        [FormulaFunction.TimeframeBefore] = PrimitiveDataTypes.Timeframe,
-        [FormulaFunction.TimeframeCurrent] = PrimitiveDataTypes.Timeframe,
-        [FormulaFunction.TimeframeFollowing] = PrimitiveDataTypes.Timeframe,
-        [FormulaFunction.TimeframePrevious] = PrimitiveDataTypes.Timeframe,
-        [FormulaFunction.TimeframeSimilarBefore] = PrimitiveDataTypes.Timeframe,
-        [FormulaFunction.WorkItem] = PrimitiveDataTypes.WorkItem,
+        [FormulaFunction.Person] = DataType.Person,
+        [FormulaFunction.Position] = DataType.Assignment,
+        [FormulaFunction.Status] = DataType.ListValue,
+        [FormulaFunction.TimeframeAfter] = DataType.DateTimeRange,
+        [FormulaFunction.TimeframeBefore] = DataType.DateTimeRange,
+        [FormulaFunction.TimeframeCurrent] = DataType.DateTimeRange,
+        [FormulaFunction.TimeframeFollowing] = DataType.DateTimeRange,
+        [FormulaFunction.TimeframePrevious] = DataType.DateTimeRange,
+        [FormulaFunction.TimeframeSimilarBefore] = DataType.DateTimeRange,
+        [FormulaFunction.WorkItem] = DataType.WorkItem,
     };
 
     /// <summary>
@@ -31,10 +32,10 @@ public static class FolioDisplayDataTypes
     /// </summary>
     static readonly IReadOnlyDictionary<Type, DataType> dataTypesByResultType = new Dictionary<Type, DataType>
     {
-        [typeof(PersonReference)] = PrimitiveDataTypes.Person,
-        [typeof(PositionReference)] = PrimitiveDataTypes.Position,
-        [typeof(StatusReference)] = PrimitiveDataTypes.Status,
-        [typeof(TimeframeReference)] = PrimitiveDataTypes.Timeframe,
-        [typeof(WorkItemReference)] = PrimitiveDataTypes.WorkItem,
+        [typeof(IDynamoPerson)] = DataType.Person,
+        [typeof(IDynamoAssignment)] = DataType.Assignment,
+        [typeof(IDynamoListValue)] = DataType.ListValue,
+        [typeof(DateTimeOffsetRange)] = DataType.DateTimeRange,
+        [typeof(IDynamoWorkItem)] = DataType.WorkItem,
     };
 }

@@ -3,6 +3,7 @@ using Nito.AsyncEx;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Tachyon.Data;
 using Tachyon.Services.Dynamo;
 using Tachyon.Services.Views;
 
@@ -17,9 +18,21 @@ namespace Tachyon.Services.Folios
     /// </remarks>
     /// <param name="dynamoCore">The Dynamo core.</param>
     /// <param name="viewManager">The View Manager.</param>
-    /// <param name="desk">The Desk of the Folio Desk instance this overseer serves.</param>
-    public partial class FolioListValueTraitConventions(IDynamoCore dynamoCore, IViewManager viewManager, IDesk desk) : SyncDisposable, IListValueTraitConventions
+    /// <param name="options">The ids of the traits that hold the conventions.</param>
+    public partial class FolioListValueTraitConventions : SyncDisposable, IListValueTraitConventions
     {
+        public FolioListValueTraitConventions(IDynamoCore dynamoCore, IViewManager viewManager, ListValueTraitConventionsOptions options)
+        {
+            this.dynamoCore = dynamoCore;
+            this.viewManager = viewManager;
+            fieldDisplayOrderTraitId = options.FieldDisplayOrderTraitId;
+            fieldNameTraitId = options.FieldNameTraitId;
+            selectionNameTraitId = options.SelectionNameTraitId;
+            dynamoCore.TraitValueCreated += TraitValueChanged;
+            dynamoCore.TraitValueUpdated += TraitValueChanged;
+            workQueueProcessing = Task.Run(ProcessWorkQueueAsync);
+            workQueue.Enqueue((null, RenameAllAsync));
+        }
 
         #region Events
 
@@ -32,18 +45,15 @@ namespace Tachyon.Services.Folios
 
         #region Fields
 
-        readonly IDynamoCore dynamoCore = dynamoCore;
-        /// <summary>
-        /// Starts at the Desk id, the same marker the presence check compares against.
-        /// </summary>
-        readonly Guid fieldDisplayOrderTraitId = desk.Id;
-        readonly Guid fieldNameTraitId = desk.Id;
+        readonly IDynamoCore dynamoCore;
+        readonly Guid fieldDisplayOrderTraitId;
+        readonly Guid fieldNameTraitId;
         /// <summary>
         /// Tracks the current name of each list value trait, keyed by its trait id.
         /// </summary>
         readonly Dictionary<Guid, string> listValueTraitNames = [];
-        readonly Guid selectionNameTraitId = desk.Id;
-        readonly IViewManager viewManager = viewManager;
+        readonly Guid selectionNameTraitId;
+        readonly IViewManager viewManager;
         /// <summary>
         /// Work is queued so that changes are handled one at a time; the trait id may be null for
         /// work tied to no single list value trait.
@@ -56,10 +66,90 @@ namespace Tachyon.Services.Folios
         #region Properties
 
         /// <summary>
-        /// Conventions count as present only once the field name trait id differs from the Desk id,
-        /// which these fields start with as their "not yet resolved" marker.
+        /// Conventions count as present only once the workspace has the field name trait.
         /// </summary>
-        bool AreConventionsPresent => fieldNameTraitId != desk.Id;
+        bool AreConventionsPresent => dynamoCore.TryGetTrait(fieldNameTraitId) is not null;
+
+        #endregion
+
+        #region Methods
+
+        protected override bool Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                dynamoCore.TraitValueCreated -= TraitValueChanged;
+                dynamoCore.TraitValueUpdated -= TraitValueChanged;
+                workQueue.CompleteAdding();
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The name of a list value trait: its selection name, or else its field name.
+        /// </summary>
+        string? GetName(IDynamoTrait trait)
+        {
+            foreach (var nameTraitId in new[] { selectionNameTraitId, fieldNameTraitId })
+                if (dynamoCore.TryGetTrait(nameTraitId) is { } nameTrait)
+                {
+                    using var query = dynamoCore.QueryTraitValue(trait, nameTrait);
+                    if (query.Value is string { Length: > 0 } name)
+                        return name;
+                }
+            return null;
+        }
+
+        async Task ProcessWorkQueueAsync()
+        {
+            while (await workQueue.OutputAvailableAsync().ConfigureAwait(false))
+            {
+                var (traitId, action) = await workQueue.DequeueAsync().ConfigureAwait(false);
+                try
+                {
+                    await action().ConfigureAwait(false);
+                }
+                catch (Exception ex)
+                {
+                    Faulted?.Invoke(this, new ListValueTraitConventionsFaultedEventArgs { Exception = ex, ListValueTraitId = traitId });
+                }
+            }
+        }
+
+        async Task RenameAllAsync()
+        {
+            if (!AreConventionsPresent)
+                return;
+            using var traits = await dynamoCore.QueryEntitiesAsync(new BuiltInEntityScope(BuiltInType.Trait)).ConfigureAwait(false);
+            foreach (var trait in traits.OfType<IDynamoTrait>().Where(trait => trait.DataType is DataType.ListValue).ToList())
+                await RenameViewsAsync(trait).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// Names the views of a list value trait's values after the trait.
+        /// </summary>
+        async Task RenameViewsAsync(IDynamoTrait trait)
+        {
+            if (GetName(trait) is not { } name || (listValueTraitNames.TryGetValue(trait.Id, out var known) && known == name))
+                return;
+            listValueTraitNames[trait.Id] = name;
+            await viewManager.Initialization.ConfigureAwait(false);
+            foreach (var view in viewManager.Views.Where(view => view.Kind.Value is TraitSubjectViewKind { TraitSubject: TraitTraitSubject subject } && subject.TraitId == trait.Id && view.Name != name).ToList())
+                await viewManager.UpdateViewAsync(view.Id, name, view.Predicate, view.Visibility).ConfigureAwait(false);
+        }
+
+        public async ValueTask TerminateAsync()
+        {
+            workQueue.CompleteAdding();
+            await workQueueProcessing.ConfigureAwait(false);
+        }
+
+        void TraitValueChanged(object? sender, DynamoCoreTraitValueEventArgs e)
+        {
+            // A list value trait's selection or field name changed: its views follow.
+            if (e.TraitValue.Entity is IDynamoTrait { DataType: DataType.ListValue } trait && (e.TraitValue.Trait.Id == fieldNameTraitId || e.TraitValue.Trait.Id == selectionNameTraitId))
+                workQueue.Enqueue((trait.Id, () => RenameViewsAsync(trait)));
+        }
 
         #endregion
 
