@@ -84,8 +84,87 @@ static class FolioGrindstone4Views
     /// Translates views imported from the older database into preset views; the view type and scope
     /// are set per view before the members below are read.
     /// </summary>
+    /// <summary>
+    /// Translates the older views: item, person and period views with text filters come over; any
+    /// other view is left behind by name.
+    /// </summary>
+    internal static Translation Translate(Traits traits, IReadOnlyDictionary<Guid, string> gFields, IReadOnlyList<Grindstone4View> views)
+    {
+        var context = new Context(traits, gFields);
+        var translated = new List<PresetUserView>();
+        var viewsLeftBehind = new List<string>();
+        var columnsLeftBehind = new List<string>();
+        foreach (var view in views)
+        {
+            if (context.Translate(view, columnsLeftBehind) is { } userView)
+                translated.Add(userView);
+            else
+                viewsLeftBehind.Add(view.Name);
+        }
+        return new Translation { Views = translated, ViewAlerting = translated.ToDictionary(view => view.Id, _ => false), ViewsLeftBehind = viewsLeftBehind, ColumnsLeftBehind = columnsLeftBehind };
+    }
+
     private sealed class Context(Traits traits, IReadOnlyDictionary<Guid, string> gFields)
     {
+        /// <summary>
+        /// The preset view for an older view, or null when it cannot be carried over.
+        /// </summary>
+        public PresetUserView? Translate(Grindstone4View view, List<string> columnsLeftBehind)
+        {
+            type = view.Type;
+            BuiltInType builtInType;
+            switch (view.Type)
+            {
+                case Grindstone4ViewType.Item: builtInType = BuiltInType.WorkItem; break;
+                case Grindstone4ViewType.Person: builtInType = BuiltInType.Person; break;
+                case Grindstone4ViewType.Period: builtInType = BuiltInType.TimeSlice; break;
+                default: return null;
+            }
+            scope = new BuiltInEntityScope(builtInType);
+            var conditions = new List<IFormulaNode>();
+            foreach (var filter in view.Filters)
+            {
+                // Only an equality with one value on a text attribute of the items can be said as a formula.
+                if (view.Type is not Grindstone4ViewType.Item || !traits.AttributeTraitIds.TryGetValue(filter.AttributeId, out var traitId) || traits.EnumeratedAttributeIds.Contains(filter.AttributeId) || (filter.Operation & ~Grindstone4FilterOperation.CaseInsensitive) is not Grindstone4FilterOperation.EqualTo || filter.Values.Count is not 1)
+                {
+                    columnsLeftBehind.Add(gFields.TryGetValue(filter.AttributeId, out var field) ? $"{view.Name}: {field}" : view.Name);
+                    return null;
+                }
+                conditions.Add(new FormulaFunctionCallNode(FormulaFunction.Equal, [TraitValue(traitId), new FormulaStringNode(filter.Values[0])]));
+            }
+            var columns = new List<PresetViewColumn>();
+            void Column(string name, IFormulaNode display) => columns.Add(new PresetViewColumn { Id = Guid.NewGuid(), Name = name, Display = display });
+            switch (view.Type)
+            {
+                case Grindstone4ViewType.Item:
+                    Column("Name", TraitValue(traits.WorkItemNameTraitId));
+                    Column(headers[(type, "Duration")], new FormulaFunctionCallNode(FormulaFunction.Sum, [new FormulaSubjectNode(new BuiltInTraitSubject(BuiltInType.TimeSlice)), new FormulaFormulaNode(new FormulaIntrinsicValueNode(IntrinsicValue.TimeSliceRangeLength))]));
+                    if (traits.WorkItemNotesTraitId is Guid workItemNotesTraitId)
+                        Column(headers[(type, "NotesText")], TraitValue(workItemNotesTraitId));
+                    break;
+                case Grindstone4ViewType.Person:
+                    Column("Name", TraitValue(traits.PersonNameTraitId));
+                    break;
+                default:
+                    Column("Start", new FormulaIntrinsicValueNode(IntrinsicValue.TimeSliceRangeStart));
+                    Column(headers[(type, "Assignment:TimeRange:End")], new FormulaIntrinsicValueNode(IntrinsicValue.TimeSliceRangeEnd));
+                    if (traits.TimeSliceNotesTraitId is Guid timeSliceNotesTraitId)
+                        Column("Notes", TraitValue(timeSliceNotesTraitId));
+                    break;
+            }
+            return new PresetUserView
+            {
+                Id = view.Id,
+                Name = view.Name,
+                EntityScope = scope,
+                Predicate = conditions.Count switch { 0 => new FormulaBooleanNode(true), 1 => conditions[0], _ => new FormulaFunctionCallNode(FormulaFunction.And, conditions) },
+                Columns = columns,
+                ColumnOrder = [.. columns.Select(column => column.Id)]
+            };
+        }
+
+        static IFormulaNode TraitValue(Guid traitId) => new FormulaFunctionCallNode(FormulaFunction.TraitValue, [new FormulaGuidNode(BuiltInType.Trait, traitId)]);
+
         private Grindstone4ViewType type;
         private IEntityScope scope = null!;
         private Traits traits = traits;
@@ -94,26 +173,26 @@ static class FolioGrindstone4Views
         /// A fixed instant far past any real time, usable where a date formula needs a value for an
         /// open end.
         /// </summary>
-        private static readonly IFormulaNode farFuture = Formula.Constant(new DateTimeOffset(2131, 10, 12, 22, 0, 0, TimeSpan.Zero));
+        private static readonly IFormulaNode farFuture = new FormulaDateTimeNode(new DateTimeOffset(2131, 10, 12, 22, 0, 0, TimeSpan.Zero));
         /// <summary>
         /// Renames the older headers, keyed by view type and header key; the same key can map
-        /// differently per type, as ViewOrder does here for both Person and WorkItem.
+        /// differently per type, as ViewOrder does here for both Person and Item.
         /// </summary>
         private static readonly IReadOnlyDictionary<(Grindstone4ViewType Type, string HeaderKey), string> headers = new Dictionary<(Grindstone4ViewType, string), string>
         {
             [(Grindstone4ViewType.Person, "ActiveTimeSlice")] = "Is Active",
             [(Grindstone4ViewType.Person, "IndicateWhenActive")] = "Is Alerting",
             [(Grindstone4ViewType.Person, "ViewOrder")] = "Display Order",
-            [(Grindstone4ViewType.TimeSlice, "Assignment:TimeRange:End")] = "End",
-            [(Grindstone4ViewType.TimeSlice, "Assignment:WorkItem")] = "Item",
-            [(Grindstone4ViewType.TimeSlice, "AssignmentDuration")] = "Time Spent Assignments",
-            [(Grindstone4ViewType.TimeSlice, "AssignmentEnd")] = "Time Spent Assignments End",
-            [(Grindstone4ViewType.TimeSlice, "RemovedDuration")] = "Time Spent Removed",
-            [(Grindstone4ViewType.TimeSlice, "RemovedEnd")] = "Time Spent Removed End",
-            [(Grindstone4ViewType.WorkItem, "Duration")] = "Time Spent",
-            [(Grindstone4ViewType.WorkItem, "IndicateWhenActive")] = "Is Alerting",
-            [(Grindstone4ViewType.WorkItem, "NotesText")] = "Item Notes",
-            [(Grindstone4ViewType.WorkItem, "ViewOrder")] = "Display Order"
+            [(Grindstone4ViewType.Period, "Assignment:TimeRange:End")] = "End",
+            [(Grindstone4ViewType.Period, "Assignment:WorkItem")] = "Item",
+            [(Grindstone4ViewType.Period, "AssignmentDuration")] = "Time Spent Assignments",
+            [(Grindstone4ViewType.Period, "AssignmentEnd")] = "Time Spent Assignments End",
+            [(Grindstone4ViewType.Period, "RemovedDuration")] = "Time Spent Removed",
+            [(Grindstone4ViewType.Period, "RemovedEnd")] = "Time Spent Removed End",
+            [(Grindstone4ViewType.Item, "Duration")] = "Time Spent",
+            [(Grindstone4ViewType.Item, "IndicateWhenActive")] = "Is Alerting",
+            [(Grindstone4ViewType.Item, "NotesText")] = "Item Notes",
+            [(Grindstone4ViewType.Item, "ViewOrder")] = "Display Order"
         };
 
         /// <summary>
@@ -123,32 +202,27 @@ static class FolioGrindstone4Views
         {
             get
             {
-                var id = scope[new Trait(traits.PerspectivePersonId)];
-                // When the subject has an identity, the subject itself also counts as mine if it
-                // is that person, compared by building a trait scope for its id.
-                if (scope.Subject is IIdentified identified)
-                    return Formula.Or(id, scope.New(new Trait(traits.PerspectivePersonId), identified.Id) == id);
+                var id = new FormulaFunctionCallNode(FormulaFunction.Person, [new FormulaGuidNode(BuiltInType.Person, traits.PerspectivePersonId)]);
+                // A person is mine when it is that person; an assignment when its person is.
+                if (type is Grindstone4ViewType.Person)
+                    return new FormulaFunctionCallNode(FormulaFunction.Equal, [new FormulaIntrinsicValueNode(IntrinsicValue.PersonId), new FormulaGuidNode(BuiltInType.Person, traits.PerspectivePersonId)]);
                 else
-                    return id;
+                    return new FormulaFunctionCallNode(FormulaFunction.Equal, [new FormulaIntrinsicValueNode(IntrinsicValue.AssignmentPerson), id]);
             }
         }
 
-        private static IFormulaNode Now { get; } = Formula.StaticReference("Formulæ.Now");
-
         /// <summary>
-        /// Time slice views nested under an assignment in a work item view, or under a time range
-        /// in a person view, have to be read through the time slice; otherwise the subject is used
+        /// Period views have to be read through the time slice; otherwise the view's scope is used
         /// as it is.
         /// </summary>
         private IFormulaNode TimeSliceSubject
         {
             get
             {
-                var timeSliceView = scope["View"];
-                if ((type, timeSliceView) is (Grindstone4ViewType.WorkItem, ["Assignment", ..]) or (Grindstone4ViewType.Person, ["TimeRange", ..]))
-                    return scope.For<TimeSlice>(scope.Subject);
+                if (type is Grindstone4ViewType.Period)
+                    return new FormulaSubjectNode(new BuiltInTraitSubject(BuiltInType.TimeSlice));
                 else
-                    return scope.Subject;
+                    return new FormulaEntityScopeNode(scope);
             }
         }
     }
