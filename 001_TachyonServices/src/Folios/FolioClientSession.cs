@@ -85,14 +85,14 @@ namespace Tachyon.Services.Folios
         Guid? timingFormulasTimeSliceId;
         IViewEntryValue? timingLabel;
         /// <summary>
-        /// The label formula copies the entry's string value into Text, and the readout formula
-        /// below copies it into FormattedText. Non-string values become null.
+        /// The label formula's value becomes TimingLabel, and the readout formula's below becomes
+        /// TimingReadout.
         /// </summary>
-        readonly TimingFormula timingLabelFormula = new(value => ((FolioViewEntryValue)value).Text = ((FolioViewEntryValue)value).Value as string);
+        readonly TimingFormula timingLabelFormula;
         Guid? timingLabelFormulaId;
         Guid timingPersonId;
         IViewEntryValue? timingReadout;
-        readonly TimingFormula timingReadoutFormula = new(value => ((FolioViewEntryValue)value).FormattedText = ((FolioViewEntryValue)value).Value as string);
+        readonly TimingFormula timingReadoutFormula;
         Guid? timingReadoutFormulaId;
         DateTimeOffset? timingResumedFrom;
         Guid? timingTimeSliceId;
@@ -113,6 +113,33 @@ namespace Tachyon.Services.Folios
         {
             add => faulted += value;
             remove => faulted -= value;
+        }
+
+        public FolioClientSession(IDataStore dataStore, IDynamoCore dynamoCore, IExpressionObserver expressionObserver, ILifetimeScope lifetimeScope, IViewManager viewManager, SynchronizationContext? synchronizationContext = null)
+        {
+            this.dataStore = dataStore;
+            this.dynamoCore = dynamoCore;
+            this.expressionObserver = expressionObserver;
+            this.lifetimeScope = lifetimeScope;
+            this.viewManager = viewManager;
+            // Without a UI context (a host that registers none), continuations run on the thread pool.
+            this.synchronizationContext = synchronizationContext ?? new SynchronizationContext();
+            timingLabelFormula = new(value => TimingLabel = value);
+            timingReadoutFormula = new(value => TimingReadout = value);
+            ActionPatterns = new(actionPatterns);
+            Actions = new(actions);
+            DashboardTiles = new(dashboardTiles);
+            FormulaPatterns = new(formulaPatterns);
+            Statuses = new(statuses);
+            TimingFormulas = new(timingFormulas);
+            ViewPerspectives = new(viewPerspectives);
+            alerts = lifetimeScope.Resolve<FolioClientSessionAlerts>(new TypedParameter(typeof(Func<bool>), () => isAwayDeferred), new TypedParameter(typeof(Action<ClientSessionAlertedEventArgs>), (Action<ClientSessionAlertedEventArgs>)(e => alerted?.Invoke(this, e))), new TypedParameter(typeof(SynchronizationContext), this.synchronizationContext));
+            dataStore.Faulted += DataStoreFaulted;
+            dynamoCore.PersonTimingSliceChanged += PersonTimingSliceChanged;
+            dynamoCore.EntityDeleted += EntityDeleted;
+            _ = Task.Run(ProcessTimingChangesQueueAsync);
+            _ = Task.Run(ProcessViewPerspectivesQueryChangesQueueAsync);
+            _ = Task.Run(ProcessFormulaPatternDeletionsQueueAsync);
         }
 
         public ReadOnlyObservableRangeCollection<ActionPattern> ActionPatterns { get; }
@@ -136,12 +163,12 @@ namespace Tachyon.Services.Folios
             private set => awayReturned = value;
         }
 
-        public bool CanCreatePresets { get; }
-        public bool CanManageActions { get; }
-        public bool CanManageFormulaPatterns { get; }
-        public bool CanManageStatuses { get; }
-        public bool CanManageTimingFormulas { get; }
-        public bool CanSaveCopyAsFolio { get; }
+        public bool CanCreatePresets { get; private set; }
+        public bool CanManageActions { get; private set; }
+        public bool CanManageFormulaPatterns { get; private set; }
+        public bool CanManageStatuses { get; private set; }
+        public bool CanManageTimingFormulas { get; private set; }
+        public bool CanSaveCopyAsFolio { get; private set; }
         public ReadOnlyObservableRangeCollection<IDashboardTile> DashboardTiles { get; }
         public Exception? EndingFault => endingFault;
         public ReadOnlyObservableRangeCollection<FormulaPattern> FormulaPatterns { get; }
@@ -229,64 +256,25 @@ namespace Tachyon.Services.Folios
 
         public ReadOnlyObservableRangeCollection<IViewPerspective> ViewPerspectives { get; }
 
-        async Task ApplyPresetPerspectiveStateAsync(PresetDocument preset, IReadOnlyDictionary<Guid, Guid> presetViewIds, Guid personId, IStatusManager setupStatusManager, IEnumerable<IViewPerspective> viewPerspectives)
+        async Task ApplyPresetPerspectiveStateAsync(PresetDocument preset, IReadOnlyDictionary<Guid, Guid> presetViewIds, Guid personId, IStatusManager? setupStatusManager)
         {
-            // A switch view is kept only when the preset requires one. The preset id must be in
-            // presetViewIds, or the indexer throws.
-            switchViewId = preset.RequireSwitch ? (preset.SwitchViewId is Guid presetSwitchViewId ? presetViewIds[presetSwitchViewId] : null) : null;
-            // Timing ids are taken from the preset only when it carries timing data. Otherwise
-            // they are cleared.
-            timingAssignmentId = preset.Timing is not null ? preset.TimingAssignmentId : null;
-            timingTimeSliceId = preset.Timing is not null ? preset.TimingTimeSliceId : null;
-            timingWorkItemId = preset.Timing is not null ? preset.TimingWorkItemId : null;
-            foreach (var statusPatch in preset.Statuses ?? [])
+            // The preset id must be in presetViewIds, or the indexer throws.
+            switchViewId = preset.SwitchViewId is Guid presetSwitchViewId ? presetViewIds[presetSwitchViewId] : null;
+            await dataStore.SetPersonSwitchViewAsync(personId, switchViewId);
+            foreach (var (statusId, isAlerting) in preset.StatusAlerting ?? new Dictionary<Guid, bool>())
             {
-                // Status patches whose id was not mapped resolve to an empty Guid and are skipped.
-                var storeStatusId = presetViewIds.TryGetValue(statusPatch.Id, out var mappedStatusId) ? mappedStatusId : default;
-                if (storeStatusId == Guid.Empty)
-                    continue;
-                await setupStatusManager.SetAlertingAsync(storeStatusId, statusPatch.IsAlerting);
+                // Statuses keep their preset ids; only views are mapped.
+                if (setupStatusManager is null || !await setupStatusManager.SetPersonStatusAlertingAsync(personId, statusId, isAlerting))
+                    await dataStore.SetPersonStatusAlertingAsync(personId, statusId, isAlerting);
             }
-            foreach (var viewPerspective in viewPerspectives)
-                await viewPerspective.View.SetAlertingAsync(viewPerspective.Alerting is Tachyon.Data.ViewPerspectiveAlerting.Alert, default);
-            var perspectiveId = preset.PerspectiveId;
-            foreach (var entry in preset.Values ?? [])
-            {
-                var storeViewId = presetViewIds[entry.ViewId];
-                // Intrinsic values target a different view's Select (row scope) or Status
-                // perspective. Cell scope targets the view's SelectAll perspective. Anything else
-                // targets the view itself.
-                var perspective = entry.ExplicitEntity is Tachyon.Data.IntrinsicValue
-                    ? this.viewPerspectives.FirstOrDefault(viewPerspective => viewPerspective.ViewId != storeViewId && viewPerspective.View.BuiltInType == (entry.Scope is Tachyon.Data.PresetValueScope.Row ? Tachyon.Data.BuiltInType.Select : Tachyon.Data.BuiltInType.Status))
-                    : entry.Scope is Tachyon.Data.PresetValueScope.Cell
-                        ? this.viewPerspectives.FirstOrDefault(viewPerspective => viewPerspective.ViewId == storeViewId && viewPerspective.View.SelectViewId == Tachyon.Data.BuiltInView.SelectAll.Id)
-                        : this.viewPerspectives.FirstOrDefault(viewPerspective => viewPerspective.ViewId == storeViewId);
-                if (perspective is null)
-                    continue;
-                if (entry.Value is not Tachyon.Data.IFormulationValue value)
-                    continue;
-                var viewEntryValue = entry.ExplicitEntity switch
-                {
-                    Tachyon.Data.IntrinsicValue intrinsicValue => intrinsicValue switch
-                    {
-                        Tachyon.Data.IntrinsicValue.Alerting => perspective.CreateAlertingValue(value.Text ?? "", isView: entry.Scope is Tachyon.Data.PresetValueScope.View),
-                        Tachyon.Data.IntrinsicValue.DisplayOrder => perspective.CreateDisplayOrderValue(value.Text ?? ""),
-                        Tachyon.Data.IntrinsicValue.DisplayTitle => perspective.CreateDisplayTitleValue(value.Text ?? ""),
-                        Tachyon.Data.IntrinsicValue.StatusText => perspective.CreateStatusTextValue(value.Text ?? ""),
-                        _ => (IViewEntryValue?)null
-                    },
-                    Guid explicitTraitId => perspective.CreateTraitValue(explicitTraitId, value.Text ?? ""),
-                    _ => (IViewEntryValue?)null
-                };
-                if (viewEntryValue is null)
-                    continue;
-                // Each value is committed only to the first row of the perspective, with a fresh
-                // cursor of 0. A view with no rows gets nothing.
-                var cursor = 0L;
-                var rows = await perspective.View.GetRowsAsync(0, 1, default);
-                if (rows.Items.Length > 0)
-                    (cursor, _) = await perspective.View.CommitMemberChangesAsync(rows.Items[0].Id, personId, perspectiveId, [viewEntryValue], cursor, default);
-            }
+            foreach (var (viewId, isAlerting) in preset.ViewAlerting ?? new Dictionary<Guid, bool>())
+                if (presetViewIds.TryGetValue(viewId, out var storeViewId))
+                    await dataStore.SetPersonViewAlertingAsync(personId, storeViewId, isAlerting);
+            if (preset.DefaultTimingFormulaIds is { Count: > 0 } defaultTimingFormulaIds)
+                foreach (var (kind, timingFormulaId) in defaultTimingFormulaIds)
+                    await dataStore.SetPersonTimingFormulaAsync(personId, kind, timingFormulaId);
+            if (preset.DashboardTiles is { Count: > 0 } tiles)
+                await dataStore.SetPersonDashboardAsync(personId, tiles);
         }
 
         async Task<bool> ApplyTimingFormulaChangesAsync(TimingFormulaChanges changes)
@@ -296,28 +284,12 @@ namespace Tachyon.Services.Folios
             Trace.TraceInformation("Tachyon Folio timing formulas changed; refreshing timing.");
             try
             {
-                // The snapshot is taken before any disposal, so the mirror is built from the
-                // manager's last state.
-                var snapshot = await timingFormulasManager.GetAllAsync();
-                // When the manager's collection was removed, the manager is disposed on the thread
-                // pool and ownership is cleared. Later refreshes then rebuild from the mirrored
-                // folio formulas instead of querying the manager.
-                if (changes is TimingFormulaChanges.Collection collection && collection.Removed)
-                {
-                    if (timingFormulasManager is IDisposable disposableManager)
-                        _ = Task.Run(disposableManager.Dispose);
-                    timingFormulasManager = null;
-                    isTimingFormulasManagerOwned = false;
-                    await MirrorTimingFormulasAsync(snapshot);
-                    _ = timingChangesQueue.EnqueueAsync(new TimingFormulasRefresh());
-                }
-                else
-                {
-                    await MirrorTimingFormulasAsync(snapshot);
-                    // Defaults are ensured only on the path that keeps the manager.
-                    await timingFormulasManager.EnsureDefaultsPopulatedAsync();
-                    _ = timingChangesQueue.EnqueueAsync(new TimingFormulasRefresh());
-                }
+                if (!await timingFormulasManager.ApplyTimingFormulaChangesAsync(changes))
+                    return false;
+                // The snapshot is taken after the changes, so the mirror is built from the
+                // manager's new state.
+                await MirrorTimingFormulasAsync(timingFormulasManager.GetSnapshot().Formulas);
+                _ = timingChangesQueue.EnqueueAsync(new TimingFormulasRefresh());
                 return true;
             }
             catch (Exception ex)
@@ -332,81 +304,34 @@ namespace Tachyon.Services.Folios
         async Task ApplyTimingFormulasRefreshAsync()
         {
             Trace.TraceInformation("Tachyon Folio applying timing formulas refresh.");
-            // Without an owned manager, the list is rebuilt from the folio formulas and the
-            // choices already known.
-            if (timingFormulasManager is null || !isTimingFormulasManagerOwned)
+            // Everything is read before moving to the UI context, so no store call runs on it.
+            var (definitions, wiredFormulaIds) = timingFormulasManager?.GetSnapshot() ?? ([.. folioTimingFormulas.Values.Select(formula => new TimingFormulaDefinition(formula.Id, formula.Kind, formula.Name, formula.Formula!))], new Dictionary<TimingFormulaKind, Guid>());
+            var personTimingFormulaIds = perspectivePersonId == Guid.Empty ? new Dictionary<TimingFormulaKind, Guid>() : await dataStore.GetPersonTimingFormulasAsync(perspectivePersonId);
+            await synchronizationContext;
+            // Choices are updated before the list is rebuilt: the person's own choice, else the
+            // workspace's default for the kind.
+            using (timingFormulaChoicesGate.EnterScope())
             {
-                await synchronizationContext;
-                foreach (var value in dashboardTiles.OfType<FormulaDashboardTile>().SelectMany(DashboardTileDynamoValues))
-                    folioTimingFormulas[value.Id].SetValue(value);
-                foreach (var timingFormula in timingFormulas)
-                    timingFormula.ValueChanged -= TimingFormulaValueChanged;
-                timingFormulas.Clear();
-                foreach (var timingFormula in folioTimingFormulas.Values)
-                    timingFormulas.Add(new(timingFormula.Definition.Id, timingFormula.Definition.Kind, timingFormula.Definition.Name, BuiltInTimingFormulas.Contains(timingFormula.Definition.Id), timingFormula.Formula, timingFormulaChoices.TryGetValue(timingFormula.Definition.Kind, out var defaultTimingFormulaId) && timingFormula.Definition.Id == defaultTimingFormulaId, SetTimingFormulaAsync));
+                timingFormulaChoices.Clear();
+                foreach (var (kind, choiceId) in wiredFormulaIds.Concat(personTimingFormulaIds))
+                    timingFormulaChoices[kind] = choiceId;
             }
-            else
-            {
-                // Everything is read from the manager before moving to the UI context, so no store
-                // call runs on it.
-                var defaults = await timingFormulasManager.GetDefaultFormulaIdsAsync();
-                var snapshotDefinitions = await timingFormulasManager.GetAllAsync();
-                var readoutTimingFormula = await timingFormulasManager.GetFormulaAsync((int)TimingFormulaKind.Readout);
-                var labelTimingFormula = await timingFormulasManager.GetFormulaAsync((int)TimingFormulaKind.Label);
-                await synchronizationContext;
-                // Current dashboard tile values are pushed into the matching folio formulas before
-                // the list is rebuilt. Each tile value id must already exist in
-                // folioTimingFormulas, or the indexer throws.
-                foreach (var value in dashboardTiles.OfType<FormulaDashboardTile>().SelectMany(DashboardTileDynamoValues))
-                    folioTimingFormulas[value.Id].SetValue(value);
-                foreach (var timingFormula in timingFormulas)
-                {
-                    // Editors for the old entries are marked unsaved, and their handlers are
-                    // removed, so the discarded items stop reacting.
-                    if (timingFormula is ITimingFormulaEditor editor)
-                        editor.IsSaved = false;
-                    timingFormula.ValueChanged -= TimingFormulaValueChanged;
-                }
-                // Choices are updated before the list is rebuilt so each new entry's default flag
-                // reflects the latest defaults.
-                foreach (var (kind, choiceId) in defaults)
-                    timingFormulaChoices[(TimingFormulaKind)kind] = choiceId;
-                timingFormulas.Clear();
-                readoutTimingFormula.ValueChanged += TimingFormulaValueChanged;
-                labelTimingFormula.ValueChanged += TimingFormulaValueChanged;
-                foreach (var definition in snapshotDefinitions)
-                {
-                    // Existing folio formulas keep their identity and only get a new definition,
-                    // so values already routed to them are kept.
-                    if (!folioTimingFormulas.TryGetValue(definition.Id, out var folioTimingFormula))
-                    {
-                        folioTimingFormula = new()
-                        {
-                            Definition = definition,
-                            Formula = definition.Definition,
-                            SetValue = value => ((FolioViewEntryValue)value).Text = ((FolioViewEntryValue)value).Value as string
-                        };
-                        folioTimingFormulas[definition.Id] = folioTimingFormula;
-                    }
-                    else
-                        folioTimingFormula.Definition = definition;
-                    timingFormulas.Add(new(definition.Id, definition.Kind, definition.Name, BuiltInTimingFormulas.Contains(definition.Id), definition.Definition, timingFormulaChoices.TryGetValue(definition.Kind, out var defaultTimingFormulaId) && definition.Id == defaultTimingFormulaId, SetTimingFormulaAsync));
-                }
-            }
-            // Timing is refreshed on both paths so the label and readout follow the rebuilt list.
+            await MirrorTimingFormulasAsync(definitions);
+            timingFormulas.Clear();
+            timingFormulas.AddRange(folioTimingFormulas.Values);
+            // Timing is refreshed so the label and readout follow the rebuilt list.
             await RefreshTimingAsync();
         }
 
         public async ValueTask ChangeTimingAsync(IEntityScope scope, Guid entityId, string? reason = null)
         {
             ArgumentNullException.ThrowIfNull(scope);
-            if (scope.PersonId is not Guid personId)
-                throw new ArgumentException("changing timing requires a person scope", nameof(scope));
             if (perspectivePersonId == Guid.Empty)
                 throw new Exception("session is not running");
-            var (originalChangeSets, builtInType, changeSetsPersonId) = await FindTimingSubjectAsync(scope.BuiltInType, entityId);
-            // An empty person id from the subject means the scope's person is used.
-            await ChangeTimingAsync(dataStore.OpenSession(), FolioResources.TimeframeUndoSession, FolioResources.TimeframeChangeSession, changeSetsPersonId == Guid.Empty ? personId : changeSetsPersonId, builtInType, originalChangeSets, [new ChangeSetTemplate(null, personId, DateTimeOffset.Now, ChangeCategory.Reassignment, reason, [])]);
+            var (builtInType, subjectId, assignmentId) = FindTimingSubject(scope, entityId);
+            // The time slice being timed moves to the subject's assignment.
+            var timeSliceId = dynamoCore.TryGetPerson(perspectivePersonId)?.TimedSlice?.Id ?? throw new InvalidOperationException("nothing is being timed");
+            await dynamoCore.ApplyTransactionAsync(new DynamoTransaction([new ChangeTiming(perspectivePersonId, timeSliceId, subjectId, assignmentId, builtInType)], reason ?? "change timing", perspectivePersonId));
         }
 
         public async ValueTask<IReadOnlyList<PresetFault>> CheckPresetAsync(Stream preset)
@@ -422,51 +347,10 @@ namespace Tachyon.Services.Folios
             ArgumentNullException.ThrowIfNull(destination);
             // Presets can be made only when CanCreatePresets is true.
             if (!CanCreatePresets)
-                throw new InvalidOperationException("cannot create a preset from a Folio that contains data");
-            var attribution = new HashSet<Guid>();
-            // Attribution starts at the first enabled person who gets onboarding training and
-            // follows Grinder links until there is none. A Grinder id the store cannot resolve
-            // ends the chain.
-            for (var person = (await dataStore.GetPeopleAsync()).FirstOrDefault(person => person.GetsOnboardingTraining && person.DisabledFrom is null) ?? throw new InvalidOperationException("cannot create a preset because no person gets onboarding training and is not disabled"); person is not null; person = person.Grinder is Guid grinderId ? await dataStore.GetPersonAsync(grinderId) : null)
-                attribution.Add(person.Id);
-            var contents = await GetPresetContentsAsync();
-            // References are collected before the declaration is built, so the declaration and
-            // attribution can look up document.People.
-            var document = new PresetDocument(contents.Views, contents.Entities, null) { NarrationPrompt = options.NarrationPrompt ?? Tachyon.Data.PresetDocument.DefaultNarrationPrompt, Preamble = options.Preamble }.WithReferencesCollected();
-            string? filename = null;
-            if (options.Package)
-                filename = Path.ChangeExtension(options.Filename ?? Folio.Filename, ".tpreset");
-            var dynamoFlavor = FolioTraitValueInterchangeConversion.Flavor.Package;
-            var ancestors = await GetPresetAncestorsAsync();
-            document = document with
-            {
-                Declaration = PresetDocument.CreateDeclaration(document, options.Filename ?? Folio.Filename, null, [.. ancestors.Select(ancestor => new Tachyon.Data.PresetAncestor(ancestor.Depth is 0 ? PresetRelationship.Parent : PresetRelationship.Ancestor, ancestor.Id, ancestor.Name))], PresetPackage.Names, SoftwareEnvironment.Compact, dynamoFlavor, filename),
-                Attribution = attribution.Select(personId => document.People.TryGetValue(personId, out var personMember) ? new Tachyon.Data.PresetPersonReference(personId, personMember.Name) : null).Where(reference => reference is not null).Cast<Tachyon.Data.PresetPersonReference>().ToArray()
-            };
-            if (options.Package)
-            {
-                // Packages are written as unindented JSON in a Brotli stream. The stream is closed
-                // explicitly so the compressed data is complete before returning.
-                using var compressedStream = Brotli.Compress(destination);
-                using var streamWriter = new StreamWriter(compressedStream);
-                var json = document.ToJson(indented: false);
-                await streamWriter.WriteAsync(json);
-                await streamWriter.FlushAsync();
-                compressedStream.Close();
-            }
-            else
-            {
-                // Without packaging, indented JSON is written as one zip entry at
-                // Folio.PresetEntryPath.
-                using var zipArchive = new System.IO.Compression.ZipArchive(destination, System.IO.Compression.ZipArchiveMode.Create);
-                {
-                    var presetEntry = zipArchive.CreateEntry(Folio.PresetEntryPath);
-                    using var presetStream = presetEntry.Open();
-                    using var presetWriter = new StreamWriter(presetStream);
-                    var json = document.ToJson();
-                    presetWriter.Write(json);
-                }
-            }
+                throw new InvalidOperationException("cannot create a preset from a workspace that is not set up");
+            var document = await FolioPresets.ReadAsync(dynamoCore, dataStore, perspectivePersonId, options.StarterWorkItemIds.Contains, options.Name, options.Description, lifetimeScope.Resolve<IClock>().Now);
+            document = document with { Author = options.Author, Choices = options.Choices };
+            await PresetSerializer.WriteAsync(destination, document);
         }
 
         public async ValueTask DeferAwayAsync()
@@ -478,13 +362,13 @@ namespace Tachyon.Services.Folios
         public async ValueTask DeleteActionPatternAsync(Guid patternId)
         {
             using (await actionPatternsLock.LockAsync())
-                await using (dataStore.WithChangeSetCreationOptions(perspectivePersonId))
-                    await dataStore.DeleteActionPatternAsync(patternId);
+                await dataStore.DeleteActionPatternAsync(patternId);
             var pattern = actionPatterns.FirstOrDefault(pattern => pattern.Id == patternId);
             if (pattern is null)
                 return;
             await synchronizationContext;
             actionPatterns.Remove(pattern);
+            ((ActionPatterns)lifetimeScope.Resolve<IActionPatterns>()).WorkspacePatterns = [.. actionPatterns];
         }
 
         public async ValueTask DeleteEntitiesAsync(IEntityScope scope, IReadOnlyList<Guid> entityIds, string? reason = null)
@@ -493,24 +377,23 @@ namespace Tachyon.Services.Folios
             ArgumentNullException.ThrowIfNull(entityIds);
             if (!entityIds.Any())
                 return;
-            foreach (var id in entityIds)
-                await dataStore.DeleteEntityAsync(FolioDynamoBuiltInTypes.GetScope(scope.BuiltInType), id);
+            await dynamoCore.ApplyTransactionAsync(new DynamoTransaction([new DeleteEntities(entityIds)], reason ?? "delete", perspectivePersonId));
         }
 
         public async ValueTask DeleteFormulaPatternAsync(Guid patternId)
         {
             using (await formulaPatternsLock.LockAsync())
-                await using (dataStore.WithChangeSetCreationOptions(perspectivePersonId))
-                    await dataStore.DeleteFormulaPatternAsync(patternId);
+                await dataStore.DeleteFormulaPatternAsync(patternId);
             var pattern = formulaPatterns.FirstOrDefault(pattern => pattern.Id == patternId);
             if (pattern is null)
                 return;
             await synchronizationContext;
             formulaPatterns.Remove(pattern);
+            ((Formulas.FormulaPatterns)lifetimeScope.Resolve<IFormulaPatterns>()).WorkspacePatterns = [.. formulaPatterns];
         }
 
         public async ValueTask<bool> DeleteViewAsync(Guid viewId) =>
-            await viewManager.DeleteAsync(viewId);
+            await viewManager.DeleteUserViewAsync(viewId);
 
         public ValueTask EndSessionAsync()
         {
@@ -526,184 +409,81 @@ namespace Tachyon.Services.Folios
         public async ValueTask<string> GetAgentSetupHandoffAsync(Stream startingPreset, PresetSource source)
         {
             ArgumentNullException.ThrowIfNull(startingPreset);
-            var (_, faults) = await ReadAndCheckPresetAsync(startingPreset);
-            return PresetAgentSetupPrompts.BuildHandoff(faults, source);
+            var (document, faults) = await ReadAndCheckPresetAsync(startingPreset);
+            return await AgentSetupHandoff.BuildAsync(document, faults, source);
         }
 
         public async ValueTask<WorkSchedule> GetDefaultWorkScheduleAsync() =>
-            await GetWorkScheduleAsync(null);
+            await dataStore.GetWorkScheduleAsync(null) ?? WorkSchedule.Default;
 
         public async ValueTask<PresetContents> GetPresetContentsAsync()
         {
-            var session = dataStore.OpenSession();
-            var people = (await session.GetPeopleAsync()).Where(person => person.DisabledFrom is null).ToDictionary(person => person.Id, Tachyon.Data.PresetPersonMember.From);
-            // An existing manager is reused. One created here is disposed as soon as its snapshot
-            // is taken.
-            var timingFormulasManager = this.timingFormulasManager ?? dynamoCore.Use<ITimingFormulaManager>();
-            var timingFormulasSnapshot = await timingFormulasManager.GetAllAsync();
-            if (this.timingFormulasManager is null)
-                timingFormulasManager.Dispose();
-            // Only Readout and Label formulas can be exported. Each is keyed by a fixed file name,
-            // and any other kind throws.
-            var timingFormulas = timingFormulasSnapshot.ToDictionary(definition => definition.Kind is TimingFormulaKind.Readout ? "Readout.txt" : definition.Kind is TimingFormulaKind.Label ? "Label.txt" : throw new NotSupportedException($"unrecognized timing formula kind — {definition.Kind}"), definition => definition.Definition);
-            // The point and time-card value sets are serialized from this list, which stays null
-            // here.
-            List<IDynamoEntity>? entities = null;
-            var filename = $"{Folio.Filename}.tapply";
-            var outerSchedule = await session.GetWorkScheduleAsync(null);
-            var schedules = new List<WorkSchedule>();
-            (Nestable<Guid> schedulingGroupId, Guid personId, string? schedulingRole)? GetScope(Guid personId)
+            // The counts are those of the preset CreatePresetAsync would write.
+            var document = await FolioPresets.ReadAsync(dynamoCore, dataStore, perspectivePersonId, _ => false, "", null, lifetimeScope.Resolve<IClock>().Now);
+            return new PresetContents
             {
-                if (!people.TryGetValue(personId, out var person))
-                    return null;
-                var teams = session.GetTeamsAsync(personId).GetAwaiter().GetResult().ToList();
-                if (teams.Count is 0)
-                    return null;
-                // The scheduling team is the one with the highest category. Within category 2, the
-                // team with more members wins. Remaining ties go by name. The other categories
-                // always score 0 on member count.
-                var schedulingTeam = teams.OrderByDescending(team => (int)team.Category).ThenByDescending(team => (int)team.Category is 2 ? team.Members?.Count ?? 0 : 0).ThenBy(team => team.Name).First();
-                return (schedulingTeam.SchedulingGroupId, personId, schedulingTeam.SchedulingRole);
-            }
-            {
-                // If the outer schedule's id has no known person or no team, the folio default
-                // group and person are used.
-                var (schedulingGroupId, personId, schedulingRole) = GetScope(outerSchedule.Id) ?? (Folio.DefaultSchedulingGroupId, Folio.DefaultPersonId, null);
-                var schedule = await session.GetWorkScheduleAsync(personId, schedulingGroupId, schedulingRole);
-                schedules.Add(schedule);
-                // A schedule without a default daily schedule is retried without group or role.
-                // Both results are added, so merging sees each level.
-                if (schedule.DefaultDailySchedule is null)
-                    schedule = await session.GetWorkScheduleAsync(personId);
-                schedules.Add(schedule);
-            }
-            // The walk goes up from the perspective person, preferring Grinderer, then Grinder,
-            // until it reaches the outer schedule id. A person who is missing from the enabled
-            // people or has no team throws.
-            for (var personId = perspectivePersonId; personId != outerSchedule.Id;)
-            {
-                var (schedulingGroupId, scopedPersonId, schedulingRole) = GetScope(personId) ?? throw new InvalidOperationException("schedule resolution");
-                var schedule = await session.GetWorkScheduleAsync(scopedPersonId, schedulingGroupId, schedulingRole);
-                schedules.Add(schedule);
-                if (schedule.DefaultDailySchedule is null)
-                    schedule = await session.GetWorkScheduleAsync(scopedPersonId);
-                schedules.Add(schedule);
-                var person = people[personId];
-                personId = person.Grinderer is not null ? person.Grinderer.Id : person.Grinder is not null ? person.Grinder.Id : outerSchedule.Id;
-            }
-            return new PresetContents(new Dictionary<string, IReadOnlyDictionary<string, string?>>
-            {
-                [PresetDocument.EntitiesFilename] = new Dictionary<string, string?>
-                {
-                    [FolioDynamoBuiltInTypes.GetEntitySetName(BuiltInType.Paycode)] = await GetPaycodesJsonAsync(false),
-                    [FolioDynamoBuiltInTypes.GetEntitySetName(BuiltInType.Team)] = await GetTeamsJsonAsync(false),
-                    [FolioDynamoBuiltInTypes.GetEntitySetName(BuiltInType.TimeSlice)] = await GetTimeSlicesJsonAsync(false),
-                    [FolioDynamoBuiltInTypes.GetEntitySetName(BuiltInType.Assignment)] = await GetAssignmentsJsonAsync(false),
-                    [FolioDynamoBuiltInTypes.GetEntitySetName(BuiltInType.Role)] = await GetRolesJsonAsync(false),
-                    [FolioDynamoBuiltInTypes.GetEntitySetName(BuiltInType.Person)] = await GetPeopleJsonAsync(false),
-                    [FolioDynamoBuiltInTypes.GetEntitySetName(BuiltInType.Status)] = await GetStatusesJsonAsync(false),
-                    [$"values-{FolioDynamoBuiltInTypes.GetEntitySetName(BuiltInType.Point)}"] = DynamoValueSerializer.SerializeV2(FolioDynamoBuiltInTypes.GetDynamoValues(entities, BuiltInType.Point), indented: false),
-                    [$"values-{FolioDynamoBuiltInTypes.GetEntitySetName(BuiltInType.TimeCard)}"] = DynamoValueSerializer.SerializeV2(FolioDynamoBuiltInTypes.GetDynamoValues(entities, BuiltInType.TimeCard), indented: false)
-                },
-                [PresetDocument.ReferencesFilename] = new Dictionary<string, string?>
-                {
-                    [FolioDynamoBuiltInTypes.GetPoolSetName(BuiltInType.Trait)] = await GetTraitsJsonAsync(false)
-                },
-                [PresetDocument.SchedulesFilename] = new Dictionary<string, string?>
-                {
-                    [CommandLine.PersonKeywordValue] = WorkSchedule.Merge(schedules).ToJson()
-                },
-                [PresetDocument.TimingFormulasFilename] = timingFormulas,
-                [filename] = new Dictionary<string, string?>
-                {
-                    [CommandLine.PersonKeywordValue] = outerSchedule.ToJson()
-                }
-            });
+                ActionCount = document.Actions.Count,
+                ActionPatternCount = document.ActionPatterns.Count,
+                BasedOn = document.BasedOn,
+                DashboardTileCount = document.DashboardTiles.Count,
+                FormulaPatternCount = document.FormulaPatterns.Count,
+                References = FolioPresets.FindReferences(document),
+                StatusCount = document.Statuses.Count,
+                TimingFormulaCount = document.TimingFormulas.Count,
+                TraitCount = document.Traits.Count,
+                ViewCount = document.SystemViews.Count + document.UserViews.Count
+            };
         }
 
-        async Task<IReadOnlyDictionary<IEntityScope, IFolioViewPerspective>> GetSelectionPerspectivesAsync()
+        async Task<IReadOnlyDictionary<IEntityScope, IViewPerspective>> GetSelectionPerspectivesAsync()
         {
             await synchronizationContext;
-            var selectionPerspectives = new Dictionary<IEntityScope, IFolioViewPerspective>();
-            foreach (var viewPerspective in viewPerspectives.OfType<IFolioViewPerspective>().Where(viewPerspective => viewPerspective.BuiltInView.Kind is Tachyon.Data.BuiltInViewKind.Select))
+            var selectionPerspectives = new Dictionary<IEntityScope, IViewPerspective>();
+            foreach (var viewPerspective in viewPerspectives.Where(viewPerspective => viewPerspective.View.Kind.Value is SelectionViewKind))
             {
-                var personMember = await viewPerspective.GetViewMemberAsync(viewPerspective.View.PersonId, Guid.Empty);
-                selectionPerspectives[viewPerspective.View.BuiltInType] = (IFolioViewPerspective)personMember.AncestorPerspective;
+                selectionPerspectives[((SelectionViewKind)viewPerspective.View.Kind.Value).EntityScope] = viewPerspective;
             }
             return selectionPerspectives;
         }
 
         public async ValueTask<WorkSchedule> GetWorkScheduleAsync(Guid? personId = null)
         {
-            var session = dataStore.OpenSession();
             // With no person given, the schedule is resolved for the session's perspective person.
             var scheduleResolvingPersonId = personId ?? perspectivePersonId;
-            var people = (await session.GetPeopleAsync()).Where(person => person.DisabledFrom is null).ToDictionary(person => person.Id, Tachyon.Data.PresetPersonMember.From);
-            var schedules = new List<WorkSchedule>();
-            WorkSchedule globalSchedule;
-            {
-                var schedulePersonId = Folio.DefaultPersonId;
-                Guid schedulingGroupId;
-                string? schedulingRole;
-                // Only teams whose Guid is null count when choosing the scheduling team.
-                var teams = (await session.GetTeamsAsync(schedulePersonId)).Where(team => team.Guid is null).ToList();
-                if (teams.Count is 0)
-                {
-                    schedulingGroupId = Folio.DefaultSchedulingGroupId;
-                    schedulingRole = null;
-                }
-                else
-                {
-                    // This uses the same tie-break as preset export: highest category, then member
-                    // count within category 2, then name.
-                    var schedulingTeam = teams.OrderByDescending(team => (int)team.Category).ThenByDescending(team => (int)team.Category is 2 ? team.Members?.Count ?? 0 : 0).ThenBy(team => team.Name).First();
-                    schedulingGroupId = schedulingTeam.SchedulingGroupId;
-                    schedulingRole = schedulingTeam.SchedulingRole;
-                }
-                var allSchedule = await session.GetWorkScheduleAsync(schedulePersonId, schedulingGroupId, schedulingRole);
-                schedules.Add(allSchedule);
-                globalSchedule = allSchedule;
-                // globalSchedule keeps the first result even when the fallback replaces
-                // allSchedule, and its id stops the walk below.
-                if (allSchedule.DefaultDailySchedule is null)
-                    allSchedule = await session.GetWorkScheduleAsync(schedulePersonId, schedulingGroupId);
-                schedules.Add(allSchedule);
-            }
-            // The walk stops when the person is unknown, disabled, or is the global schedule's id.
-            // Schedules are collected from the global level down to the person, and merged in that
-            // order.
-            for (var person = people.TryGetValue(scheduleResolvingPersonId, out var resolvedPerson) ? resolvedPerson : null; person is not null && person.Id != globalSchedule.Id;)
-            {
-                var schedulePersonId = person.Id;
-                Guid schedulingGroupId;
-                string? schedulingRole;
-                var teams = (await session.GetTeamsAsync(schedulePersonId)).Where(team => team.Guid is null).ToList();
-                if (teams.Count is 0)
-                {
-                    schedulingGroupId = Folio.DefaultSchedulingGroupId;
-                    schedulingRole = null;
-                }
-                else
-                {
-                    var schedulingTeam = teams.OrderByDescending(team => (int)team.Category).ThenByDescending(team => (int)team.Category is 2 ? team.Members?.Count ?? 0 : 0).ThenBy(team => team.Name).First();
-                    schedulingGroupId = schedulingTeam.SchedulingGroupId;
-                    schedulingRole = schedulingTeam.SchedulingRole;
-                }
-                var selfAllSchedule = await session.GetWorkScheduleAsync(schedulePersonId, schedulingGroupId, schedulingRole);
-                schedules.Add(selfAllSchedule);
-                if (selfAllSchedule.DefaultDailySchedule is null)
-                {
-                    var allSchedule = await session.GetWorkScheduleAsync(selfAllSchedule.Id, schedulingGroupId);
-                    schedules.Add(allSchedule);
-                }
-                // Grinderer is followed before Grinder. A null in both ends the walk.
-                person = person.Grinderer is not null ? person.Grinderer : person.Grinder;
-            }
-            return WorkSchedule.Merge(schedules);
+            // A person without a schedule of their own works to the workspace's.
+            return await dataStore.GetWorkScheduleAsync(scheduleResolvingPersonId) ?? await GetDefaultWorkScheduleAsync();
         }
 
         public async ValueTask InitializeAsync()
         {
+            // The workspace file is read into the graph (a new file is created empty); a workspace
+            // that is set up names its person.
+            await dataStore.InitializeAsync();
+            if (await dataStore.TryGetWorkspaceGuidMetadatum(WorkspaceMetadatumKey.PerspectivePersonId) is Guid personId)
+                await StartAsync(personId);
+        }
+
+        /// <summary>
+        /// Starts the session of a set-up workspace for its person: the managers, the patterns and
+        /// actions, statuses, view perspectives, timing and away.
+        /// </summary>
+        async Task StartAsync(Guid personId)
+        {
+            PerspectivePersonId = personId;
+            fieldNameTraitId = await dataStore.TryGetWorkspaceGuidMetadatum(WorkspaceMetadatumKey.TraitFieldNameTraitId);
+            fieldDisplayOrderTraitId = await dataStore.TryGetWorkspaceGuidMetadatum(WorkspaceMetadatumKey.TraitFieldDisplayOrderTraitId);
+            // The managers come from the workspace's scope; the session owns them.
+            statusManager = lifetimeScope.ResolveOptional<IStatusManager>();
+            actionManager = lifetimeScope.ResolveOptional<IActionManager>();
+            timingFormulasManager = lifetimeScope.ResolveOptional<ITimingFormulaManager>();
+            isTimingFormulasManagerOwned = timingFormulasManager is not null;
+            foreach (var initialization in new[] { statusManager?.Initialization, actionManager?.Initialization, timingFormulasManager?.Initialization, viewManager.Initialization })
+                if (initialization is not null)
+                    await initialization;
+            if (timingFormulasManager is not null)
+                timingFormulasManager.Changed += TimingFormulasManagerChanged;
+            if (await dataStore.TryGetWorkspaceGuidMetadatum(WorkspaceMetadatumKey.TraitSelectionNameTraitId) is Guid selectionNameTraitId && fieldNameTraitId is Guid conventionsFieldNameTraitId)
+                listValueTraitConventions = lifetimeScope.Resolve<Func<ListValueTraitConventionsOptions, IListValueTraitConventions>>()(new() { FieldDisplayOrderTraitId = fieldDisplayOrderTraitId ?? Guid.Empty, FieldNameTraitId = conventionsFieldNameTraitId, SelectionNameTraitId = selectionNameTraitId });
             // The actions observation is created only if action patterns loaded. The old
             // observation is disposed only after the new one exists, so Actions is never left
             // unobserved in between.
@@ -714,39 +494,50 @@ namespace Tachyon.Services.Folios
                 // The pattern list is read under its lock while the observation starts, so a
                 // concurrent save or delete cannot change it halfway through.
                 using (await actionPatternsLock.LockAsync())
-                    newActionsObservation = await ((FolioActionManager)(actionManager ?? throw new InvalidOperationException())).ObserveAsync(actionPatterns, SetupActionsAsync, ActionsChanged, cursor: 0);
+                    newActionsObservation = await (actionManager ?? throw new InvalidOperationException()).ObserveActionsAsync(SetupActions);
                 actionsObservation?.Dispose();
                 actionsObservation = newActionsObservation;
             }
-            if (await LoadFormulaPatternsAsync())
+            if (await LoadFormulaPatternsAsync() is { Count: > 0 } loadedFormulaPatterns)
             {
                 // Formula patterns are loaded one at a time, and the UI context is released now
                 // and then so a long list does not block it.
                 var watch = Stopwatch.StartNew();
-                var folioDynamoValueConversions = new FolioDynamoValueConversions(this);
-                foreach (var formulaPattern in formulaPatterns)
+                foreach (var formulaPattern in loadedFormulaPatterns)
                 {
-                    var formula = await formulaPattern.LoadFormulaAsync(folioDynamoValueConversions);
-                    // The loop yields to the synchronization context for every load that does not
-                    // produce an IFormula. It also yields when the elapsed milliseconds component
-                    // (0 to 999) is divisible by 4. Elapsed times of 8 ms or 1012 ms yield, and 9
-                    // ms does not. The stopwatch restarts after each pattern, so each load is
-                    // measured on its own.
-                    if (formula is not IFormula || 0 == watch.Elapsed.Milliseconds % 4)
+                    formulaPatterns.Add(formulaPattern);
+                    // The loop yields to the synchronization context when the elapsed
+                    // milliseconds in all are divisible by 4. The stopwatch restarts after each
+                    // pattern, so each load is measured on its own.
+                    if (0 == (long)watch.Elapsed.TotalMilliseconds % 4)
                         await synchronizationContext;
                     watch.Restart();
                 }
+                ((Formulas.FormulaPatterns)lifetimeScope.Resolve<IFormulaPatterns>()).WorkspacePatterns = [.. formulaPatterns];
             }
+            if (statusManager is not null)
+            {
+                personStatuses = await statusManager.OpenPersonStatusesAsync(personId);
+                personStatusesObservation = personStatuses.ObserveStatuses(SetupStatuses);
+            }
+            viewPerspectivesQuery = await viewManager.GetViewPerspectivesAsync(personId);
+            await viewPerspectivesQueryChangesQueue.EnqueueAsync((true, viewPerspectivesQuery, viewPerspectivesQuery.Count));
+            if (await dataStore.GetPersonDashboardAsync(personId) is { } tiles)
+                dashboardTiles.AddRange(tiles);
+            switchViewId = await dataStore.GetPersonSwitchViewAsync(personId);
+            CanCreatePresets = CanSaveCopyAsFolio = CanManageFormulaPatterns = true;
+            CanManageActions = actionManager is not null;
+            CanManageStatuses = statusManager is not null;
+            CanManageTimingFormulas = timingFormulasManager is not null;
+            await ApplyTimingFormulasRefreshAsync();
+            await RefreshAsync();
             await synchronizationContext;
         }
 
         public async ValueTask<ActionInvocationResult> InvokeActionAsync(Guid actionId, IReadOnlyList<Guid> rowIds)
         {
-            var preparation = await PrepareActionAsync(actionId, rowIds);
-            foreach (var assignment in preparation.Assignments)
-                assignment.SetAssignedValue(assignment.ViewEntryValue.ReadFromDynamoValue(assignment.Arguments.DynamoValue));
-            var result = await preparation.PerformAsync(null);
-            alerts.WriteActionDiagnostics(preparation.Action, result.Diagnostics);
+            ArgumentNullException.ThrowIfNull(rowIds);
+            var result = await (actionManager ?? throw new InvalidOperationException("actions are not available")).InvokeAsync(actionId, perspectivePersonId, rowIds);
             return result;
         }
 
@@ -754,7 +545,9 @@ namespace Tachyon.Services.Folios
         {
             try
             {
-                await (await dynamoCore.UseAsync<IStatusManager>(GetWorkspaceFolioId())).GetAllDefinitionsAsync(cancellationToken: default);
+                // A workspace is set up once it names its person.
+                if (await dataStore.TryGetWorkspaceGuidMetadatum(WorkspaceMetadatumKey.PerspectivePersonId) is null)
+                    return false;
             }
             catch (Exception exception)
             {
@@ -766,18 +559,13 @@ namespace Tachyon.Services.Folios
 
         public async ValueTask LeaveAsync(DateTimeOffset left, AwayReason reason)
         {
-            // The away starts at 'left' with an open end (MaxValue), and the reason is stored as
-            // its integer value.
-            await using (dataStore.WithChangeSetCreationOptions(perspectivePersonId))
-                await dataStore.OpenDynamoSession().ApplyChangeSetsAsync([new CreateDynamoValueDynamoChangeSet(FolioDynamoBuiltInTypes.CreateValue(Tachyon.Data.EntityValueTrait.OwnerPoint.Key, new Tachyon.Data.PersonReference(perspectivePersonId)), new TraitFormulaMap(Tachyon.Data.EntityValueTrait.AwayFrom.Key.CreateValue(left), Tachyon.Data.EntityValueTrait.AwayUntil.Key.CreateValue(DateTimeOffset.MaxValue), Tachyon.Data.EntityValueTrait.AwayReason.Key.CreateValue((int)reason)))]);
+            // The away starts at 'left' and lasts until the person returns.
+            var away = new PersonAway { Left = left, Reason = reason };
+            await dynamoCore.ApplyTransactionAsync(new DynamoTransaction([new UpdatePersonAway(perspectivePersonId, dynamoCore.TryGetPerson(perspectivePersonId)?.Away!, away)], "leave", perspectivePersonId));
             await synchronizationContext;
-            if (Away is PersonAway away)
-            {
-                this.away = away;
-                OnPropertyChanging(nameof(Away));
-                Away = null;
-                OnPropertyChanged(nameof(Away));
-            }
+            OnPropertyChanging(nameof(Away));
+            Away = away;
+            OnPropertyChanged(nameof(Away));
             AwayReturned = null;
             isAwayDeferred = false;
             // A report is marked pending, and the refresh is not awaited.
@@ -785,14 +573,8 @@ namespace Tachyon.Services.Folios
             _ = RefreshAsync();
         }
 
-        async Task MergePresetAsync(PresetDocument preset, Dictionary<Guid, Guid> presetViewIds, IStatusManager setupStatusManager, IActionManager setupActionManager)
+        async Task MergePresetAsync(PresetDocument preset, Dictionary<Guid, Guid> presetViewIds, Guid personId)
         {
-            var presetAction = await setupActionManager.FindAsync(preset.FolioActionId ?? throw new InvalidOperationException());
-            var workspaceMetadatum = (await setupStatusManager.GetMetadatumAsync(default))!;
-            // The home action and activity status are written only when the preset names an
-            // activity status and the preset action has a pattern select command.
-            if (preset.ActivityStatusId is Guid activityStatusId && await presetAction!.GetSelectCommandAsync() is IPatternCommand selectCommand2)
-                await setupActionManager.SetMetadatumAsync(workspaceMetadatum with { ActivityStatusId = presetViewIds[activityStatusId], HomeActionId = presetAction.Id, HomeSelectCommandPatternId = selectCommand2.PatternId });
             foreach (var systemView in preset.SystemViews ?? [])
             {
                 IView view;
@@ -800,120 +582,46 @@ namespace Tachyon.Services.Folios
                 {
                     // A system view that cannot be found is logged and skipped. The rest of the
                     // preset still merges.
-                    view = await viewManager.FindAsync(systemView.ViewId, default) ?? throw new InvalidOperationException("preset was not in the correct state");
+                    view = viewManager.Views.FirstOrDefault(view => view.Kind.Value switch { SelectionViewKind selection => Equals(selection.EntityScope, systemView.EntityScope), TraitSubjectViewKind traitSubject => Equals(traitSubject.TraitSubject, systemView.TraitSubject), ActiveAssignmentsViewKind => systemView.IsActiveAssignments, _ => false }) ?? throw new InvalidOperationException("preset was not in the correct state");
                 }
                 catch (Exception exception)
                 {
                     Trace.TraceError($"Preset import was not in the correct state ({exception})");
                     continue;
                 }
-                var viewInfo = FolioViewInfo.For(view.BuiltInType);
-                var traitFieldsInfo = viewInfo as TraitFieldsFolioViewInfo;
-                var ordering = new List<Guid>();
-                await foreach (var viewColumn in view.GetColumnsAsync(default))
-                {
-                    // Columns are matched by formula. Node-wise comparison is used when the preset
-                    // asks for normalization, and plain equality otherwise.
-                    var index = systemView.Columns.FindIndex(column => preset.RequireColumnFormulaNormalization ? FormulaNodeComparer.Instance.Equals(column.Formula, viewColumn.Formula) : column.Formula.Equals(viewColumn.Formula));
-                    if (index >= 0)
-                        ordering.Add(presetViewIds[systemView.Columns[index].Id]);
-                    else if (traitFieldsInfo is not null)
-                    {
-                        var traitId = await viewColumn.Formula.AsGuidOfBuiltInTraitAsync(viewManager);
-                        // An empty Guid means the column formula is not a built-in trait.
-                        var traitIsBuiltIn = traitId != Guid.Empty;
-                        if (traitIsBuiltIn || systemView.Columns.Any(pcv => pcv.ExplicitTraitId == traitId))
-                            ordering.Add(viewColumn.Id);
-                        else if (traitId == Guid.Empty && viewColumn.Formula.Accept(FolioFormulaColumnVisitor.Default))
-                        {
-                            // The field-name and display-order columns are accepted only when they
-                            // are the exact preset column for that system trait. Any other
-                            // unmatched column ends the scan for this view.
-                            if (traitFieldsInfo.FieldNameTraitInfo.SystemId == BuiltInTrait.FieldName.Id && systemView.Columns.FirstOrDefault(pcv => pcv.ExplicitTraitId == traitFieldsInfo.FieldNameTraitInfo.SystemId) == viewColumn)
-                                traitId = traitFieldsInfo.FieldNameTraitInfo.SystemId;
-                            else if (traitFieldsInfo.FieldDisplayOrderTraitInfo.SystemId == BuiltInTrait.FieldDisplayOrder.Id && systemView.Columns.FirstOrDefault(pcv => pcv.ExplicitTraitId == traitFieldsInfo.FieldDisplayOrderTraitInfo.SystemId) == viewColumn)
-                                traitId = traitFieldsInfo.FieldDisplayOrderTraitInfo.SystemId;
-                            else break;
-                            ordering.Add(viewColumn.Id);
-                        }
-                        else break;
-                    }
-                    else break;
-                }
-                // The column order is written only when the order found differs from the preset
-                // order, so an unchanged view causes no store change.
-                if (!ordering.SequenceEqual(systemView.Columns.Select(column => presetViewIds[column.Id])))
-                    await view.SetColumnOrderingAsync([.. systemView.Columns.Select(column => presetViewIds[column.Id])], default);
+                presetViewIds[systemView.Id] = view.Id;
+                if (systemView.Predicate is not null)
+                    await viewManager.UpdateViewAsync(view.Id, view.Name, systemView.Predicate, systemView.Visibility ?? view.Visibility);
+                await MergeColumnsAsync(view, systemView.Columns, systemView.ColumnOrder, systemView.Ordering, systemView.OrderingDescending, personId);
             }
-            // Orderings are applied after every user view has been created and alerting has been
-            // set, because the perspectives they need may not exist until then.
-            var viewOrderingUpdates = new List<(Guid viewId, IFormulaNode orderingFormula, bool isDescending)>();
+            // Orderings are applied after every user view has been created, because the columns
+            // and perspectives they need may not exist until then.
             foreach (var userView in preset.UserViews ?? [])
             {
-                var id = presetViewIds[userView.Id];
-                var view = await viewManager.FindAsync(id, default);
-                if (view is null)
-                {
-                    // Creation is tried first with the preset column names. If that throws, it is
-                    // retried once with generated names left blank. A second failure is not
-                    // caught.
-                    try
-                    {
-                        view = await viewManager.CreateAsync(id, userView.Name, userView.PersonId is Guid presetPersonId ? presetViewIds[presetPersonId] : preset.PersonId, userView.BuiltInType, userView.SelectViewId, userView.SharingScope, userView.ColumnFormulas.Select((columnFormula, i) => new ViewColumnBuilder(Guid.Empty, columnFormula.Name, columnFormula, i)), default);
-                        if (userView.Ordering is not null)
-                            viewOrderingUpdates.Add((id, userView.Ordering, userView.IsDescending));
-                    }
-                    catch
-                    {
-                        view = await viewManager.CreateAsync(id, userView.Name, userView.PersonId is Guid presetPersonId ? presetViewIds[presetPersonId] : preset.PersonId, userView.BuiltInType, userView.SelectViewId, userView.SharingScope, userView.ColumnFormulas.Select((columnFormula, i) => new ViewColumnBuilder(Guid.Empty, columnFormula.NameIsGenerated ? "" : columnFormula.Name, columnFormula, i)), default);
-                        if (userView.Ordering is not null)
-                            viewOrderingUpdates.Add((id, userView.Ordering, userView.IsDescending));
-                    }
-                    // After a new view is created, the trait-fields perspective that matches its
-                    // type is refreshed for the view's owner, or for the preset person if the view
-                    // has no owner.
-                    if (viewPerspectives.OfType<IFolioViewPerspective>().FirstOrDefault(viewPerspective => FolioViewInfo.For(userView.BuiltInType) is TraitFieldsFolioViewInfo traitFieldsInfo && viewPerspective.BuiltInView.TraitFields == traitFieldsInfo) is ViewPerspective viewPerspective)
-                        await RefreshAfterViewAssignedAsync(userView.PersonId ?? preset.PersonId, viewPerspective);
-                }
+                var id = presetViewIds[userView.Id] = userView.Id;
+                await viewManager.CreateUserViewAsync(id, userView.EntityScope, userView.Name, userView.Predicate ?? new FormulaBooleanNode(true), userView.Visibility ?? new FormulaBooleanNode(true), (userView.Parameters ?? []).ToDictionary(parameter => parameter.Id, parameter => (parameter.Name, parameter.DataType, parameter.TraitId)));
+                if (userView.IsAlertingByDefault)
+                    await viewManager.SetViewAlertingByDefaultAsync(id, true);
             }
             foreach (var userView in preset.UserViews ?? [])
-            {
-                var id = presetViewIds[userView.Id];
-                if (viewPerspectives.OfType<ViewPerspective>().FirstOrDefault(viewPerspective => viewPerspective.ViewId != id && viewPerspective.View.BuiltInType == (userView.BuiltInType is BuiltInType.Person ? BuiltInType.Select : BuiltInType.Status) && viewPerspective.View.BuiltInType == FolioViewInfo.For(userView.BuiltInType).SubjectBuiltInType && viewPerspective.View.SelectViewId == userView.SelectViewId) is ViewPerspective perspective)
-                {
-                    await perspective.View.SetAlertingAsync(userView.PerspectiveAlerting is Tachyon.Data.ViewPerspectiveAlerting.Alert, default);
-                    if (userView.ShowsNongroupingJunctionInRowName)
-                        await perspective.View.SetDisplayOrderAsync($"({FolioResources.FolioDataColumnAName}){{▼}}", default);
-                }
-                if (userView.PerspectiveAlerting is Tachyon.Data.ViewPerspectiveAlerting.Alert && viewPerspectives.OfType<ViewPerspective>().FirstOrDefault(viewPerspective => viewPerspective.ViewId == id && viewPerspective.View.SelectViewId == Tachyon.Data.BuiltInView.SelectAll.Id) is ViewPerspective viewPerspective2)
-                    await viewPerspective2.View.SetAlertingAsync(true, default);
-            }
-            foreach (var viewOrderingUpdate in viewOrderingUpdates)
-            {
-                var viewId = viewOrderingUpdate.viewId;
-                // The perspective for a newly created view can appear after a delay. The loop
-                // checks up to 11 times with a 32 ms pause between checks, about 320 ms in all. If
-                // the perspective is still missing, that view's ordering and refresh are skipped.
-                var emptyLoopCount = 10;
-                ViewPerspective? viewPerspective;
-                while ((viewPerspective = viewPerspectives.OfType<IFolioViewPerspective>().FirstOrDefault(perspective => perspective.View.Id == viewId) as ViewPerspective) is null)
-                    if (emptyLoopCount-- is 0)
-                        break;
-                    else
-                        await Task.Delay(32);
-                if (viewPerspective is null)
-                    continue;
-                if (viewOrderingUpdate.orderingFormula is not null)
-                    await viewPerspective.View.SetOrderingAsync(viewOrderingUpdate.orderingFormula, viewOrderingUpdate.isDescending, default);
-                await RefreshAfterViewAssignedAsync(perspectivePersonId, viewPerspective);
-            }
-            // The setup status manager is disposed here, so callers must not use it after the
-            // merge.
-            if (setupStatusManager is IDisposable disposable)
-                disposable.Dispose();
-            // The switch view is set again at the end because the steps above can change it. It is
-            // kept only when the preset requires a switch, and it is mapped to the store id.
-            switchViewId = preset.RequireSwitch ? (preset.SwitchViewId is Guid presetSwitchViewId ? presetViewIds[presetSwitchViewId] : null) : null;
+                if (viewManager.Views.FirstOrDefault(view => view.Id == userView.Id) is { } view)
+                    await MergeColumnsAsync(view, userView.Columns, userView.ColumnOrder, userView.Ordering, userView.OrderingDescending, personId);
+        }
+
+        /// <summary>
+        /// Gives a view the preset's columns it lacks, and the person the preset's column order and
+        /// ordering.
+        /// </summary>
+        async Task MergeColumnsAsync(IView view, IReadOnlyList<PresetViewColumn>? columns, IReadOnlyList<Guid>? columnOrder, IFormulaNode? ordering, bool orderingDescending, Guid personId)
+        {
+            await view.Initialization;
+            foreach (var column in columns ?? [])
+                if (!await view.HasColumnAsync(column.Id))
+                    await viewManager.CreateColumnAsync(view.Id, column.Id, column.Name, column.Display);
+            foreach (var (columnId, order) in (columnOrder ?? []).Select((columnId, order) => (columnId, order)))
+                await viewManager.MoveColumnAsync(view.Id, personId, columnId, order);
+            if (ordering is not null)
+                await viewManager.UpdateViewPerspectiveOrderingAsync(view.Id, personId, ordering, orderingDescending);
         }
 
         async Task MirrorTimingFormulasAsync(IReadOnlyList<TimingFormulaDefinition> snapshot)
@@ -923,12 +631,7 @@ namespace Tachyon.Services.Folios
             // snapshot disappear.
             folioTimingFormulas.Clear();
             foreach (var definition in snapshot)
-                folioTimingFormulas[definition.Id] = new()
-                {
-                    Definition = definition,
-                    Formula = definition.Definition,
-                    SetValue = value => ((FolioViewEntryValue)value).Text = ((FolioViewEntryValue)value).Value as string
-                };
+                folioTimingFormulas[definition.Id] = new(definition);
         }
 
         public async ValueTask<IChart> OpenChartAsync(IViewPerspective viewPerspective, ChartDefinition definition)
@@ -936,7 +639,7 @@ namespace Tachyon.Services.Folios
             await synchronizationContext;
             try
             {
-                return await FolioChart.OpenAsync((IFolioViewPerspective)viewPerspective, definition, dataStore);
+                return await viewPerspective.OpenChartAsync(definition);
             }
             catch (Exception exception)
             {
@@ -948,34 +651,31 @@ namespace Tachyon.Services.Folios
         public async ValueTask<IViewPerspectivePager> OpenSwitchPagerAsync()
         {
             await synchronizationContext;
-            var viewPerspective = viewPerspectives.FirstOrDefault(viewPerspective => viewPerspective.View.BuiltInType is BuiltInType.TimeSlice && viewPerspective.BuiltInView.Kind is Tachyon.Data.BuiltInViewKind.Select && viewPerspective.BuiltInView.Handling == FolioViewInfo.For(BuiltInType.TimeSlice).Handling) ?? throw new InvalidOperationException("unable to point to workspace");
-            return await ((FolioViewPerspective)viewPerspective).OpenPagerAsync();
+            // The switch view, or else the selection of work items.
+            var viewPerspective = viewPerspectives.FirstOrDefault(viewPerspective => viewPerspective.View.Id == switchViewId) ?? viewPerspectives.FirstOrDefault(viewPerspective => viewPerspective.View.Kind.Value is SelectionViewKind { EntityScope: BuiltInEntityScope { BuiltInType: BuiltInType.WorkItem } }) ?? throw new InvalidOperationException("unable to point to workspace");
+            return await viewPerspective.OpenPagerAsync(isFirstColumnOnly: true, new ViewPerspectivePagerPagination(null, 0));
         }
 
         public async ValueTask<IViewPerspectivePager> OpenViewPerspectivePagerForDisplayAsync(IViewPerspective viewPerspective, Tachyon.Data.ViewPerspectivePagerPagination pagination)
         {
             await synchronizationContext;
-            return await ((IFolioViewPerspective)viewPerspective).OpenPagerAsync(pagination);
+            return await viewPerspective.OpenPagerAsync(isFirstColumnOnly: false, pagination);
         }
 
         public async ValueTask<IViewPerspectivePager> OpenViewPerspectivePagerForSelectionAsync(IEntityScope entityScope)
         {
             ArgumentNullException.ThrowIfNull(entityScope);
             await synchronizationContext;
-            var viewPerspective = entityScope.PersonId is Guid personId
-                ? await CreateViewPerspectiveForSelectionAsync(personId, BuiltInViewInfo.For(entityScope))
-                : viewPerspectives.FirstOrDefault(viewPerspective => viewPerspective.View.BuiltInType == entityScope.BuiltInType && viewPerspective.BuiltInView.Kind is Tachyon.Data.BuiltInViewKind.Select);
-            if (viewPerspective is not IFolioViewPerspective { BuiltInView.Kind: Tachyon.Data.BuiltInViewKind.Select } builtInViewPerspective)
-                throw new InvalidOperationException($"could not pager for selection — {entityScope.BuiltInType} {entityScope.PersonId}");
-            return await builtInViewPerspective.OpenPagerAsync();
+            var selectionPerspectives = await GetSelectionPerspectivesAsync();
+            if (!selectionPerspectives.TryGetValue(entityScope, out var builtInViewPerspective))
+                throw new InvalidOperationException($"could not pager for selection — {entityScope.Type}");
+            return await builtInViewPerspective.OpenPagerAsync(isFirstColumnOnly: true, new ViewPerspectivePagerPagination(null, 0));
         }
 
         public async ValueTask<ActionPreparation> PrepareActionAsync(Guid actionId, IReadOnlyList<Guid> rowIds)
         {
             ArgumentNullException.ThrowIfNull(rowIds);
-            var action = await FindActionByIdAsync(actionId) ?? throw new InvalidOperationException();
-            var command = await action.GetCommandAsync();
-            var preparation = await command.PrepareAsync(rowIds, performOptions: null);
+            var preparation = await (actionManager ?? throw new InvalidOperationException("actions are not available")).PrepareAsync(actionId, perspectivePersonId, rowIds);
             return preparation;
         }
 
@@ -988,7 +688,6 @@ namespace Tachyon.Services.Folios
                 // its shape, still sets the completion event.
                 if (element is (true, IObservableCollectionQuery<IViewPerspective> viewPerspectiveQuery, int expectedViewPerspectiveCount))
                 {
-                    await viewPerspectiveQuery.DiscardAsync();
                     var snapshot = viewPerspectiveQuery.Snapshot;
                     await synchronizationContext;
                     var selectionPerspectives = await GetSelectionPerspectivesAsync();
@@ -1051,14 +750,14 @@ namespace Tachyon.Services.Folios
                         // sees the rebuilt TimingFormulas.
                         timingFormulasRefresh.Completion.TrySetResult();
                         break;
-                    case FolioTimingFormula timingFormula:
+                    case TimingFormula timingFormula:
                         // The ids and matching observations are captured before moving to the UI
                         // context, so the check further down can tell whether either formula id
                         // changed while this element was handled.
                         var labelFormulaId = timingLabelFormulaId;
-                        var readout = timingFormula == timingReadoutFormula?.RuntimeFormula ? timingReadoutFormula?.Observation : null;
+                        var readout = timingFormula == timingReadoutFormula ? timingReadoutFormula.Value : null;
                         var readoutFormulaId = timingReadoutFormulaId;
-                        var label = timingFormula == timingLabelFormula?.RuntimeFormula ? timingLabelFormula?.Observation : null;
+                        var label = timingFormula == timingLabelFormula ? timingLabelFormula.Value : null;
                         await synchronizationContext;
                         if (timingLabelFormula?.Observation is not null && timingReadoutFormula?.Observation is not null)
                         {
@@ -1072,7 +771,7 @@ namespace Tachyon.Services.Folios
                             else if (label is not null && timingLabelFormulaId is not null && TimingLabel != label)
                             {
                                 OnPropertyChanging(nameof(TimingLabel));
-                                TimingLabel = label;
+                                timingLabelFormula.SetValue(label);
                                 OnPropertyChanged(nameof(TimingLabel));
                             }
                             if (timingReadoutFormulaId is null || !timingFormulaChoices.TryGetValue(Tachyon.Data.TimingFormulaKind.Readout, out var currentReadoutFormulaId) || currentReadoutFormulaId != timingReadoutFormulaId)
@@ -1083,7 +782,7 @@ namespace Tachyon.Services.Folios
                             else if (readout is not null && timingReadoutFormulaId is not null && TimingReadout != readout)
                             {
                                 OnPropertyChanging(nameof(TimingReadout));
-                                TimingReadout = readout;
+                                timingReadoutFormula.SetValue(readout);
                                 OnPropertyChanged(nameof(TimingReadout));
                             }
                         }
@@ -1098,21 +797,18 @@ namespace Tachyon.Services.Folios
 
         async Task ReplaceDeletedEntitiesInActionPatternsAsync(IReadOnlyList<IDynamoEntity> deletedEntities)
         {
-            // The lock and all store calls share a 6-second timeout. If the lock is busy that
-            // long, the cancellation is thrown.
+            // The lock has a 6-second timeout. If the lock is busy that long, the cancellation is
+            // thrown.
             using var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(6));
             using var actionPatternsLock = await this.actionPatternsLock.LockAsync(cancellationTokenSource.Token);
-            var session = await (await actionManager!.GetDynamoCoreAsync(cancellationTokenSource.Token)).UseAsync<IActionManager>(0, cancellationTokenSource.Token);
+            var deletedIds = deletedEntities.Select(entity => entity.Id).ToHashSet();
             var replacements = new Dictionary<Guid, ActionPattern>();
-            await foreach (var actionPattern in session.GetAllAsync(cancellationTokenSource.Token))
+            foreach (var actionPattern in actionPatterns)
             {
-                // Patterns without a Guid or a string pattern value are skipped. The slice drops
-                // the first and last characters, so the value needs at least two.
-                if (actionPattern.GetValue(Tachyon.Data.EntityValueTrait.Guid.Key)!.Value is not Guid guid || actionPattern.GetValue(EntityValueTraitActionPattern.Key) is not IDynamoValue<string> actionPatternValue || actionPatternValue.Value[1..^1] is not string actionPatternText)
-                    continue;
-                var replacement = await session.ReplaceDeletedEntitiesAsync(actionPattern, deletedEntities, cancellationTokenSource.Token);
-                if (replacement is not null)
-                    replacements[guid] = replacement;
+                // A pattern naming a deleted entity gets an empty place for it instead.
+                var replacement = actionPattern with { Predicate = actionPattern.Predicate is { } predicate ? ReplaceDeletedEntities(predicate, deletedIds) : null, Writes = [.. actionPattern.Writes.Select(write => write with { Value = ReplaceDeletedEntities(write.Value, deletedIds) })] };
+                if (!ReferenceEquals(replacement.Predicate, actionPattern.Predicate) || !replacement.Writes.SequenceEqual(actionPattern.Writes))
+                    replacements[actionPattern.Id] = replacement;
             }
             if (replacements.Count is 0)
                 return;
@@ -1120,33 +816,22 @@ namespace Tachyon.Services.Folios
             foreach (var replacement in replacements)
             {
                 var pattern = replacement.Value;
-                // Every replaced pattern must be in actionPatterns. Otherwise the loop throws
-                // after saving earlier replacements.
-                var actionPattern = actionPatterns.FirstOrDefault(a => a.Id == replacement.Key) ?? throw new InvalidOperationException();
-                await using (dataStore.WithChangeSetCreationOptions(perspectivePersonId))
-                    await dataStore.SaveActionPatternAsync(actionPattern.Id, pattern.Expression, pattern.InitializationReferences);
-                actionPattern.Expression = pattern.Expression;
-                actionPattern.InitialRowIds = pattern.InitialRowIds;
-                actionPattern.InitialReferences = pattern.InitialReferences;
-                actionPattern.InitializationReferences = pattern.InitializationReferences;
+                await dataStore.UpdateActionPatternAsync(pattern);
+                actionPatterns[actionPatterns.IndexOf(actionPatterns.First(a => a.Id == replacement.Key))] = pattern;
             }
+            ((ActionPatterns)lifetimeScope.Resolve<IActionPatterns>()).WorkspacePatterns = [.. actionPatterns];
         }
 
         async Task ReplaceDeletedEntitiesInFormulaPatternsAsync(IReadOnlyList<IDynamoEntity> deletedEntities)
         {
             using var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(6));
             using var formulaPatternsLock = await this.formulaPatternsLock.LockAsync(cancellationTokenSource.Token);
-            var session = await (await dynamoCore.UseAsync<IFormulaPatternManager>(0, cancellationTokenSource.Token)).GetSessionAsync(cancellationTokenSource.Token);
+            var deletedIds = deletedEntities.Select(entity => entity.Id).ToHashSet();
             var replacements = new Dictionary<Guid, FormulaPattern>();
-            await foreach (var formulaPattern in session.GetAllAsync(cancellationTokenSource.Token))
+            foreach (var formulaPattern in formulaPatterns)
             {
-                // Patterns are repaired only if they have a Guid and a formula point value and
-                // load to a Formula.
-                if (formulaPattern.GetValue(Tachyon.Data.EntityValueTrait.Guid.Key)!.Value is not Guid guid || formulaPattern.GetValue(Tachyon.Data.EntityValueTrait.Point.Key)!.Value is not (IFormulaNode or Formula) || await formulaPattern.LoadFormulaAsync(new FolioDynamoValueConversions(this), cancellationTokenSource.Token) is not Formula formula)
-                    continue;
-                var replacement = await session.ReplaceDeletedEntitiesAsync(formulaPattern, deletedEntities, cancellationTokenSource.Token);
-                if (replacement is not null)
-                    replacements[guid] = replacement;
+                if (ReplaceDeletedEntities(formulaPattern.Root, deletedIds) is var root && !ReferenceEquals(root, formulaPattern.Root))
+                    replacements[formulaPattern.Id] = formulaPattern with { Root = root };
             }
             if (replacements.Count is 0)
                 return;
@@ -1154,67 +839,70 @@ namespace Tachyon.Services.Folios
             foreach (var replacement in replacements)
             {
                 var pattern = replacement.Value;
-                var formulaPattern = formulaPatterns.FirstOrDefault(a => a.Id == replacement.Key) ?? throw new InvalidOperationException();
-                await using (dataStore.WithChangeSetCreationOptions(perspectivePersonId))
-                    await dataStore.SaveFormulaPatternAsync(formulaPattern.Id, pattern.Expression.Normalized(false));
-                formulaPattern.Expression = pattern.Expression;
-                if (pattern.Kind != formulaPattern.Kind)
-                {
-                    formulaPattern.Kind = pattern.Kind;
-                    formulaPattern.IsCollection = formulaPattern.Kind.IsCollection();
-                }
-                // The value type follows the kind: Integer is long, Real is double, Boolean is
-                // bool, Assignment is object, DateTimeOffset and Timeframe map to themselves, and
-                // anything else is string.
-                if (!object.Equals(pattern.Expression, formulaPattern.Value))
-                    formulaPattern.Value = new Formula(pattern.Expression, formulaPattern.Kind is Tachyon.Data.FormulaKind.Integer ? typeof(long) : formulaPattern.Kind is Tachyon.Data.FormulaKind.Real ? typeof(double) : formulaPattern.Kind is Tachyon.Data.FormulaKind.Boolean ? typeof(bool) : formulaPattern.Kind is Tachyon.Data.FormulaKind.Assignment ? typeof(object) : formulaPattern.Kind is Tachyon.Data.FormulaKind.DateTimeOffset ? typeof(DateTimeOffset) : formulaPattern.Kind is Tachyon.Data.FormulaKind.Timeframe ? typeof(Timeframe) : typeof(string));
+                await dataStore.UpdateFormulaPatternAsync(pattern);
+                formulaPatterns[formulaPatterns.IndexOf(formulaPatterns.First(a => a.Id == replacement.Key))] = pattern;
+            }
+            ((Formulas.FormulaPatterns)lifetimeScope.Resolve<IFormulaPatterns>()).WorkspacePatterns = [.. formulaPatterns];
+        }
+
+        /// <summary>
+        /// The formula with an empty id in place of each deleted entity it names; the same node when
+        /// it names none.
+        /// </summary>
+        static IFormulaNode ReplaceDeletedEntities(IFormulaNode node, IReadOnlySet<Guid> deletedIds)
+        {
+            switch (node)
+            {
+                case FormulaGuidNode guid when deletedIds.Contains(guid.Guid):
+                    return new FormulaGuidNode(guid.BuiltInType, Guid.Empty);
+                case FormulaFunctionCallNode call when call.Parameters.Select(parameter => ReplaceDeletedEntities(parameter, deletedIds)).ToList() is var parameters && !parameters.SequenceEqual(call.Parameters):
+                    return new FormulaFunctionCallNode(call.FormulaFunction, parameters);
+                case FormulaFormulaNode formula when ReplaceDeletedEntities(formula.Value, deletedIds) is var value && !ReferenceEquals(value, formula.Value):
+                    return new FormulaFormulaNode(value);
+                default:
+                    return node;
             }
         }
 
         public async ValueTask ResolveAwayAsync(AwayResolution resolution, string? reason = null)
         {
-            var endingData = await Away!.ResolveEndingAsync(resolution, reason);
+            ArgumentNullException.ThrowIfNull(resolution);
+            var awayToResolve = Away ?? throw new InvalidOperationException("not away");
+            // The away period runs from leaving to returning, or to now when not yet returned.
+            var period = new DateTimeOffsetRange(awayToResolve.Left, AwayReturned ?? lifetimeScope.Resolve<IClock>().Now);
+            var none = new Dictionary<Guid, ITraitValue>();
+            var changeSets = new List<IDynamoChangeSet>();
+            var person = dynamoCore.TryGetPerson(perspectivePersonId);
+            // Unless the away is kept, the time slice timed through it ends when the person left,
+            // and timing goes on from the return on a new one when it is to be kept.
+            if (resolution.Outcome is not AwayOutcome.Keep && person?.TimedSlice is { } timedSlice && timedSlice.Range.Start <= period.Start)
+            {
+                changeSets.Add(new UpdateTimeSliceRange(timedSlice.Id, timedSlice.Range.Start, timedSlice.Range.End, timedSlice.Range.Start, period.Start));
+                var resumedTimeSliceId = resolution.KeepTiming ? Guid.NewGuid() : (Guid?)null;
+                if (resumedTimeSliceId is Guid newTimeSliceId)
+                    changeSets.Add(new CreateTimeSlices([new TimeSlice(newTimeSliceId, timedSlice.Assignment.Id, new DateTimeOffsetRange(period.End, period.End), none)]));
+                changeSets.Add(new UpdatePersonTimingTimeSlice(perspectivePersonId, timedSlice.Id, resumedTimeSliceId));
+            }
+            // An assigned away becomes a time slice of the whole period on the subject.
+            if (resolution.Outcome is AwayOutcome.Assign && resolution.SubjectScope is { } subjectScope)
+            {
+                var (_, subjectId, assignmentId) = FindTimingSubject(subjectScope, resolution.SubjectId);
+                if (dynamoCore.TryGetAssignment(assignmentId) is null)
+                    changeSets.Add(new CreateAssignments([new Assignment(assignmentId, subjectId, perspectivePersonId, none)], dynamoCore.GetAssignmentIds(perspectivePersonId, subjectId)));
+                changeSets.Add(new CreateTimeSlices([new TimeSlice(Guid.NewGuid(), assignmentId, period, none)]));
+            }
+            if (person?.Away is { } storedAway)
+                changeSets.Add(new UpdatePersonAway(perspectivePersonId, storedAway, null!));
+            if (changeSets.Count > 0)
+                await dynamoCore.ApplyTransactionAsync(new DynamoTransaction(changeSets, reason ?? "resolve away", perspectivePersonId));
             await synchronizationContext;
-            if (endingData is null)
-                return;
             OnPropertyChanging(nameof(Away));
             Away = null;
             OnPropertyChanged(nameof(Away));
             AwayReturned = null;
-            IsAwayReportPending = true;
+            IsAwayReportPending = false;
             isAwayDeferred = false;
-            var now = DateTimeOffset.Now;
-            var placed = endingData.Placed;
-            PersonAway? awayHandlingNewAway = null;
-            // A placed ending is handled as a new away only if its period fully covers now, or
-            // covers now shifted by part of the period's length. The shift uses only the Minutes,
-            // Seconds and Milliseconds components of Duration, not the whole span. For a 1h30m20s
-            // period the shift is 30m20s, because the hour is not included.
-            if (placed is not null && (placed.Period.IsEntirely(now) || placed.Period.IsEntirely(now + new TimeSpan(0, placed.Period.Duration.Minutes, placed.Period.Duration.Seconds, 0, placed.Period.Duration.Milliseconds))))
-            {
-                // The new away is stored with an open end (MaxValue) and deferred, so the person
-                // counts as away until they return or resolve it again.
-                var newAway = await dataStore.ResolveAwayEndingAsync(isDeferred: true, DateTimeOffset.MaxValue, new DatedDuration(endingData.Contents.RelativeTo, endingData.Contents.Duration), endingData.Contents.NameExpression, endingData.Contents.Reason, endingData.Placed.BetweenRange, [.. endingData.Placed.Period.GetImportationTemplatesWithPlacement(endingData.Placed.Period.Duration, endingData.Placed.PinToIndex, endingData.Placed.IsRequirement, endingData.Contents.TimeSlice, endingData.Placed.BetweenRange, endingData.Contents.WorkItemName, endingData.Contents.Person, endingData.Contents.PersonId, endingData.Contents.Stamp, endingData.Contents.Reason, endingData.Contents.HighPriority)]);
-                // The stored away is read back at 'now' so the handled instance carries the
-                // person, start, return target and reason the store actually recorded.
-                if (await newAway.OpenSession().GetPersonAwayAsync(newAway.PersonId, now) is PersonAway personAway)
-                    awayHandlingNewAway = new PersonAway(newAway, personAway.PersonId, personAway.From, personAway.ReturningTo, personAway.Reason);
-            }
-            else
-                await dataStore.ResolveAwayEndingAsync(endingData, isDeferred: true);
-            // The refresh runs before the new away is handled and published, so the session state
-            // is current when Away becomes non-null again.
             await RefreshAsync();
-            if (awayHandlingNewAway is not null)
-            {
-                await awayHandlingNewAway.HandleAsync();
-                // The field is set before the change notification and again through the property,
-                // so handlers see the same instance whichever one they read.
-                away = awayHandlingNewAway;
-                OnPropertyChanging(nameof(Away));
-                Away = away = awayHandlingNewAway;
-                OnPropertyChanged(nameof(Away));
-            }
         }
 
         public async ValueTask ResumeAwayAsync()
@@ -1225,12 +913,8 @@ namespace Tachyon.Services.Folios
                 awayToResume = away;
             if (awayToResume is null)
                 return;
-            await awayToResume.ResumeAsync();
+            // The away stays to be resolved; its report comes back.
             await synchronizationContext;
-            away = null;
-            OnPropertyChanging(nameof(Away));
-            Away = null;
-            OnPropertyChanged(nameof(Away));
             isAwayDeferred = false;
             IsAwayReportPending = true;
             // A refresh runs only while a session is running, because EndSessionAsync clears the
@@ -1243,7 +927,7 @@ namespace Tachyon.Services.Folios
         {
             // With no stored away, only local state is cleared. AwayReturned and the report flag
             // stay as they were.
-            var currentAway = await dataStore.OpenSession().GetPersonAwayAsync(perspectivePersonId);
+            var currentAway = dynamoCore.TryGetPerson(perspectivePersonId)?.Away;
             if (currentAway is null)
             {
                 await synchronizationContext;
@@ -1253,13 +937,15 @@ namespace Tachyon.Services.Folios
                 OnPropertyChanged(nameof(Away));
                 return;
             }
-            await using (dataStore.WithChangeSetCreationOptions(perspectivePersonId))
-                await dataStore.OpenDynamoSession().ApplyChangeSetsAsync([new CreateDynamoValueDynamoChangeSet(FolioDynamoBuiltInTypes.CreateValue(Tachyon.Data.EntityValueTrait.OwnerPoint.Key, new Tachyon.Data.PersonReference(perspectivePersonId)), new TraitFormulaMap(Tachyon.Data.EntityValueTrait.AwayUntil.Key.CreateValue(returned.TruncatedToSecond())))]);
+            // The person is no longer away; the session keeps the away until it is resolved.
+            await dynamoCore.ApplyTransactionAsync(new DynamoTransaction([new UpdatePersonAway(perspectivePersonId, currentAway, null!)], "return", perspectivePersonId));
             await synchronizationContext;
-            away = null;
-            OnPropertyChanging(nameof(Away));
-            Away = null;
-            OnPropertyChanged(nameof(Away));
+            if (Away is null)
+            {
+                OnPropertyChanging(nameof(Away));
+                Away = currentAway;
+                OnPropertyChanged(nameof(Away));
+            }
             AwayReturned = returned;
             IsAwayReportPending = true;
             isAwayDeferred = false;
@@ -1270,48 +956,69 @@ namespace Tachyon.Services.Folios
         {
             ArgumentNullException.ThrowIfNull(pattern);
             using (await actionPatternsLock.LockAsync())
-                await using (dataStore.WithChangeSetCreationOptions(perspectivePersonId))
-                {
-                    var id = await dataStore.SaveActionPatternAsync(pattern.Id, ActionPatternCommand.SuppressPodMarkup(pattern.Expression), pattern.InitialReferences);
-                    pattern.Id = id;
-                }
+            {
+                // A pattern the workspace has is updated; any other is created.
+                var index = actionPatterns.IndexOf(actionPatterns.FirstOrDefault(existing => existing.Id == pattern.Id)!);
+                if (index >= 0)
+                    await dataStore.UpdateActionPatternAsync(pattern);
+                else
+                    await dataStore.CreateActionPatternAsync(pattern);
+                await synchronizationContext;
+                if (index >= 0)
+                    actionPatterns[index] = pattern;
+                else
+                    actionPatterns.Add(pattern);
+                ((ActionPatterns)lifetimeScope.Resolve<IActionPatterns>()).WorkspacePatterns = [.. actionPatterns];
+            }
         }
 
         public async ValueTask SaveCopyAsFolioAsync(Stream destination)
         {
             ArgumentNullException.ThrowIfNull(destination);
             if (!CanSaveCopyAsFolio)
-                throw new InvalidOperationException("cannot save a copy of a Folio that does not contain data");
-            var data = await SaveFolioAsync(await dataStore.PageDownAsync());
-            await using var compressedStream = new GZipStream(destination, CompressionMode.Compress);
-            await JsonSerializer.SerializeAsync(compressedStream, data);
+                throw new InvalidOperationException("cannot save a copy of a workspace that is not set up");
+            // The copy is a workspace file of its own, with the same data.
+            var snapshot = await dataStore.ReadSnapshotAsync();
+            await lifetimeScope.Resolve<IFolioWriter>().WriteAsync(snapshot, perspectivePersonId, destination);
         }
 
         public async ValueTask SaveFormulaPatternAsync(FormulaPattern pattern)
         {
             ArgumentNullException.ThrowIfNull(pattern);
             using (await formulaPatternsLock.LockAsync())
-                await using (dataStore.WithChangeSetCreationOptions(perspectivePersonId))
-                    await dataStore.SaveFormulaPatternAsync(pattern.Id, pattern.Expression.Normalized(false));
+            {
+                // A pattern the workspace has is updated; any other is created.
+                var index = formulaPatterns.IndexOf(formulaPatterns.FirstOrDefault(existing => existing.Id == pattern.Id)!);
+                if (index >= 0)
+                    await dataStore.UpdateFormulaPatternAsync(pattern);
+                else
+                    await dataStore.CreateFormulaPatternAsync(pattern);
+                await synchronizationContext;
+                if (index >= 0)
+                    formulaPatterns[index] = pattern;
+                else
+                    formulaPatterns.Add(pattern);
+                ((Formulas.FormulaPatterns)lifetimeScope.Resolve<IFormulaPatterns>()).WorkspacePatterns = [.. formulaPatterns];
+            }
         }
 
         async Task<(PresetDocument, IReadOnlyList<PresetFault>)> ReadAndCheckPresetAsync(Stream preset)
         {
             try
             {
-                var document = await PresetDocument.FromStreamAsync(preset);
-                IReadOnlyList<PresetFault> faults = await document.CheckAsync(dynamoCore);
-                return (document, faults);
-            }
-            catch (SoftwareMismatchException ex)
-            {
-                // On a read failure the document is null and the fault list explains why. Callers
+                var (document, readFault) = await PresetSerializer.TryReadAsync(preset);
+                // On a read failure the document is empty and the fault list explains why. Callers
                 // must check faults before using the document.
-                return (null!, [new Tachyon.Data.PresetVersionMismatchFault(ex.Expected.ToString(), ex.Found.ToString())]);
+                if (readFault is not null)
+                    return (document, [readFault]);
+                if (document.FormatVersion > PresetDocument.CurrentFormatVersion)
+                    return (document, [new PresetFault { Location = "$.FormatVersion", Problem = $"the preset's format {document.FormatVersion} is newer than this program's", ValidInstead = [$"{PresetDocument.CurrentFormatVersion}"] }]);
+                IReadOnlyList<PresetFault> faults = new FolioPresets.FaultFinder(document, lifetimeScope.Resolve<IFormulaChecker>()).Find();
+                return (document, faults);
             }
             catch (Exception ex)
             {
-                return (null!, [new UnexpectedPresetFault(ex.Message)]);
+                return (new PresetDocument { Name = string.Empty }, [new PresetFault { Location = "$", Problem = ex.Message, ValidInstead = [] }]);
             }
         }
 
@@ -1326,8 +1033,8 @@ namespace Tachyon.Services.Folios
             else
             {
                 var (presetDocument, faults) = await ReadAndCheckPresetAsync(preset);
-                // Warnings and lower severities do not stop setup. Only Error and Critical do.
-                if (faults.FirstOrDefault(fault => fault.Severity is Tachyon.Data.PresetFaultSeverity.Error or Tachyon.Data.PresetFaultSeverity.Critical) is PresetFault error)
+                // Any fault stops setup.
+                if (faults.FirstOrDefault() is PresetFault error)
                     throw new InvalidOperationException($"preset is not valid — {error}");
                 await SetupAsync(personName, presetDocument, perspectivePersonId: Guid.Empty);
             }
@@ -1342,113 +1049,85 @@ namespace Tachyon.Services.Folios
             if (await IsWorkspaceSetupAsync())
                 throw new InvalidOperationException("workspace has already been setup");
             var (document, faults) = await ReadAndCheckPresetAsync(preset);
-            if (faults.FirstOrDefault(fault => fault.Severity is Tachyon.Data.PresetFaultSeverity.Error or Tachyon.Data.PresetFaultSeverity.Critical) is PresetFault fault)
+            if (faults.FirstOrDefault() is PresetFault fault)
                 throw new InvalidOperationException($"preset is not valid — {fault}");
-            var plan = await Folio.CreateTimecardGrindstone4ImportPlanAsync(database, document);
-            // Exactly one Self person must be in the plan, or Single throws.
-            await SetupAsync((from person in plan.PresetDocument.People where person.Value.PersonFlag is Tachyon.Data.PersonFlag.Self select person.Value.Name).Single(), plan.PresetDocument, plan.PerspectivePersonId);
-            if (plan.ActivityStatusPatch?.HomeActionId is Guid actionId)
-                await actionManager!.SaveMetadatumAsync(new Tachyon.Data.WorkspaceMetadatum(plan.ActivityStatusPatch.Id, actionId));
-            return plan.Result;
+            var plan = FolioGrindstone4Import.CreatePlan(database, document);
+            // The database's person is the workspace's person.
+            await SetupAsync(plan.PersonName, plan.Preset, database.PersonId, plan.ChangeSets);
+            return new Grindstone4ImportResult(plan.ViewsLeftBehind, plan.ColumnsLeftBehind);
         }
 
-        async Task SetupAsync(string personName, PresetDocument? presetDocument, Guid perspectivePersonId)
+        async Task SetupAsync(string personName, PresetDocument? presetDocument, Guid perspectivePersonId, IReadOnlyList<IDynamoChangeSet>? importChangeSets = null)
         {
-            // Store setup is written with global change-set options. The status and action
-            // managers are created with empty change sets before any person exists.
-            await using (dataStore.WithChangeSetCreationOptions(global: true))
+            var preset = presetDocument ?? new PresetDocument { Name = string.Empty };
+            var none = new Dictionary<Guid, ITraitValue>();
+            // The person's name is a trait of people, which a preset may name.
+            var personNameTraitId = preset.Conventions?.PersonNameTraitId ?? Guid.NewGuid();
+            var traits = (preset.Traits ?? []).ToList();
+            // The preset's traits, list values and work items come with all of their values.
+            var changeSets = new List<IDynamoChangeSet>();
+            // With no person id, a person is created and its id becomes the perspective.
+            if (perspectivePersonId == Guid.Empty)
             {
-                var statusManagerFolioId = GetWorkspaceFolioId();
-                await (await dynamoCore.UseAsync<IStatusManager>(statusManagerFolioId)).ApplyChangeSetsAsync([]);
-                {
-                    var setupActionManager = await dynamoCore.UseAsync<IActionManager>(statusManagerFolioId);
-                    await setupActionManager.ApplyChangeSetsAsync([]);
-                    await setupActionManager.SaveMetadatumAsync(new Tachyon.Data.WorkspaceMetadatum() { ActivityStatusId = default });
-                }
-                // With no person id, a Self person is created and its id becomes the perspective.
-                if (perspectivePersonId == Guid.Empty)
-                {
-                    var person = new Person(perspectivePersonId, Guid.Empty, DateTimeOffset.Now, personName, Tachyon.Data.PersonFlag.Self);
-                    perspectivePersonId = person.Id;
-                    await using (dataStore.WithChangeSetCreationOptions())
-                        await dataStore.SavePersonAsync(person);
-                }
+                if (!traits.Any(trait => trait.Id == personNameTraitId))
+                    traits.Add(new Trait(personNameTraitId, new BuiltInTraitSubject(BuiltInType.Person), DataType.SingleLineText, none));
+                perspectivePersonId = Guid.NewGuid();
+                changeSets.Add(new CreatePeople([new Person(perspectivePersonId, new Dictionary<Guid, ITraitValue> { [personNameTraitId] = new StringTraitValue(DataType.SingleLineText, personName) })]));
             }
-            PerspectivePersonId = perspectivePersonId;
-            var statuses = new List<IPersonStatus>();
-            var statusManager = this.statusManager ?? throw new InvalidOperationException();
-            var personStatuses = this.personStatuses;
-            // Observed person statuses are used when present. Otherwise the statuses are rebuilt,
-            // and the timing ids are read from the Timing status.
-            if (personStatuses is not null)
-            {
-                observedPersonStatuses = await personStatuses.GetAllAsync();
-                statuses.Clear();
-                foreach (var status in observedPersonStatuses)
-                    statuses.Add(status);
-            }
-            else
-                foreach (var definition in await statusManager.GetAllDefinitionsAsync())
-                {
-                    var status = await statusManager.UpdateStatusOccurrencesAsync(definition.Id, perspectivePersonId);
-                    statuses.Add(status);
-                    if (definition.Id == BuiltInStatus.Timing.Id)
-                    {
-                        timingWorkItemId = statuses.OfType<StandardPersonStatusWithValue<DynamoWorkItemStatusValue>>().FirstOrDefault(status => status.PersonId == perspectivePersonId && status.Definition.Id == BuiltInStatus.Timing.Id)?.CurrentValue.WorkItemId;
-                        timingTimeSliceId = statuses.OfType<StandardPersonStatusWithValue<DynamoTimeSliceStatusValue>>().FirstOrDefault(status => status.PersonId == perspectivePersonId && status.Definition.Id == BuiltInStatus.Timing.Id)?.CurrentValue.TimeSliceId;
-                        timingAssignmentId = statuses.OfType<StandardPersonStatusWithValue<DynamoAssignmentStatusValue>>().FirstOrDefault(status => status.PersonId == perspectivePersonId && status.Definition.Id == BuiltInStatus.Timing.Id)?.CurrentValue.AssignmentId;
-                    }
-                }
+            changeSets.InsertRange(0, [new CreateTraits(traits), new CreateListValues(preset.ListValues ?? []), new CreateWorkItems(preset.WorkItems ?? [])]);
+            changeSets.AddRange(importChangeSets ?? []);
+            await dynamoCore.ApplyTransactionAsync(new DynamoTransaction(changeSets, "setup", perspectivePersonId));
+            // The statuses, timing formulas, actions and patterns are stored before their managers start.
+            if (preset.Statuses is { Count: > 0 } presetStatuses)
+                await dataStore.ApplyStatusChangesAsync(new StatusChanges(presetStatuses, null, null));
+            if (preset.TimingFormulas is { Count: > 0 } presetTimingFormulas)
+                await dataStore.ApplyTimingFormulaChangesAsync(new TimingFormulaChanges(presetTimingFormulas, null, null, preset.DefaultTimingFormulaIds));
+            if (preset.Actions is { Count: > 0 } presetActions)
+                await dataStore.ApplyActionChangesAsync(new ActionChanges { CreatedActions = presetActions });
+            foreach (var formulaPattern in preset.FormulaPatterns ?? [])
+                await dataStore.CreateFormulaPatternAsync(formulaPattern);
+            foreach (var actionPattern in preset.ActionPatterns ?? [])
+                await dataStore.CreateActionPatternAsync(actionPattern);
+            if (preset.DefaultWorkSchedule is { } defaultWorkSchedule)
+                await dataStore.SetWorkScheduleAsync(null, defaultWorkSchedule);
+            if (presetDocument is not null)
+                await dataStore.SetPresetLineageAsync([new PresetAncestor(Guid.NewGuid(), preset.Name), .. preset.BasedOn ?? []]);
+            foreach (var (key, value) in new[] { (WorkspaceMetadatumKey.PersonNameTraitId, (Guid?)personNameTraitId), (WorkspaceMetadatumKey.TraitFieldNameTraitId, preset.Conventions?.TraitFieldNameTraitId), (WorkspaceMetadatumKey.TraitFieldDisplayOrderTraitId, preset.Conventions?.TraitFieldDisplayOrderTraitId), (WorkspaceMetadatumKey.TraitSelectionNameTraitId, preset.Conventions?.TraitSelectionNameTraitId), (WorkspaceMetadatumKey.WorkItemNameTraitId, preset.Conventions?.WorkItemNameTraitId) })
+                if (value is not null)
+                    await dataStore.SetWorkspaceGuidMetadatumAsync(key, value);
+            // The views come through the view manager, which has read the workspace by now.
+            await viewManager.Initialization;
+            var presetViewIds = new Dictionary<Guid, Guid>();
+            await MergePresetAsync(preset, presetViewIds, perspectivePersonId);
+            await ApplyPresetPerspectiveStateAsync(preset, presetViewIds, perspectivePersonId, null);
+            // The workspace is set up once it names its person.
+            await dataStore.SetWorkspaceGuidMetadatumAsync(WorkspaceMetadatumKey.PerspectivePersonId, perspectivePersonId);
+            await StartAsync(perspectivePersonId);
         }
 
         public async ValueTask SetDashboardTilesAsync(IReadOnlyList<IDashboardTile> tiles)
         {
             ArgumentNullException.ThrowIfNull(tiles);
             using var scope = await dashboardLock.LockAsync();
-            await using var session = dataStore.WithChangeSetCreationOptions(perspectivePersonId, mergeIds: true);
-            var storedTile = await session.FindTileAsync(Folio.Instance.DashboardTilesTileId) ?? (Folio.Instance.DashboardTilesTile = await session.CreateVisualSettingForAreaAsync(Folio.Instance.DashboardTilesAreaId));
             var visibleViewIds = new HashSet<Guid>();
             var visibleStatusIds = new HashSet<Guid>();
-            // The passed tiles come first, so DistinctBy keeps them over stored tiles with the
-            // same id.
-            var combinedDashboardTiles = tiles.Concat(StoredDashboardTilesInspection.GetStoredTiles(storedTile)).DistinctBy(tile => tile.Id).ToArray();
-            foreach (var tile in combinedDashboardTiles)
+            foreach (var tile in tiles)
             {
-                // Formula tiles that are not alerting do not turn any alerting on.
-                if (tile is FormulaDashboardTile { IsAlerting: null or false })
-                    continue;
-                if (!viewPerspectives.OfType<IFolioViewPerspective>().Any(viewPerspective => viewPerspective.ViewId == tile.ViewId))
-                    continue;
-                // Formula tiles with value formulas alert their view, and other tiles alert a
-                // status under the same id.
-                if (tile is FormulaDashboardTile { ValueFormulas: { Count: > 0 } })
-                    visibleViewIds.Add(tile.ViewId);
-                else
-                    visibleStatusIds.Add(tile.ViewId);
+                // Chart tiles alert their view, and status tiles their status.
+                if (tile is DashboardChartTile chartTile)
+                    visibleViewIds.Add(chartTile.ViewId);
+                else if (tile is DashboardStatusTile statusTile)
+                    visibleStatusIds.Add(statusTile.StatusId);
             }
             foreach (var viewId in visibleViewIds)
-                await viewManager.SetAlertingAsync(viewId, true);
+                await dataStore.SetPersonViewAlertingAsync(perspectivePersonId, viewId, true);
             foreach (var statusId in visibleStatusIds)
-                await statusManager!.SetAlertingAsync(statusId, true);
-            // Only SelectAll perspectives are changed. Those not in the visible set are switched
-            // off when they are currently alerting.
-            foreach (var viewPerspective in viewPerspectives.OfType<ViewPerspective>())
-            {
-                if (viewPerspective.View.SelectViewId != Tachyon.Data.BuiltInView.SelectAll.Id)
-                    continue;
-                var viewId = viewPerspective.View.Id;
-                if (visibleViewIds.Contains(viewId))
-                    await viewPerspective.View.SetAlertingAsync(true, default);
-                else if (viewPerspective.View.IsAlerting is true)
-                    await viewPerspective.View.SetAlertingAsync(false, default);
-            }
+                await SetStatusAlertingAsync(statusId, true);
             // The finally block brings the local collection in line with the passed tiles even if
             // applying the session throws.
             try
             {
-                Folio.Instance.PinnedTiles = tiles;
-                OnPropertyChanged(nameof(DashboardTiles));
-                _ = await session.ApplyAsync();
+                await dataStore.SetPersonDashboardAsync(perspectivePersonId, tiles);
             }
             finally
             {
@@ -1470,20 +1149,15 @@ namespace Tachyon.Services.Folios
 
         public async ValueTask SetDefaultWorkScheduleAsync(WorkSchedule schedule)
         {
-            using (dataStore.WithChangeSetCreationOptions(Folio.DefaultSchedulingGroupId, perspectivePersonId))
-            {
-                var changes = DynamoCollectionChanges.Create(FolioDynamoBuiltInTypes.CreateValue(EntityValueTrait.Key.Key, schedule.Id.WithGuidQueryTextAnd([]), [new(schedule, default)]), DynamoChanges.Reset.Instance);
-                await dataStore.OpenDynamoSession().ApplyChangeSetsAsync([new CreateDynamoEntityDynamoChangeSet(FolioDynamoBuiltInTypes.WorkScheduleEntry, FolioDynamoBuiltInTypes.ToTraitChangeMaps((EntityValueTrait.Key.Key.TypedText[$"◊{schedule.Id:B}"][default], EntityValueTraitKey.Point)).Concat([new CreateTypedDynamoValueTraitChangeMap<WorkSchedule>(ScheduleListTraitValue.Key, changes)])), new DeleteDynamoEntityDynamoChangeSet(FolioDynamoBuiltInTypes.FindEntity, FolioDynamoBuiltInTypes.ToTraitChangeMaps((FolioDynamoBuiltInTypes.LongTraitValue.Key.TypedText[FolioDynamoBuiltInTypes.WorkScheduleEntry.Key][true], EntityValueTraitKey.Point)))]);
-            }
+            ArgumentNullException.ThrowIfNull(schedule);
+            await dataStore.SetWorkScheduleAsync(null, schedule);
         }
 
         public async ValueTask SetStatusAlertingAsync(Guid statusId, bool? isAlerting)
         {
-            var isSet = await statusManager!.SetAlertingAsync(statusId, isAlerting is true);
-            await synchronizationContext;
-            // Get must find a tile with this key, and its alerting follows the requested value
-            // even if the store returned false.
-            dashboardTiles.Get(tile => tile.EntityKey == statusId).IsAlerting = isAlerting;
+            // Without a status manager the person's choice is stored for when there is one.
+            if (statusManager is null || !await statusManager.SetPersonStatusAlertingAsync(perspectivePersonId, statusId, isAlerting))
+                await dataStore.SetPersonStatusAlertingAsync(perspectivePersonId, statusId, isAlerting);
         }
 
         public async ValueTask SetSwitchViewAsync(Guid? viewId)
@@ -1494,7 +1168,7 @@ namespace Tachyon.Services.Folios
             var originalSwitchViewId = SwitchViewId;
             // Among time-slice Select perspectives, the first one matching the requested id stops
             // the loop. A current switch view that belongs to another one is cleared before that.
-            foreach (var potentialViewPerspective in viewPerspectives.OfType<IFolioViewPerspective>().Where(viewPerspective => viewPerspective.View.BuiltInType is BuiltInType.TimeSlice && viewPerspective.BuiltInView.Kind is Tachyon.Data.BuiltInViewKind.Select))
+            foreach (var potentialViewPerspective in viewPerspectives)
             {
                 if (viewId != potentialViewPerspective.View.Id)
                 {
@@ -1523,37 +1197,27 @@ namespace Tachyon.Services.Folios
             var timingFormula = folioTimingFormulas.TryGetValue(timingFormulaId, out var folioTimingFormula) ? folioTimingFormula : null;
             if (timingFormula is null)
                 return;
-            // A Readout choice uses the first element of the choices sequence, and any other kind
-            // uses the second. If the element is missing, null is enqueued.
-            var defaults = timingFormula.Definition.Kind is TimingFormulaKind.Readout ? timingFormulaChoices.Select(choice => TimingFormulaChanges.GetCollectionChanges(TimingFormulaChanges.Reset.Instance, choice.Key == timingFormula.Definition.Kind ? TimingFormulaChanges.Set.Create(timingFormula.Definition.Id) : TimingFormulaChanges.Reset.Instance)).ElementOrDefault() : timingFormulaChoices.Select(choice => TimingFormulaChanges.GetCollectionChanges(TimingFormulaChanges.Reset.Instance, choice.Key == timingFormula.Definition.Kind ? TimingFormulaChanges.Set.Create(timingFormula.Definition.Id) : TimingFormulaChanges.Reset.Instance)).ElementAtOrDefault(1);
-            await timingChangesQueue.EnqueueAsync(defaults!);
+            // The formula becomes the person's choice for its kind.
+            using (timingFormulaChoicesGate.EnterScope())
+                timingFormulaChoices[timingFormula.Kind] = timingFormula.Id;
+            await dataStore.SetPersonTimingFormulaAsync(perspectivePersonId, timingFormula.Kind, timingFormula.Id);
             await RefreshTimingAsync();
-            // After the refresh, the formula's setter is applied to its monitor's current value.
-            timingFormula.SetValue((FolioViewEntryValue?)timingFormula.Monitor.Subject.Value);
         }
 
-        async ValueTask<(IReadOnlyList<IDynamoChangeSet> ChangeSets, BuiltInType BuiltInType, Guid TimeContainingPersonId)> FindTimingSubjectAsync(BuiltInType builtInType, Guid entityId)
+        (BuiltInType BuiltInType, Guid SubjectId, Guid AssignmentId) FindTimingSubject(IEntityScope scope, Guid entityId)
         {
-            // Status and attribute subjects make sure the timing person's Person perspective is
-            // refreshed first.
-            if (builtInType is BuiltInType.Status || builtInType is BuiltInType.Attribute)
-                await viewPerspectives.OfType<ViewPerspective>().First(viewPerspective => viewPerspective.View.BuiltInType is BuiltInType.Person && viewPerspective.View.PersonId == timingPersonId).EnsureRefreshedAsync();
-            switch (builtInType)
+            switch ((scope as BuiltInEntityScope)?.BuiltInType)
             {
-                // A paycode with an owner is timed under that owner instead of the timing person.
-                case BuiltInType.Paycode when await dataStore.OpenSession().FindEntityComponentValueAsync(entityId, EntityValueTrait.Owner) is IPersonReferenceTraitValue ownerValue && ownerValue.Value.Flatten() is Guid ownerId:
-                    return ([await dataStore.OpenSession().FindEntityComponentValueAsync(entityId, EntityValueTrait.Key)!], BuiltInType.Paycode, ownerId);
-                case BuiltInType.Timing:
-                    // For timing, the last map of the Hist status view decides. Time slice and
-                    // paycode change sets are used when it holds a timing status, and the entity's
-                    // point otherwise.
-                    var finalFormulaMaps = await viewPerspectives.OfType<ViewPerspective>().First(viewPerspective => viewPerspective.View.BuiltInType is BuiltInType.Status && viewPerspective.View.Id == BuiltInView.Hist.Id).Montage.FormulaMaps.ToArrayAsync();
-                    var finalFormulaMap = finalFormulaMaps.LastOrDefault();
-                    var finalValue = finalFormulaMap?.Map.Values.OfType<StatusValue>().FirstOrDefault(value => value.Kind is Tachyon.Data.StatusKind.Timing);
-                    var finalTimeSlice = finalValue is null ? null : (IReadOnlyList<IDynamoChangeSet>?)await dataStore.OpenSession().FindTimeSliceAndMatchingPaycodeChangeSetsAsync(builtInType);
-                    return (finalTimeSlice ?? [await dataStore.OpenSession().FindEntityComponentValueAsync(entityId, EntityValueTrait.Point)!], finalTimeSlice is null ? BuiltInType.TimeSlice : BuiltInType.Status, timingPersonId);
+                // A work item is timed on the person's assignment to it, made when there is none.
+                case BuiltInType.WorkItem:
+                    return (BuiltInType.WorkItem, entityId, dynamoCore.GetAssignmentIds(perspectivePersonId, entityId).FirstOrDefault() is { } assignmentId && assignmentId != Guid.Empty ? assignmentId : Guid.NewGuid());
+                case BuiltInType.Assignment:
+                    return (BuiltInType.Assignment, entityId, entityId);
+                // For a time slice, timing goes on with its assignment.
+                case BuiltInType.TimeSlice when dynamoCore.TryGetTimeSlice(entityId)?.Assignment is { } assignment:
+                    return (BuiltInType.Assignment, assignment.Id, assignment.Id);
                 default:
-                    return ([await dataStore.OpenSession().FindEntityComponentValueAsync(entityId, EntityValueTrait.Point)!], builtInType, timingPersonId);
+                    throw new ArgumentException("only work items, assignments and time slices can be timed", nameof(scope));
             }
         }
 
@@ -1562,35 +1226,12 @@ namespace Tachyon.Services.Folios
             ArgumentNullException.ThrowIfNull(viewParameter);
             ArgumentNullException.ThrowIfNull(value);
             var viewParameterId = viewParameter.Id;
-            var viewParameterDefinition = await viewManager.FindParameterAsync(viewParameterId) ?? throw new InvalidOperationException($"unable to find view parameter ({viewParameterId:B})");
-            if (await viewManager.TrySetUserViewParameterValueAsync(viewParameterId) is not IViewParameterValueStorage viewParameterValueStorage)
-                return false;
             await synchronizationContext;
             try
             {
-                // A query parameter is handled through the perspectives query when nothing is
-                // stored or the stored formula equals the new one.
-                if (viewParameterDefinition.IsQueryParameter && (viewParameterValueStorage.QueryFormula is null || await viewParameterValueStorage.QueryFormula.EqualsAsync(value.Formula)))
-                {
-                    bool? isQueryParameterProperty = viewPerspectivesQuery is not null && await viewPerspectivesQuery!.TryUpdateStaticArgumentAsync(p => p.Name == viewParameterDefinition.FoundItemName, value.Formula);
-                    if (isQueryParameterProperty is true)
-                    {
-                        Trace.TraceInformation($"Tachyon Folio updated view parameter value formula to {value.Formula.NormalizedText}.");
-                        await RefreshAsync();
-                        return true;
-                    }
-                    Trace.TraceInformation($"Tachyon Folio is setting view parameter value formula to {value.Formula.NormalizedText}.");
-                    // If the query could not say, the definition's QueryPropertyWasSet flag
-                    // decides whether a rebuild is enough.
-                    isQueryParameterProperty ??= viewParameterDefinition.QueryPropertyWasSet;
-                    await SetupWorkspaceViewPerspectivesAsync(expectedViewPerspectiveCount: null);
-                    if (isQueryParameterProperty is true)
-                        return true;
-                }
-                // Other cases write the Value property by reflection on the storage's concrete
-                // type.
-                var viewParameterValueStorageProperty = viewParameterValueStorage.GetType().GetProperty(nameof(IViewParameterValueStorage.Value))!;
-                viewParameterValueStorageProperty.SetValue(viewParameterValueStorage, value);
+                // The value is the perspective person's for the parameter's view.
+                if (!await viewManager.SetUserViewParameterValueAsync(viewParameter.View.Id, perspectivePersonId, viewParameterId, value))
+                    return false;
             }
             finally
             {
@@ -1603,116 +1244,110 @@ namespace Tachyon.Services.Folios
 
         public async ValueTask SetViewAlertingAsync(Guid viewId, bool? isAlerting)
         {
-            var alertingViewPersepective = await viewManager.FindPerspectiveForViewIdAsync(viewId);
-            var isSet = await alertingViewPersepective!.View.SetAlertingAsync(isAlerting is true, cancellationToken: default);
-            await synchronizationContext;
-            dashboardTiles.Get(tile => tile.ViewId == viewId).IsAlerting = isAlerting;
+            // The person's perspective on the view alerts; without one the choice is stored.
+            if (viewPerspectives.FirstOrDefault(viewPerspective => viewPerspective.View.Id == viewId) is { } alertingViewPersepective)
+                await alertingViewPersepective.SetAlertingAsync(isAlerting);
+            else
+                await dataStore.SetPersonViewAlertingAsync(perspectivePersonId, viewId, isAlerting);
         }
 
         public async ValueTask SetWorkScheduleAsync(WorkSchedule schedule, Guid? personId = null)
         {
             ArgumentNullException.ThrowIfNull(schedule);
-            await using (dataStore.WithChangeSetCreationOptions(personId: personId))
-            {
-                var changes = DynamoCollectionChanges.Create(FolioDynamoBuiltInTypes.CreateValue(EntityValueTrait.Key.Key, schedule.Id.WithGuidQueryTextAnd([]), [new(schedule, default)]), DynamoChanges.Reset.Instance);
-                await dataStore.OpenDynamoSession().ApplyChangeSetsAsync([new CreateDynamoEntityDynamoChangeSet(FolioDynamoBuiltInTypes.WorkScheduleEntry, FolioDynamoBuiltInTypes.ToTraitChangeMaps((EntityValueTrait.Key.Key.TypedText[$"◊{schedule.Id:B}"][default], EntityValueTraitKey.Point)).Concat([new CreateTypedDynamoValueTraitChangeMap<WorkSchedule>(ScheduleListTraitValue.Key, changes)])), new DeleteDynamoEntityDynamoChangeSet(FolioDynamoBuiltInTypes.FindEntity, FolioDynamoBuiltInTypes.ToTraitChangeMaps((FolioDynamoBuiltInTypes.LongTraitValue.Key.TypedText[FolioDynamoBuiltInTypes.WorkScheduleEntry.Key][true], EntityValueTraitKey.Point)))]);
-            }
+            // Without a person id, the schedule of the perspective person is set.
+            await dataStore.SetWorkScheduleAsync(personId ?? perspectivePersonId, schedule);
         }
 
         public async ValueTask<IEntityEditor> StartCreatingEntityAsync(IEntityScope scope, IReadOnlyDictionary<IntrinsicValue, object?>? defaults = null)
         {
             ArgumentNullException.ThrowIfNull(scope);
-            var creator = lifetimeScope.Resolve<EntityCreator.Factory>()(scope.BuiltInType, scope.PersonId, defaults);
-            await creator.EnsureReadyAsNewEntityAsync();
+            var creator = lifetimeScope.Resolve<Func<EntityEditorOptions, IEntityEditor>>()(new() { Scope = scope, EntityIds = [], Defaults = defaults, FieldNameTraitId = fieldNameTraitId, FieldDisplayOrderTraitId = fieldDisplayOrderTraitId });
+            await creator.Initialization;
             return creator;
         }
 
         public async ValueTask<IViewEditor> StartCreatingViewAsync(IEntityScope scope)
         {
             ArgumentNullException.ThrowIfNull(scope);
-            var perspective = scope.PersonId is Guid personId
-                ? await CreateViewPerspectiveForSelectionAsync(personId, BuiltInViewInfo.For(scope), saveView: false)
-                : viewPerspectives.FirstOrDefault(viewPerspective => viewPerspective.View.BuiltInType == scope.BuiltInType && viewPerspective.BuiltInView.Kind is Tachyon.Data.BuiltInViewKind.Select);
-            if (perspective is not IFolioViewPerspective folioViewPerspective || folioViewPerspective.BuiltInView.Kind is not Tachyon.Data.BuiltInViewKind.Select)
-                throw new InvalidOperationException($"could not create view for {scope.BuiltInType} {scope.PersonId}");
-            var creator = lifetimeScope.Resolve<ViewCreator.Factory>()(folioViewPerspective);
-            await creator.EnsureReadyAsNewViewAsync();
+            var creator = lifetimeScope.Resolve<Func<ViewEditorOptions, IViewEditor>>()(new() { Scope = scope });
+            await creator.Initialization;
             return creator;
         }
 
         public async ValueTask<IGapDetector> StartDetectingGapsAsync(Guid? personId = null)
         {
             var schedule = await GetWorkScheduleAsync(personId ?? perspectivePersonId);
-            return lifetimeScope.Resolve<GapDetector.Factory>()(schedule);
+            return lifetimeScope.Resolve<Func<GapDetectorOptions, IGapDetector>>()(new() { Schedule = schedule, PersonId = personId ?? perspectivePersonId });
         }
 
         public async ValueTask<IViewEditor> StartDuplicatingViewAsync(Guid viewId)
         {
-            var creator = lifetimeScope.Resolve<ViewCreator.Factory>()(viewId);
-            await creator.EnsureReadyAsNewViewAsync();
+            var creator = lifetimeScope.Resolve<Func<ViewEditorOptions, IViewEditor>>()(new() { DuplicateViewId = viewId });
+            await creator.Initialization;
             return creator;
         }
 
         public async ValueTask<IActionsEditor> StartEditingActionsAsync()
         {
-            var editor = lifetimeScope.Resolve<ActionsEditor.Factory>()();
-            await editor.EnsureReadyAsync();
+            var editor = lifetimeScope.Resolve<Func<ActionsEditorOptions, IActionsEditor>>()(new() { ActionManager = actionManager ?? throw new InvalidOperationException("actions are not available") });
+            await editor.Initialization;
             return editor;
         }
 
         public async ValueTask<IStatusesEditor> StartEditingStatusesAsync()
         {
-            var editor = lifetimeScope.Resolve<StatusesEditor.Factory>()();
-            await editor.EnsureReadyAsync();
+            var editor = lifetimeScope.Resolve<Func<StatusesEditorOptions, IStatusesEditor>>()(new() { StatusManager = statusManager ?? throw new InvalidOperationException("statuses are not available") });
+            await editor.Initialization;
             return editor;
         }
 
         public ValueTask<ITimeframeEditor> StartEditingTimeframeAsync(Guid timeSliceId) =>
-            StartEditingTimeframeAsync(new() { TimeSliceId = timeSliceId });
+            StartEditingTimeframeAsync(new TimeframeEditorOptions { TimeSliceId = timeSliceId });
 
         public ValueTask<ITimeframeEditor> StartEditingTimeframeAsync(Guid personId, DateTimeOffsetRange range) =>
-            StartEditingTimeframeAsync(new() { PersonId = personId, Range = range });
+            StartEditingTimeframeAsync(new TimeframeEditorOptions { PersonId = personId, Range = range });
 
         async ValueTask<ITimeframeEditor> StartEditingTimeframeAsync(TimeframeEditorOptions options)
         {
-            var editor = lifetimeScope.Resolve<TimeframeEditor.Factory>()(options);
-            await editor.EnsureReadyAsync();
+            var editor = lifetimeScope.Resolve<Func<TimeframeEditorOptions, ITimeframeEditor>>()(options);
+            await editor.Initialization;
             return editor;
         }
 
         public async ValueTask<ITimingFormulasEditor> StartEditingTimingFormulasAsync()
         {
-            var editor = lifetimeScope.Resolve<TimingFormulasEditor.Factory>()();
-            await editor.EnsureReadyAsync();
+            var editor = lifetimeScope.Resolve<Func<TimingFormulasEditorOptions, ITimingFormulasEditor>>()(new() { ApplyChangesAsync = ApplyTimingFormulaChangesAsync, TimingFormulas = timingFormulasManager ?? throw new InvalidOperationException("timing formulas are not available") });
+            await editor.Initialization;
             return editor;
         }
 
         public async ValueTask<IMergeEditor> StartMergingTimeSlicesAsync(IReadOnlyList<Guid> timeSliceIds)
         {
             ArgumentNullException.ThrowIfNull(timeSliceIds);
-            var merger = lifetimeScope.Resolve<TimelineMerger.Factory>()(timeSliceIds);
-            await merger.EnsureReadyAsync();
+            var merger = lifetimeScope.Resolve<Func<MergeEditorOptions, IMergeEditor>>()(new() { TimeSliceIds = timeSliceIds });
+            await merger.Initialization;
             return merger;
         }
 
         public async ValueTask<IEntityEditor> StartModifyingEntitiesAsync(IEntityScope scope, IReadOnlyList<Guid> entityIds)
         {
             ArgumentNullException.ThrowIfNull(scope);
-            var modifier = lifetimeScope.Resolve<EntityModifier.Factory>()(scope.BuiltInType, entityIds);
-            await modifier.EnsureReadyAsExistingEntitiesAsync();
+            var modifier = lifetimeScope.Resolve<Func<EntityEditorOptions, IEntityEditor>>()(new() { Scope = scope, EntityIds = entityIds, FieldNameTraitId = fieldNameTraitId, FieldDisplayOrderTraitId = fieldDisplayOrderTraitId });
+            await modifier.Initialization;
             return modifier;
         }
 
         public async ValueTask<IViewEditor> StartModifyingViewAsync(Guid viewId)
         {
-            var modifier = lifetimeScope.Resolve<ViewModifier.Factory>()(viewId);
-            await modifier.EnsureReadyAsExistingViewAsync();
+            var modifier = lifetimeScope.Resolve<Func<ViewEditorOptions, IViewEditor>>()(new() { ViewId = viewId });
+            await modifier.Initialization;
             return modifier;
         }
 
         public async ValueTask<ITimeframeEditor> StartResolvingAwayAsync()
         {
-            var editor = await StartEditingTimeframeAsync(timingTimeSliceId!.Value);
+            var awayToResolve = Away ?? throw new InvalidOperationException("not away");
+            var editor = await StartEditingTimeframeAsync(new TimeframeEditorOptions { Away = awayToResolve, PersonId = perspectivePersonId, Range = new DateTimeOffsetRange(awayToResolve.Left, AwayReturned ?? lifetimeScope.Resolve<IClock>().Now) });
             return editor;
         }
 
@@ -1721,19 +1356,18 @@ namespace Tachyon.Services.Folios
 
         public async ValueTask StartTimingAsync(IEntityScope scope, Guid entityId, string? reason = null)
         {
-            await synchronizationContext;
-            if (viewPerspectives.FirstOrDefault(viewPerspective => viewPerspective.View.BuiltInType == scope.BuiltInType && viewPerspective.View.Id == BuiltInView.SelectSingle.Id) is not IFolioViewPerspective viewPerspective)
-                throw new InvalidOperationException();
-            await viewPerspective.Divert(entityId, isOrderingRootIncluded: false, setAsExecutedAction: true, reference: Reference.AbsoluteZero, highPriority: true, reason: reason);
+            ArgumentNullException.ThrowIfNull(scope);
+            if (perspectivePersonId == Guid.Empty)
+                throw new InvalidOperationException("session is not running");
+            // Timing starts on a new time slice of the subject's assignment.
+            var (builtInType, subjectId, assignmentId) = FindTimingSubject(scope, entityId);
+            await dynamoCore.ApplyTransactionAsync(new DynamoTransaction([new StartTiming(perspectivePersonId, builtInType, subjectId, Guid.NewGuid(), assignmentId)], reason ?? "start timing", perspectivePersonId));
             await RefreshAsync();
         }
 
         public async ValueTask StopTimingAsync(string? reason = null)
         {
-            await synchronizationContext;
-            if (viewPerspectives.FirstOrDefault(viewPerspective => viewPerspective.BuiltInView.View.BuiltInType is BuiltInType.TimeSlice && viewPerspective.BuiltInView.View.Id == BuiltInView.Pick.Id) is not IFolioViewPerspective viewPerspective)
-                throw new InvalidOperationException();
-            await viewPerspective.Divert(null, isOrderingRootIncluded: false, setAsExecutedAction: false, reference: Reference.AbsoluteZero, highPriority: true, reason: reason);
+            await dynamoCore.ApplyTransactionAsync(new DynamoTransaction([new StopTiming(perspectivePersonId)], reason ?? "stop timing", perspectivePersonId));
             TimingResumedFrom = null;
             await RefreshAsync();
         }
@@ -1747,9 +1381,215 @@ namespace Tachyon.Services.Folios
             Away = null;
             OnPropertyChanged(nameof(Away));
             away = null;
+            // The session's observations and managers end with it; the workspace's store and graph
+            // belong to its scope.
+            timingLabelFormula.Observation = timingReadoutFormula.Observation = null;
+            actionsObservation?.Dispose();
+            personStatusesObservation?.Dispose();
+            personStatuses?.Dispose();
+            if (viewPerspectivesQuery is not null)
+                await viewPerspectivesQuery.DiscardAsync();
+            if (listValueTraitConventions is not null)
+                await listValueTraitConventions.TerminateAsync();
+            sessionEnded.Set();
         }
 
         public Task WaitForSessionEndedAsync() => sessionEnded.WaitAsync();
+
+        async Task ChangeStatusesForWorkspaceAsync(Guid? workItemId)
+        {
+            // The person's statuses are read again, so they follow the timing that changed.
+            if (personStatuses is not null)
+                SetupStatuses(personStatuses.Statuses);
+            await synchronizationContext;
+        }
+
+        void DataStoreFaulted(object? sender, DataStoreFaultedEventArgs e)
+        {
+            // The session ends with the store's fault.
+            endingFault = e.Exception;
+            faulted?.Invoke(this, new ClientSessionFaultedEventArgs { Description = "the workspace could not be written", Exception = e.Exception });
+            sessionEnded.Set();
+        }
+
+        void EntityDeleted(object? sender, DynamoCoreEntityEventArgs e) =>
+            formulaPatternDeletionsQueue.Enqueue(new FormulaPatternDeletions { Entities = [e.Entity] });
+
+        async Task<bool> LoadActionPatternsAsync()
+        {
+            using (await actionPatternsLock.LockAsync())
+            {
+                var loaded = await dataStore.GetActionPatternsAsync().ToListAsync();
+                await synchronizationContext;
+                actionPatterns.Clear();
+                actionPatterns.AddRange(loaded);
+                ((ActionPatterns)lifetimeScope.Resolve<IActionPatterns>()).WorkspacePatterns = loaded;
+            }
+            // Actions are observed only when there is an action manager.
+            return actionManager is not null;
+        }
+
+        async Task<IReadOnlyList<FormulaPattern>> LoadFormulaPatternsAsync()
+        {
+            using (await formulaPatternsLock.LockAsync())
+            {
+                await synchronizationContext;
+                formulaPatterns.Clear();
+                return await dataStore.GetFormulaPatternsAsync().ToListAsync();
+            }
+        }
+
+        void PersonTimingSliceChanged(object? sender, DynamoCorePersonEventArgs e)
+        {
+            if (e.Person.Id != perspectivePersonId || perspectivePersonId == Guid.Empty)
+                return;
+            timingChangesQueue.Enqueue(new TimingChange { TimeSliceId = e.Person.TimedSlice?.Id, AssignmentId = e.Person.TimedSlice?.Assignment.Id, WorkItemId = e.Person.TimedSlice?.Assignment.WorkItem.Id });
+            _ = RefreshAsync();
+        }
+
+        /// <summary>
+        /// Reads the timing ids from the person's timed slice, and the away from the person, then
+        /// refreshes the timing label and readout.
+        /// </summary>
+        async Task RefreshAsync()
+        {
+            var timedSlice = perspectivePersonId == Guid.Empty ? null : dynamoCore.TryGetPerson(perspectivePersonId)?.TimedSlice;
+            var storedAway = perspectivePersonId == Guid.Empty ? null : dynamoCore.TryGetPerson(perspectivePersonId)?.Away;
+            await synchronizationContext;
+            void Publish<T>(string propertyName, T value, T current, Action<T> set)
+            {
+                if (EqualityComparer<T>.Default.Equals(value, current))
+                    return;
+                OnPropertyChanging(propertyName);
+                set(value);
+                OnPropertyChanged(propertyName);
+            }
+            Publish(nameof(TimingTimeSliceId), timedSlice?.Id, TimingTimeSliceId, value => TimingTimeSliceId = value);
+            Publish(nameof(TimingAssignmentId), timedSlice?.Assignment.Id, TimingAssignmentId, value => TimingAssignmentId = value);
+            Publish(nameof(TimingWorkItemId), timedSlice?.Assignment.WorkItem.Id, TimingWorkItemId, value => TimingWorkItemId = value);
+            // A person still away when the session starts is away in it.
+            if (Away is null && storedAway is { Reason: not AwayReason.None })
+                Publish(nameof(Away), storedAway, Away, value => Away = value);
+            await RefreshTimingAsync();
+        }
+
+        /// <summary>
+        /// Observes the chosen label and readout formulas on the time slice being timed.
+        /// </summary>
+        async Task RefreshTimingAsync()
+        {
+            await synchronizationContext;
+            var timedSlice = perspectivePersonId == Guid.Empty ? null : dynamoCore.TryGetPerson(perspectivePersonId)?.TimedSlice;
+            foreach (var (kind, timingFormula) in new[] { (TimingFormulaKind.Label, timingLabelFormula), (TimingFormulaKind.Readout, timingReadoutFormula) })
+            {
+                Guid? formulaId;
+                using (timingFormulaChoicesGate.EnterScope())
+                    formulaId = timingFormulaChoices.TryGetValue(kind, out var choiceId) && folioTimingFormulas.ContainsKey(choiceId) ? choiceId : null;
+                var formula = formulaId is Guid id ? folioTimingFormulas[id].Formula : null;
+                if (timedSlice is null || formula is null)
+                {
+                    timingFormula.Observation = null;
+                    timingFormula.Formula = null;
+                    timingFormula.Subject = null;
+                }
+                else if (!ReferenceEquals(timingFormula.Formula, formula) || !Equals(timingFormula.Subject, timedSlice))
+                {
+                    timingFormula.RuntimeFormula = lifetimeScope.Resolve<IRuntimeFormulaTranscoder>().Materialize(formula);
+                    var observation = expressionObserver.Observe(timingFormula.RuntimeFormula.BuildExpression(timingFormulaOptions), (IDynamoEntity)timedSlice);
+                    observation.PropertyChanged += (_, _) => timingChangesQueue.Enqueue(timingFormula);
+                    timingFormula.Observation = observation;
+                    timingFormula.Formula = formula;
+                    timingFormula.Subject = timedSlice;
+                }
+                if (kind is TimingFormulaKind.Label && formulaId != TimingLabelFormulaId)
+                {
+                    OnPropertyChanging(nameof(TimingLabelFormulaId));
+                    TimingLabelFormulaId = formulaId;
+                    OnPropertyChanged(nameof(TimingLabelFormulaId));
+                }
+                else if (kind is TimingFormulaKind.Readout && formulaId != TimingReadoutFormulaId)
+                {
+                    OnPropertyChanging(nameof(TimingReadoutFormulaId));
+                    TimingReadoutFormulaId = formulaId;
+                    OnPropertyChanged(nameof(TimingReadoutFormulaId));
+                }
+                // The current value is published at once; later ones come through the queue.
+                timingChangesQueue.Enqueue(timingFormula);
+            }
+        }
+
+        async Task RemoveViewPerspectivesAsync(IReadOnlyList<IViewPerspective> stalePerspectives)
+        {
+            await synchronizationContext;
+            foreach (var stalePerspective in stalePerspectives)
+                viewPerspectives.Remove(stalePerspective);
+        }
+
+        void SetupActions(IReadOnlyList<IAction> observedActions) =>
+            synchronizationContext.Post(_ =>
+            {
+                actions.Clear();
+                actions.AddRange(observedActions);
+            }, null);
+
+        void SetupStatuses(IReadOnlyList<IPersonStatus> observed)
+        {
+            observedPersonStatuses = observed;
+            synchronizationContext.Post(_ =>
+            {
+                statuses.Clear();
+                statuses.AddRange(observed);
+            }, null);
+        }
+
+        /// <summary>
+        /// Brings the session's view perspectives in line with the person's perspectives query.
+        /// </summary>
+        async Task SetupWorkspaceViewPerspectivesAsync(int? expectedViewPerspectiveCount, IReadOnlyDictionary<IEntityScope, IViewPerspective>? selectionPerspectives = null)
+        {
+            var snapshot = viewPerspectivesQuery?.Snapshot ?? [];
+            await synchronizationContext;
+            foreach (var viewPerspective in snapshot.Except(viewPerspectives).ToList())
+                viewPerspectives.Add(viewPerspective);
+            if (expectedViewPerspectiveCount is int count && count != snapshot.Count)
+                Trace.TraceWarning($"Tachyon Folio expected {count} view perspectives and has {snapshot.Count}.");
+        }
+
+        void TimingFormulasManagerChanged(object? sender, EventArgs e) =>
+            timingChangesQueue.Enqueue(new TimingFormulasRefresh());
+
+        /// <summary>
+        /// A formula's evaluation as a view entry value.
+        /// </summary>
+        static IViewEntryValue ToViewEntryValue((Exception? Fault, object Result) evaluation) => evaluation switch
+        {
+            ({ } fault, _) => new ViewEntryFaultValue(fault.Message),
+            (_, null) => ViewEntryNullValue.Instance,
+            (_, string text) => new ViewEntryStringValue(text),
+            (_, bool boolean) => new ViewEntryBooleanValue(boolean),
+            (_, long integer) => new ViewEntryLongValue(integer),
+            (_, int integer) => new ViewEntryLongValue(integer),
+            (_, double number) => new ViewEntryDoubleValue(number),
+            (_, decimal number) => new ViewEntryDecimalValue(number),
+            (_, DateTimeOffset moment) => new ViewEntryDateTimeValue(moment),
+            (_, DateTimeOffsetRange range) => new ViewEntryDateTimeRangeValue(range),
+            (_, TimeSpan duration) => new ViewEntryTimeSpanValue(duration),
+            (_, Guid id) => new ViewEntryGuidValue(id),
+            (_, DataType dataType) => new ViewEntryDataTypeValue(dataType),
+            (_, IDynamoEntity entity) => new ViewEntryEntityValue(entity.Id, entity.ToString() ?? string.Empty),
+            (_, var other) => new ViewEntryStringValue(other.ToString() ?? string.Empty)
+        };
+
+        async Task UpdateTimingFormulaChoicesInStorageAsync()
+        {
+            // The person's switch view and timing formula choices are stored.
+            await dataStore.SetPersonSwitchViewAsync(perspectivePersonId, switchViewId);
+            KeyValuePair<TimingFormulaKind, Guid>[] choices;
+            using (timingFormulaChoicesGate.EnterScope())
+                choices = [.. timingFormulaChoices];
+            foreach (var (kind, timingFormulaId) in choices)
+                await dataStore.SetPersonTimingFormulaAsync(perspectivePersonId, kind, timingFormulaId);
+        }
 
         sealed record FormulaPatternDeletions
         {
@@ -1772,6 +1612,7 @@ namespace Tachyon.Services.Folios
         sealed class TimingFormula
         {
             IFormulaNode? formula;
+            IObservableExpression<IDynamoEntity, object>? observation;
 
             public TimingFormula(Action<IViewEntryValue> setValue) => SetValue = setValue;
 
@@ -1781,9 +1622,23 @@ namespace Tachyon.Services.Folios
                 set => formula = value;
             }
 
-            public FolioViewEntryValue? Observation { get; set; }
+            /// <summary>
+            /// Setting another observation disposes the one before.
+            /// </summary>
+            public IObservableExpression<IDynamoEntity, object>? Observation
+            {
+                get => observation;
+                set
+                {
+                    if (!ReferenceEquals(observation, value))
+                        observation?.Dispose();
+                    observation = value;
+                }
+            }
             public IRuntimeFormulaNode? RuntimeFormula { get; set; }
             public Action<IViewEntryValue> SetValue { get; }
+            public IDynamoEntity? Subject { get; set; }
+            public IViewEntryValue? Value => observation is null ? null : ToViewEntryValue(observation.Evaluation);
         }
     }
 }

@@ -96,6 +96,54 @@ static partial class FolioPresets
         return document;
     }
 
+    /// <summary>
+    /// The uses of the preset's list values across its views, statuses, timing formulas, actions and
+    /// patterns, with the place of each in words.
+    /// </summary>
+    internal static IReadOnlyList<PresetReference> FindReferences(PresetDocument document)
+    {
+        var listValueIds = (document.ListValues ?? []).Select(listValue => listValue.Id).ToHashSet();
+        var references = new List<PresetReference>();
+        void Find(IFormulaNode? formula, PresetReferrerKind kind, Guid referrerId, string referrerName, Guid? partId = null, string? partName = null)
+        {
+            if (formula is null)
+                return;
+            foreach (var (_, id) in FaultFinder.References(formula).Where(reference => reference.Kind is BuiltInType.ListValue && listValueIds.Contains(reference.Id)).Distinct())
+                references.Add(new PresetReference { EntityType = BuiltInType.ListValue, EntityId = id, ReferrerKind = kind, ReferrerId = referrerId, ReferrerName = referrerName, ReferrerPartId = partId, ReferrerPartName = partName });
+        }
+        foreach (var view in document.UserViews ?? [])
+        {
+            Find(view.Predicate, PresetReferrerKind.ViewPredicate, view.Id, view.Name);
+            Find(view.Visibility, PresetReferrerKind.ViewVisibility, view.Id, view.Name);
+            Find(view.Ordering, PresetReferrerKind.ViewOrdering, view.Id, view.Name);
+            foreach (var column in view.Columns ?? [])
+                Find(column.Display, PresetReferrerKind.ViewColumn, view.Id, view.Name, column.Id, column.Name);
+        }
+        foreach (var timingFormula in document.TimingFormulas ?? [])
+            Find(timingFormula.Formula, PresetReferrerKind.TimingFormula, timingFormula.Id, timingFormula.Name);
+        foreach (var status in document.Statuses ?? [])
+        {
+            Find(status.Formula, PresetReferrerKind.StatusFormula, status.Id, status.Name);
+            Find(status.Visibility, PresetReferrerKind.StatusVisibility, status.Id, status.Name);
+        }
+        foreach (var pattern in document.FormulaPatterns ?? [])
+            Find(pattern.Root, PresetReferrerKind.FormulaPattern, pattern.Id, pattern.Name);
+        foreach (var action in document.Actions ?? [])
+        {
+            Find(action.Target?.Formula, PresetReferrerKind.ActionTarget, action.Id, action.Name);
+            Find(action.Predicate, PresetReferrerKind.ActionPredicate, action.Id, action.Name);
+            foreach (var write in action.Writes ?? [])
+                Find(write.Value, PresetReferrerKind.ActionValue, action.Id, action.Name, write.TraitId);
+        }
+        foreach (var pattern in document.ActionPatterns ?? [])
+        {
+            Find(pattern.Predicate, PresetReferrerKind.ActionPattern, pattern.Id, pattern.Name);
+            foreach (var write in pattern.Writes ?? [])
+                Find(write.Value, PresetReferrerKind.ActionPattern, pattern.Id, pattern.Name, write.TraitId);
+        }
+        return references;
+    }
+
     sealed partial class CheckingContext(IReadOnlyDictionary<Guid, Trait> traits, IReadOnlyDictionary<Guid, DataType> traitDataTypes) : IFormulaCheckingContext
     {
         public IReadOnlyDictionary<Guid, DataType> Parameters { get; init; } = new Dictionary<Guid, DataType>();
@@ -229,7 +277,7 @@ static partial class FolioPresets
         /// <summary>
         /// The ids a formula names, with their kinds; a bare id is a view parameter.
         /// </summary>
-        static IEnumerable<(BuiltInType? Kind, Guid Id)> References(IFormulaNode node) => node switch
+        internal static IEnumerable<(BuiltInType? Kind, Guid Id)> References(IFormulaNode node) => node switch
         {
             FormulaFunctionCallNode call => call.Parameters.SelectMany(References),
             FormulaFormulaNode formula => References(formula.Value),

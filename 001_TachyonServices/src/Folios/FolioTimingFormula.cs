@@ -16,6 +16,14 @@ public sealed class FolioTimingFormula : PropertyChangeNotifier, ITimingFormula
     IFormulaNode? formula;
     string name;
 
+    internal FolioTimingFormula(TimingFormulaDefinition definition)
+    {
+        Id = definition.Id;
+        Kind = definition.Kind;
+        name = definition.Name;
+        formula = definition.Formula;
+    }
+
     public Guid Id { get; }
     public TimingFormulaKind Kind { get; }
     public string Name { get => name; internal set => SetBackedProperty(ref name, in value); }
