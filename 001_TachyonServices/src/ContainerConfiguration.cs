@@ -4,6 +4,7 @@ using Microsoft.Extensions.Logging;
 using Tachyon.Services.Actions;
 using Tachyon.Services.Dynamo;
 using Tachyon.Services.Epiforge;
+using Tachyon.Services.Folios;
 using Tachyon.Services.Formulas;
 
 namespace Tachyon.Services;
@@ -60,6 +61,8 @@ public static class ContainerConfiguration
         builder.Register(context => new DynamoCoreClock(context.Resolve<Clock>(), context.Resolve<IDynamoCore>())).As<IClock>().InstancePerLifetimeScope();
         // Formulas evaluated live against the workspace's graph.
         builder.RegisterType<RuntimeFormulaTranscoder>().As<IRuntimeFormulaTranscoder>().InstancePerLifetimeScope();
+        // Timing formulas (label and readout), evaluated live for what a person times.
+        builder.RegisterType<FolioTimingFormulaManager>().As<ITimingFormulaManager>().InstancePerLifetimeScope();
         return builder;
     }
 }

@@ -33,5 +33,11 @@ public interface ITimingFormulaManager : IDisposable
     /// </summary>
     Task<bool> ApplyTimingFormulaChangesAsync(TimingFormulaChanges changes);
     (IReadOnlyList<TimingFormulaDefinition> Formulas, IReadOnlyDictionary<TimingFormulaKind, Guid> WiredFormulaIds) GetSnapshot();
+    /// <summary>
+    /// The live value of the kind's default formula for what the person times (the work item of the
+    /// time slice the person is timing); it follows a switch of timing.
+    /// </summary>
+    [return: global::Epiforge.Extensions.Expressions.Observable.DisposeWhenDiscarded]
+    global::Epiforge.Extensions.Expressions.Observable.IObservableExpression<object?> ObserveTiming(Guid personId, TimingFormulaKind kind);
     ValueTask TerminateAsync();
 }

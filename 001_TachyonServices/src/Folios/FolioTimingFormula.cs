@@ -16,6 +16,17 @@ public sealed class FolioTimingFormula : PropertyChangeNotifier, ITimingFormula
     IFormulaNode? formula;
     string name;
 
+    /// <summary>
+    /// The timing formula of a definition.
+    /// </summary>
+    internal FolioTimingFormula(TimingFormulaDefinition definition)
+    {
+        Id = definition.Id;
+        Kind = definition.Kind;
+        name = definition.Name;
+        formula = definition.Formula;
+    }
+
     public Guid Id { get; }
     public TimingFormulaKind Kind { get; }
     public string Name { get => name; internal set => SetBackedProperty(ref name, in value); }

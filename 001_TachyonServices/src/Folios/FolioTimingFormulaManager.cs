@@ -1,5 +1,7 @@
+using System.Linq.Expressions;
 using Autofac;
 using Epiforge.Extensions.Components;
+using Epiforge.Extensions.Expressions.Observable;
 using Nito.AsyncEx;
 using Tachyon.Data;
 using Tachyon.Services.Dynamo;
@@ -27,6 +29,25 @@ public sealed partial class FolioTimingFormulaManager : SyncDisposable, ITimingF
     readonly IRuntimeFormulaTranscoder runtimeFormulaTranscoder;
     readonly Dictionary<Guid, IRuntimeFormulaNode> runtimeFormulas;
 
+    public FolioTimingFormulaManager(IDataStore dataStore, IDynamoCore dynamoCore, IFormulaChecker formulaChecker, ILifetimeScope lifetimeScope, IRuntimeFormulaTranscoder runtimeFormulaTranscoder)
+    {
+        this.dataStore = dataStore;
+        this.dynamoCore = dynamoCore;
+        this.formulaChecker = formulaChecker;
+        this.lifetimeScope = lifetimeScope;
+        this.runtimeFormulaTranscoder = runtimeFormulaTranscoder;
+        applyLock = new();
+        defaults = [];
+        definitions = [];
+        dynamoCoreEntityDeletedQueue = new();
+        dynamoCoreEntityDeletedQueueTerminated = new();
+        gate = new();
+        runtimeFormulas = [];
+        dynamoCore.EntityDeleted += DynamoCoreEntityDeleted;
+        _ = ProcessDynamoCoreEntityDeletedQueueAsync();
+        Initialization = InitializeAsync();
+    }
+
     public static IReadOnlyList<TimingFormulaKind>  Kinds => kinds;
 
     public event EventHandler?  Changed;
@@ -42,12 +63,12 @@ public sealed partial class FolioTimingFormulaManager : SyncDisposable, ITimingF
     {
         ArgumentNullException.ThrowIfNull(changes);
 
-        await dynamoCore.ReadyAsync().ConfigureAwait(false);
+        await Initialization.ConfigureAwait(false);
 
         using (await applyLock.LockAsync().ConfigureAwait(false))
         {
             var replacedRuntimeFormulas = new Dictionary<Guid, IRuntimeFormulaNode>();
-            foreach (var forced in changes.NeedFormula.Concat(changes.Definitions.ModifiedValues.Select(definition => definition.Id)))
+            foreach (var forced in (changes.UpdatedFormulas ?? []).Select(definition => definition.Id))
             {
                 if (runtimeFormulas.TryGetValue(forced, out var runtimeFormula))
                     replacedRuntimeFormulas[forced] = runtimeFormula;
@@ -64,17 +85,17 @@ public sealed partial class FolioTimingFormulaManager : SyncDisposable, ITimingF
     async Task<bool> ApplyUnderLockAsync(TimingFormulaChanges changes, IReadOnlyDictionary<Guid, IRuntimeFormulaNode> replacedRuntimeFormulas)
     {
         var resultingDefinitions = new Dictionary<Guid, TimingFormulaDefinition>(definitions);
-        foreach (var id in changes.ClearDefinitions)
+        foreach (var id in changes.DeletedFormulaIds ?? [])
             resultingDefinitions.Remove(id);
-        foreach (var created in changes.Definitions.CreatedValues)
+        foreach (var created in changes.CreatedFormulas ?? [])
             resultingDefinitions[created.Id] = created;
-        foreach (var modified in changes.Definitions.ModifiedValues)
+        foreach (var modified in changes.UpdatedFormulas ?? [])
             resultingDefinitions[modified.Id] = modified;
 
         var resultingDefaults = new Dictionary<TimingFormulaKind, Guid>(defaults);
-        foreach (var kind in changes.ClearDefaults)
+        foreach (var kind in resultingDefaults.Where(kvp => !resultingDefinitions.ContainsKey(kvp.Value)).Select(kvp => kvp.Key).ToList())
             resultingDefaults.Remove(kind);
-        foreach (var change in changes.Defaults)
+        foreach (var change in (changes.DefaultFormulaIds ?? new Dictionary<TimingFormulaKind, Guid>()).Select(kvp => (Kind: kvp.Key, NewId: kvp.Value)))
         {
             // A default of Guid.Empty clears that kind's default instead of storing an empty id.
             if (change.NewId == Guid.Empty)
@@ -83,22 +104,13 @@ public sealed partial class FolioTimingFormulaManager : SyncDisposable, ITimingF
                 resultingDefaults[change.Kind] = change.NewId;
         }
 
-        var compiler = lifetimeScope.Resolve<CompositeTemporalFormulaCompiler>();
         // Forced ids that no longer have a definition (cleared ones) are dropped, so the lookup
         // below cannot fail.
-        var forcedIds = changes.NeedFormula
-            .Concat(changes.Definitions.ModifiedValues.Select(definition => definition.Id))
+        var forcedIds = (changes.CreatedFormulas ?? [])
+            .Concat(changes.UpdatedFormulas ?? []).Select(definition => definition.Id)
             .Where(resultingDefinitions.ContainsKey)
             .Distinct()
             .ToList();
-        // Formulas that depend on changed conventions are also recompiled. Comparing against Empty
-        // means every convention-sensitive type gets recompiled.
-        foreach (var recompilationType in EntityViewConventions.TypesNeedingRecompilation(changes.Conventions, PresetConventions.Empty))
-        foreach (var id in EntityViewConventions.TimingFormulaIds(dynamoCore.DataCache, recompilationType, resultingDefinitions.Values))
-        {
-            if (!forcedIds.Contains(id))
-                forcedIds.Add(id);
-        }
         var compiled = new Dictionary<Guid, IRuntimeFormulaNode>();
         foreach (var id in forcedIds)
         {
@@ -110,20 +122,20 @@ public sealed partial class FolioTimingFormulaManager : SyncDisposable, ITimingF
                     : null;
             // A failed compile drops the formula. Because replaced entries are removed below, that
             // id ends up with no runtime formula.
-            if (compiler.Compile(definition.Formula, definition.Kind, definition.Id, definition.Name, fallback: null, predecessor) is { } compiledFormula)
+            if (Compile(definition.Formula) is { } compiledFormula)
                 compiled[id] = compiledFormula;
         }
         var resultingRuntimeFormulas = runtimeFormulas.Where(kvp => !replacedRuntimeFormulas.ContainsKey(kvp.Key))
                                                       .Concat(compiled)
                                                       .ToDictionary(pair => pair.Key, pair => pair.Value);
-        foreach (var modified in changes.Definitions.ModifiedValues)
+        foreach (var modified in changes.UpdatedFormulas ?? [])
         {
             // Indexing assumes the modified id already exists. A "modified" id that is new throws
             // KeyNotFoundException.
             var previous = definitions[modified.Id];
-            // A changed formula or data type also clears the default for its kind, so a default
-            // never refers to a formula whose meaning has changed.
-            if (previous.Formula != modified.Formula || previous.DataType != modified.DataType)
+            // A changed formula also clears the default for its kind, so a default never refers
+            // to a formula whose meaning has changed.
+            if (!FormulaNodeEqualityComparer.Instance.Equals(previous.Formula, modified.Formula))
             {
                 resultingRuntimeFormulas.Remove(modified.Id);
                 compiled.Remove(modified.Id);
@@ -135,46 +147,51 @@ public sealed partial class FolioTimingFormulaManager : SyncDisposable, ITimingF
             resultingRuntimeFormulas.Remove(removed);
 
         // Persisted before the in-memory swap, so if the write throws, memory keeps its old state.
-        await dataStore.ExecuteCommandAutomaticallyAsync(new ModifyTimingFormulas(changes)).ConfigureAwait(false);
+        await dataStore.ApplyTimingFormulaChangesAsync(changes).ConfigureAwait(false);
 
-        definitions.Clear();
-        foreach (var kvp in resultingDefinitions) definitions[kvp.Key] = kvp.Value;
-        defaults.Clear();
-        foreach (var kvp in resultingDefaults) defaults[kvp.Key] = kvp.Value;
-        this.runtimeFormulas.Clear();
-        foreach (var kvp in resultingRuntimeFormulas) this.runtimeFormulas[kvp.Key] = kvp.Value;
+        using (gate.EnterScope())
+        {
+            definitions.Clear();
+            foreach (var kvp in resultingDefinitions) definitions[kvp.Key] = kvp.Value;
+            defaults.Clear();
+            foreach (var kvp in resultingDefaults) defaults[kvp.Key] = kvp.Value;
+            this.runtimeFormulas.Clear();
+            foreach (var kvp in resultingRuntimeFormulas) this.runtimeFormulas[kvp.Key] = kvp.Value;
+        }
 
         Changed?.Invoke(this, EventArgs.Empty);
 
         // The return value reflects whether the change set had changes, not whether anything
         // compiled.
-        return changes.Changes.Count > 0;
+        return (changes.CreatedFormulas?.Count ?? 0) + (changes.UpdatedFormulas?.Count ?? 0) + (changes.DeletedFormulaIds?.Count ?? 0) + (changes.DefaultFormulaIds?.Count ?? 0) > 0;
     }
 
     async Task InitializeAsync()
     {
         List<TimingFormulaDefinition> resultingDefinitions = [];
         Dictionary<TimingFormulaKind, Guid> resultingDefaults = [];
-        await foreach (var (id, kind, name, formula) in dataStore.ExecuteCommandAsync(new GetTimingFormulaDefinitions()).ConfigureAwait(false))
+        await foreach (var (id, kind, name, formula) in dataStore.GetTimingFormulasAsync().ConfigureAwait(false))
         {
             resultingDefinitions.Add(new TimingFormulaDefinition(id, kind, name, formula));
             // The last definition read for a kind becomes its default.
             resultingDefaults[kind] = id;
         }
+        // The defaults stored for the workspace win over that.
+        foreach (var (kind, key) in new[] { (TimingFormulaKind.Readout, WorkspaceMetadatumKey.DefaultTimingReadoutId), (TimingFormulaKind.Label, WorkspaceMetadatumKey.DefaultTimingLabelId) })
+            if (await dataStore.TryGetWorkspaceGuidMetadatum(key).ConfigureAwait(false) is { } storedDefault && resultingDefinitions.Any(definition => definition.Id == storedDefault))
+                resultingDefaults[kind] = storedDefault;
 
         using (await applyLock.LockAsync().ConfigureAwait(false))
         {
             foreach (var definition in resultingDefinitions)
+            {
                 definitions[definition.Id] = definition;
+                if (Compile(definition.Formula) is { } runtimeFormula)
+                    runtimeFormulas[definition.Id] = runtimeFormula;
+            }
             foreach (var kvp in resultingDefaults)
                 defaults[kvp.Key] = kvp.Value;
         }
-
-        // Circularity checks run after definitions are loaded, in order: status, action, composite
-        // prerequisites.
-        await DetectStatusFormulaCircularityAsync().ConfigureAwait(false);
-        await DetectActionFormulaCircularityAsync().ConfigureAwait(false);
-        await DetectCompositePrerequisiteCircularityAsync().ConfigureAwait(false);
     }
 
     async Task ProcessDynamoCoreEntityDeletedQueueAsync()
@@ -186,25 +203,25 @@ public sealed partial class FolioTimingFormulaManager : SyncDisposable, ITimingF
             var dynamoEntity = await dynamoCoreEntityDeletedQueue.DequeueAsync().ConfigureAwait(false);
             bool hadFormulaChanges = false;
             using (await applyLock.LockAsync().ConfigureAwait(false))
-            using (var deleteEntityTimingFormulasFromCache = await dataStore.ExecuteCommandAsync(new DeleteEntityTimingFormulasFromCache(dynamoEntity.Id)).ConfigureAwait(false))
             {
-                // Every returned definition is reloaded and becomes the default for its kind, and
-                // its results are dispatched again.
-                await foreach (var (id, kind, name, formula) in dataStore.ExecuteCommandAsync(new GetTimingFormulaDefinitions()).ConfigureAwait(false))
+                // Every formula that refers to the deleted entity refers to no entity instead, and
+                // is stored that way.
+                foreach (var (id, runtimeFormula) in runtimeFormulas.ToList())
                 {
+                    if (!runtimeFormula.TryReplaceEntity(dynamoEntity, lifetimeScope, out var replaced))
+                        continue;
                     hadFormulaChanges = true;
-                    var definition = new TimingFormulaDefinition(id, kind, name, formula);
-                    definitions[id] = definition;
-                    defaults[kind] = id;
-                    // Kind is tested as flags, and the status flag wins when both are set.
-                    if ((kind & TimingFormulaKind.Status) != 0 && formula is not null)
-                        dynamoCore.DataCache.DispatchNewStatusFormulaResults(id, StatusFormulaEvaluator.EvaluateAll(dynamoCore.DataCache, id, formula));
-                    else if ((kind & TimingFormulaKind.Action) != 0 && formula is not null)
-                        dynamoCore.DataCache.DispatchNewActionFormulaResults(id, ActionFormulaEvaluator.EvaluateAll(dynamoCore.DataCache, id, formula, dataStore));
+                    var definition = new TimingFormulaDefinition(id, definitions[id].Kind, definitions[id].Name, runtimeFormulaTranscoder.Dematerialize(replaced));
+                    await dataStore.ApplyTimingFormulaChangesAsync(new(null, [definition], null, null)).ConfigureAwait(false);
+                    using (gate.EnterScope())
+                    {
+                        definitions[id] = definition;
+                        runtimeFormulas[id] = replaced;
+                    }
                 }
             }
             if (hadFormulaChanges)
-                MaterializedWorkItemCausalityGraph.NotifyTimingFormulaCausalityInvalidated();
+                Changed?.Invoke(this, EventArgs.Empty);
         }
         dynamoCoreEntityDeletedQueueTerminated.Set();
     }
@@ -216,5 +233,48 @@ public sealed partial class FolioTimingFormulaManager : SyncDisposable, ITimingF
     {
         dynamoCoreEntityDeletedQueue.CompleteAdding();
         await dynamoCoreEntityDeletedQueueTerminated.WaitAsync().ConfigureAwait(false);
+    }
+
+    public (IReadOnlyList<TimingFormulaDefinition> Formulas, IReadOnlyDictionary<TimingFormulaKind, Guid> WiredFormulaIds) GetSnapshot()
+    {
+        using (gate.EnterScope())
+            return ([.. definitions.Values], new Dictionary<TimingFormulaKind, Guid>(defaults));
+    }
+
+    /// <summary>
+    /// The live value of the kind's default formula for what the person times: evaluated for the
+    /// work item of the time slice the person is timing, following a switch of timing (null while
+    /// the person times nothing or the kind has no default).
+    /// </summary>
+    [return: DisposeWhenDiscarded]
+    public IObservableExpression<object?> ObserveTiming(Guid personId, TimingFormulaKind kind)
+    {
+        IRuntimeFormulaNode? runtimeFormula;
+        using (gate.EnterScope())
+            runtimeFormula = defaults.TryGetValue(kind, out var id) ? runtimeFormulas.GetValueOrDefault(id) ?? (definitions.TryGetValue(id, out var definition) ? Compile(definition.Formula) : null) : null;
+        var person = Expression.Parameter(typeof(IDynamoEntity), "person");
+        var timedSlice = Expression.Property(Expression.Convert(person, typeof(IDynamoPerson)), nameof(IDynamoPerson.TimedSlice));
+        var workItem = Expression.Convert(Expression.Property(Expression.Property(timedSlice, nameof(IDynamoTimeSlice.Assignment)), nameof(IDynamoAssignment.WorkItem)), typeof(IDynamoEntity));
+        Expression value = runtimeFormula is null
+            ? Expression.Constant(null, typeof(object))
+            : Expression.Condition(Expression.Equal(timedSlice, Expression.Constant(null, typeof(IDynamoTimeSlice))), Expression.Constant(null, typeof(object)), Expression.Invoke(runtimeFormula.BuildExpression(new FormulaExpressionBuildingOptions()), workItem));
+        return lifetimeScope.Resolve<IExpressionObserver>().Observe(Expression.Lambda<Func<IDynamoEntity, object?>>(value, person), (IDynamoEntity)dynamoCore.TryGetPerson(personId));
+    }
+
+    /// <summary>
+    /// The runtime formula of a stored one, or null when it does not check against the workspace's
+    /// traits.
+    /// </summary>
+    IRuntimeFormulaNode? Compile(IFormulaNode formula) =>
+        runtimeFormulaTranscoder.Materialize(formula);
+
+    void DynamoCoreEntityDeleted(object? sender, DynamoCoreEntityEventArgs e) =>
+        dynamoCoreEntityDeletedQueue.TryEnqueue(e.Entity);
+
+    protected override bool Dispose(bool disposing)
+    {
+        if (disposing)
+            dynamoCore.EntityDeleted -= DynamoCoreEntityDeleted;
+        return true;
     }
 }
