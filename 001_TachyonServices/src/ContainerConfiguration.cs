@@ -3,7 +3,9 @@ using Epiforge.Extensions.Expressions.Observable;
 using Microsoft.Extensions.Logging;
 using Tachyon.Services.Actions;
 using Tachyon.Services.Dynamo;
+using Tachyon.Services.Editors;
 using Tachyon.Services.Epiforge;
+using Tachyon.Services.Folios.Editors;
 using Tachyon.Services.Formulas;
 
 namespace Tachyon.Services;
@@ -60,6 +62,9 @@ public static class ContainerConfiguration
         builder.Register(context => new DynamoCoreClock(context.Resolve<Clock>(), context.Resolve<IDynamoCore>())).As<IClock>().InstancePerLifetimeScope();
         // Formulas evaluated live against the workspace's graph.
         builder.RegisterType<RuntimeFormulaTranscoder>().As<IRuntimeFormulaTranscoder>().InstancePerLifetimeScope();
+        // Editors, made for each use from their options (resolve Func<EntityEditorOptions, IEntityEditor>, ...).
+        builder.RegisterType<FolioEntityEditor>().As<IEntityEditor>().InstancePerDependency();
+        builder.RegisterType<FolioEntityEditorField>().AsSelf().As<IEntityEditorField>().InstancePerDependency();
         return builder;
     }
 }

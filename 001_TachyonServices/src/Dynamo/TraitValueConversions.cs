@@ -37,6 +37,40 @@ internal static class TraitValueConversions
     };
 
     /// <summary>
+    /// The data's trait value for a value (as the data has it) of a trait of the data type.
+    /// </summary>
+    public static ITraitValue TraitValueOf(DataType dataType, object value) => value switch
+    {
+        string text => new StringTraitValue(dataType, text),
+        long number => new LongTraitValue(number),
+        double number => new DoubleTraitValue(number),
+        decimal number => new DecimalTraitValue(number),
+        DateTimeOffset dateTime => new DateTimeTraitValue(dateTime),
+        TimeSpan timeSpan => new TimeSpanTraitValue(timeSpan),
+        DateTimeOffsetRange range => new DateTimeRangeTraitValue(range.Start, range.End),
+        bool boolean => new BooleanTraitValue(boolean),
+        Guid id => new GuidTraitValue(id),
+        _ => throw new NotSupportedException($"Values of type {value.GetType().Name} are not supported.")
+    };
+
+    /// <summary>
+    /// The data's trait value change from one value (as the data has it, or none) to another, for a
+    /// trait of the data type.
+    /// </summary>
+    public static ITraitValueChange TraitValueChangeOf(DataType dataType, object? from, object? to) => dataType switch
+    {
+        DataType.SingleLineText or DataType.MultiLineText => new StringTraitValueChange(dataType, (string?)from, (string?)to),
+        DataType.Integer => new LongTraitValueChange((long?)from, (long?)to),
+        DataType.Float => new DoubleTraitValueChange((double?)from, (double?)to),
+        DataType.Decimal => new DecimalTraitValueChange((decimal?)from, (decimal?)to),
+        DataType.DateTime => new DateTimeTraitValueChange((DateTimeOffset?)from, (DateTimeOffset?)to),
+        DataType.TimeSpan => new TimeSpanTraitValueChange((TimeSpan?)from, (TimeSpan?)to),
+        DataType.DateTimeRange => new DateTimeRangeTraitValueChange(((DateTimeOffsetRange?)from)?.Start, ((DateTimeOffsetRange?)from)?.End, ((DateTimeOffsetRange?)to)?.Start, ((DateTimeOffsetRange?)to)?.End),
+        DataType.Boolean => new BooleanTraitValueChange((bool?)from, (bool?)to),
+        _ => new GuidTraitValueChange((Guid?)from, (Guid?)to)
+    };
+
+    /// <summary>
     /// Whether a value (as the data has it) can be the value of a trait of the data type; entity
     /// types take the id of the entity.
     /// </summary>

@@ -44,6 +44,11 @@ public class EntityEditorFieldOptions
 
     public bool HasSeed { get => hasSeed; init => hasSeed = value; }
 
+    /// <summary>
+    /// When true, the field must have a value (the name of the entities, or an intrinsic value they need).
+    /// </summary>
+    public bool IsRequired { get; init; }
+
     public IDynamoTrait? NameTrait { get => nameTrait; init => nameTrait = value; }
 
     public object? Preset { get => preset; init => preset = value; }

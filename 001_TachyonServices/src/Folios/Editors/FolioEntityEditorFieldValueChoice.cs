@@ -3,11 +3,18 @@ namespace Tachyon.Services.Folios.Editors;
 
 using Dynamo;
 using Tachyon.Services.Editors;
-using Views;
+using Tachyon.Services.Views;
 
 /// <summary>Choice for picking a reference value in a <see cref="FolioEntityEditorField" />.</summary>
 public class FolioEntityEditorFieldValueChoice : SyncDisposable, IEntityEditorFieldValueChoice
 {
+    internal FolioEntityEditorFieldValueChoice(object value, IViewEntry? entry, bool isHidden)
+    {
+        Value = value;
+        Entry = entry!;
+        IsHidden = isHidden;
+    }
+
     /// <inheritdoc />
     public IViewEntry Entry { get; }
 
