@@ -1,3 +1,4 @@
+using System.Reflection;
 using Autofac;
 using Epiforge.Extensions.Expressions.Observable;
 using Microsoft.Extensions.Logging;
@@ -5,6 +6,7 @@ using Tachyon.Services.Actions;
 using Tachyon.Services.Dynamo;
 using Tachyon.Services.Editors;
 using Tachyon.Services.Epiforge;
+using Tachyon.Services.Folios;
 using Tachyon.Services.Folios.Editors;
 using Tachyon.Services.Formulas;
 
@@ -46,6 +48,9 @@ public static class ContainerConfiguration
         return builder;
     }
 
+    /// <summary>The constructors of a type that take what only the program's own parts can give (internal ones included).</summary>
+    static ConstructorInfo[] NonPublicConstructors(Type type) => type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+
     /// <summary>Registers the services of one open workspace; apply it to the workspace's child lifetime scope.</summary>
     public static ContainerBuilder RegisterWorkspace(this ContainerBuilder builder)
     {
@@ -65,6 +70,9 @@ public static class ContainerConfiguration
         // Editors, made for each use from their options (resolve Func<EntityEditorOptions, IEntityEditor>, ...).
         builder.RegisterType<FolioEntityEditor>().As<IEntityEditor>().InstancePerDependency();
         builder.RegisterType<FolioEntityEditorField>().AsSelf().As<IEntityEditorField>().InstancePerDependency();
+        builder.RegisterType<FolioSubjectChoices>().InstancePerDependency();
+        builder.RegisterType<FolioGapDetector>().As<IGapDetector>().InstancePerDependency();
+        builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
         return builder;
     }
 }

@@ -10,6 +10,7 @@ using Epiforge.Extensions.Components;
 using Tachyon.Data;
 using Tachyon.Services.Dynamo;
 using Tachyon.Services.Editors;
+using Tachyon.Services.Folios.Editors;
 
 namespace Tachyon.Services.Folios;
 
@@ -21,7 +22,7 @@ public class FolioGapDetector : SyncDisposable, IGapDetector {
     /// The built-in scopes are created once and shared, so instances compare against the same scope
     /// objects.
     /// </summary>
-    private static readonly BuiltInEntityScope assignmentScope = new(BuiltInEntityScopeKind.Assignment);
+    private static readonly BuiltInEntityScope assignmentScope = new(BuiltInType.Assignment);
     /// <summary>
     /// Fourteen days is the span of the horizon used for gap search when none is set.
     /// </summary>
@@ -56,20 +57,163 @@ public class FolioGapDetector : SyncDisposable, IGapDetector {
     private WorkSchedule schedule;
     private readonly SynchronizationContext synchronizationContext;
     private readonly TimeProvider timeProvider;
-    private static readonly BuiltInEntityScope timeSliceScope = new(BuiltInEntityScopeKind.TimeSlice);
+    private static readonly BuiltInEntityScope timeSliceScope = new(BuiltInType.TimeSlice);
     /// <summary>
     /// Keyed by time slice ID, so a slice that is updated replaces its earlier entry rather than
     /// being counted twice.
     /// </summary>
     private readonly Dictionary<Guid, IDynamoTimeSlice> timeSlices = [];
     private readonly TimeZoneInfo timeZone;
-    private static readonly BuiltInEntityScope workItemScope = new(BuiltInEntityScopeKind.WorkItem);
+    private IDynamoEntityQuery? personTimeSlices;
+    private static readonly BuiltInEntityScope workItemScope = new(BuiltInType.WorkItem);
 
-    public int Days { get; set; }
+    public int Days { get => days; set { if (SetProperty(ref days, value)) Refresh(); } }
     public ReadOnlyObservableCollection<DetectedGap> Gaps { get; }
-    public DateTimeOffsetRange Horizon { get; private set; }
+    public DateTimeOffsetRange Horizon { get => horizon; private set => SetProperty(ref horizon, value); }
     public Task Initialization { get; }
-    public TimeSpan MinimumLength { get; set; }
+    public TimeSpan MinimumLength { get => minimumLength; set { if (SetProperty(ref minimumLength, value)) Refresh(); } }
     public Guid PersonId { get; }
-    public WorkSchedule Schedule { get; set; }
+    public WorkSchedule Schedule { get => schedule; set { if (SetProperty(ref schedule, value)) Refresh(); } }
+
+    /// <summary>
+    /// Detects the gaps in a person's time against the work schedule, over the days up to now, and
+    /// follows the person's time slices and the clock.
+    /// </summary>
+    public FolioGapDetector(GapDetectorOptions options, IDynamoCore dynamoCore, IClock clock, ILifetimeScope lifetimeScope, TimeProvider timeProvider)
+    {
+        this.dynamoCore = dynamoCore;
+        this.lifetimeScope = lifetimeScope;
+        this.timeProvider = timeProvider;
+        timeZone = clock.TimeZone;
+        PersonId = personId = options.PersonId!.Value;
+        days = options.Days ?? defaultDays;
+        minimumLength = options.MinimumLength ?? defaultMinimumLength;
+        schedule = options.Schedule ?? WorkSchedule.Default;
+        gaps = [];
+        Gaps = new(gaps);
+        latestGaps = [];
+        person = dynamoCore.Read(() => dynamoCore.TryGetPerson(personId));
+        Initialization = InitializeAsync();
+    }
+
+    async Task InitializeAsync()
+    {
+        personTimeSlices = await dynamoCore.QueryEntitiesAsync(timeSliceScope, timeSlice => ((IDynamoTimeSlice)timeSlice).Assignment.Person.Id == personId).ConfigureAwait(false);
+        personTimeSlices.CollectionChanged += HandleTimeSlicesChanged;
+        dynamoCore.TimeSliceRangeChanged += HandleTimeSlicesChanged;
+        dynamoCore.TimingSlicesTick += HandleTimeSlicesChanged;
+        dynamoCore.EntityDeleted += HandleEntityDeleted;
+        isFollowing = true;
+        refreshTimer = timeProvider.CreateTimer(_ => Refresh(), null, refreshInterval, refreshInterval);
+        Refresh();
+    }
+
+    void HandleTimeSlicesChanged(object? sender, EventArgs e) => Refresh();
+
+    void HandleEntityDeleted(object? sender, DynamoCoreEntityEventArgs e)
+    {
+        if (e.Entity.Id != personId)
+            return;
+        isPersonDeleted = true;
+        Refresh();
+    }
+
+    /// <summary>
+    /// Finds the spans of the schedule's windows over the horizon (from the start of the first day
+    /// to now) that no time slice of the person covers, at least the minimum length long.
+    /// </summary>
+    void Refresh()
+    {
+        if (IsDisposed || !isFollowing)
+            return;
+        var now = timeProvider.GetUtcNow();
+        var localNow = TimeZoneInfo.ConvertTime(now, timeZone);
+        var firstDay = localNow.Date.AddDays(1 - days);
+        DateTimeOffset local(DateTime dateTime) => new(dateTime, timeZone.GetUtcOffset(dateTime));
+        var found = new List<DetectedGap>();
+        List<(Guid Id, DateTimeOffsetRange Range)> ranges;
+        using (gate.EnterScope())
+        {
+            timeSlices.Clear();
+            if (!isPersonDeleted)
+                dynamoCore.Read(() =>
+                {
+                    foreach (var timeSlice in personTimeSlices!.OfType<IDynamoTimeSlice>())
+                        timeSlices[timeSlice.Id] = timeSlice;
+                });
+            ranges = [.. timeSlices.Values.Select(timeSlice => (timeSlice.Id, timeSlice.Range)).OrderBy(slice => slice.Range.Start)];
+            for (var day = firstDay; day <= localNow.Date && !isPersonDeleted; day = day.AddDays(1))
+                foreach (var window in schedule.Windows.GetValueOrDefault(day.DayOfWeek) ?? [])
+                {
+                    var windowEnd = local(day + window.End) < now ? local(day + window.End) : now;
+                    var cursor = local(day + window.Start);
+                    foreach (var (_, range) in ranges.Where(slice => slice.Range.End > cursor && slice.Range.Start < windowEnd))
+                    {
+                        if (range.Start > cursor)
+                            found.Add(Gap(cursor, range.Start));
+                        if (range.End > cursor)
+                            cursor = range.End;
+                    }
+                    if (cursor < windowEnd)
+                        found.Add(Gap(cursor, windowEnd));
+                }
+            found.RemoveAll(gap => gap.Range.Length < minimumLength);
+            if (found.SequenceEqual(latestGaps))
+                found = null;
+            else
+                latestGaps = found;
+        }
+        Horizon = new(local(firstDay), now);
+        if (found is not null)
+            gaps.Reset(found);
+
+        DetectedGap Gap(DateTimeOffset start, DateTimeOffset end) => new()
+        {
+            Range = new(start, end),
+            PreviousTimeSliceId = ranges.Where(slice => slice.Range.End <= start).Select(slice => (Guid?)slice.Id).LastOrDefault(),
+            NextTimeSliceId = ranges.Where(slice => slice.Range.Start >= end).Select(slice => (Guid?)slice.Id).FirstOrDefault()
+        };
+    }
+
+    /// <inheritdoc/>
+    public async Task<IReadOnlyList<Guid>> FillAsync(IReadOnlyList<DetectedGap> gaps, IEntityScope subjectScope, Guid subjectId, string? reason = null, IReadOnlyDictionary<Guid, ITraitValue>? traitValues = null)
+    {
+        var changeSets = new List<IDynamoChangeSet>();
+        var assignmentId = subjectScope.Equals(assignmentScope) ? subjectId : dynamoCore.GetAssignmentIds(personId, subjectId).FirstOrDefault();
+        if (assignmentId == Guid.Empty)
+        {
+            assignmentId = Guid.NewGuid();
+            changeSets.Add(new CreateAssignments([new Assignment(assignmentId, subjectId, personId, new Dictionary<Guid, ITraitValue>())], []));
+        }
+        var timeSliceIds = gaps.Select(_ => Guid.NewGuid()).ToList();
+        changeSets.Add(new CreateTimeSlices([.. gaps.Select((gap, index) => new TimeSlice(timeSliceIds[index], assignmentId, gap.Range, traitValues ?? new Dictionary<Guid, ITraitValue>()))]));
+        await dynamoCore.ApplyTransactionAsync(new DynamoTransaction(changeSets, reason ?? string.Empty, personId)).ConfigureAwait(false);
+        return timeSliceIds;
+    }
+
+    /// <inheritdoc/>
+    public async ValueTask<IGapFiller> StartFillingAsync(IReadOnlyList<DetectedGap> gaps)
+    {
+        var filler = lifetimeScope.Resolve<Func<GapFillerOptions, IGapFiller>>()(new() { GapDetector = this, Gaps = gaps });
+        await filler.Initialization.ConfigureAwait(false);
+        return filler;
+    }
+
+    protected override bool Dispose(bool disposing)
+    {
+        if (disposing)
+        {
+            isFollowing = false;
+            refreshTimer?.Dispose();
+            dynamoCore.TimeSliceRangeChanged -= HandleTimeSlicesChanged;
+            dynamoCore.TimingSlicesTick -= HandleTimeSlicesChanged;
+            dynamoCore.EntityDeleted -= HandleEntityDeleted;
+            if (personTimeSlices is not null)
+            {
+                personTimeSlices.CollectionChanged -= HandleTimeSlicesChanged;
+                personTimeSlices.Dispose();
+            }
+        }
+        return true;
+    }
 }

@@ -27,6 +27,7 @@ public sealed class EditorWorkspace : IAsyncDisposable
     {
         var builder = new ContainerBuilder().RegisterTachyonServices();
         builder.RegisterInstance(Time).As<TimeProvider>();
+        builder.RegisterInstance(new ClockOptions { TimeZone = TimeZoneInfo.Utc });
         container = builder.Build();
         Scope = container.BeginLifetimeScope(workspace => workspace.RegisterWorkspace().RegisterSqliteWorkspace(path));
         Core = Scope.Resolve<IDynamoCore>();

@@ -130,9 +130,10 @@ public partial class FolioEntityEditor : SyncDisposable, IEntityEditor
 	}
 
 	/// <summary>
-	/// The intrinsic values that entities of the scope are made with.
+	/// The intrinsic values that entities of the scope are made with (none when only trait values are
+	/// staged).
 	/// </summary>
-	IReadOnlyList<IntrinsicValue> IntrinsicValues => scope switch
+	IReadOnlyList<IntrinsicValue> IntrinsicValues => stage is not null ? [] : scope switch
 	{
 		BuiltInEntityScope { BuiltInType: BuiltInType.Assignment } => [IntrinsicValue.AssignmentPerson, IntrinsicValue.AssignmentWorkItem],
 		BuiltInEntityScope { BuiltInType: BuiltInType.TimeSlice } => [IntrinsicValue.TimeSliceAssignment, IntrinsicValue.TimeSliceRange],

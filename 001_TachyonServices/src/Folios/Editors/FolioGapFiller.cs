@@ -55,7 +55,7 @@ public partial class FolioGapFiller : SyncDisposable, IGapFiller, ISubjectChoice
     IEntityScope? subjectScope;
 
     /// <inheritdoc />
-    public bool AreTraitValuesChanged { get; private set; }
+    public bool AreTraitValuesChanged { get => areTraitValuesChanged; private set => SetProperty(ref areTraitValuesChanged, value); }
 
     /// <inheritdoc />
     public ReadOnlyObservableCollection<IViewEntry> AssignmentChoices { get; }
@@ -67,17 +67,91 @@ public partial class FolioGapFiller : SyncDisposable, IGapFiller, ISubjectChoice
     public Task Initialization { get; }
 
     /// <inheritdoc />
-    public bool IsCommitted { get; private set; }
+    public bool IsCommitted { get => isCommitted; private set => SetProperty(ref isCommitted, value); }
 
     /// <inheritdoc />
     public Guid PersonId { get; }
 
     /// <inheritdoc />
-    public Guid? SubjectId { get; private set; }
+    public Guid? SubjectId { get => subjectId; private set => SetProperty(ref subjectId, value); }
 
     /// <inheritdoc />
-    public IEntityScope? SubjectScope { get; private set; }
+    public IEntityScope? SubjectScope { get => subjectScope; private set => SetProperty(ref subjectScope, value); }
 
     /// <inheritdoc />
     public ReadOnlyObservableCollection<IViewEntry> WorkItemChoices { get; }
+
+    static FolioGapFiller() => timeSliceScope = new(BuiltInType.TimeSlice);
+
+    /// <summary>
+    /// Fills the gaps the detector found with time for one subject, chosen from the person's
+    /// subject choices.
+    /// </summary>
+    internal FolioGapFiller(GapFillerOptions options, IDynamoCore dynamoCore, ILifetimeScope lifetimeScope, FolioSubjectChoices choices)
+    {
+        this.dynamoCore = dynamoCore;
+        this.lifetimeScope = lifetimeScope;
+        this.choices = choices;
+        gapDetector = options.GapDetector;
+        Gaps = options.Gaps;
+        PersonId = gapDetector.PersonId;
+        AssignmentChoices = choices.AssignmentChoices;
+        WorkItemChoices = choices.WorkItemChoices;
+        Initialization = choices.InitializeAsync(dynamoCore.Read(() => dynamoCore.TryGetPerson(PersonId)));
+    }
+
+    /// <inheritdoc />
+    public void SetSubject(IEntityScope subjectScope, Guid subjectId)
+    {
+        SubjectScope = subjectScope;
+        SubjectId = subjectId;
+    }
+
+    /// <inheritdoc />
+    public async ValueTask<IEntityEditor?> StartEditingTraitValuesAsync()
+    {
+        var editor = lifetimeScope.Resolve<Func<EntityEditorOptions, IEntityEditor>>()(new()
+        {
+            EntityIds = [],
+            Scope = timeSliceScope,
+            TraitValues = pendingTraitValues,
+            Stage = staged =>
+            {
+                pendingTraitValues = staged.ToDictionary(value => value.Key, value => value.Value.Value);
+                AreTraitValuesChanged = pendingTraitValues.Values.Any(value => value is not null);
+            }
+        });
+        await editor.Initialization.ConfigureAwait(false);
+        return editor;
+    }
+
+    /// <inheritdoc />
+    public async Task<IReadOnlyList<Guid>> CommitAsync(string? reason = null)
+    {
+        using (gate.EnterScope())
+        {
+            if (isCommitting || isCommitted)
+                throw new InvalidOperationException("The gaps have already been filled.");
+            isCommitting = true;
+        }
+        try
+        {
+            var traitValues = pendingTraitValues?.Where(value => value.Value is not null).ToDictionary(value => value.Key, value => TraitValueConversions.TraitValueOf(dynamoCore.TryGetTrait(value.Key).DataType, value.Value!));
+            var ids = await gapDetector.FillAsync(Gaps, subjectScope!, subjectId!.Value, reason, traitValues).ConfigureAwait(false);
+            IsCommitted = true;
+            return ids;
+        }
+        finally
+        {
+            using (gate.EnterScope())
+                isCommitting = false;
+        }
+    }
+
+    protected override bool Dispose(bool disposing)
+    {
+        if (disposing)
+            choices.Dispose();
+        return true;
+    }
 }
