@@ -72,6 +72,7 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioEntityEditorField>().AsSelf().As<IEntityEditorField>().InstancePerDependency();
         builder.RegisterType<FolioSubjectChoices>().InstancePerDependency();
         builder.RegisterType<FolioGapDetector>().As<IGapDetector>().InstancePerDependency();
+        builder.RegisterType<FolioMergeEditor>().As<IMergeEditor>().InstancePerDependency();
         builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
         return builder;
     }

@@ -27,4 +27,24 @@ internal static class DynamoEntityLookupExtensions
         BuiltInEntityScope { BuiltInType: BuiltInType.Trait } => lookup.TryGetTrait(id),
         _ => lookup.TryGetListValue(id)
     };
+
+    /// <summary>
+    /// The values (ids in place of entities) of the traits describing the entity's kind that the
+    /// entity has, by trait id.
+    /// </summary>
+    public static Dictionary<Guid, object> TraitValuesOf(this IDynamoQueryable core, IDynamoEntity entity, ITraitSubject subject)
+    {
+        using var traits = core.QueryEntities(new BuiltInEntityScope(BuiltInType.Trait));
+        var values = new Dictionary<Guid, object>();
+        foreach (var trait in traits.OfType<IDynamoTrait>().ToList())
+        {
+            using var subjectQuery = core.QueryIntrinsicValue(trait, IntrinsicValue.TraitSubject, scalarMode: QueryScalarMode.First);
+            if (!subject.Equals(subjectQuery.Value as ITraitSubject))
+                continue;
+            using var valueQuery = core.QueryTraitValue(entity, trait, scalarMode: QueryScalarMode.First);
+            if (valueQuery.Value is { } value)
+                values[trait.Id] = value is IDynamoEntity valueEntity ? valueEntity.Id : value;
+        }
+        return values;
+    }
 }

@@ -259,7 +259,7 @@ public partial class FolioEntityEditor : SyncDisposable, IEntityEditor
 		var traitFieldsToWrite = fields.Where(field => field.RuntimeSource.IsT1 && field.IsChanged).ToList();
 		if (stage is not null)
 		{
-			stage(traitFieldsToWrite.ToDictionary(field => field.RuntimeSource.AsT1.Id, field => new StagedTraitValue { Value = field.Value, Baseline = field.InitialValue, Current = field.CurrentValue }));
+			stage(fields.Where(field => field.RuntimeSource.IsT1).ToDictionary(field => field.RuntimeSource.AsT1.Id, field => new StagedTraitValue { Value = field.Value, Baseline = field.InitialValue, Current = field.CurrentValue }));
 			IsCommitted = true;
 			return [];
 		}
