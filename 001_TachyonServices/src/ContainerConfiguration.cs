@@ -73,6 +73,9 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioSubjectChoices>().InstancePerDependency();
         builder.RegisterType<FolioGapDetector>().As<IGapDetector>().InstancePerDependency();
         builder.RegisterType<FolioMergeEditor>().As<IMergeEditor>().InstancePerDependency();
+        builder.RegisterType<FolioTimeframeEditor>().AsSelf().As<ITimeframeEditor>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
+        builder.RegisterType<FolioTimeframeEditorTimeSlice>().InstancePerDependency().ExternallyOwned();
+        builder.RegisterType<FolioAwayResolver>().InstancePerDependency();
         builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
         return builder;
     }

@@ -6,16 +6,15 @@ using Tachyon.Data;
 using Tachyon.Services.Dynamo;
 using Tachyon.Services.Editors;
 using Tachyon.Services.Formulas;
-using Tachyon.Services.Traits;
 using Tachyon.Services.Views;
 
 namespace Tachyon.Services.Folios.Editors;
 
 public partial class FolioTimeframeEditor : SyncDisposable, ITimeframeEditor
 {
-	static readonly BuiltInEntityScope assignmentScope = BuiltInEntityScopes.BuiltInEntityScope(BuiltInEntityScope.Assignment);
-	static readonly BuiltInEntityScope timeSliceScope = BuiltInEntityScopes.BuiltInEntityScope(BuiltInEntityScope.TimeSlice);
-	static readonly BuiltInEntityScope workItemScope = BuiltInEntityScopes.BuiltInEntityScope(BuiltInEntityScope.WorkItem);
+	static readonly BuiltInEntityScope assignmentScope = new(BuiltInType.Assignment);
+	static readonly BuiltInEntityScope timeSliceScope = new(BuiltInType.TimeSlice);
+	static readonly BuiltInEntityScope workItemScope = new(BuiltInType.WorkItem);
 
 	readonly List<FolioTimeframeEditorTimeSlice> allTimeSlices = [];
 	readonly FolioSubjectChoices choices;
@@ -50,221 +49,223 @@ public partial class FolioTimeframeEditor : SyncDisposable, ITimeframeEditor
 	public Guid PersonId { get; }
 	public DateTimeOffsetRange Range => range;
 	internal bool StopsTiming { get; set; }
+	/// <summary>
+	/// A slice added in the editor that the person's timing moves to when the timeframe is committed.
+	/// </summary>
+	internal FolioTimeframeEditorTimeSlice? ResumesTimingOn { get; set; }
 	public ReadOnlyObservableCollection<ITimeframeEditorTimeSlice> TimeSlices { get; }
 	public ReadOnlyObservableCollection<IViewEntry> WorkItemChoices => choices.WorkItemChoices;
 
-	async Task InitializeAsync()
+	/// <summary>
+	/// Edits the time slices of a person over a range: the range given, the away's (from when the
+	/// person left until now), the range since a moment until now, or the range of one time slice.
+	/// </summary>
+	internal FolioTimeframeEditor(TimeframeEditorOptions options, IDynamoCore dynamoCore, ILifetimeScope lifetimeScope, TimeProvider timeProvider, FolioSubjectChoices choices)
 	{
-		person = await dynamoCore.GetEntityAsync<IDynamoPerson>(PersonId).ConfigureAwait(false);
-		var timeframePerson = options.PersonId != PersonId ? await dynamoCore.GetEntityAsync<IDynamoPerson>(options.PersonId).ConfigureAwait(false) : person;
-		var window = options.Window;
-		// Only the person's slices overlapping the window are considered.
-		var personTimeSlices = (from timeSlice in await LoadEntitiesAsync(person.TimeSlices).ConfigureAwait(false)
-								where timeSlice.Range.Overlaps(window)
-								select timeSlice).ToList();
-		var now = timeProvider.GetLocalNow();
-		// SingleOrDefault throws if more than one open-ended slice overlaps the window.
-		var runningTimeSlice = personTimeSlices.SingleOrDefault(timeSlice => timeSlice.Range.IsOpenEnded);
-		// With a running slice that starts at or after the window start, no clip start is applied
-		// and the range begins at the earliest overlapping slice.
-		var clipStart = runningTimeSlice is not null && window?.Start <= runningTimeSlice.Range.Start
-			? (DateTimeOffset?)null
-			: window?.Start;
-		// A newly clocked-in editor opens no timed slice; otherwise the running slice wins, else
-		// the last slice starting on or before now.
-		openingTimedSliceId = !options.IsNewlyClockedIn ? runningTimeSlice?.Id ?? personTimeSlices.FindLast(timeSlice => timeSlice.Range.StartsOnOrBefore(now))?.Id : null;
-		// When a slice is running it is swapped for the timeframe person's hypothetical slices,
-		// which then join the overlap set.
-		var overlappingTimeSlices = (from timeSlice in runningTimeSlice is null ? personTimeSlices : [.. personTimeSlices.Except([runningTimeSlice]), .. (await timeframePerson.TimeSlices.LoadAsync().ConfigureAwait(false)).Where(timeSlice => timeSlice.Id != runningTimeSlice.Id && timeSlice.IsHypothetical)]
-									 where timeSlice.Range.Overlaps(window)
-									 select timeSlice).ToList();
-		// Min and Max throw when no slice overlaps and no clip start applies; a running slice
-		// makes the end unbounded.
-		var clippedRange = new DateTimeOffsetRange(clipStart ?? overlappingTimeSlices.Min(timeSlice => timeSlice.Range.Start), runningTimeSlice is not null ? DateTimeOffset.MaxValue : overlappingTimeSlices.Max(timeSlice => timeSlice.Range.End!.Value));
-		// After clipping, slices ending before the clipped start are dropped; open-ended slices
-		// are appended separately, since a null end fails the comparison.
-		var timeSliceEntities = clipStart is null ? overlappingTimeSlices : [.. overlappingTimeSlices.Where(timeSlice => timeSlice.Range.End >= clippedRange.Start), .. overlappingTimeSlices.Where(timeSlice => timeSlice.Range.IsOpenEnded)];
-		await choices.InitializeAsync(options.ChoosingPerson is not null ? await dynamoCore.GetEntityAsync<IDynamoPerson>(options.ChoosingPerson.Id).ConfigureAwait(false) : person).ConfigureAwait(false);
-		// A placeholder slice with a fresh subject id is added when a minimum slice count is
-		// requested or timing is to stop.
-		if (options.MinimumTimeSlices is not null || options.StopsTiming == true)
-		{
-			// IsTiming is still false at this point, so stopping timing always yields the maximal
-			// open-ended range here.
-			range = options.StopsTiming == true && !IsTiming
-				? DateTimeOffsetRange.MaxOpenEnded
-				: window ?? DateTimeOffsetRange.MaxOpenEnded;
-			var subjectId = Guid.NewGuid();
-			allTimeSlices.Add(lifetimeScope.BeginLifetimeScope().Resolve<FolioTimeframeEditorTimeSlice>(TypedParameter.From(this), TypedParameter.From(range), TypedParameter.From(subjectId), TypedParameter.From(timeSliceScope.Id), TypedParameter.From<IReadOnlyDictionary<Guid, object>>(await (from trait in await (await dynamoCore.CreateQueryAsync(TraitStatuses.Guid).ConfigureAwait(false)).LoadAsync().ConfigureAwait(false)
-																																																												where trait.TraitId == TachyonIds.WorkItemRadialTypeOfWorkStatusTrait
-																																																												let value = trait.ValueQuery.Entity
-																																																												select new KeyValuePair<Guid, object>(trait.TraitId, value)).ToDictionaryAsync(pair => pair.Key, pair => pair.Value)), TypedParameter.From<IDynamoTimeSlice?>(null), TypedParameter.From<Guid?>(null), TypedParameter.From(clippedRange)));
-		}
-		// Existing slices linked to an assignment take the assignment scope; others keep the time
-		// slice scope.
-		foreach (var timeSliceEntity in timeSliceEntities)
-			allTimeSlices.Add(lifetimeScope.BeginLifetimeScope().Resolve<FolioTimeframeEditorTimeSlice>(TypedParameter.From(this), TypedParameter.From(timeSliceEntity.Range), TypedParameter.From(timeSliceEntity.Id), TypedParameter.From(timeSliceEntity.AssignmentQuery.Fact is not null ? assignmentScope.Id : timeSliceScope.Id), TypedParameter.From<IReadOnlyDictionary<Guid, object>>(await (from trait in await timeSliceEntity.Traits.LoadAsync().ConfigureAwait(false)
-																																																					 let value = trait.ValueQuery.Entity
-																																																					 select new KeyValuePair<Guid, object>(trait.TraitId, value)).ToDictionaryAsync(pair => pair.Key, pair => pair.Value)), TypedParameter.From(timeSliceEntity), TypedParameter.From(timeSliceEntity.AssignmentQuery.Fact?.Entity?.Id), TypedParameter.From(clippedRange)));
-		if (options.AddNewTimeSlice?.Invoke(range) is { } newTimeSlice)
-			allTimeSlices.Add(lifetimeScope.BeginLifetimeScope().Resolve<FolioTimeframeEditorTimeSlice>(TypedParameter.From(this), TypedParameter.From(newTimeSlice.Range), TypedParameter.From(newTimeSlice.SubjectId), TypedParameter.From<Guid?>(null), TypedParameter.From<IReadOnlyDictionary<Guid, object>?>(newTimeSlice.TraitValues), TypedParameter.From<IDynamoTimeSlice?>(null), TypedParameter.From<Guid?>(null), TypedParameter.From(clippedRange)));
-		foreach (var timeSlice in ActiveTimeSlices)
-		{
-			timeSlices.Add(timeSlice);
-			// The opening timed slice is reopened by clearing its end, which marks the slice and
-			// the editor changed and timing.
-			if (openingTimedSliceId is not null && timeSlice.TraitSourceId == openingTimedSliceId)
-			{
-				timeSlice.CurrentRange = timeSlice.Range = new DateTimeOffsetRange(timeSlice.Range.Start, null);
-				timeSlice.IsChanged = true;
-				IsChanged = true;
-				IsTiming = true;
-				var pairs = await GetRawTraitValuesAsync(timeSlice.SubjectId).ConfigureAwait(false);
-				// If the reopened slice already has any trait value, the opening id is cleared.
-				if (pairs.Values.Any(value => value is not null))
-					openingTimedSliceId = null;
-			}
-		}
+		this.options = options;
+		this.dynamoCore = dynamoCore;
+		this.lifetimeScope = lifetimeScope;
+		this.timeProvider = timeProvider;
+		this.choices = choices;
+		var now = timeProvider.GetUtcNow();
+		var timeSlice = options.TimeSliceId is { } timeSliceId ? dynamoCore.Read(() => dynamoCore.TryGetTimeSlice(timeSliceId)) : null;
+		PersonId = options.PersonId ?? timeSlice!.Assignment.Person.Id;
+		range = options.Range ?? (options.Away is { } away ? new(away.Left, now) : options.Since is { } since ? new(since, now) : timeSlice!.Range);
+		TimeSlices = new(timeSlices);
+		Initialization = InitializeAsync();
 	}
 
+	async Task InitializeAsync()
+	{
+		var personTimeSlices = await dynamoCore.ReadAsync(() =>
+		{
+			person = dynamoCore.TryGetPerson(PersonId);
+			openingTimedSliceId = person.TimedSlice?.Id;
+			using var query = dynamoCore.QueryEntities(timeSliceScope);
+			// Slices overlapping the range, and a slice of no length within it.
+			return query.OfType<IDynamoTimeSlice>().Where(timeSlice => timeSlice.Assignment.Person.Equals(person) && timeSlice.Range.Start <= range.End && timeSlice.Range.End >= range.Start && (timeSlice.Range.Length == TimeSpan.Zero || timeSlice.Range.Start < range.End && timeSlice.Range.End > range.Start)).OrderBy(timeSlice => timeSlice.Range.Start).ToList();
+		}).ConfigureAwait(false);
+		var subject = new BuiltInTraitSubject(BuiltInType.TimeSlice);
+		foreach (var timeSliceEntity in personTimeSlices)
+		{
+			var traitValues = await dynamoCore.ReadAsync(() => dynamoCore.TraitValuesOf(timeSliceEntity, subject)).ConfigureAwait(false);
+			var timeSlice = CreateTimeSlice(timeSliceEntity, timeSliceEntity.Range, assignmentScope, timeSliceEntity.Assignment.Id, traitValues);
+			allTimeSlices.Add(timeSlice);
+			timeSlices.Add(timeSlice);
+		}
+		IsTiming = openingTimedSliceId is not null && allTimeSlices.Any(timeSlice => timeSlice.Id == openingTimedSliceId);
+		dynamoCore.TimeSliceRangeChanged += HandleTimeSliceRangeChanged;
+		dynamoCore.EntityDeleted += HandleEntityDeleted;
+		await choices.InitializeAsync(person!).ConfigureAwait(false);
+		Update();
+	}
+
+	FolioTimeframeEditorTimeSlice CreateTimeSlice(IDynamoTimeSlice? entity, DateTimeOffsetRange range, IEntityScope subjectScope, Guid subjectId, IReadOnlyDictionary<Guid, object> traitValues) =>
+		lifetimeScope.Resolve<FolioTimeframeEditorTimeSlice>(TypedParameter.From(this), TypedParameter.From(entity), TypedParameter.From(range), TypedParameter.From(subjectScope), TypedParameter.From(subjectId), TypedParameter.From(traitValues));
+
+	void HandleTimeSliceRangeChanged(object? sender, DynamoCoreTimeSliceEventArgs e)
+	{
+		using (gate.EnterScope())
+			foreach (var timeSlice in allTimeSlices.Where(timeSlice => timeSlice.Id == e.TimeSlice.Id))
+			{
+				timeSlice.CurrentRange = e.TimeSlice.Range;
+				// The end of the slice being timed moves every second; only a move elsewhere is a conflict.
+				timeSlice.IsConflicted = e.TimeSlice.Range.Start != timeSlice.BaselineRange.Start || timeSlice.Id != openingTimedSliceId && e.TimeSlice.Range.End != timeSlice.BaselineRange.End;
+			}
+		Update();
+	}
+
+	void HandleEntityDeleted(object? sender, DynamoCoreEntityEventArgs e)
+	{
+		using (gate.EnterScope())
+			foreach (var timeSlice in allTimeSlices.Where(timeSlice => timeSlice.Id == e.Entity.Id))
+			{
+				deletedSubjectIds.Add(timeSlice.Id);
+				timeSlice.IsDeletedElsewhere = true;
+			}
+		Update();
+	}
+
+	/// <summary>
+	/// Works out whether the timeframe is changed, conflicted and valid (every slice ending no
+	/// earlier than it starts, none overlapping another).
+	/// </summary>
+	internal void Update()
+	{
+		List<FolioTimeframeEditorTimeSlice> active;
+		bool removed;
+		using (gate.EnterScope())
+		{
+			active = [.. ActiveTimeSlices.OrderBy(timeSlice => timeSlice.Range.Start)];
+			removed = allTimeSlices.Any(timeSlice => !timeSlice.IsActive && !timeSlice.IsCreated);
+		}
+		IsChanged = removed || active.Any(timeSlice => timeSlice.IsChanged);
+		IsConflicted = allTimeSlices.Any(timeSlice => timeSlice.IsConflicted || timeSlice.IsDeletedElsewhere && timeSlice.IsActive);
+		IsValid = active.All(timeSlice => timeSlice.Range.End >= timeSlice.Range.Start) && active.Zip(active.Skip(1)).All(pair => pair.First.Range.End <= pair.Second.Range.Start);
+	}
+
+	internal void Remove(FolioTimeframeEditorTimeSlice timeSlice)
+	{
+		using (gate.EnterScope())
+			timeSlice.IsActive = false;
+		timeSlices.Remove(timeSlice);
+		Update();
+	}
+
+	public ITimeframeEditorTimeSlice AddTimeSlice(IEntityScope subjectScope, Guid subjectId, DateTimeOffsetRange range)
+	{
+		var timeSlice = CreateTimeSlice(null, range, subjectScope, subjectId, new Dictionary<Guid, object>());
+		using (gate.EnterScope())
+			allTimeSlices.Add(timeSlice);
+		timeSlices.Add(timeSlice);
+		Update();
+		return timeSlice;
+	}
+
+	public void Reset()
+	{
+		using (gate.EnterScope())
+		{
+			allTimeSlices.RemoveAll(timeSlice => timeSlice.IsCreated);
+			foreach (var timeSlice in allTimeSlices)
+				timeSlice.Reset();
+		}
+		timeSlices.Reset(ActiveTimeSlices.OrderBy(timeSlice => timeSlice.Range.Start).ToList());
+		Update();
+	}
+
+	/// <summary>
+	/// Writes the timeframe in one transaction: removed slices deleted, created slices created (with
+	/// an assignment to the work item when the person has none), changed slices moved, reassigned and
+	/// given their trait values, and the away resolved when the timeframe is an away's. Returns the
+	/// ids of the time slices and assignments created.
+	/// </summary>
 	public async Task<IReadOnlyList<Guid>> CommitAsync(string? reason = null)
 	{
-		Check();
+		await Initialization.ConfigureAwait(false);
 		if (!IsValid)
 			throw new InvalidOperationException("Time slice cannot be committed, as it is not valid.");
 		var allChangesSets = new List<IDynamoChangeSet>();
-		var allValuesChangesSets = new List<IDynamoChangeSet>();
-		var commitedAssignmentIds = new List<Guid>();
-		// Closed slices are processed before open-ended ones.
-		foreach (var timeSlice in ActiveTimeSlices.OrderBy(ts => ts.OpeningRange.End is null ? 1 : 0))
+		var createdIds = new List<Guid>();
+		var newAssignmentIds = new Dictionary<Guid, Guid>();
+		var removedIds = allTimeSlices.Where(timeSlice => !timeSlice.IsActive && !timeSlice.IsCreated).Select(timeSlice => timeSlice.Id).ToList();
+		if (removedIds.Count != 0)
+			allChangesSets.Add(new DeleteEntities(removedIds));
+		foreach (var timeSlice in ActiveTimeSlices.ToList())
 		{
-			var assignmentId = timeSlice.CurrentAssignmentId;
+			var assignmentId = AssignmentIdOf(timeSlice.SubjectScope, timeSlice.SubjectId);
+			var traitValues = timeSlice.PendingTraitValues ?? timeSlice.CurrentTraitValues!;
 			if (timeSlice.IsCreated)
 			{
-				// A created slice without an assignment gets a new assignment for the person and
-				// subject, carrying the slice's trait values.
-				if (assignmentId is null)
-				{
-					assignmentId = Guid.NewGuid();
-					var timeSliceTraitValues = await GetTraitValuesAsync(timeSlice.SubjectId).ConfigureAwait(false);
-					allChangesSets.Add(new AtomicDynamoChangeSet()
-						.Add(new AddEntity(assignmentId.Value, assignmentScope.Id))
-						.Add(new AddEntityFromBuiltInEntityId(PersonId, BuiltInEntityId.Assignee, assignmentId.Value))
-						.Add(new AddEntityFromBuiltInEntityId(timeSlice.SubjectId, BuiltInEntityId.WorkItem, assignmentId.Value))
-						.Add(from kvp in timeSliceTraitValues
-							 select new SetTraitValueLiteral(assignmentId.Value, kvp.Key, kvp.Value.Node)));
-				}
-				IReadOnlyList<IDynamoChangeSet> sessionChangesSets;
-				if (!timeSlice.Range.IsOpenEnded)
-				{
-					sessionChangesSets = [
-						new AtomicDynamoChangeSet()
-							.Add(new AddEntity(timeSlice.SubjectId, timeSliceScope.Id))
-							.Add(new AddEntityFromBuiltInEntityId(PersonId, BuiltInEntityId.PersonWorkthread, timeSlice.SubjectId))
-							.Add(new AddEntityFromBuiltInEntityId(assignmentId.Value, BuiltInEntityId.Assignment, timeSlice.SubjectId))
-							.Add(new SetTraitValueLiteral(timeSlice.SubjectId, TachyonIds.TimeSlice.ClockInTrait, ValueNode.DateAndOptionalTime(timeSlice.Range.Start)))
-							.Add(new SetTraitValueLiteral(timeSlice.SubjectId, TachyonIds.TimeSlice.ClockOutTrait, ValueNode.DateAndOptionalTime(timeSlice.Range.End!.Value)))
-					];
-				}
-				else
-				{
-					// For an open-ended slice the clock-out is cleared in a second change set
-					// after the slice is created.
-					sessionChangesSets = [
-						new AtomicDynamoChangeSet()
-							.Add(new AddEntity(timeSlice.SubjectId, timeSliceScope.Id))
-							.Add(new AddEntityFromBuiltInEntityId(PersonId, BuiltInEntityId.PersonWorkthread, timeSlice.SubjectId))
-							.Add(new AddEntityFromBuiltInEntityId(assignmentId.Value, BuiltInEntityId.Assignment, timeSlice.SubjectId))
-							.Add(new SetTraitValueLiteral(timeSlice.SubjectId, TachyonIds.TimeSlice.ClockInTrait, ValueNode.DateAndOptionalTime(timeSlice.Range.Start))),
-						new AtomicDynamoChangeSet()
-							.Add(new SetTraitValueLiteral(timeSlice.SubjectId, TachyonIds.TimeSlice.ClockOutTrait, KeyValueNode.None))
-					];
-				}
-				// Slice creation goes into the values batch, which is committed after the
-				// assignment batch it depends on.
-				allValuesChangesSets.AddRange(sessionChangesSets);
+				allChangesSets.Add(new CreateTimeSlices([new TimeSlice(timeSlice.Id, assignmentId, timeSlice.Range, traitValues.Where(value => value.Value is not null).ToDictionary(value => value.Key, value => TraitValueConversions.TraitValueOf(dynamoCore.TryGetTrait(value.Key).DataType, value.Value)))]));
+				createdIds.Add(timeSlice.Id);
+				continue;
 			}
-			else
-			{
-				if (timeSlice.IsChanged)
-				{
-					allChangesSets.Add(timeSlice.CreateChangeSet(timeSlice.CurrentRange!.Value, BuiltInEntityScope.TimeSlice));
-					if (assignmentId is not null && timeSlice.PendingTraitValues is not null)
-						allValuesChangesSets.Add(new AtomicDynamoChangeSet()
-							.Add(from kvp in timeSlice.PendingTraitValues
-								 select new SetTraitValueLiteral(assignmentId.Value, kvp.Key, kvp.Value is ValueNode valueNode ? valueNode : new KeyValueNode(kvp.Value is string str ? ValueNode.Text(str) : kvp.Value is bool bol ? ValueNode.Logical(bol ? LogicalValue.True : LogicalValue.False) : kvp.Value is DateTimeOffset dto ? ValueNode.Date(dto) : kvp.Value is TimeSpan ts ? ValueNode.Time(ts) : kvp.Value is double r ? ValueNode.Real(r) : kvp.Value is long i ? ValueNode.Integer(i) : throw new NotSupportedException()))));
-				}
-			}
-			if (assignmentId is not null)
-				commitedAssignmentIds.Add(assignmentId.Value);
+			var current = timeSlice.Entity!.Range;
+			if (timeSlice.Range != timeSlice.BaselineRange)
+				allChangesSets.Add(new UpdateTimeSliceRange(timeSlice.Id, current.Start, current.End, timeSlice.Range.Start, timeSlice.Range.End));
+			if (assignmentId != timeSlice.CurrentAssignmentId)
+				allChangesSets.Add(new UpdateTimeSlicesAssignment([timeSlice.Id], timeSlice.CurrentAssignmentId!.Value, assignmentId));
+			if (timeSlice.AreTraitValuesChanged)
+				allChangesSets.Add(new UpdateTimeSliceTraitValues(timeSlice.Id, traitValues.Keys.Union(timeSlice.CurrentTraitValues!.Keys).Where(traitId => !Equals(traitValues.GetValueOrDefault(traitId), timeSlice.CurrentTraitValues.GetValueOrDefault(traitId))).ToDictionary(traitId => traitId, traitId => TraitValueConversions.TraitValueChangeOf(dynamoCore.TryGetTrait(traitId).DataType, timeSlice.CurrentTraitValues.GetValueOrDefault(traitId), traitValues.GetValueOrDefault(traitId)))));
 		}
-		// Assignment changes commit first; the values batch is sent only when non-empty.
-		await dynamoCore.CommitChangesAsync(allChangesSets, reason).ConfigureAwait(false);
-		if (allValuesChangesSets.Count != 0)
-			await dynamoCore.CommitChangesAsync(allValuesChangesSets, reason).ConfigureAwait(false);
-		// State is reset before the editor is marked committed.
-		Reset();
+		if (ResumesTimingOn is { } resumed && openingTimedSliceId is not null)
+			allChangesSets.Add(new UpdatePersonTimingTimeSlice(PersonId, openingTimedSliceId, resumed.Id));
+		else if (StopsTiming && openingTimedSliceId is not null)
+			allChangesSets.Add(new UpdatePersonTimingTimeSlice(PersonId, openingTimedSliceId, null));
+		if (options.Away is { } away)
+			allChangesSets.Add(new UpdatePersonAway(PersonId, away, null!));
+		await dynamoCore.ApplyTransactionAsync(new DynamoTransaction(allChangesSets, reason ?? string.Empty, PersonId)).ConfigureAwait(false);
 		IsCommitted = true;
-		return commitedAssignmentIds.AsReadOnly();
-	}
+		return [.. createdIds, .. newAssignmentIds.Values];
 
-	async Task<IReadOnlyDictionary<Guid, object>> GetRawTraitValuesAsync(Guid timeSliceId)
-	{
-		var timeSliceEntity = await dynamoCore.GetEntityAsync<IDynamoTimeSlice>(timeSliceId).ConfigureAwait(false);
-		// Clock-out and type-of-work traits are excluded; traits without a present value map to
-		// null.
-		var traitValues = from trait in await timeSliceEntity.Traits.LoadAsync().ConfigureAwait(false)
-						  where trait.TraitId != TachyonIds.TimeSlice.ClockOutTrait && trait.TraitId != TachyonIds.WorkItem.RadialTypeOfWorkTrait && trait.TraitId != TachyonIds.WorkItem.RadialTypeOfWorkTrait
-						  let value = trait.ValueQuery.Engine.GetPresentValue(trait.ValueQuery.ToQueryNodeWithoutSegments())
-						  select new KeyValuePair<Guid, object>(trait.TraitId, value.Match(value => value, _ => null, _ => null));
-		var traitValuesDictionary = (await traitValues.ToDictionaryAsync(pair => pair.Key, pair => pair.Value).ConfigureAwait(false)).AsReadOnly();
-		return traitValuesDictionary;
-	}
-
-	async Task<IReadOnlyDictionary<Guid, ITraitValue>> GetTraitValuesAsync(Guid timeSliceId)
-	{
-		var timeSliceEntity = await dynamoCore.GetEntityAsync<IDynamoTimeSlice>(timeSliceId).ConfigureAwait(false);
-		var traitValues = from trait in await timeSliceEntity.Traits.LoadAsync().ConfigureAwait(false)
-						  where trait.TraitId != TachyonIds.TimeSlice.ClockOutTrait && trait.TraitId != TachyonIds.WorkItem.RadialTypeOfWorkTrait && trait.TraitId != TachyonIds.WorkItem.RadialTypeOfWorkTrait
-						  let value = trait.ValueQuery.Entity
-						  select new KeyValuePair<Guid, ITraitValue>(trait.TraitId, value);
-		var traitValuesDictionary = (await traitValues.ToDictionaryAsync(pair => pair.Key, pair => pair.Value).ConfigureAwait(false)).AsReadOnly();
-		return traitValuesDictionary;
+		// The assignment a subject stands for: an assignment itself, or the person's assignment to a
+		// work item (made in this transaction when there is none).
+		Guid AssignmentIdOf(IEntityScope subjectScope, Guid subjectId)
+		{
+			if (subjectScope.Equals(assignmentScope))
+				return subjectId;
+			if (dynamoCore.GetAssignmentIds(PersonId, subjectId) is [var assignmentId, ..])
+				return assignmentId;
+			if (!newAssignmentIds.TryGetValue(subjectId, out assignmentId))
+			{
+				newAssignmentIds.Add(subjectId, assignmentId = Guid.NewGuid());
+				allChangesSets.Add(new CreateAssignments([new Assignment(assignmentId, subjectId, PersonId, new Dictionary<Guid, ITraitValue>())], []));
+			}
+			return assignmentId;
+		}
 	}
 
 	internal async ValueTask<IEntityEditor> StartEditingTraitValuesAsync(FolioTimeframeEditorTimeSlice timeSlice)
 	{
-		// Pending values, when present, replace loaded values as the reference set and are
-		// appended after derandomizing.
-		var hasPendingTraitValues = timeSlice.PendingTraitValues?.Values.Any() == true;
-		var currentTraitValues = from pair in await GetRawTraitValuesAsync(timeSlice.SubjectId).ConfigureAwait(false)
-								 where (timeframeEditorTimeSlice: timeSlice, timeSlice: timeSlice, values: pair.Value).values is not null
-								 select pair;
-		// Random calls inside formulas, including nested array elements, are replaced by their
-		// results so reopening shows stable values.
-		var derandomizedTraitValues = from pair in timeSlice.PendingTraitValues
-									  select new KeyValuePair<Guid, object>(pair.Key, GetTraitValue(derandomizeNode((pair.Value as ValueNode)!), pair.Key.ToString()));
-		IDynamoValueNode derandomizeNode(IDynamoValueNode value) => value is FormulaNode { } formula
-			? new FormulaNode(Formula.SubstituteRandomCallsWithResults(formula.Root, true))
-			: value is ArrayValueNode { Elements: { } elements }
-				? new ArrayValueNode(from element in elements
-									 select derandomizeNode(element)!)
-				: value;
-		var editor = await TraitValuesEditor.CreateAsync(dynamoCore, clientSession, lifetimeScope, TraitValuesEditor.Mode.Custom, traitValuesToReference: [
-				.. hasPendingTraitValues ? timeSlice.CurrentTraitValues! :
-					(from pair in currentTraitValues
-					 select new KeyValuePair<Guid, object>(pair.Key, pair.Value))
-			],
-			traitValuesToAppend: hasPendingTraitValues ? derandomizedTraitValues : []).ConfigureAwait(false);
-		editor.CloseTraitSetValueChanged = derivedValues =>
+		var editor = lifetimeScope.Resolve<Func<EntityEditorOptions, IEntityEditor>>()(new()
 		{
-			// Null derived values are dropped; the slice counts as changed only when the remaining
-			// set differs from the current values.
-			timeSlice.PendingTraitValues = (from kvp in derivedValues where kvp.Value is not null select kvp).ToDictionary();
-			timeSlice.AreTraitValuesChanged = !timeSlice.PendingTraitValues.SetEquals(timeSlice.CurrentTraitValues!);
-		};
-		// Starting a close discards staged baselines.
-		editor.CloseTraitSetValueChanging = _ => timeSlice.StagedTraitBaselines = null;
+			EntityIds = [],
+			Scope = timeSliceScope,
+			TraitValues = timeSlice.PendingTraitValues ?? timeSlice.CurrentTraitValues,
+			Stage = staged =>
+			{
+				// Cleared values are dropped; the slice counts as changed only when the remaining
+				// set differs from the current values.
+				timeSlice.PendingTraitValues = staged.Where(value => value.Value.Value is not null).ToDictionary(value => value.Key, value => value.Value.Value!);
+				timeSlice.AreTraitValuesChanged = !timeSlice.PendingTraitValues.OrderBy(value => value.Key).SequenceEqual(timeSlice.CurrentTraitValues!.OrderBy(value => value.Key));
+				Update();
+			}
+		});
+		await editor.Initialization.ConfigureAwait(false);
 		return editor;
+	}
+
+	protected override bool Dispose(bool disposing)
+	{
+		if (disposing)
+		{
+			dynamoCore.TimeSliceRangeChanged -= HandleTimeSliceRangeChanged;
+			dynamoCore.EntityDeleted -= HandleEntityDeleted;
+			foreach (var timeSlice in allTimeSlices)
+				timeSlice.Dispose();
+			choices.Dispose();
+		}
+		return true;
 	}
 }

@@ -58,4 +58,58 @@ public class FolioTimeframeEditorTimeSlice : SyncDisposable, ITimeframeEditorTim
 	internal Guid? TraitSourceId { get; }
 
 	public ValueTask<IEntityEditor> StartEditingTraitValuesAsync() => editor.StartEditingTraitValuesAsync(this);
+
+	/// <summary>
+	/// A slice as stored (with its entity) or added in the editor (without one), for a subject.
+	/// </summary>
+	public FolioTimeframeEditorTimeSlice(FolioTimeframeEditor editor, IDynamoTimeSlice? entity, DateTimeOffsetRange range, IEntityScope subjectScope, Guid subjectId, IReadOnlyDictionary<Guid, object> traitValues)
+	{
+		this.editor = editor;
+		Entity = entity;
+		Id = entity?.Id ?? Guid.NewGuid();
+		BaselineRange = OpeningRange = this.range = range;
+		BaselineSubjectId = this.subjectId = subjectId;
+		this.subjectScope = subjectScope;
+		currentRange = entity?.Range;
+		currentAssignmentId = entity?.Assignment.Id;
+		CurrentTraitValues = traitValues;
+		IsActive = true;
+		isChanged = IsCreated;
+	}
+
+	void Update()
+	{
+		IsChanged = IsCreated || Range != BaselineRange || SubjectId != BaselineSubjectId || AreTraitValuesChanged;
+		editor.Update();
+	}
+
+	internal void Reset()
+	{
+		IsActive = true;
+		Range = BaselineRange;
+		SubjectId = BaselineSubjectId;
+		SubjectScope = new BuiltInEntityScope(BuiltInType.Assignment);
+		PendingTraitValues = null;
+		AreTraitValuesChanged = false;
+		IsChanged = false;
+	}
+
+	public void Remove() => editor.Remove(this);
+
+	public void SetEnd(DateTimeOffset end) => SetRange(new(Range.Start, end));
+
+	public void SetRange(DateTimeOffsetRange range)
+	{
+		Range = range;
+		Update();
+	}
+
+	public void SetStart(DateTimeOffset start) => SetRange(new(start, Range.End));
+
+	public void SetSubject(IEntityScope subjectScope, Guid subjectId)
+	{
+		SubjectScope = subjectScope;
+		SubjectId = subjectId;
+		Update();
+	}
 }
