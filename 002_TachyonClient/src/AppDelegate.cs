@@ -32,6 +32,13 @@ public class AppDelegate : MauiUIApplicationDelegate
     /// </summary>
     private string? updaterStartError;
 
+    /// <summary>
+    /// The instances made before the container, which <see cref="MauiProgram.CreateMauiApp"/> registers.
+    /// </summary>
+    internal AlertNotifier? AlertNotifier => alertNotifier;
+    internal AppKitBridge? AppKit => appKit;
+    internal AppLifecycleManager AppLifecycleManager => appLifecycleManager;
+
     /// <inheritdoc/>
     protected override MauiApp CreateMauiApp() =>
         MauiProgram.CreateMauiApp();

@@ -1,4 +1,3 @@
-using Tachyon.Client.Platforms;
 using IAppLifecycleManager = Tachyon.Client.Services.IAppLifecycleManager;
 
 namespace Tachyon.Client;

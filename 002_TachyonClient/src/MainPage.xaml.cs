@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Components.WebView;
 using Microsoft.AspNetCore.Components.WebView.Maui;
-using Tachyon.Client.UI.Pages;
 using IAppShell = Tachyon.Client.Services.IAppShell;
 
 namespace Tachyon.Client;
@@ -10,6 +9,15 @@ namespace Tachyon.Client;
 /// </summary>
 public partial class MainPage : ContentPage
 {
+    /// <summary>
+    /// The page, which starts its web view at once.
+    /// </summary>
+    public MainPage()
+    {
+        InitializeComponent();
+        _ = ShowWebViewAsync();
+    }
+
     /// <summary>
     /// Shows the web view.
     /// </summary>

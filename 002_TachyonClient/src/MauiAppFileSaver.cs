@@ -20,6 +20,6 @@ internal sealed class MauiAppFileSaver : IAppFileSaver
         // The toolkit reports failure through the result rather than by throwing, so the exception
         // is passed along unthrown.
         FileSaverResult result = await fileSaver.SaveAsync(fileName, stream);
-        return new(result.IsSuccessful, result.FilePath, result.Exception);
+        return new() { IsSuccessful = result.IsSuccessful, Exception = result.Exception };
     }
 }

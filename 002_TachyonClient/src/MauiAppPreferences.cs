@@ -14,6 +14,10 @@ internal sealed class MauiAppPreferences : IAppPreferences
     private IPreferences preferences = Preferences.Default;
 
     /// <inheritdoc/>
+    public void Clear() =>
+        preferences.Clear();
+
+    /// <inheritdoc/>
     public T Get<T>(string key, T defaultValue) =>
         preferences.Get(key, defaultValue);
 

@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui;
-using CommunityToolkit.Maui.Core;
 using IAppShell = Tachyon.Client.Services.IAppShell;
 
 namespace Tachyon.Client;
@@ -23,8 +22,19 @@ internal sealed class MauiAppShell : IAppShell
         Browser.OpenAsync(url, BrowserLaunchMode.External);
 
     /// <inheritdoc/>
+    public void Quit() =>
+        Microsoft.Maui.Controls.Application.Current?.Quit();
+
+    /// <inheritdoc/>
     public Task SetClipboardTextAsync(string text) =>
         Clipboard.SetTextAsync(text);
+
+    /// <inheritdoc/>
+    public void SetTitle(string title)
+    {
+        foreach (Window window in Microsoft.Maui.Controls.Application.Current?.Windows ?? [])
+            window.Title = title;
+    }
 
     /// <inheritdoc/>
     public async Task ShowUiAsync()
@@ -43,6 +53,6 @@ internal sealed class MauiAppShell : IAppShell
         // -250 waits 250 ms before activating.
         if (window.Width < 0)
             await Task.Delay(TimeSpan.FromMilliseconds(Math.Abs(window.Width)));
-        window.Activate();
+        Microsoft.Maui.Controls.Application.Current.ActivateWindow(window);
     }
 }
