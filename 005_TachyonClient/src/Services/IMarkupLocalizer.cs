@@ -10,3 +10,10 @@ public interface IMarkupLocalizer
 
     IEnumerable<MarkupString> GetAllStrings(bool includeParentCultures);
 }
+
+/// <summary>
+/// The markup localizer of the resources named after <typeparamref name="T"/>.
+/// </summary>
+public interface IMarkupLocalizer<T> : IMarkupLocalizer
+{
+}

@@ -41,7 +41,7 @@ class Settings(IAppPreferences appPreferences) : PropertyChangeNotifier, ISettin
     /// The first six vocabulary reasons, loaded once per process. If loading fails, the error
     /// surfaces as a type initialization failure the first time Settings is used.
     /// </summary>
-    static readonly IReadOnlySet<AwayReason> defaultAwayReasons = new HashSet<AwayReason>([.. VocabularyAssets.Load("Reasons", AppContext.BaseDirectory).Take(6)]);
+    static readonly IReadOnlySet<AwayReason> defaultAwayReasons = new HashSet<AwayReason>([.. Enum.GetValues<AwayReason>().Where(reason => reason is not AwayReason.None).Take(6)]);
 
     public IReadOnlySet<AwayReason> AwayReasons
     {
@@ -51,15 +51,21 @@ class Settings(IAppPreferences appPreferences) : PropertyChangeNotifier, ISettin
             var serialized = appPreferences.Get(nameof(AwayReasons), "");
             if (string.IsNullOrEmpty(serialized))
                 return defaultAwayReasons;
-            return AwayReason.Deserialize(serialized);
+            return new HashSet<AwayReason>(serialized.Split(',').Select(Enum.Parse<AwayReason>));
         }
-        set => appPreferences.Set(nameof(AwayReasons), value.Serialize());
+        set => appPreferences.Set(nameof(AwayReasons), string.Join(',', value));
     }
 
     public Backdrops Backdrop
     {
         get => Get(nameof(Backdrop), SettingDefaults.Backdrop);
         set => Set(nameof(Backdrop), value);
+    }
+
+    public bool IsEpiforgeCommunicationEnabled
+    {
+        get => appPreferences.Get(nameof(IsEpiforgeCommunicationEnabled), SettingDefaults.IsEpiforgeCommunicationEnabled);
+        set => appPreferences.Set(nameof(IsEpiforgeCommunicationEnabled), value);
     }
 
     public bool IsFirstRunComplete
@@ -144,9 +150,25 @@ class Settings(IAppPreferences appPreferences) : PropertyChangeNotifier, ISettin
     {
         // A missing key deserializes the serialized empty default, and a stored JSON null also
         // yields an empty record. Malformed JSON throws.
-        get => JsonSerializer.Deserialize<UsagePingRecord>(appPreferences.Get(nameof(UsagePingRecord), JsonSerializer.Serialize(new UsagePingRecord([])))) ?? new UsagePingRecord([]);
+        get => JsonSerializer.Deserialize<UsagePingRecord>(appPreferences.Get(nameof(UsagePingRecord), JsonSerializer.Serialize(UsagePingRecord.Empty))) ?? UsagePingRecord.Empty;
         set => appPreferences.Set(nameof(UsagePingRecord), value.Serialize());
     }
+
+    /// <summary>
+    /// Clears every stored setting, so each reads its default again.
+    /// </summary>
+    public void Forget() => appPreferences.Clear();
+
+    /// <summary>
+    /// Kept as round-trip text under a key named after the workspace; an empty value means never used.
+    /// </summary>
+    public DateTimeOffset? GetWorkspaceLastUsed(string workspaceName) =>
+        DateTimeOffset.TryParse(appPreferences.Get(WorkspaceLastUsedKey(workspaceName), ""), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var lastUsed) ? lastUsed : null;
+
+    public void SetWorkspaceLastUsed(string workspaceName, DateTimeOffset? lastUsed) =>
+        appPreferences.Set(WorkspaceLastUsedKey(workspaceName), lastUsed?.ToString("O") ?? "");
+
+    static string WorkspaceLastUsedKey(string workspaceName) => $"WorkspaceLastUsed:{workspaceName}";
 
     /// <summary>
     /// Enums are stored by name, and a name that no longer parses falls back to the default.

@@ -11,7 +11,7 @@ public sealed record AgentSetupStartingPoint
     public Func<Stream> Open { get; init; } = null!;
 
     /// <summary>Where the starting point's text came from.</summary>
-    public PresetSource Source { get; init; } = null!;
+    public PresetSource Source { get; init; }
 
     /// <summary>The text to hand over as-is; otherwise, the preset's current text.</summary>
     public string? Text { get; init; }

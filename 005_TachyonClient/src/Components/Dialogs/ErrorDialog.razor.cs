@@ -28,7 +28,7 @@ public partial class ErrorDialog : ComponentBase
     /// </summary>
     private async Task HandleCopyOnClickAsync()
     {
-        await Clipboard.WriteTextAsync(Text);
+        await Clipboard.SetTextAsync(Text ?? "");
         isCopied = true;
         // The copied state stays visible for 1750 ms before reverting.
         await Task.Delay(1750);
