@@ -1,9 +1,13 @@
+using System.Reflection;
 using Autofac;
 using Epiforge.Extensions.Expressions.Observable;
 using Microsoft.Extensions.Logging;
 using Tachyon.Services.Actions;
 using Tachyon.Services.Dynamo;
+using Tachyon.Services.Editors;
 using Tachyon.Services.Epiforge;
+using Tachyon.Services.Folios;
+using Tachyon.Services.Folios.Editors;
 using Tachyon.Services.Formulas;
 
 namespace Tachyon.Services;
@@ -44,6 +48,9 @@ public static class ContainerConfiguration
         return builder;
     }
 
+    /// <summary>The constructors of a type that take what only the program's own parts can give (internal ones included).</summary>
+    static ConstructorInfo[] NonPublicConstructors(Type type) => type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+
     /// <summary>Registers the services of one open workspace; apply it to the workspace's child lifetime scope.</summary>
     public static ContainerBuilder RegisterWorkspace(this ContainerBuilder builder)
     {
@@ -60,6 +67,18 @@ public static class ContainerConfiguration
         builder.Register(context => new DynamoCoreClock(context.Resolve<Clock>(), context.Resolve<IDynamoCore>())).As<IClock>().InstancePerLifetimeScope();
         // Formulas evaluated live against the workspace's graph.
         builder.RegisterType<RuntimeFormulaTranscoder>().As<IRuntimeFormulaTranscoder>().InstancePerLifetimeScope();
+        // Timing formulas (label and readout), evaluated live for what a person times.
+        builder.RegisterType<FolioTimingFormulaManager>().As<ITimingFormulaManager>().InstancePerLifetimeScope();
+        // Editors, made for each use from their options (resolve Func<EntityEditorOptions, IEntityEditor>, ...).
+        builder.RegisterType<FolioEntityEditor>().As<IEntityEditor>().InstancePerDependency();
+        builder.RegisterType<FolioEntityEditorField>().AsSelf().As<IEntityEditorField>().InstancePerDependency();
+        builder.RegisterType<FolioSubjectChoices>().InstancePerDependency();
+        builder.RegisterType<FolioGapDetector>().As<IGapDetector>().InstancePerDependency();
+        builder.RegisterType<FolioMergeEditor>().As<IMergeEditor>().InstancePerDependency();
+        builder.RegisterType<FolioTimeframeEditor>().AsSelf().As<ITimeframeEditor>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
+        builder.RegisterType<FolioTimeframeEditorTimeSlice>().InstancePerDependency().ExternallyOwned();
+        builder.RegisterType<FolioAwayResolver>().InstancePerDependency();
+        builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
         return builder;
     }
 }

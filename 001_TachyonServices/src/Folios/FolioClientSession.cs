@@ -1474,7 +1474,7 @@ namespace Tachyon.Services.Folios
         }
 
         /// <summary>
-        /// Observes the chosen label and readout formulas on the time slice being timed.
+        /// Observes the chosen label and readout formulas on the work item being timed.
         /// </summary>
         async Task RefreshTimingAsync()
         {
@@ -1492,14 +1492,15 @@ namespace Tachyon.Services.Folios
                     timingFormula.Formula = null;
                     timingFormula.Subject = null;
                 }
-                else if (!ReferenceEquals(timingFormula.Formula, formula) || !Equals(timingFormula.Subject, timedSlice))
+                // The formulas are about the work item being timed.
+                else if (!ReferenceEquals(timingFormula.Formula, formula) || !Equals(timingFormula.Subject, timedSlice.Assignment.WorkItem))
                 {
                     timingFormula.RuntimeFormula = lifetimeScope.Resolve<IRuntimeFormulaTranscoder>().Materialize(formula);
-                    var observation = expressionObserver.Observe(timingFormula.RuntimeFormula.BuildExpression(timingFormulaOptions), (IDynamoEntity)timedSlice);
+                    var observation = expressionObserver.Observe(timingFormula.RuntimeFormula.BuildExpression(timingFormulaOptions), (IDynamoEntity)timedSlice.Assignment.WorkItem);
                     observation.PropertyChanged += (_, _) => timingChangesQueue.Enqueue(timingFormula);
                     timingFormula.Observation = observation;
                     timingFormula.Formula = formula;
-                    timingFormula.Subject = timedSlice;
+                    timingFormula.Subject = timedSlice.Assignment.WorkItem;
                 }
                 if (kind is TimingFormulaKind.Label && formulaId != TimingLabelFormulaId)
                 {

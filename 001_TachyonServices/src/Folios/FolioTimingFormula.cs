@@ -16,6 +16,9 @@ public sealed class FolioTimingFormula : PropertyChangeNotifier, ITimingFormula
     IFormulaNode? formula;
     string name;
 
+    /// <summary>
+    /// The timing formula of a definition.
+    /// </summary>
     internal FolioTimingFormula(TimingFormulaDefinition definition)
     {
         Id = definition.Id;
