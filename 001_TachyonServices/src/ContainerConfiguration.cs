@@ -79,9 +79,7 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioTimeframeEditorTimeSlice>().InstancePerDependency().ExternallyOwned();
         builder.RegisterType<FolioAwayResolver>().InstancePerDependency();
         builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
-        // The workspace's client session, its alerts, and its list value trait conventions (made from their options).
-        builder.RegisterType<FolioClientSession>().As<IClientSession>().InstancePerLifetimeScope();
-        builder.RegisterType<FolioClientSessionAlerts>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
+        // The workspace's list value trait conventions (made from their options).
         builder.RegisterType<FolioListValueTraitConventions>().As<IListValueTraitConventions>().InstancePerDependency();
         return builder;
     }

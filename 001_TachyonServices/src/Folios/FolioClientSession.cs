@@ -312,8 +312,9 @@ namespace Tachyon.Services.Folios
             // workspace's default for the kind.
             using (timingFormulaChoicesGate.EnterScope())
             {
-                timingFormulaChoices.Clear();
-                foreach (var (kind, choiceId) in wiredFormulaIds.Concat(personTimingFormulaIds))
+                foreach (var (kind, choiceId) in wiredFormulaIds)
+                    timingFormulaChoices.TryAdd(kind, choiceId);
+                foreach (var (kind, choiceId) in personTimingFormulaIds)
                     timingFormulaChoices[kind] = choiceId;
             }
             await MirrorTimingFormulasAsync(definitions);
@@ -1193,6 +1194,9 @@ namespace Tachyon.Services.Folios
         public async ValueTask SetTimingFormulaAsync(Guid timingFormulaId)
         {
             Trace.TraceInformation($"Tachyon Folio chose timing formula {timingFormulaId}.");
+            // A formula the mirror does not have yet is looked for in the manager's latest state.
+            if (!folioTimingFormulas.ContainsKey(timingFormulaId) && timingFormulasManager is not null)
+                await MirrorTimingFormulasAsync(timingFormulasManager.GetSnapshot().Formulas);
             await synchronizationContext;
             var timingFormula = folioTimingFormulas.TryGetValue(timingFormulaId, out var folioTimingFormula) ? folioTimingFormula : null;
             if (timingFormula is null)
