@@ -5,6 +5,7 @@ using Tachyon.Services.Actions;
 using Tachyon.Services.Dynamo;
 using Tachyon.Services.Epiforge;
 using Tachyon.Services.Folios;
+using Tachyon.Services.Folios.Actions;
 using Tachyon.Services.Formulas;
 
 namespace Tachyon.Services;
@@ -63,6 +64,8 @@ public static class ContainerConfiguration
         builder.RegisterType<RuntimeFormulaTranscoder>().As<IRuntimeFormulaTranscoder>().InstancePerLifetimeScope();
         // Timing formulas (label and readout), evaluated live for what a person times.
         builder.RegisterType<FolioTimingFormulaManager>().As<ITimingFormulaManager>().InstancePerLifetimeScope();
+        // Actions, prepared on rows and invoked through one engine transaction.
+        builder.RegisterType<FolioActionManager>().As<IActionManager>().InstancePerLifetimeScope();
         return builder;
     }
 }

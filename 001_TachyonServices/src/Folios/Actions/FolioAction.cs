@@ -9,7 +9,7 @@ namespace Tachyon.Services.Folios.Actions;
 /// An action loaded from an action row; public state changes only through private setters, and each
 /// change raises a notification.
 /// </summary>
-public sealed class FolioAction(ActionRow row) : PropertyChangeNotifier, IAction
+public sealed class FolioAction(ActionDefinition row) : PropertyChangeNotifier, IAction
 {
     readonly Guid id = row.Id;
 
@@ -26,7 +26,7 @@ public sealed class FolioAction(ActionRow row) : PropertyChangeNotifier, IAction
     /// <summary>
     /// Rows without a predicate give null, which is kept distinct from a predicate that exists.
     /// </summary>
-    IFormulaNode? predicate = row.HasPredicate ? row.Predicate : null;
+    IFormulaNode? predicate = row.Predicate;
 
     public IFormulaNode? Predicate
     {
@@ -45,9 +45,9 @@ public sealed class FolioAction(ActionRow row) : PropertyChangeNotifier, IAction
     internal IReadOnlyList<IRuntimeFormulaNode>? RuntimeValues { get; private set; }
 
     /// <summary>
-    /// The scope is taken from the row's Lane.
+    /// The scope is taken from the row's Scope.
     /// </summary>
-    IEntityScope scope = row.Lane;
+    IEntityScope scope = row.Scope;
 
     public IEntityScope Scope
     {
@@ -69,5 +69,20 @@ public sealed class FolioAction(ActionRow row) : PropertyChangeNotifier, IAction
     {
         get => writes;
         private set => SetField(ref writes, value);
+    }
+
+    /// <summary>
+    /// Takes a changed definition and the runtime forms of its formulas.
+    /// </summary>
+    internal void Update(ActionDefinition definition, IRuntimeFormulaNode? runtimeTarget, IRuntimeFormulaNode? runtimePredicate, IReadOnlyList<IRuntimeFormulaNode> runtimeValues)
+    {
+        Name = definition.Name;
+        Predicate = definition.Predicate;
+        Scope = definition.Scope;
+        Target = definition.Target;
+        Writes = definition.Writes;
+        RuntimeTarget = runtimeTarget;
+        RuntimePredicate = runtimePredicate;
+        RuntimeValues = runtimeValues;
     }
 }
