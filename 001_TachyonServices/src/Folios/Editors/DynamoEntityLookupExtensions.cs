@@ -1,0 +1,50 @@
+using Tachyon.Data;
+using Tachyon.Services.Dynamo;
+
+namespace Tachyon.Services.Folios.Editors;
+
+/// <summary>
+/// Finds the entities the editors work on in the graph.
+/// </summary>
+internal static class DynamoEntityLookupExtensions
+{
+    /// <summary>
+    /// The entity with the id, of whatever type, or null when the graph has none.
+    /// </summary>
+    public static IDynamoEntity? TryGetEntity(this IDynamoEntityLookup lookup, Guid id) =>
+        (IDynamoEntity?)lookup.TryGetAssignment(id) ?? (IDynamoEntity?)lookup.TryGetListValue(id) ?? (IDynamoEntity?)lookup.TryGetPerson(id)
+        ?? (IDynamoEntity?)lookup.TryGetTimeSlice(id) ?? (IDynamoEntity?)lookup.TryGetTrait(id) ?? lookup.TryGetWorkItem(id);
+
+    /// <summary>
+    /// The entity with the id in the scope, or null when the graph has none.
+    /// </summary>
+    public static IDynamoEntity? TryGetEntity(this IDynamoEntityLookup lookup, IEntityScope scope, Guid id) => scope switch
+    {
+        BuiltInEntityScope { BuiltInType: BuiltInType.Person } => lookup.TryGetPerson(id),
+        BuiltInEntityScope { BuiltInType: BuiltInType.WorkItem } => lookup.TryGetWorkItem(id),
+        BuiltInEntityScope { BuiltInType: BuiltInType.Assignment } => lookup.TryGetAssignment(id),
+        BuiltInEntityScope { BuiltInType: BuiltInType.TimeSlice } => lookup.TryGetTimeSlice(id),
+        BuiltInEntityScope { BuiltInType: BuiltInType.Trait } => lookup.TryGetTrait(id),
+        _ => lookup.TryGetListValue(id)
+    };
+
+    /// <summary>
+    /// The values (ids in place of entities) of the traits describing the entity's kind that the
+    /// entity has, by trait id.
+    /// </summary>
+    public static Dictionary<Guid, object> TraitValuesOf(this IDynamoQueryable core, IDynamoEntity entity, ITraitSubject subject)
+    {
+        using var traits = core.QueryEntities(new BuiltInEntityScope(BuiltInType.Trait));
+        var values = new Dictionary<Guid, object>();
+        foreach (var trait in traits.OfType<IDynamoTrait>().ToList())
+        {
+            using var subjectQuery = core.QueryIntrinsicValue(trait, IntrinsicValue.TraitSubject, scalarMode: QueryScalarMode.First);
+            if (!subject.Equals(subjectQuery.Value as ITraitSubject))
+                continue;
+            using var valueQuery = core.QueryTraitValue(entity, trait, scalarMode: QueryScalarMode.First);
+            if (valueQuery.Value is { } value)
+                values[trait.Id] = value is IDynamoEntity valueEntity ? valueEntity.Id : value;
+        }
+        return values;
+    }
+}
