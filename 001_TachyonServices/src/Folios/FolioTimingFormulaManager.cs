@@ -266,7 +266,7 @@ public sealed partial class FolioTimingFormulaManager : SyncDisposable, ITimingF
     /// traits.
     /// </summary>
     IRuntimeFormulaNode? Compile(IFormulaNode formula) =>
-        runtimeFormulaTranscoder.Materialize(formula);
+        formulaChecker.Check(formula, new FolioFormulaCheckingContext(dynamoCore)).IsValid ? runtimeFormulaTranscoder.Materialize(formula) : null;
 
     void DynamoCoreEntityDeleted(object? sender, DynamoCoreEntityEventArgs e) =>
         dynamoCoreEntityDeletedQueue.TryEnqueue(e.Entity);
