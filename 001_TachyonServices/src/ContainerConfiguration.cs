@@ -7,6 +7,7 @@ using Tachyon.Services.Dynamo;
 using Tachyon.Services.Editors;
 using Tachyon.Services.Epiforge;
 using Tachyon.Services.Folios;
+using Tachyon.Services.Folios.Actions;
 using Tachyon.Services.Folios.Editors;
 using Tachyon.Services.Folios.Views;
 using Tachyon.Services.Formulas;
@@ -71,6 +72,8 @@ public static class ContainerConfiguration
         builder.RegisterType<RuntimeFormulaTranscoder>().As<IRuntimeFormulaTranscoder>().InstancePerLifetimeScope();
         // Timing formulas (label and readout), evaluated live for what a person times.
         builder.RegisterType<FolioTimingFormulaManager>().As<ITimingFormulaManager>().InstancePerLifetimeScope();
+        // Actions, prepared on rows and invoked through one engine transaction.
+        builder.RegisterType<FolioActionManager>().As<IActionManager>().InstancePerLifetimeScope();
         // Editors, made for each use from their options (resolve Func<EntityEditorOptions, IEntityEditor>, ...).
         builder.RegisterType<FolioEntityEditor>().As<IEntityEditor>().InstancePerDependency();
         builder.RegisterType<FolioEntityEditorField>().AsSelf().As<IEntityEditorField>().InstancePerDependency();
