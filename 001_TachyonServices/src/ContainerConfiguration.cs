@@ -9,7 +9,9 @@ using Tachyon.Services.Epiforge;
 using Tachyon.Services.Folios;
 using Tachyon.Services.Folios.Actions;
 using Tachyon.Services.Folios.Editors;
+using Tachyon.Services.Folios.Views;
 using Tachyon.Services.Formulas;
+using Tachyon.Services.Views;
 
 namespace Tachyon.Services;
 
@@ -82,6 +84,19 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioTimeframeEditorTimeSlice>().InstancePerDependency().ExternallyOwned();
         builder.RegisterType<FolioAwayResolver>().InstancePerDependency();
         builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
+        // Views: the manager (which also finds active assignments) reads the workspace's views when it opens;
+        // the views, their columns, pagers and charts are made for each use (a chart in a child scope that
+        // holds its definition), and their makers dispose them.
+        builder.Register(context => new FolioViewManager(context.Resolve<ILifetimeScope>(), context.Resolve<Tachyon.Data.IDataStore>(), context.Resolve<IDynamoCore>(), context.Resolve<IFormulaChecker>(), context.Resolve<IExpressionObserver>(), context.Resolve<IRuntimeFormulaTranscoder>())).As<IViewManager>().As<IActiveAssignments>().InstancePerLifetimeScope();
+        builder.RegisterType<FolioView>().ExternallyOwned().InstancePerDependency();
+        builder.RegisterType<FolioViewColumn>().ExternallyOwned().InstancePerDependency();
+        builder.RegisterType<FolioViewPerspectivePager>().ExternallyOwned().InstancePerDependency();
+        builder.RegisterType<FolioChart>().ExternallyOwned().InstancePerDependency();
+        builder.Register<Func<Tachyon.Data.ChartDefinition, ILifetimeScope>>(context =>
+        {
+            var scope = context.Resolve<ILifetimeScope>();
+            return definition => scope.BeginLifetimeScope(chart => chart.RegisterInstance(definition));
+        });
         return builder;
     }
 }
