@@ -3,3 +3,4 @@ global using System.Diagnostics;
 global using Microsoft.AspNetCore.Components;
 global using Epiforge.Extensions.Blazor;
 global using Tachyon.Client.Components.Dialogs;
+global using Tachyon.Client.Internals;

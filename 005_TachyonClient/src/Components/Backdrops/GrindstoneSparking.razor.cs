@@ -4,9 +4,9 @@ using Microsoft.JSInterop;
 
 namespace Tachyon.Client.Components.Backdrops;
 
-public class GrindstoneSparking : ReactiveComponentBase
+public partial class GrindstoneSparking : ReactiveComponentBase
 {
-    readonly string animationClassName;
+    readonly string animationClassName = $"grindstone-sparking-{Guid.NewGuid():N}";
 
     bool isDisposed = false;
     IJSObjectReference? runningAnimation;
@@ -27,6 +27,20 @@ public class GrindstoneSparking : ReactiveComponentBase
             animation = runningAnimation = await JSRuntime.InvokeAsync<IJSObjectReference>("animationJSFuncs.makeAnimation", animationClassName);
             await JSRuntime.InvokeVoidAsync("animationJSFuncs.startAnimation", animation);
         }
+    }
+
+    /// <summary>
+    /// Stops the loop: the running animation is ended and destroyed and no replacement starts.
+    /// </summary>
+    protected override void Dispose(bool disposing)
+    {
+        isDisposed = true;
+        if (disposing && runningAnimation is { } animation)
+        {
+            runningAnimation = null;
+            JSRuntime.InvokeVoidAsync("animationJSFuncs.destroyAnimation", animation).AsTask().ContinueWith(_ => animation.DisposeAsync().AsTask(), TaskScheduler.Default).Forget();
+        }
+        base.Dispose(disposing);
     }
 
     protected override async Task OnAfterRenderAsync(bool firstRender)

@@ -7,7 +7,7 @@ namespace Tachyon.Client.Components.Controls;
 /// <summary>
 /// Both parameters may be null.
 /// </summary>
-public class PresetByline : ComponentBase
+public partial class PresetByline : ComponentBase
 {
 	[Parameter]
 	public PresetAttribution? Author { get; set; }

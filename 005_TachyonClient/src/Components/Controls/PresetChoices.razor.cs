@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace Tachyon.Client.Components.Controls;
 
-public class PresetChoices : ComponentBase
+public partial class PresetChoices : ComponentBase
 {
 	ElementReference container;
 	bool isExpanded;

@@ -44,42 +44,42 @@ public sealed record DialogConfiguration
 public static class BlazorDialog
 {
     /// <summary>
-    /// The dialog fills the screen on a phone-sized layout and is medium-wide otherwise.
+    /// The dialog is as wide as a medium layout allows.
     /// </summary>
     public static DialogConfiguration For(IBlazorFramework blazorFramework) =>
-        DialogConfiguration.Options(options => options with { FullScreen = blazorFramework.Breakpoint is Breakpoint.Xs or Breakpoint.Sm, FullWidth = true, MaxWidth = MaxWidth.Medium });
+        DialogConfiguration.Options(options => options with { FullWidth = true, MaxWidth = MaxWidth.Medium });
 }
 
 /// <summary>
-/// Dialog parameters made from configurations, carrying the options the configurations give.
+/// MudBlazor's dialog parameters, whose <see cref="Add"/> gives them back (so adds chain) and which carry the options
+/// that their configurations give; the dialogs' code names this type.
 /// </summary>
-public sealed class ConfiguredDialogParameters<TDialog> : DialogParameters<TDialog>, IConfiguredDialogParameters
+public sealed class DialogParameters<TDialog> : MudBlazor.DialogParameters<TDialog>, IConfiguredDialogParameters
     where TDialog : IComponent
 {
-    public DialogOptions Options { get; set; } = new();
-}
+    public DialogOptions? Options { get; private set; }
 
-public static class DialogParametersExtensions
-{
-    extension<TDialog>(DialogParameters<TDialog>)
-        where TDialog : IComponent
+    public new DialogParameters<TDialog> Add<TParam>(System.Linq.Expressions.Expression<Func<TDialog, TParam>> propertyExpression, TParam value)
     {
-        /// <summary>
-        /// The parameters the configurations give; <see cref="ConfiguredDialogService"/> shows the dialog with the
-        /// options they give.
-        /// </summary>
-        public static DialogParameters<TDialog> FromConfigurations(params IEnumerable<DialogConfiguration> configurations)
+        base.Add(propertyExpression, value);
+        return this;
+    }
+
+    /// <summary>
+    /// The parameters the configurations give; <see cref="ConfiguredDialogService"/> shows the dialog with the
+    /// options they give.
+    /// </summary>
+    public static DialogParameters<TDialog> FromConfigurations(params IEnumerable<DialogConfiguration> configurations)
+    {
+        var parameters = new DialogParameters<TDialog>();
+        foreach (var configuration in configurations)
         {
-            var parameters = new ConfiguredDialogParameters<TDialog>();
-            foreach (var configuration in configurations)
-            {
-                if (configuration.ParameterName is { } parameterName)
-                    parameters.Add(parameterName, configuration.ParameterValue);
-                if (configuration.ConfigureOptions is { } configureOptions)
-                    parameters.Options = configureOptions(parameters.Options);
-            }
-            return parameters;
+            if (configuration.ParameterName is { } parameterName)
+                parameters.Add(parameterName, configuration.ParameterValue);
+            if (configuration.ConfigureOptions is { } configureOptions)
+                parameters.Options = configureOptions(parameters.Options ?? new());
         }
+        return parameters;
     }
 }
 
@@ -89,7 +89,7 @@ public static class DialogParametersExtensions
 public sealed class ConfiguredDialogService : DialogService, IDialogService
 {
     Task<IDialogReference> IDialogService.ShowAsync<TComponent>(string? title, DialogParameters parameters) =>
-        parameters is IConfiguredDialogParameters configured ? ShowAsync<TComponent>(title, parameters, configured.Options) : ShowAsync<TComponent>(title, parameters);
+        parameters is IConfiguredDialogParameters { Options: { } options } ? ShowAsync<TComponent>(title, parameters, options) : ShowAsync<TComponent>(title, parameters);
 }
 
 /// <summary>
@@ -97,7 +97,7 @@ public sealed class ConfiguredDialogService : DialogService, IDialogService
 /// </summary>
 interface IConfiguredDialogParameters
 {
-    DialogOptions Options { get; }
+    DialogOptions? Options { get; }
 }
 
 /// <summary>

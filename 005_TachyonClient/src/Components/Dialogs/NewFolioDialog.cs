@@ -1,7 +1,6 @@
 using MudBlazor;
 using Epiforge.Extensions.Blazor;
 using Microsoft.AspNetCore.Components;
-using Tachyon.Services.Validation;
 using static Tachyon.Data.EntityQueryModelHelpers;
 
 namespace Tachyon.Client.Components.Dialogs;
@@ -9,7 +8,7 @@ namespace Tachyon.Client.Components.Dialogs;
 /// <summary>
 /// A dialog for creating a new Workspace or Project. Prompts for a name only.
 /// </summary>
-public class NewFolioDialog : ReactiveComponentBase
+public partial class NewFolioDialog : ReactiveComponentBase
 {
     static readonly HashSet<string> workspaceExtensions = new(StringComparer.OrdinalIgnoreCase)
     {
@@ -44,6 +43,6 @@ public class NewFolioDialog : ReactiveComponentBase
             return;
         // Returns the trimmed name together with the purpose, so surrounding whitespace never
         // reaches the caller.
-        MudDialog.Close(DialogResult.Ok((Trim(name), Purpose)));
+        MudDialog.Close(DialogResult.Ok(Trim(name)));
     }
 }

@@ -4,7 +4,7 @@ using Microsoft.AspNetCore.Components;
 namespace Tachyon.Client.Components.Dialogs;
 
 /// <summary>Dialog to ask a question and get a yes or no response.</summary>
-public class QuestionDialog : ComponentBase
+public partial class QuestionDialog : ComponentBase
 {
     /// <summary>
     /// The fields carry the defaults that are used when a parameter is not supplied: cancel

@@ -1,5 +1,9 @@
-using CodeBeam.MudBlazor.Extensions.Options;
 using System.Diagnostics.CodeAnalysis;
+using Autofac;
+using Humanizer;
+using Tachyon.Client.Services;
+using Tachyon.Data.Sqlite;
+using Tachyon.Services;
 using System.Text.Json.Serialization;
 
 namespace Tachyon.Client.Components.Dialogs;
@@ -112,28 +116,10 @@ public partial class SelectWorkspaceDialog : Epiforge.Extensions.Blazor.Reactive
         // The URL opens only on an explicit yes; a dismissed box returns null and does nothing.
         if (await DialogService.ShowMessageBox(
             title: "Open in Browser",
-            message: (MarkupString)$"Do you wish to open the Tachyon help webpage “{url}” in your default browser?",
+            markupMessage: (MarkupString)$"Do you wish to open the Tachyon help webpage “{url}” in your default browser?",
             yesText: "Open Help",
             cancelText: "Cancel") is true)
-            await Launcher.LaunchUriAsync(url).ConfigureAwait(true);
-    }
-
-    async Task HandleSupportRequestOnClickAsync(Tachyon.Services.Epiforge.SupportRequestKind kind)
-    {
-        // Anything but an explicit yes, including a dismissed box (null), cancels without posting.
-        if (await DialogService.ShowMessageBox(
-            title: "Are You Sure?",
-            message: (MarkupString)"Please take a moment to review the <a href=\"https://vendor.example/legal/privacy\" target=\"_blank\" rel=\"noreferrer\">Vendor Privacy Policy</a> before submitting this support request.",
-            yesText: "Submit Support Request",
-            cancelText: "Cancel") is not true)
-            return;
-        // The post is fire-and-forget, so the thank-you message appears even if posting fails; any
-        // failure stays inside TryPostAsync.
-        _ = Task.Run(() => SupportRequestOutbox.TryPostAsync(kind));
-        await DialogService.ShowMessageBox(
-            title: "Thank You! Your Request Has Been Received",
-            message: (MarkupString)"Thank you for submitting your support request — you should receive a reply within 48 hours. If you would like to share any more information, please email <a href=\"mailto:support@vendor.example\" rel=\"noreferrer\">support@vendor.example</a>.",
-            yesText: "Close");
+            await AppShell.OpenUrlAsync(url).ConfigureAwait(true);
     }
 
     protected override async Task OnInitializedAsync()
@@ -143,7 +129,7 @@ public partial class SelectWorkspaceDialog : Epiforge.Extensions.Blazor.Reactive
         // hold up the first render.
         await Task.Run(async () =>
         {
-            var workspacesDirectory = App.GetWorkspacesDirectory();
+            var workspacesDirectory = AppDirectories.Workspaces;
             // The watcher is created and enabled before the initial enumeration so that files
             // created during the scan are queued rather than missed. Such a file can then appear
             // both in the scan and as a Created event, and this code does not merge the two.
@@ -172,7 +158,7 @@ public partial class SelectWorkspaceDialog : Epiforge.Extensions.Blazor.Reactive
                 return ws;
             }).ConfigureAwait(false);
             // A single range add on the main thread, after the whole list is built.
-            await Services.MainThread.ProcessAsync(() => workspaces.AddRange(ws)).ConfigureAwait(false);
+            await InvokeAsync(() => workspaces.AddRange(ws)).ConfigureAwait(false);
         }).ConfigureAwait(true);
     }
 
@@ -190,10 +176,107 @@ public partial class SelectWorkspaceDialog : Epiforge.Extensions.Blazor.Reactive
             // handled.
             if (await Task.Run(() =>
                 e.ChangeType is WatcherChangeTypes.Created && File.Exists(e.FullPath)
-                    ? new Workspace(new(e.FullPath), Types.Parse<WorkspaceType>(Path.GetExtension(e.FullPath).TrimStart('.')), Settings)
+                    ? new Workspace(new(e.FullPath), Path.GetExtension(e.FullPath) switch { ".tachyoncloud" => WorkspaceType.Cloud, ".tachyonserver" => WorkspaceType.Server, _ => WorkspaceType.Folio }, Settings)
                     : (Workspace?)null).ConfigureAwait(false) is Workspace workspace)
-                await Services.MainThread.ProcessAsync(() => workspaces.Add(workspace)).ConfigureAwait(false);
+                await InvokeAsync(() => workspaces.Add(workspace)).ConfigureAwait(false);
         }
+    }
+
+    /// <summary>
+    /// The header greets the person for the time of day at the workspace's clock, and the watcher's events are
+    /// taken in from the start.
+    /// </summary>
+    protected override void OnInitialized()
+    {
+        base.OnInitialized();
+        var now = Clock.Now;
+        timeOfDay = now.Hour switch
+        {
+            < 5 => TimeOfDay.LateNight,
+            < 7 => TimeOfDay.EarlyMorning,
+            < 8 when Settings.SelectWorkspaceDialogAcknowledgesMealsAndBedTime => TimeOfDay.Breakfast,
+            < 12 => TimeOfDay.Morning,
+            < 13 when Settings.SelectWorkspaceDialogAcknowledgesMealsAndBedTime => TimeOfDay.Lunch,
+            < 17 => TimeOfDay.Afternoon,
+            < 19 when Settings.SelectWorkspaceDialogAcknowledgesMealsAndBedTime => TimeOfDay.Supper,
+            < 22 => TimeOfDay.Evening,
+            _ => TimeOfDay.LateNight
+        };
+        if (!Settings.SelectWorkspaceDialogAcknowledgesTimeOfDay)
+            timeOfDay = TimeOfDay.None;
+        title = timeOfDay switch
+        {
+            TimeOfDay.LateNight => "Burning the Midnight Oil?",
+            TimeOfDay.EarlyMorning => "Up Early!",
+            TimeOfDay.Breakfast => "Good Morning! Breakfast First?",
+            TimeOfDay.Morning => "Good Morning!",
+            TimeOfDay.Lunch => "Lunch Time!",
+            TimeOfDay.Afternoon => "Good Afternoon!",
+            TimeOfDay.Supper => "Supper Time!",
+            TimeOfDay.Evening => "Good Evening!",
+            _ => "Welcome!"
+        };
+        period = timeOfDay switch
+        {
+            TimeOfDay.LateNight or TimeOfDay.Evening or TimeOfDay.Supper => "night",
+            TimeOfDay.EarlyMorning or TimeOfDay.Breakfast => "dawn",
+            TimeOfDay.None => "table",
+            _ => "day"
+        };
+        (dateIcon, dateStatement) = Settings.SelectWorkspaceDialogAcknowledgesSpecialDays && now.Month is 1 && now.Day is 1
+            ? (MudBlazor.Icons.Material.Filled.Celebration, $"Happy New Year! It's {now:dddd, MMMM d, yyyy}.")
+            : (MudBlazor.Icons.Material.Filled.CalendarToday, $"It's {now:dddd, MMMM d, yyyy}.");
+        isUsageTrackingShown = IsUsageTrackingOffered && !Settings.IsFirstRunComplete;
+        ProcessWorkspacesDirectoryWatcherEventsAsync().Forget();
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing)
+            workspacesDirectoryWatcher?.Dispose();
+        base.Dispose(disposing);
+    }
+
+    void HandleCancelOnClick() => MudDialog?.Cancel();
+
+    /// <summary>
+    /// Names a new workspace and opens it; its file is made in the workspaces folder when the workspace is first
+    /// opened. A name already taken opens that workspace instead only after the person agrees.
+    /// </summary>
+    async Task HandleNewOnClickAsync()
+    {
+        if (await DialogService.ShowNewFolioDialogAsync() is not { } name)
+            return;
+        var file = new FileInfo(Path.Join(AppDirectories.Workspaces.FullName, $"{name}.tachyon"));
+        if (file.Exists && await DialogService.ShowQuestionDialogAsync("Workspace Exists", $"A workspace named “{name}” already exists. Would you like to open it?") is not true)
+            return;
+        Open(file);
+    }
+
+    /// <summary>
+    /// Opens a workspace file from elsewhere.
+    /// </summary>
+    async Task HandleOpenFileOnClickAsync()
+    {
+        if (await FilePicker.PickAsync("Open Workspace", ".tachyon") is { } file)
+            Open(file);
+    }
+
+    void HandleWorkspaceOnClick(Workspace workspace)
+    {
+        selectedWorkspace = workspace;
+        Open(workspace.File);
+    }
+
+    /// <summary>
+    /// Closes the dialog with the workspace's name and a lifetime scope for it, in which its store is the file.
+    /// </summary>
+    void Open(FileInfo file)
+    {
+        if (isUsageTrackingShown)
+            Settings.IsFirstRunComplete = true;
+        var scope = LifetimeScope.BeginLifetimeScope(workspace => workspace.RegisterWorkspace().RegisterSqliteWorkspace(file.FullName));
+        MudDialog?.Close(MudBlazor.DialogResult.Ok(Tuple.Create(Path.GetFileNameWithoutExtension(file.Name), scope)));
     }
 
     /// <summary>
@@ -212,6 +295,16 @@ public partial class SelectWorkspaceDialog : Epiforge.Extensions.Blazor.Reactive
         /// </summary>
         FileInfo? file;
         Tachyon.Client.Services.ISettings settings;
+
+        public Workspace(FileInfo file, WorkspaceType type, Tachyon.Client.Services.ISettings settings)
+        {
+            this.file = file;
+            this.settings = settings;
+            Name = Path.GetFileNameWithoutExtension(file.Name);
+            Type = type;
+            LastUsed = settings.GetWorkspaceLastUsed(Name);
+            LastUsedText = LastUsed is { } lastUsed ? $"Last used {lastUsed.Humanize()}" : $"Created {new DateTimeOffset(file.CreationTimeUtc).Humanize()}";
+        }
 
         /// <summary>
         /// Gets the file that is associated with the current workspace.

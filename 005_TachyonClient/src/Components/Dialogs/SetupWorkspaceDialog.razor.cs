@@ -5,8 +5,6 @@ using MudExtensions;
 using Tachyon.Client.Components.Controls;
 using Tachyon.Client.Services;
 using Tachyon.Data;
-using Tachyon.Helpers;
-using Tachyon.Presets;
 using Tachyon.Services;
 
 namespace Tachyon.Client.Components.Dialogs;
@@ -57,10 +55,10 @@ public partial class SetupWorkspaceDialog : ComponentBase
     {
         try
         {
-            var file = await FilePicker.PickOpenAsync(FilePickerKind.WorkspacePreset);
+            var file = await FilePicker.PickAsync("Choose a Preset", ".gs5preset");
             if (file is null)
                 return;
-            var document = await PresetDocument.ReadFromFileAsync(file);
+            var document = await ReadPresetAsync(file.OpenRead());
             pickedPreset =
             (
                 file,
@@ -92,22 +90,6 @@ public partial class SetupWorkspaceDialog : ComponentBase
         // deleted.
         selectedSavedPreset = savedPresets.FirstOrDefault()!;
         await InvokeAsync(StateHasChanged);
-    }
-
-    async Task HandleBuildOnThisWithAiOnClickAsync()
-    {
-        var isProceedingContinue = await DialogService.ShowMessageBox("Have an AI set this workspace up? (preview)",
-            markupMessage: new MarkupString(MarkdownHelpers.ConvertToHtml($"""
-                This opens **Grindstone Copilot**, your local Grindstone server's assistant — a preview feature, and straightforward to turn off in Settings (under the Copilot category) if you'd rather not use it. Copilot builds a preset specifically for this workspace, following what you describe and guided by the UI's {UIKitHintsExtension.GenerativeUIKitHintName} skill.
-                
-                > This **isn't a chat you ask questions of** — it **builds a preset and hands it back here for you to review before creating the workspace**.
-                
-                Requires that Grindstone's [AI Services](/Settings) are set up, sign‑in, and internet access while it's working; Copilot can use web search if you enable it for it.
-                """)),
-            "Build it", cancelText: "Keep it simple");
-        // ShowMessageBox yields null when dismissed, so only an explicit "Build it" proceeds.
-        if (isProceedingContinue == true)
-            GoToCopilot();
     }
 
     /// <summary>
@@ -143,7 +125,7 @@ public partial class SetupWorkspaceDialog : ComponentBase
             openPreset = () =>
             {
                 var output = new MemoryStream();
-                selectedBuiltInPreset.Document!.Write(output);
+                PresetSerializer.WriteAsync(output, selectedBuiltInPreset.Document!).GetAwaiter().GetResult();
                 // Rewound so the consumer reads the serialized preset from its start.
                 output.Position = 0;
                 return output;
@@ -186,16 +168,16 @@ public partial class SetupWorkspaceDialog : ComponentBase
         // the first folder's files first.
         foreach (var directoryName in new[] { "My Presets", "Downloaded Presets" })
         {
-            var directory = StorageDirectories.GetAppDataSubdirectory(directoryName);
+            var directory = new DirectoryInfo(Path.Join(AppDirectories.AppData.FullName, directoryName));
             if (!directory.Exists)
                 continue;
-            foreach (var file in directory.EnumerateFiles($"*.{WorkspacePresetFileTypes.Single.Extension}").OrderBy(file => file.Name))
+            foreach (var file in directory.EnumerateFiles("*.gs5preset").OrderBy(file => file.Name))
             {
                 try
                 {
                     savedPresets0.Add(new OfferedPreset
                     {
-                        Document = await PresetDocument.ReadFromFileAsync(file),
+                        Document = await ReadPresetAsync(file.OpenRead()),
                         File = file
                     });
                 }
@@ -208,6 +190,16 @@ public partial class SetupWorkspaceDialog : ComponentBase
             }
         }
         savedPresets = savedPresets0;
+        // The built-in presets are the ones the app carries (Assets/Presets).
+        var builtInPresets0 = new List<OfferedPreset>();
+        foreach (var resourceName in typeof(SetupWorkspaceDialog).Assembly.GetManifestResourceNames().Where(name => name.StartsWith(BuiltInPresetPrefix, StringComparison.Ordinal)).Order())
+            builtInPresets0.Add(new OfferedPreset
+            {
+                BuiltInId = resourceName[BuiltInPresetPrefix.Length..^".gs5preset".Length],
+                Document = await ReadPresetAsync(typeof(SetupWorkspaceDialog).Assembly.GetManifestResourceStream(resourceName)!)
+            });
+        builtInPresets = builtInPresets0;
+        presetOption = builtInPresets.Count > 0 ? 3 : savedPresets.Count > 0 ? 2 : 1;
         selectedSavedPreset = savedPresets.FirstOrDefault()!;
         // builtInPresets is still empty here, so this selects null unless it is filled elsewhere
         // first.
@@ -239,6 +231,31 @@ public partial class SetupWorkspaceDialog : ComponentBase
         }
         return false;
     }
+
+    const string BuiltInPresetPrefix = "Tachyon.Client.Assets.Presets.";
+
+    static async Task<PresetDocument> ReadPresetAsync(Stream stream)
+    {
+        await using (stream)
+            return await PresetSerializer.ReadAsync(stream);
+    }
+
+    /// <summary>
+    /// The agent step: an agent builds a preset from the starting point and hands it back as <see cref="agentPreset"/>.
+    /// </summary>
+    void GoToCopilot()
+    {
+        startingPoint = new AgentSetupStartingPoint { Open = () => new MemoryStream(), Source = PresetSource.GeneralTimeTracking };
+        startingPointKey = new();
+        isGoingToAgentStep = true;
+    }
+
+    IReadOnlyList<PresetCard> PresetCards =>
+    [
+        new() { Icon = Icons.Material.Filled.Inventory2, IsSelected = presetOption is 3, Select = () => presetOption = 3, Title = "Built In", Subtitle = "Start from a preset that comes with the app" },
+        new() { Icon = Icons.Material.Filled.Bookmarks, IsSelected = presetOption is 2, Select = () => presetOption = 2, Title = "Saved", Subtitle = "Start from a preset you saved" },
+        new() { Icon = Icons.Material.Filled.FileOpen, IsSelected = presetOption is 1, Select = () => presetOption = 1, Title = "From a File", Subtitle = "Start from a preset file" }
+    ];
 
     [Inject] IDialogService DialogService { get; set; } = default!;
 

@@ -15,4 +15,9 @@ public class SetupWorkspaceDialogResult
     public required string PersonName { get; set; }
 
     public FileInfo? PresetFileToSave { get; set; }
+
+    /// <summary>
+    /// A result that sets the workspace up with no preset: its preset is <see cref="Stream.Null"/>.
+    /// </summary>
+    public static SetupWorkspaceDialogResult Create(string personName = "") => new() { OpenPreset = () => Stream.Null, PersonName = personName };
 }

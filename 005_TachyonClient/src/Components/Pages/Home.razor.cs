@@ -61,17 +61,6 @@ namespace Tachyon.Client.Components.Pages {
         /// The Create shortcut acts only while a view perspective is selected here.
         /// </summary>
         IViewPerspective? selectedViewPerspective;
-        SelectionLabels? traitSelectionNames;
-        /// <summary>
-        /// Stays null until the timing control has rendered, and the Switch shortcut does nothing
-        /// until then.
-        /// </summary>
-        TimingControl? timingControl;
-        /// <summary>
-        /// Stays null until the view perspective control has rendered, and the Create shortcut does
-        /// nothing until then.
-        /// </summary>
-        ViewPerspectiveControl? viewPerspectiveControl;
         MudMenu? viewsMenu;
         string? workspaceName;
 
@@ -141,32 +130,6 @@ namespace Tachyon.Client.Components.Pages {
 
         #region Methods
 
-        #region Shortcut Handlers
-
-        /// <summary>
-        /// JavaScript interop entry point for the global Create-a-task shortcut.
-        /// Delegates to <see cref="ViewPerspectiveControl.CreateAsync"/>; no-ops when no
-        /// view perspective is selected or the view perspective control isn't rendered.
-        /// </summary>
-        [JSInvokable]
-        public Task CreateShortcutAsync() =>
-            selectedViewPerspective is not null && viewPerspectiveControl is { } vpc
-                ? vpc.CreateAsync()
-                : Task.CompletedTask;
-
-        /// <summary>
-        /// JavaScript interop entry point for the global Task-away-switch shortcut.
-        /// Delegates to <see cref="TimingControl.OpenSwitchAsync"/>; no-ops when the connection
-        /// hasn't been established yet or the timing control isn't rendered.
-        /// </summary>
-        [JSInvokable]
-        public Task SwitchShortcutAsync() =>
-            clientSession is not null && timingControl is { } tc
-                ? tc.OpenSwitchAsync()
-                : Task.CompletedTask;
-
-        #endregion Shortcut Handlers
-
         #region Creation
 
         static Task HandleGenerateDemoDataOnClickAsync () {
@@ -181,12 +144,117 @@ namespace Tachyon.Client.Components.Pages {
             HandleOpenUrlOnClickAsync(EpiforgeLinks.GetHelpUrl(address));
 
         /// <summary>
-        /// Passes isRequested: true so the prompt reads as opened by the user rather than triggered
-        /// by away detection.
+        /// Opens the link in the browser once the person agrees to.
         /// </summary>
-        Task HandleWelcomeBackOnClickAsync() => ShowWelcomeBackAsync(isRequested: true);
+        async Task HandleOpenUrlOnClickAsync(Uri url)
+        {
+            if (await DialogService.ShowMessageBox(
+                title: "Open in Browser",
+                markupMessage: (MarkupString)$"Do you wish to open “{url}” in your default browser?",
+                yesText: "Open",
+                cancelText: "Cancel") is true)
+                await AppShell.OpenUrlAsync(url);
+        }
+
+        Task HandleQuitOnClickAsync() => QuitAsync();
+
+        Task HandleSwitchWorkspaceOnClickAsync() => OpenWorkspaceAsync(allowCancel: true);
 
         #endregion Creation
+
+        #region Workspace
+
+        /// <summary>
+        /// The open workspace's lifetime scope, which holds its session; null while none is open.
+        /// </summary>
+        ILifetimeScope? workspaceScope;
+
+        /// <summary>
+        /// The person asks for a workspace first: the app shows nothing until one is open.
+        /// </summary>
+        protected override async Task OnAfterRenderAsync(bool firstRender)
+        {
+            await base.OnAfterRenderAsync(firstRender);
+            if (firstRender)
+                await OpenWorkspaceAsync(allowCancel: false);
+        }
+
+        /// <summary>
+        /// Lets the person choose a workspace, ends the session of the one open, initializes the chosen one's session
+        /// (setting the workspace up first when it is new) and starts it.
+        /// </summary>
+        async Task OpenWorkspaceAsync(bool allowCancel)
+        {
+            if (await DialogService.ShowSelectWorkspaceDialogAsync(BlazorFramework, allowCancel) is not { } selection)
+                return;
+            var (name, scope) = selection;
+            await CloseWorkspaceAsync();
+            IClientSession session;
+            try
+            {
+                session = scope.Resolve<IClientSession>();
+                await DialogService.ShowBusyDialogAsync("Opening Workspace", $"Opening **{name}**...", async () => await session.InitializeAsync());
+                if (!await session.IsWorkspaceSetupAsync())
+                {
+                    var setup = await DialogService.ShowSetupWorkspaceDialogAsync(session);
+                    await using var preset = setup.OpenPreset();
+                    await DialogService.ShowBusyDialogAsync("Setting Up Workspace", $"Setting **{name}** up for {setup.PersonName}...", async () => await session.SetupWorkspaceAsync(setup.PersonName, preset == Stream.Null ? null : preset));
+                }
+                await session.StartSessionAsync();
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex, "The workspace {WorkspaceName} could not be opened", name);
+                await scope.DisposeAsync();
+                await DialogService.ShowErrorDialogAsync("Unable to Open Workspace", ex.Demystify().ToString());
+                await OpenWorkspaceAsync(allowCancel);
+                return;
+            }
+            workspaceScope = scope;
+            BlazorFramework.MainLayoutLifetimeScope = scope;
+            Watch(session, out clientSession);
+            workspaceName = name;
+            Settings.LastWorkspaceName = name;
+            Settings.SetWorkspaceLastUsed(name, DateTimeOffset.Now);
+            AppShell.SetTitle(name);
+            StateHasChanged();
+        }
+
+        /// <summary>
+        /// Ends the open workspace's session and lets go of its scope.
+        /// </summary>
+        async Task CloseWorkspaceAsync()
+        {
+            if (clientSession is { } session)
+            {
+                clientSession = null;
+                workspaceName = null;
+                selectedViewPerspective = null;
+                await session.EndSessionAsync();
+                session.Dispose();
+            }
+            if (workspaceScope is { } scope)
+            {
+                workspaceScope = null;
+                BlazorFramework.MainLayoutLifetimeScope = null;
+                await scope.DisposeAsync();
+            }
+        }
+
+        async Task QuitAsync()
+        {
+            await CloseWorkspaceAsync();
+            AppShell.Quit();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                CloseWorkspaceAsync().Forget();
+            base.Dispose(disposing);
+        }
+
+        #endregion Workspace
 
         #endregion Methods
 
