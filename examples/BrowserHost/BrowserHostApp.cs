@@ -34,33 +34,7 @@ public static class BrowserHostApp
 
         builder.Services.AddRazorComponents().AddInteractiveServerComponents();
         builder.Host.UseServiceProviderFactory(new AutofacServiceProviderFactory());
-        builder.Host.ConfigureContainer<ContainerBuilder>(container =>
-        {
-            container.RegisterTachyonClient();
-            // The services log through the host's logging.
-            container.RegisterType<LoggerFactory>().As<ILoggerFactory>().SingleInstance();
-            container.RegisterInstance(new AppDescription
-            {
-                Architecture = System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString().ToLowerInvariant(),
-                Channel = "browser",
-                Language = System.Globalization.CultureInfo.CurrentUICulture.Name is { Length: > 0 } language ? language : "en-US",
-                OsArchitecture = System.Runtime.InteropServices.RuntimeInformation.OSArchitecture.ToString().ToLowerInvariant(),
-                OsVersion = System.Runtime.InteropServices.RuntimeInformation.OSDescription,
-                Platform = "linux",
-                Version = typeof(ClientContainerConfiguration).Assembly.GetName().Version?.ToString(3) ?? "1.0.0"
-            });
-            container.RegisterInstance(new EpiforgeOptions { AppDataDirectory = dataDirectory.FullName, BaseAddress = supportAddress });
-            container.RegisterInstance(new JsonFilePreferences(new FileInfo(Path.Join(dataDirectory.FullName, "preferences.json")))).As<IAppPreferences>();
-            container.RegisterType<BrowserAppLifecycleManager>().As<IAppLifecycleManager>().SingleInstance();
-            container.RegisterType<UnsupportedStartAtLogin>().As<IStartAtLogin>().SingleInstance();
-            container.RegisterType<BrowserDispatcher>().AsSelf().As<IAppDispatcher>().InstancePerLifetimeScope();
-            container.RegisterType<BrowserAppShell>().As<IAppShell>().InstancePerLifetimeScope();
-            container.RegisterType<BrowserClipboard>().As<IAppClipboard>().InstancePerLifetimeScope();
-            container.RegisterType<BrowserFileSaver>().As<IAppFileSaver>().InstancePerLifetimeScope();
-            container.RegisterType<BrowserFilePicker>().As<IAppFilePicker>().InstancePerLifetimeScope();
-            container.RegisterType<BrowserAlertNotifier>().As<IAlertNotifier>().InstancePerLifetimeScope();
-            container.RegisterType<BrowserStopwatch>().As<IStopwatch>().InstancePerLifetimeScope();
-        });
+        builder.Host.ConfigureContainer<ContainerBuilder>(container => ConfigureContainer(container, dataDirectory, supportAddress));
 
         var app = builder.Build();
         app.UseAntiforgery();
@@ -74,5 +48,37 @@ public static class BrowserHostApp
             app.Services.GetRequiredService<UsageTracker>().Start();
         });
         return app;
+    }
+
+    /// <summary>
+    /// Registers the client (as the Mac head does) and the browser's platform services, with the data folder and the
+    /// support server's address.
+    /// </summary>
+    public static void ConfigureContainer(ContainerBuilder container, DirectoryInfo dataDirectory, Uri supportAddress)
+    {
+        container.RegisterTachyonClient();
+        // The services log through the host's logging.
+        container.RegisterType<LoggerFactory>().As<ILoggerFactory>().SingleInstance();
+        container.RegisterInstance(new AppDescription
+        {
+            Architecture = System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString().ToLowerInvariant(),
+            Channel = "browser",
+            Language = System.Globalization.CultureInfo.CurrentUICulture.Name is { Length: > 0 } language ? language : "en-US",
+            OsArchitecture = System.Runtime.InteropServices.RuntimeInformation.OSArchitecture.ToString().ToLowerInvariant(),
+            OsVersion = System.Runtime.InteropServices.RuntimeInformation.OSDescription,
+            Platform = "linux",
+            Version = typeof(ClientContainerConfiguration).Assembly.GetName().Version?.ToString(3) ?? "1.0.0"
+        });
+        container.RegisterInstance(new EpiforgeOptions { AppDataDirectory = dataDirectory.FullName, BaseAddress = supportAddress });
+        container.RegisterInstance(new JsonFilePreferences(new FileInfo(Path.Join(dataDirectory.FullName, "preferences.json")))).As<IAppPreferences>();
+        container.RegisterType<BrowserAppLifecycleManager>().As<IAppLifecycleManager>().SingleInstance();
+        container.RegisterType<UnsupportedStartAtLogin>().As<IStartAtLogin>().SingleInstance();
+        container.RegisterType<BrowserDispatcher>().AsSelf().As<IAppDispatcher>().InstancePerLifetimeScope();
+        container.RegisterType<BrowserAppShell>().As<IAppShell>().InstancePerLifetimeScope();
+        container.RegisterType<BrowserClipboard>().As<IAppClipboard>().InstancePerLifetimeScope();
+        container.RegisterType<BrowserFileSaver>().As<IAppFileSaver>().InstancePerLifetimeScope();
+        container.RegisterType<BrowserFilePicker>().As<IAppFilePicker>().InstancePerLifetimeScope();
+        container.RegisterType<BrowserAlertNotifier>().As<IAlertNotifier>().InstancePerLifetimeScope();
+        container.RegisterType<BrowserStopwatch>().As<IStopwatch>().InstancePerLifetimeScope();
     }
 }
