@@ -7,8 +7,11 @@ using Tachyon.Services.Dynamo;
 using Tachyon.Services.Editors;
 using Tachyon.Services.Epiforge;
 using Tachyon.Services.Folios;
+using Tachyon.Services.Folios.Actions;
 using Tachyon.Services.Folios.Editors;
+using Tachyon.Services.Folios.Views;
 using Tachyon.Services.Formulas;
+using Tachyon.Services.Views;
 
 namespace Tachyon.Services;
 
@@ -69,6 +72,8 @@ public static class ContainerConfiguration
         builder.RegisterType<RuntimeFormulaTranscoder>().As<IRuntimeFormulaTranscoder>().InstancePerLifetimeScope();
         // Timing formulas (label and readout), evaluated live for what a person times.
         builder.RegisterType<FolioTimingFormulaManager>().As<ITimingFormulaManager>().InstancePerLifetimeScope();
+        // Actions, prepared on rows and invoked through one engine transaction.
+        builder.RegisterType<FolioActionManager>().As<IActionManager>().InstancePerLifetimeScope();
         // Editors, made for each use from their options (resolve Func<EntityEditorOptions, IEntityEditor>, ...).
         builder.RegisterType<FolioEntityEditor>().As<IEntityEditor>().InstancePerDependency();
         builder.RegisterType<FolioEntityEditorField>().AsSelf().As<IEntityEditorField>().InstancePerDependency();
@@ -79,10 +84,21 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioTimeframeEditorTimeSlice>().InstancePerDependency().ExternallyOwned();
         builder.RegisterType<FolioAwayResolver>().InstancePerDependency();
         builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
-        // The workspace's client session, its alerts, and its list value trait conventions (made from their options).
-        builder.RegisterType<FolioClientSession>().As<IClientSession>().InstancePerLifetimeScope();
-        builder.RegisterType<FolioClientSessionAlerts>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
+        // The workspace's list value trait conventions (made from their options).
         builder.RegisterType<FolioListValueTraitConventions>().As<IListValueTraitConventions>().InstancePerDependency();
+        // Views: the manager (which also finds active assignments) reads the workspace's views when it opens;
+        // the views, their columns, pagers and charts are made for each use (a chart in a child scope that
+        // holds its definition), and their makers dispose them.
+        builder.Register(context => new FolioViewManager(context.Resolve<ILifetimeScope>(), context.Resolve<Tachyon.Data.IDataStore>(), context.Resolve<IDynamoCore>(), context.Resolve<IFormulaChecker>(), context.Resolve<IExpressionObserver>(), context.Resolve<IRuntimeFormulaTranscoder>())).As<IViewManager>().As<IActiveAssignments>().InstancePerLifetimeScope();
+        builder.RegisterType<FolioView>().ExternallyOwned().InstancePerDependency();
+        builder.RegisterType<FolioViewColumn>().ExternallyOwned().InstancePerDependency();
+        builder.RegisterType<FolioViewPerspectivePager>().ExternallyOwned().InstancePerDependency();
+        builder.RegisterType<FolioChart>().ExternallyOwned().InstancePerDependency();
+        builder.Register<Func<Tachyon.Data.ChartDefinition, ILifetimeScope>>(context =>
+        {
+            var scope = context.Resolve<ILifetimeScope>();
+            return definition => scope.BeginLifetimeScope(chart => chart.RegisterInstance(definition));
+        });
         return builder;
     }
 }
