@@ -76,6 +76,7 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioTimeframeEditor>().AsSelf().As<ITimeframeEditor>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
         builder.RegisterType<FolioTimeframeEditorTimeSlice>().InstancePerDependency().ExternallyOwned();
         builder.RegisterType<FolioAwayResolver>().InstancePerDependency();
+        builder.RegisterType<FolioStatusesEditor>().As<IStatusesEditor>().InstancePerDependency();
         builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
         return builder;
     }

@@ -1,5 +1,6 @@
 using Tachyon.Data;
 using Tachyon.Services.Dynamo;
+using Tachyon.Services.Formulas;
 
 namespace Tachyon.Services.Folios.Editors;
 
@@ -46,5 +47,19 @@ internal static class DynamoEntityLookupExtensions
                 values[trait.Id] = value is IDynamoEntity valueEntity ? valueEntity.Id : value;
         }
         return values;
+    }
+
+    /// <summary>
+    /// A context checking formulas against the graph's traits (and the parameters given).
+    /// </summary>
+    public static FormulaCheckingContext CheckingContextOf(this IDynamoQueryable core, IReadOnlyDictionary<Guid, DataType>? parameters = null)
+    {
+        using var query = core.QueryEntities(new BuiltInEntityScope(BuiltInType.Trait));
+        var traits = query.OfType<IDynamoTrait>().ToList();
+        return new(parameters ?? new Dictionary<Guid, DataType>(), traits.ToDictionary(trait => trait.Id, trait => trait.DataType), traits.ToDictionary(trait => trait.Id, trait =>
+        {
+            using var subjectQuery = core.QueryIntrinsicValue(trait, IntrinsicValue.TraitSubject, scalarMode: QueryScalarMode.First);
+            return (ITraitSubject)subjectQuery.Value;
+        }));
     }
 }

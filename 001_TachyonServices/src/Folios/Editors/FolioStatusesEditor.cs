@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 using Autofac;
 using Epiforge.Extensions.Components;
 using Tachyon.Data;
+using Tachyon.Services.Dynamo;
 using Tachyon.Services.Editors;
 using Tachyon.Services.Formulas;
 using Tachyon.Services.Statuses;
@@ -57,16 +58,16 @@ public partial class FolioStatusesEditor : SyncDisposable, IStatusesEditor
     readonly IStatusManager statusManager;
 
     /// <inheritdoc />
-    public bool IsChanged { get; private set; } = false;
+    public bool IsChanged { get => isChanged; private set => SetProperty(ref isChanged, value); }
 
     /// <inheritdoc />
-    public bool IsCommitted { get; private set; }
+    public bool IsCommitted { get => isCommitted; private set => SetProperty(ref isCommitted, value); }
 
     /// <inheritdoc />
-    public bool IsConflicted { get; private set; } = false;
+    public bool IsConflicted { get => isConflicted; private set => SetProperty(ref isConflicted, value); }
 
     /// <inheritdoc />
-    public bool IsValid { get; private set; } = false;
+    public bool IsValid { get => isValid; private set => SetProperty(ref isValid, value); }
 
     /// <inheritdoc />
     public IReadOnlyList<FormulaPattern> Patterns { get; }
@@ -103,5 +104,150 @@ public partial class FolioStatusesEditor : SyncDisposable, IStatusesEditor
             get;
             init;
         }
+    }
+
+    /// <summary>
+    /// Edits the statuses of the options' status manager, committing them through its apply.
+    /// </summary>
+    public FolioStatusesEditor(StatusesEditorOptions options, IDynamoCore dynamoCore, IFormulaChecker formulaChecker, IFormulaPatterns formulaPatterns, ILifetimeScope lifetimeScope, IRuntimeFormulaTranscoder runtimeFormulaTranscoder)
+    {
+        statusManager = options.StatusManager;
+        this.dynamoCore = dynamoCore;
+        this.formulaChecker = formulaChecker;
+        this.formulaPatterns = formulaPatterns;
+        this.lifetimeScope = lifetimeScope;
+        this.runtimeFormulaTranscoder = runtimeFormulaTranscoder;
+        statuses = [];
+        Statuses = new(statuses);
+        Patterns = formulaPatterns.GetPatterns(BuiltInType.Person);
+        Initialization = InitializeAsync();
+    }
+
+    async Task InitializeAsync()
+    {
+        await statusManager.Initialization.ConfigureAwait(false);
+        foreach (var status in statusManager.Statuses.ToList())
+            statuses.Add(new FolioStatusesEditorStatus(this, status.Id, status.Name, status.Formula, status.Visibility, status.IsAlertingByDefault, false));
+        statusesObservation = await statusManager.ObserveStatusesAsync(HandleStatuses).ConfigureAwait(false);
+        isInitialized = true;
+        Update();
+    }
+
+    void HandleStatuses(IReadOnlyList<Statuses.IStatus> stored)
+    {
+        if (!isInitialized || isDisposing)
+            return;
+        foreach (var status in FolioStatuses.ToList())
+            status.SetCurrent(stored.FirstOrDefault(storedStatus => storedStatus.Id == status.Id));
+    }
+
+    internal void Update()
+    {
+        if (!isInitialized)
+            return;
+        var folioStatuses = FolioStatuses.ToList();
+        IsChanged = folioStatuses.Any(status => status.IsChanged);
+        IsConflicted = folioStatuses.Any(status => status.IsConflicted);
+        IsValid = folioStatuses.All(status => status.IsValid);
+    }
+
+    /// <summary>
+    /// Told of every assignment of a formula value.
+    /// </summary>
+    internal void Commit(FolioStatusesEditorValue value)
+    {
+        foreach (var status in FolioStatuses.Where(status => status.FolioFormula == value || status.FolioVisibility == value).ToList())
+            status.Update();
+    }
+
+    IFormulaCheckingContext Context => dynamoCore.Read(() => dynamoCore.CheckingContextOf());
+
+    /// <summary>
+    /// Checks a formula value, and gives its runtime form when it is valid.
+    /// </summary>
+    internal IRuntimeFormulaNode? Materialize(FolioStatusesEditorValue value, IFormulaNode? formula)
+    {
+        if (formula is null)
+        {
+            value.IsValid = !value.IsRequired;
+            return null;
+        }
+        value.Check = formulaChecker.Check(formula, Context);
+        value.IsValid = value.Check.IsValid;
+        return value.IsValid ? runtimeFormulaTranscoder.Materialize(formula) : null;
+    }
+
+    internal IFormulaBuilder StartBuilding(IFormulaNode? formula, bool isRequired) =>
+        lifetimeScope.Resolve<Func<FormulaBuilderOptions, IFormulaBuilder>>()(new() { Context = Context, Formula = formula, IsRequired = isRequired, Parameters = new Dictionary<Guid, DataType>(), RootType = typeof(IDynamoPerson) });
+
+    internal IFormulaText StartTyping(IFormulaTextNames names, bool isRequired) =>
+        lifetimeScope.Resolve<Func<FormulaTextOptions, IFormulaText>>()(new() { Context = Context, IsRequired = isRequired, Names = names, Parameters = new Dictionary<Guid, DataType>(), RootType = typeof(IDynamoPerson) });
+
+    internal IFormulaPatternApplication? Recognize(FolioStatusesEditorStatus status) =>
+        formulaPatterns.TryRecognize(status.Formula.Value, BuiltInType.Person, Context, new Dictionary<Guid, DataType>());
+
+    /// <inheritdoc />
+    public IStatusesEditorStatus CreateStatus(string name, IFormulaNode formula)
+    {
+        var status = new FolioStatusesEditorStatus(this, Guid.NewGuid(), name, formula, null, false, true);
+        statuses.Add(status);
+        Update();
+        return status;
+    }
+
+    /// <inheritdoc />
+    public IStatusesEditorStatus CreateStatus(IFormulaPatternApplication application)
+    {
+        var status = (FolioStatusesEditorStatus)CreateStatus(application.Name ?? application.Pattern.Name, application.Formula!);
+        issuedApplications.AddOrUpdate(application, new IssuedApplication { Status = status, InitialName = status.Name });
+        return status;
+    }
+
+    /// <inheritdoc />
+    public IFormulaPatternApplication StartApplyingPattern(FormulaPattern pattern) =>
+        formulaPatterns.StartApplying(pattern, Context, new Dictionary<Guid, DataType>(), subject: BuiltInType.Person);
+
+    /// <inheritdoc />
+    public IFormulaPatternDraft StartDraftingPattern(IStatusesEditorStatus status) =>
+        formulaPatterns.StartDrafting(status.Formula.Value, status.Name, BuiltInType.Person, Context, new Dictionary<Guid, string>());
+
+    /// <inheritdoc />
+    public async Task<bool> CommitAsync()
+    {
+        await Initialization.ConfigureAwait(false);
+        using (gate.EnterScope())
+        {
+            if (isCommitting || isCommitted)
+                throw new InvalidOperationException("The statuses have already been committed.");
+            isCommitting = true;
+        }
+        try
+        {
+            var folioStatuses = FolioStatuses.ToList();
+            var changes = new StatusChanges(
+                [.. folioStatuses.Where(status => status.IsCreated && !status.IsDeleted).Select(status => status.ToDefinition())],
+                [.. folioStatuses.Where(status => !status.IsCreated && !status.IsDeleted && status.IsChanged).Select(status => status.ToDefinition())],
+                [.. folioStatuses.Where(status => !status.IsCreated && status.IsDeleted).Select(status => status.Id)]);
+            var applied = await statusManager.ApplyStatusChangesAsync(changes).ConfigureAwait(false);
+            IsCommitted = applied;
+            return applied;
+        }
+        finally
+        {
+            using (gate.EnterScope())
+                isCommitting = false;
+        }
+    }
+
+    protected override bool Dispose(bool disposing)
+    {
+        if (disposing)
+        {
+            isDisposing = true;
+            statusesObservation?.Dispose();
+            foreach (var status in FolioStatuses.ToList())
+                status.Dispose();
+        }
+        return true;
     }
 }

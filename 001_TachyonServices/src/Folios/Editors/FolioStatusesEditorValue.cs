@@ -34,7 +34,7 @@ public class FolioStatusesEditorValue : PropertyChangeNotifier, IEditorFormula
 		set
 		{
 			pendingValue = value;
-			RuntimeValue = Formula.ParseRuntimeNode(value, editor.RuntimeContext, editor.TypeContext);
+			RuntimeValue = editor.Materialize(this, value);
 			// Compares by reference equality of nodes unless the node type overrides it, so an
 			// equal but distinct node still counts as changed.
 			IsChanged = CurrentValue != Value;
@@ -42,4 +42,45 @@ public class FolioStatusesEditorValue : PropertyChangeNotifier, IEditorFormula
 			editor.Commit(this);
 		}
 	}
+
+	internal FolioStatusesEditorValue(FolioStatusesEditor editor, IFormulaNode? value, bool isRequired, bool isCreated)
+	{
+		this.editor = editor;
+		IsRequired = isRequired;
+		if (isCreated)
+		{
+			pendingValue = value!;
+			RuntimeValue = editor.Materialize(this, value);
+			isChanged = value is not null;
+		}
+		else
+		{
+			BaselineValue = currentValue = value!;
+			BaselineRuntimeValue = CurrentRuntimeValue = RuntimeValue = editor.Materialize(this, value);
+		}
+	}
+
+	/// <summary>
+	/// Takes the value as stored now; a value other than the one loaded is a conflict.
+	/// </summary>
+	internal void SetCurrent(IFormulaNode? value)
+	{
+		if (FormulaNodeEqualityComparer.Instance.Equals(value, CurrentValue))
+			return;
+		CurrentValue = value!;
+		CurrentRuntimeValue = null;
+		IsConflicted = !FormulaNodeEqualityComparer.Instance.Equals(value, BaselineValue);
+	}
+
+	public void Reset()
+	{
+		pendingValue = null!;
+		RuntimeValue = editor.Materialize(this, CurrentValue);
+		IsChanged = false;
+		editor.Commit(this);
+	}
+
+	public IFormulaBuilder StartBuilding() => editor.StartBuilding(Value, IsRequired);
+
+	public IFormulaText StartTyping(IFormulaTextNames names) => editor.StartTyping(names, IsRequired);
 }
