@@ -77,6 +77,7 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioTimeframeEditorTimeSlice>().InstancePerDependency().ExternallyOwned();
         builder.RegisterType<FolioAwayResolver>().InstancePerDependency();
         builder.RegisterType<FolioStatusesEditor>().As<IStatusesEditor>().InstancePerDependency();
+        builder.RegisterType<FolioActionsEditor>().As<IActionsEditor>().InstancePerDependency();
         builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
         return builder;
     }

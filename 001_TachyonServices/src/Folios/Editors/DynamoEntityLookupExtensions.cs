@@ -62,4 +62,27 @@ internal static class DynamoEntityLookupExtensions
             return (ITraitSubject)subjectQuery.Value;
         }));
     }
+
+    /// <summary>
+    /// The type of the graph's entities of a scope, which formulas about them start from.
+    /// </summary>
+    public static Type EntityTypeOf(IEntityScope scope) => scope switch
+    {
+        BuiltInEntityScope { BuiltInType: BuiltInType.Person } => typeof(IDynamoPerson),
+        BuiltInEntityScope { BuiltInType: BuiltInType.WorkItem } => typeof(IDynamoWorkItem),
+        BuiltInEntityScope { BuiltInType: BuiltInType.Assignment } => typeof(IDynamoAssignment),
+        BuiltInEntityScope { BuiltInType: BuiltInType.TimeSlice } => typeof(IDynamoTimeSlice),
+        BuiltInEntityScope { BuiltInType: BuiltInType.Trait } => typeof(IDynamoTrait),
+        _ => typeof(IDynamoListValue)
+    };
+
+    /// <summary>
+    /// The subject of the traits describing the entities of a scope.
+    /// </summary>
+    public static ITraitSubject TraitSubjectOf(IEntityScope scope) => scope switch
+    {
+        BuiltInEntityScope { BuiltInType: var builtInType } => new BuiltInTraitSubject(builtInType),
+        TraitEntityScope { TraitId: var traitId } => new TraitTraitSubject(traitId),
+        _ => throw new ArgumentOutOfRangeException(nameof(scope))
+    };
 }

@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using Epiforge.Extensions.Components;
 using Tachyon.Data;
 using Tachyon.Services.Editors;
+using Tachyon.Services.Formulas;
 
 namespace Tachyon.Services.Folios.Editors;
 
@@ -99,4 +100,131 @@ public partial class FolioActionsEditorAction : SyncDisposable, IActionsEditorAc
 	/// Writes.
 	/// </summary>
 	internal ObservableCollection<IActionsEditorWrite> WritesCollection => writes;
+
+	/// <summary>
+	/// An action as stored, or created in the editor.
+	/// </summary>
+	internal FolioActionsEditorAction(FolioActionsEditor editor, Guid id, string name, IEntityScope scope, ActionTarget target, IFormulaNode? predicate, IReadOnlyList<ActionWrite> writes, bool isCreated)
+	{
+		this.editor = editor;
+		this.id = id;
+		this.isCreated = isCreated;
+		this.scope = scope;
+		targetKind = target.Kind;
+		baselineName = currentName = this.name = name;
+		baselineWrites = currentWrites = writes;
+		currentScope = scope;
+		currentTargetKind = isCreated ? null : target.Kind;
+		targetSubject = editor.TargetSubjectOf(scope, target);
+		folioPredicate = new(editor, predicate, DynamoEntityLookupExtensions.EntityTypeOf(scope), false, isCreated);
+		folioTargetFormula = new(editor, target.Formula, DynamoEntityLookupExtensions.EntityTypeOf(scope), target.Kind is ActionTargetKind.Formula, isCreated);
+		this.writes = [.. writes.Select(write => new FolioActionsEditorWrite(editor, this, write.TraitId, write.Value, !isCreated))];
+		writesReadOnly = new(this.writes);
+	}
+
+	/// <summary>
+	/// Works out whether the action is changed, conflicted and valid.
+	/// </summary>
+	internal void UpdateState()
+	{
+		editor.UpdateState();
+	}
+
+	internal void Update(IFormulaCheckingContext context)
+	{
+		folioPredicate.Update(context);
+		folioTargetFormula.Update(context);
+		foreach (var write in FolioWrites)
+		{
+			write.FolioValue.Update(context);
+			write.Update();
+		}
+		var currentWrites = FolioWrites.Select(write => write.ToActionWrite()).ToList();
+		IsWritesChanged = currentWrites.Count != baselineWrites.Count || currentWrites.Zip(baselineWrites).Any(pair => pair.First.TraitId != pair.Second.TraitId || !FormulaNodeEqualityComparer.Instance.Equals(pair.First.Value, pair.Second.Value));
+		IsChanged = IsCreated || IsDeleted || Name != baselineName || folioPredicate.IsChanged || folioTargetFormula.IsChanged || IsWritesChanged;
+		IsConflicted = IsDeletedElsewhere || !IsCreated && (CurrentName != baselineName || folioPredicate.IsConflicted || folioTargetFormula.IsConflicted || !CurrentWrites.SequenceEqual(baselineWrites));
+		IsValid = IsDeleted || !string.IsNullOrWhiteSpace(Name) && folioPredicate.IsValid && folioTargetFormula.IsValid && FolioWrites.All(write => write.IsValid);
+	}
+
+	/// <summary>
+	/// Takes the action as stored now.
+	/// </summary>
+	internal void SetCurrent(Services.Actions.IAction? stored)
+	{
+		if (stored is null)
+			IsDeletedElsewhere = !IsCreated;
+		else
+		{
+			CurrentName = stored.Name;
+			CurrentScope = stored.Scope;
+			CurrentTargetKind = stored.Target.Kind;
+			CurrentWrites = stored.Writes;
+			folioPredicate.SetCurrent(stored.Predicate);
+			folioTargetFormula.SetCurrent(stored.Target.Formula);
+		}
+	}
+
+	internal void RemoveWrite(FolioActionsEditorWrite write)
+	{
+		writes.Remove(write);
+		UpdateState();
+	}
+
+	internal ActionDefinition ToDefinition() => new()
+	{
+		Id = id,
+		Name = Name,
+		Scope = scope,
+		Target = new() { Kind = targetKind, Formula = folioTargetFormula.Value },
+		Predicate = folioPredicate.Value,
+		Writes = [.. FolioWrites.Select(write => write.ToActionWrite())]
+	};
+
+	/// <inheritdoc/>
+	public void Apply(Services.Actions.IActionPatternApplication application)
+	{
+		name = application.Name;
+		folioPredicate.Value = application.Predicate;
+		writes.Clear();
+		foreach (var write in application.Writes)
+			writes.Add(new FolioActionsEditorWrite(editor, this, write.TraitId, write.Value, false));
+		OnPropertyChanged(nameof(Name));
+		UpdateState();
+	}
+
+	/// <inheritdoc/>
+	public bool CanCreateWrite(Guid traitId) => !FolioWrites.Any(write => write.TraitId == traitId) && editor.IsTraitOf(traitId, targetSubject);
+
+	/// <inheritdoc/>
+	public IActionsEditorWrite CreateWrite(Guid traitId, IFormulaNode value)
+	{
+		var write = new FolioActionsEditorWrite(editor, this, traitId, value, false);
+		writes.Add(write);
+		UpdateState();
+		return write;
+	}
+
+	/// <inheritdoc/>
+	public void Delete()
+	{
+		IsDeleted = true;
+		UpdateState();
+	}
+
+	/// <inheritdoc/>
+	public Services.Actions.IActionPatternApplication Recognize() => editor.Recognize(this);
+
+	/// <inheritdoc/>
+	public void Reset()
+	{
+		IsDeleted = false;
+		name = baselineName;
+		folioPredicate.Reset();
+		folioTargetFormula.Reset();
+		writes.Clear();
+		foreach (var write in baselineWrites)
+			writes.Add(new FolioActionsEditorWrite(editor, this, write.TraitId, write.Value, !isCreated));
+		OnPropertyChanged(nameof(Name));
+		UpdateState();
+	}
 }

@@ -46,5 +46,45 @@ public class FolioActionsEditorValue : PropertyChangeNotifier, IEditorFormula
 	/// </summary>
 	internal Type RootType => rootType;
 	/// <inheritdoc/>
-	public IFormulaNode? Value { get => value; set => SetProperty(ref this.value, value); }
+	public IFormulaNode? Value { get => value; set { if (SetProperty(ref this.value, value)) editor.UpdateState(); } }
+
+	internal FolioActionsEditorValue(FolioActionsEditor editor, IFormulaNode? value, Type rootType, bool isRequired, bool isCreated)
+	{
+		this.editor = editor;
+		this.rootType = rootType;
+		this.isRequired = isRequired;
+		BaselineValue = this.value = value;
+		currentValue = isCreated ? null : value;
+		check = new() { Node = value! };
+		Update(editor.Context);
+	}
+
+	/// <summary>
+	/// Checks the value, and works out whether it is changed and valid.
+	/// </summary>
+	internal void Update(IFormulaCheckingContext context)
+	{
+		if (value is not null)
+			Check = editor.FormulaChecker.Check(value, context);
+		IsValid = value is null ? !IsRequired : Check.IsValid;
+		IsChanged = !FormulaNodeEqualityComparer.Instance.Equals(value, BaselineValue);
+	}
+
+	/// <summary>
+	/// Takes the value as stored now; a value other than the one loaded is a conflict.
+	/// </summary>
+	internal void SetCurrent(IFormulaNode? stored)
+	{
+		CurrentValue = stored;
+		IsConflicted = !FormulaNodeEqualityComparer.Instance.Equals(stored, BaselineValue);
+	}
+
+	/// <inheritdoc/>
+	public void Reset() => Value = BaselineValue;
+
+	/// <inheritdoc/>
+	public IFormulaBuilder StartBuilding() => editor.StartBuilding(value, IsRequired, rootType);
+
+	/// <inheritdoc/>
+	public IFormulaText StartTyping(IFormulaTextNames names) => editor.StartTyping(names, IsRequired, rootType);
 }

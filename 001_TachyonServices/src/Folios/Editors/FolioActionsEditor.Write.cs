@@ -32,4 +32,24 @@ public class FolioActionsEditorWrite : PropertyChangeNotifier, IActionsEditorWri
 	public Guid TraitId => traitId;
 	/// <inheritdoc/>
 	public IEditorFormula Value => folioValue;
+
+	internal FolioActionsEditorWrite(FolioActionsEditor editor, FolioActionsEditorAction action, Guid traitId, IFormulaNode? value, bool isStored)
+	{
+		this.editor = editor;
+		this.action = action;
+		this.traitId = traitId;
+		this.isStored = isStored;
+		isClearing = isStored && value is null;
+		folioValue = new(editor, value, DynamoEntityLookupExtensions.EntityTypeOf(action.Scope), true, !isStored);
+	}
+
+	internal void Update() => IsValid = IsClearing || folioValue.IsValid;
+
+	/// <summary>
+	/// The write as stored: a write clearing the trait has no value.
+	/// </summary>
+	internal ActionWrite ToActionWrite() => new() { TraitId = traitId, Value = IsClearing ? null! : folioValue.Value! };
+
+	/// <inheritdoc/>
+	public void Delete() => action.RemoveWrite(this);
 }
