@@ -78,6 +78,7 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioAwayResolver>().InstancePerDependency();
         builder.RegisterType<FolioStatusesEditor>().As<IStatusesEditor>().InstancePerDependency();
         builder.RegisterType<FolioActionsEditor>().As<IActionsEditor>().InstancePerDependency();
+        builder.RegisterType<FolioTimingFormulasEditor>().As<ITimingFormulasEditor>().InstancePerDependency();
         builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
         return builder;
     }

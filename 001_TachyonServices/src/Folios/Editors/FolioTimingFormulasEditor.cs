@@ -1,7 +1,12 @@
 using System.Collections.Frozen;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
+using Autofac;
 using Epiforge.Extensions.Components;
+using Tachyon.Data;
+using Tachyon.Services.Dynamo;
+using Tachyon.Services.Editors;
+using Tachyon.Services.Formulas;
 
 namespace Tachyon.Services.Folios.Editors;
 
@@ -100,7 +105,7 @@ public partial class FolioTimingFormulasEditor : SyncDisposable, ITimingFormulas
     public bool IsValid { get => isValid; private set => SetBackedProperty(ref isValid, in value); }
 
     /// <inheritdoc/>
-    public IReadOnlyList<FormulaPattern> Patterns => formulaPatterns.GetAll().Values;
+    public IReadOnlyList<FormulaPattern> Patterns => formulaPatterns.Patterns;
 
     /// <inheritdoc/>
     public async Task<bool> CommitAsync()
@@ -111,19 +116,19 @@ public partial class FolioTimingFormulasEditor : SyncDisposable, ITimingFormulas
         {
             // Materialized into a list before any formula is written, so setting values cannot
             // disturb the enumeration of the weak table.
-            var materialized = issuedApplications.Select(kvp => (kvp.Value, kvp.Key.Materialize())).ToList();
+            var materialized = issuedApplications.Select(kvp => (kvp.Value, kvp.Key.Formula)).ToList();
             foreach (var (issuedApplication, materializedValue) in materialized)
                 issuedApplication.Formula.FolioFormula.Value = materializedValue;
             // Every surviving formula is sent in full, changed or not; the null-forgiving
             // operators rely on validity having guaranteed a value and a name.
             var definitions = FolioFormulas.Where(formula => !formula.IsDeleted)
-                .Select(formula => new TimingFormulaDefinition(formula.Id, formula.Kind, FormulaPatternStorage.Pack(formula.FolioFormula.CurrentValue!), formula.CurrentName!))
+                .Select(formula => new TimingFormulaDefinition(formula.Id, formula.Kind, formula.Name!, formula.FolioFormula.Value!))
                 .ToArray();
             // A formula created and deleted in this editor never existed in the folio, so it is
             // left out of the deletions.
             var deletedIds = FolioFormulas.Where(formula => !formula.IsCreated && formula.IsDeleted).Select(formula => formula.Id).ToArray();
-            var defaults = pendingDefaults.Select(kvp => kvp.Value).ToFrozenSet();
-            changes = new(definitions, deletedIds, defaults);
+            var defaults = pendingDefaults.ToFrozenDictionary();
+            changes = new([.. definitions.Where(definition => IsCreated(definition.Id))], [.. definitions.Where(definition => !IsCreated(definition.Id))], deletedIds, defaults);
         }
         // Awaited outside the gate so the folio's change notifications, which may re-enter this
         // editor, cannot deadlock on it.
@@ -131,7 +136,8 @@ public partial class FolioTimingFormulasEditor : SyncDisposable, ITimingFormulas
         {
             // Applications are disposed only after a successful commit, so a failed commit keeps
             // them usable for another attempt.
-            Task.WaitAll([.. issuedApplications.Select(kvp => kvp.Key.DisposeAsync().AsTask())]);
+            issuedApplications.Clear();
+            IsCommitted = true;
             return true;
         }
         return false;
@@ -172,4 +178,136 @@ public partial class FolioTimingFormulasEditor : SyncDisposable, ITimingFormulas
     /// application was issued.
     /// </summary>
     sealed record IssuedApplication(FolioTimingFormulasEditorFormula Formula, string InitialName);
+
+    /// <summary>
+    /// Edits the timing formulas of the options' manager, committing them through the options' apply.
+    /// </summary>
+    public FolioTimingFormulasEditor(TimingFormulasEditorOptions options, ILifetimeScope lifetimeScope, IDynamoCore dynamoCore, IFormulaChecker formulaChecker, IFormulaPatterns formulaPatterns, IRuntimeFormulaTranscoder runtimeFormulaTranscoder)
+        : this(options.TimingFormulas, options.ApplyChangesAsync, lifetimeScope, dynamoCore, formulaChecker, formulaPatterns, runtimeFormulaTranscoder)
+    {
+    }
+
+    bool IsCreated(Guid id) => FolioFormulas.Any(formula => formula.IsCreated && formula.Id == id);
+
+    IFormulaCheckingContext Context => dynamoCore.Read(() => dynamoCore.CheckingContextOf());
+
+    void HandleTimingFormulasChanged(object? sender, EventArgs e)
+    {
+        using (gate.EnterScope())
+        {
+            if (IsDisposed)
+                return;
+            RefreshCurrentUnderGate();
+            UpdateUnderGate();
+        }
+    }
+
+    /// <summary>
+    /// Takes the formulas and defaults as stored now.
+    /// </summary>
+    void RefreshCurrentUnderGate()
+    {
+        var (definitions, defaults) = timingFormulas.GetSnapshot();
+        currentDefaults = defaults;
+        foreach (var formula in FolioFormulas)
+        {
+            if (definitions.FirstOrDefault(definition => definition.Id == formula.Id) is { } definition)
+            {
+                formula.CurrentName = definition.Name;
+                formula.FolioFormula.SetCurrent(definition.Formula);
+            }
+            else
+                formula.IsDeletedElsewhere = !formula.IsCreated;
+        }
+    }
+
+    /// <summary>
+    /// Checks every formula and works out whether the formulas and defaults are changed, conflicted
+    /// and valid.
+    /// </summary>
+    void UpdateUnderGate()
+    {
+        var context = Context;
+        foreach (var formula in FolioFormulas)
+        {
+            var value = formula.FolioFormula;
+            if (value.Value is { } node)
+                value.Check = formulaChecker.Check(node, context);
+            value.IsValid = value.Value is null ? !value.IsRequired : value.Check.IsValid;
+            value.IsChanged = !FormulaNodeEqualityComparer.Instance.Equals(value.Value, value.BaselineValue);
+            formula.IsDefault = pendingDefaults.TryGetValue(formula.Kind, out var defaultId) && defaultId == formula.Id;
+            var wasDefault = baselineDefaults?.TryGetValue(formula.Kind, out var baselineDefaultId) == true && baselineDefaultId == formula.Id;
+            formula.IsChanged = formula.IsCreated || formula.IsDeleted || formula.Name != formula.BaselineName || value.IsChanged || formula.IsDefault != wasDefault;
+            formula.IsConflicted = formula.IsDeletedElsewhere || !formula.IsCreated && (formula.CurrentName != formula.BaselineName || value.IsConflicted);
+            formula.IsValid = formula.IsDeleted || !string.IsNullOrWhiteSpace(formula.Name) && value.IsValid;
+        }
+        var formulas = FolioFormulas.ToList();
+        IsChanged = formulas.Any(formula => formula.IsChanged);
+        IsConflicted = formulas.Any(formula => formula.IsConflicted) || !(currentDefaults ?? new Dictionary<TimingFormulaKind, Guid>()).OrderBy(pair => pair.Key).SequenceEqual((baselineDefaults ?? new Dictionary<TimingFormulaKind, Guid>()).OrderBy(pair => pair.Key));
+        IsValid = formulas.All(formula => formula.IsValid);
+    }
+
+    internal void Update()
+    {
+        using (gate.EnterScope())
+            UpdateUnderGate();
+    }
+
+    internal void MakeDefault(FolioTimingFormulasEditorFormula formula)
+    {
+        using (gate.EnterScope())
+        {
+            pendingDefaults[formula.Kind] = formula.Id;
+            UpdateUnderGate();
+        }
+    }
+
+    internal IFormulaBuilder StartBuilding(IFormulaNode? formula, bool isRequired) =>
+        lifetimeScope.Resolve<Func<FormulaBuilderOptions, IFormulaBuilder>>()(new() { Context = Context, Formula = formula, IsRequired = isRequired, Parameters = new Dictionary<Guid, DataType>(), RootType = typeof(IDynamoTimeSlice) });
+
+    internal IFormulaText StartTyping(IFormulaTextNames names, bool isRequired) =>
+        lifetimeScope.Resolve<Func<FormulaTextOptions, IFormulaText>>()(new() { Context = Context, IsRequired = isRequired, Names = names, Parameters = new Dictionary<Guid, DataType>(), RootType = typeof(IDynamoTimeSlice) });
+
+    internal IFormulaPatternApplication? Recognize(FolioTimingFormulasEditorFormula formula) =>
+        formulaPatterns.TryRecognize(formula.Formula.Value, BuiltInType.TimeSlice, Context, new Dictionary<Guid, DataType>());
+
+    /// <inheritdoc/>
+    public ITimingFormulasEditorFormula CreateFormula(TimingFormulaKind kind, string name, IFormulaNode formula)
+    {
+        var created = new FolioTimingFormulasEditorFormula(this, Guid.NewGuid(), kind, name, true);
+        created.FolioFormula.InitializeBaseline(null, null, isRequired: true);
+        using (gate.EnterScope())
+        {
+            formulas.Add(created);
+            created.FolioFormula.Value = formula;
+            UpdateUnderGate();
+        }
+        return created;
+    }
+
+    /// <inheritdoc/>
+    public ITimingFormulasEditorFormula CreateFormula(TimingFormulaKind kind, IFormulaPatternApplication application)
+    {
+        var created = (FolioTimingFormulasEditorFormula)CreateFormula(kind, application.Name ?? application.Pattern.Name, application.Formula!);
+        issuedApplications.AddOrUpdate(application, new IssuedApplication(created, created.Name!));
+        return created;
+    }
+
+    /// <inheritdoc/>
+    public IFormulaPatternApplication StartApplyingPattern(FormulaPattern pattern) =>
+        formulaPatterns.StartApplying(pattern, Context, new Dictionary<Guid, DataType>(), subject: BuiltInType.TimeSlice);
+
+    /// <inheritdoc/>
+    public IFormulaPatternDraft StartDraftingPattern(ITimingFormulasEditorFormula formula) =>
+        formulaPatterns.StartDrafting(formula.Formula.Value, formula.Name, BuiltInType.TimeSlice, Context, new Dictionary<Guid, string>());
+
+    protected override bool Dispose(bool disposing)
+    {
+        if (disposing && isSubscribed)
+        {
+            timingFormulas.Changed -= HandleTimingFormulasChanged;
+            isSubscribed = false;
+        }
+        return true;
+    }
 }

@@ -1,4 +1,9 @@
+using Autofac;
 using Epiforge.Extensions.Components;
+using Tachyon.Data;
+using Tachyon.Services.Dynamo;
+using Tachyon.Services.Editors;
+using Tachyon.Services.Formulas;
 
 namespace Tachyon.Services.Folios.Editors;
 
@@ -79,10 +84,51 @@ public partial class FolioTimingFormulasEditorFormula : SyncDisposable, ITimingF
     public TimingFormulaKind Kind => kind;
 
     /// <inheritdoc/>
-    public string? Name { get => name; set => SetBackedProperty(ref name, in value); }
+    public string? Name { get => name; set { if (SetBackedProperty(ref name, in value)) editor.Update(); } }
 
     /// <summary>
     /// Internal and silent so the editor can stage a name without it reading as a user edit.
     /// </summary>
     internal string? ProposedName { get => proposedName; set => proposedName = value; }
+
+    internal FolioTimingFormulasEditorFormula(FolioTimingFormulasEditor editor, Guid id, TimingFormulaKind kind, string name, bool isCreated)
+    {
+        this.editor = editor;
+        this.id = id;
+        this.kind = kind;
+        this.isCreated = isCreated;
+        baselineName = this.name = name;
+        currentName = isCreated ? null : name;
+        folioFormula = new(editor);
+    }
+
+    /// <inheritdoc/>
+    public void Apply(IFormulaPatternApplication application)
+    {
+        name = application.Name ?? name;
+        OnPropertyChanged(nameof(Name));
+        folioFormula.Value = application.Formula;
+    }
+
+    /// <inheritdoc/>
+    public void Delete()
+    {
+        IsDeleted = true;
+        editor.Update();
+    }
+
+    /// <inheritdoc/>
+    public void MakeDefault() => editor.MakeDefault(this);
+
+    /// <inheritdoc/>
+    public IFormulaPatternApplication? Recognize() => editor.Recognize(this);
+
+    /// <inheritdoc/>
+    public void Reset()
+    {
+        IsDeleted = false;
+        name = baselineName;
+        OnPropertyChanged(nameof(Name));
+        folioFormula.Reset();
+    }
 }

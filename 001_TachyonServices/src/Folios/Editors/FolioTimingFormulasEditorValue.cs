@@ -1,4 +1,9 @@
+using Autofac;
 using Epiforge.Extensions.Components;
+using Tachyon.Data;
+using Tachyon.Services.Dynamo;
+using Tachyon.Services.Editors;
+using Tachyon.Services.Formulas;
 
 namespace Tachyon.Services.Folios.Editors;
 
@@ -41,7 +46,7 @@ public partial class FolioTimingFormulasEditorValue : PropertyChangeNotifier, IE
     public bool IsConflicted { get => isConflicted; internal set => SetBackedProperty(ref isConflicted, in value); }
 
     /// <inheritdoc/>
-    public bool IsRequired { get; }
+    public bool IsRequired { get; private set; }
 
     /// <inheritdoc/>
     public bool IsValid { get => isValid; internal set => SetBackedProperty(ref isValid, in value); }
@@ -52,5 +57,39 @@ public partial class FolioTimingFormulasEditorValue : PropertyChangeNotifier, IE
     internal IRuntimeFormulaNode? RuntimeValue { get; private set; }
 
     /// <inheritdoc/>
-    public IFormulaNode? Value { get => pendingValue; set => SetBackedProperty(ref pendingValue, in value); }
+    public IFormulaNode? Value { get => pendingValue; set { if (SetBackedProperty(ref pendingValue, in value)) editor.Update(); } }
+
+    internal FolioTimingFormulasEditorValue(FolioTimingFormulasEditor editor)
+    {
+        this.editor = editor;
+        check = new() { Node = null! };
+    }
+
+    /// <summary>
+    /// Sets the value as loaded, which is also the value stored and the value edited.
+    /// </summary>
+    internal void InitializeBaseline(IFormulaNode? formula, IRuntimeFormulaNode? runtimeFormula, bool isRequired)
+    {
+        BaselineValue = CurrentValue = pendingValue = formula;
+        BaselineRuntimeValue = CurrentRuntimeValue = RuntimeValue = runtimeFormula;
+        IsRequired = isRequired;
+    }
+
+    /// <summary>
+    /// Takes the value as stored now; a value other than the one loaded is a conflict.
+    /// </summary>
+    internal void SetCurrent(IFormulaNode formula)
+    {
+        CurrentValue = formula;
+        IsConflicted = !FormulaNodeEqualityComparer.Instance.Equals(formula, BaselineValue);
+    }
+
+    /// <inheritdoc/>
+    public void Reset() => Value = CurrentValue ?? BaselineValue;
+
+    /// <inheritdoc/>
+    public IFormulaBuilder StartBuilding() => editor.StartBuilding(Value, IsRequired);
+
+    /// <inheritdoc/>
+    public IFormulaText StartTyping(IFormulaTextNames names) => editor.StartTyping(names, IsRequired);
 }
