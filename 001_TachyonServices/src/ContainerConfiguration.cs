@@ -67,6 +67,8 @@ public static class ContainerConfiguration
         builder.Register(context => new DynamoCoreClock(context.Resolve<Clock>(), context.Resolve<IDynamoCore>())).As<IClock>().InstancePerLifetimeScope();
         // Formulas evaluated live against the workspace's graph.
         builder.RegisterType<RuntimeFormulaTranscoder>().As<IRuntimeFormulaTranscoder>().InstancePerLifetimeScope();
+        // Timing formulas (label and readout), evaluated live for what a person times.
+        builder.RegisterType<FolioTimingFormulaManager>().As<ITimingFormulaManager>().InstancePerLifetimeScope();
         // Editors, made for each use from their options (resolve Func<EntityEditorOptions, IEntityEditor>, ...).
         builder.RegisterType<FolioEntityEditor>().As<IEntityEditor>().InstancePerDependency();
         builder.RegisterType<FolioEntityEditorField>().AsSelf().As<IEntityEditorField>().InstancePerDependency();
