@@ -81,6 +81,7 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioStatusesEditor>().As<IStatusesEditor>().InstancePerDependency();
         builder.RegisterType<FolioActionsEditor>().As<IActionsEditor>().InstancePerDependency();
         builder.RegisterType<FolioTimingFormulasEditor>().As<ITimingFormulasEditor>().InstancePerDependency();
+        builder.RegisterType<FolioViewEditor>().As<IViewEditor>().InstancePerDependency();
         builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
         return builder;
     }

@@ -1,7 +1,16 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.Collections.Specialized;
+using Autofac;
 using Epiforge.Extensions.Components;
+using Microsoft.Extensions.Logging;
+using OneOf;
+using Tachyon.Data;
+using Tachyon.Services.Dynamo;
+using Tachyon.Services.Editors;
+using Tachyon.Services.Formulas;
+using Tachyon.Services.Views;
 
 namespace Tachyon.Services.Folios.Editors;
 
@@ -52,7 +61,7 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
     private readonly HashSet<INotifyPropertyChanged> subscribedViewColumns = [];
     private readonly HashSet<IViewParameter> subscribedViewParameters = [];
     OneOf<UserViewKind, SelectionViewKind, TraitSubjectViewKind, ActiveAssignmentsViewKind> kind;
-    IFolioView? view;
+    IView? view;
     private readonly IViewManager viewManager;
     private readonly FolioViewEditorFormula visibility;
 
@@ -66,7 +75,7 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
     IEnumerable<FolioViewEditorFormula> Formulas => [predicate, visibility, .. Columns.OfType<FolioViewEditorColumn>().Select(column => column.FolioFormula)];
 
     /// <inheritdoc/>
-    public IReadOnlyList<FormulaPattern> ColumnPatterns => formulaPatterns.GetForScope(RequireResolvedKind().Scope).ToArray();
+    public IReadOnlyList<FormulaPattern> ColumnPatterns => formulaPatterns.GetPatterns(RequireResolvedKind());
 
     private readonly ReadOnlyObservableCollection<IViewEditorColumn> _Columns;
     /// <inheritdoc/>
@@ -82,7 +91,7 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
     public Task Initialization { get; }
 
     /// <inheritdoc/>
-    public bool IsAlertingByDefault { get => isAlertingByDefault; set => SetBackedProperty(ref isAlertingByDefault, in value); }
+    public bool IsAlertingByDefault { get => isAlertingByDefault; set { if (SetBackedProperty(ref isAlertingByDefault, in value)) ObserveChanges(); } }
 
     /// <inheritdoc/>
     public bool IsChanged { get => isChanged; private set => SetBackedProperty(ref isChanged, in value); }
@@ -112,7 +121,7 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
     public OneOf<UserViewKind, SelectionViewKind, TraitSubjectViewKind, ActiveAssignmentsViewKind> Kind { get => kind; private set => SetBackedProperty(ref kind, in value); }
 
     /// <inheritdoc/>
-    public string? Name { get => name; set => SetBackedProperty(ref name, in value); }
+    public string? Name { get => name; set { if (SetBackedProperty(ref name, in value)) ObserveChanges(); } }
 
     private readonly ReadOnlyObservableCollection<IViewEditorParameter> _Parameters;
     /// <inheritdoc/>
@@ -140,16 +149,30 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
             // Set under the gate so an initialization still in progress stops instead of
             // overwriting the values being committed.
             isCommitting = true;
-            var materialized = issuedApplications.Select(kvp => (kvp.Value, kvp.Key.Materialize())).ToList();
+            var materialized = issuedApplications.Select(kvp => (kvp.Value, kvp.Key.Formula)).ToList();
             foreach (var (issuedApplication, materializedValue) in materialized)
                 issuedApplication.Formula.Value = materializedValue;
+        }
+        try
+        {
+            if (await viewManager.ApplyViewChangesAsync(CreateChanges()).ConfigureAwait(false))
+            {
+                IsCommitted = true;
+                return true;
+            }
+        }
+        finally
+        {
+            using (gate.EnterScope())
+                isCommitting = false;
         }
         return false;
     }
 
     async Task InitializeAsync()
     {
-        if (Mode is ViewEditorMode.Duplicate)
+        await viewManager.Initialization.ConfigureAwait(false);
+        if (duplicateViewId is not null)
             await InitializeDuplicateAsync(duplicateViewId!.Value).ConfigureAwait(false);
         using (gate.EnterScope())
         {
@@ -159,17 +182,24 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
                 return;
             // Create mode has no stored view yet, so only the other modes can discover that the
             // view was deleted elsewhere.
-            if (Mode is not ViewEditorMode.Create && viewManager.TryGetUnauthorizedView(ViewId) is null)
+            if (Mode is not ViewEditorMode.Creating && TryGetView(ViewId) is null)
             {
                 IsDeletedElsewhere = true;
                 UpdateUnderGate();
                 return;
             }
-            var freshView = viewManager.TryGetFolioView(ViewId, out var v) ? v : null;
-            // A view that exists but is not available as a folio view leaves the editor empty,
-            // though still updated.
+            var freshView = TryGetView(ViewId);
+            // A view not yet stored starts from a predicate and visibility that are always true
+            // (unless duplicated), with a name not yet taken for its kind.
             if (freshView is null)
             {
+                if (duplicateViewId is null)
+                {
+                    SetKindUnderGate(new UserViewKind { EntityScope = scope! }, runInGate: false);
+                    predicate.Value = new FormulaBooleanNode(true);
+                    visibility.Value = new FormulaBooleanNode(true);
+                    Name = ComputeAvailableName(kind);
+                }
                 UpdateUnderGate();
                 return;
             }
@@ -177,46 +207,28 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
             // The kind is set before columns are built because the column patterns depend on its
             // scope.
             SetKindUnderGate(view.Kind, runInGate: false);
-            foreach (var freshColumn in view.Definition.Columns.Select(columnDefinition => new FolioViewEditorColumn(this, columnDefinition.Id, columnDefinition.Definition, columnDefinition.IsAlertingByDefault)))
+            foreach (var freshColumn in view.Columns.Values.Select(column => new FolioViewEditorColumn(this, new ViewColumnDefinition(column.Id, column.Name, column.Display), BindingKind.Bound) { Definition = column }))
             {
                 // A column's baseline is its own freshly built value, so a newly loaded column
                 // begins unchanged.
                 freshColumn.FolioFormula.InitializeBaseline(freshColumn.FolioFormula.CurrentValue!, freshColumn.FolioFormula.RuntimeValue);
                 columns.Add(freshColumn);
             }
-            // Only folio parameters can be edited here; user view parameters are dropped.
-            foreach (var freshParameter in view.Parameters.Select(definition
-                => definition.Kind.Match(
-                    (FolioParameter folioParameter) => new FolioViewEditorParameter(this, folioParameter.Id, folioParameter.Type, null, folioParameter.Name),
-                    (UserViewParameter _) => (FolioViewEditorParameter?)null)).ExceptNull())
+            foreach (var freshParameter in view.Parameters.Values.Select(parameter => new FolioViewEditorParameter(this, new ViewParameterDefinition(parameter.Id, parameter.Name, parameter.DataType, parameter.TraitId), BindingKind.Bound) { ViewParameter = parameter }))
                 parameters.Add(freshParameter);
             switch (Mode)
             {
-                case ViewEditorMode.Edit:
-                    predicate.InitializeBaseline(view.Definition.Predicate, runtimeFormulaTranscoder.Materialize(view.Definition.Predicate));
-                    visibility.InitializeBaseline(view.Definition.Visibility, runtimeFormulaTranscoder.Materialize(view.Definition.Visibility));
+                case ViewEditorMode.Modifying:
+                    predicate.InitializeBaseline(view.Predicate, runtimeFormulaTranscoder.Materialize(view.Predicate));
+                    visibility.InitializeBaseline(view.Visibility, runtimeFormulaTranscoder.Materialize(view.Visibility));
                     baselineName = currentName = view.Name;
                     CurrentIsAlertingByDefault = baselineIsAlertingByDefault = isAlertingByDefault = view.IsAlertingByDefault;
                     break;
-                case ViewEditorMode.Duplicate:
-                    // Duplicate mode's baseline was already filled from the source view before the
-                    // gate was taken.
-                    break;
-                default:
-                    predicate.InitializeBaseline(ResultNode.True, predicate.RuntimeValue);
-                    visibility.InitializeBaseline(ResultNode.True, visibility.RuntimeValue);
-                    // A new view gets a name not yet taken for its kind instead of copying the
-                    // source's name.
-                    CurrentName = ComputeAvailableName(view.Kind);
-                    break;
             }
-            viewManager.Changed += HandleViewManagerChanged;
-            viewManager.ParametersChanged += HandleViewManagerParametersChanged;
-            foreach (var formula in from column in Columns.OfType<FolioViewEditorColumn>() select column.FolioFormula)
-                _ = formula.Changed.Subscribe(HandleFormulaChanged);
+            ((INotifyCollectionChanged)viewManager.Views).CollectionChanged += HandleViewManagerChanged;
+            view.PropertyChanged += HandleViewManagerParametersChanged;
             foreach (var parameter in FolioParameters)
             {
-                _ = parameter.Changed.Subscribe(HandleParameterChanged);
                 if (parameter.ViewParameter is INotifyPropertyChanged notifyParameter)
                 {
                     subscribedViewParameters.Add(parameter.ViewParameter);
@@ -236,23 +248,7 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
             // With no known alerting default, as in Create mode where none was read, the editor
             // starts with alerting off.
             IsAlertingByDefault = CurrentIsAlertingByDefault ?? false;
-            if (Mode is ViewEditorMode.Create)
-            {
-                IsChanged = false;
-                foreach (var column in Columns.OfType<FolioViewEditorColumn>())
-                {
-                    column.FolioFormula.IsChanged = false;
-                    // A new view's columns start from a formula that is always true, and that
-                    // value counts as unchanged.
-                    column.FolioFormula.Value = ResultNode.True;
-                }
-                // In Create mode a formula counts as changed only when it differs from the
-                // always-true starting value.
-                predicate.IsChanged = predicate.CurrentValue is not ResultNode(true);
-                visibility.IsChanged = visibility.CurrentValue is not ResultNode(true);
-            }
-            else
-                RefreshCurrentUnderGate();
+            RefreshCurrentUnderGate();
             UpdateUnderGate();
         }
     }
@@ -267,4 +263,422 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
     }
 
     sealed record IssuedApplication(FolioViewEditorFormula Formula, string InitialName);
+
+    readonly IEntityScope? scope;
+    readonly ILogger<FolioViewEditor> logger;
+    /// <summary>
+    /// The gate under which the status of columns, formulas and parameters is worked out again.
+    /// </summary>
+    internal readonly Lock? statusManager;
+
+    /// <summary>
+    /// Edits a view of the view manager: the one with the options' id, or a new one (for the options'
+    /// scope, or a copy of the view to duplicate), committing it through the view manager's apply.
+    /// </summary>
+    public FolioViewEditor(ViewEditorOptions options, IViewManager viewManager, IDynamoCore dynamoCore, IFormulaChecker formulaChecker, IFormulaPatterns formulaPatterns, ILifetimeScope lifetimeScope, IRuntimeFormulaTranscoder runtimeFormulaTranscoder, ILogger<FolioViewEditor> logger)
+    {
+        this.viewManager = viewManager;
+        this.dynamoCore = dynamoCore;
+        this.formulaChecker = formulaChecker;
+        this.formulaPatterns = formulaPatterns;
+        this.lifetimeScope = lifetimeScope;
+        this.runtimeFormulaTranscoder = runtimeFormulaTranscoder;
+        this.logger = logger;
+        statusManager = gate;
+        TaskManager = new(logger);
+        Mode = options.ViewId is null ? ViewEditorMode.Creating : ViewEditorMode.Modifying;
+        _ViewId = options.ViewId ?? Guid.NewGuid();
+        duplicateViewId = options.DuplicateViewId;
+        scope = options.Scope;
+        _Columns = new(columns);
+        _Parameters = new(parameters);
+        predicate = new(this, ViewEditorFormulaRole.Predicate);
+        visibility = new(this, ViewEditorFormulaRole.Visibility);
+        Initialization = InitializeAsync();
+    }
+
+    /// <summary>
+    /// Reports the faults of the edits applied in the background.
+    /// </summary>
+    internal EditorTaskManager TaskManager { get; }
+
+    internal sealed class EditorTaskManager(ILogger logger)
+    {
+        public void ObserveException(AggregateException exception) => logger.LogError(exception, "An edit of a view failed.");
+    }
+
+    IView? TryGetView(Guid viewId) => viewManager.Views.FirstOrDefault(view => view.Id == viewId);
+
+    /// <summary>
+    /// The entity type the view's rows are, which its formulas start from.
+    /// </summary>
+    BuiltInType RequireResolvedKind() => kind.Match(user => user.EntityScope, selection => selection.EntityScope, _ => new BuiltInEntityScope(BuiltInType.ListValue), _ => new BuiltInEntityScope(BuiltInType.Assignment)) switch
+    {
+        BuiltInEntityScope { BuiltInType: var builtInType } => builtInType,
+        _ => BuiltInType.ListValue
+    };
+
+    Type RootType => RequireResolvedKind() switch
+    {
+        BuiltInType.Person => typeof(IDynamoPerson),
+        BuiltInType.WorkItem => typeof(IDynamoWorkItem),
+        BuiltInType.Assignment => typeof(IDynamoAssignment),
+        BuiltInType.TimeSlice => typeof(IDynamoTimeSlice),
+        BuiltInType.Trait => typeof(IDynamoTrait),
+        _ => typeof(IDynamoListValue)
+    };
+
+    IReadOnlyDictionary<Guid, DataType> ParameterDataTypes => FolioParameters.Where(parameter => !parameter.IsDeleted).ToDictionary(parameter => parameter.Id, parameter => parameter.DataType);
+
+    IFormulaCheckingContext Context => dynamoCore.Read(() => dynamoCore.CheckingContextOf(ParameterDataTypes));
+
+    void SetKindUnderGate(OneOf<UserViewKind, SelectionViewKind, TraitSubjectViewKind, ActiveAssignmentsViewKind> kind, bool runInGate)
+    {
+        Kind = kind;
+        if (runInGate)
+            UpdateUnderGate();
+    }
+
+    /// <summary>
+    /// The name given, or the first of it numbered that no view has yet.
+    /// </summary>
+    string ComputeAvailableName(string name)
+    {
+        var names = viewManager.Views.Select(view => view.Name).ToHashSet(StringComparer.CurrentCultureIgnoreCase);
+        var available = name;
+        for (var number = 2; names.Contains(available); ++number)
+            available = $"{name} {number}";
+        return available;
+    }
+
+    string ComputeAvailableName(OneOf<UserViewKind, SelectionViewKind, TraitSubjectViewKind, ActiveAssignmentsViewKind> kind) =>
+        ComputeAvailableName(kind.IsT0 && kind.AsT0.EntityScope is BuiltInEntityScope { BuiltInType: var builtInType } ? $"New {builtInType} view" : "New view");
+
+    /// <summary>
+    /// Copies the source view into this editor as a new view: its kind, a name not yet taken, its
+    /// formulas, and its columns and parameters (all to be created).
+    /// </summary>
+    void PopulateFromSourceUnderGate(Guid sourceViewId, bool clean)
+    {
+        if (TryGetView(sourceViewId) is not { } source)
+            return;
+        SetKindUnderGate(source.Kind, runInGate: false);
+        name = ComputeAvailableName(source.Name);
+        isAlertingByDefault = source.IsAlertingByDefault;
+        if (clean)
+        {
+            columns.Clear();
+            parameters.Clear();
+        }
+        foreach (var parameter in source.Parameters.Values)
+            parameters.Add(new FolioViewEditorParameter(this, new ViewParameterDefinition(parameter.Id, parameter.Name, parameter.DataType, parameter.TraitId), BindingKind.CreationRequired));
+        foreach (var column in source.Columns.Values)
+            columns.Add(new FolioViewEditorColumn(this, new ViewColumnDefinition(Guid.NewGuid(), column.Name, column.Display), BindingKind.CreationRequired));
+        predicate.Value = source.Predicate;
+        visibility.Value = source.Visibility;
+    }
+
+    /// <summary>
+    /// Takes the view as stored now; anything stored other than what was loaded is a conflict.
+    /// </summary>
+    void RefreshCurrentUnderGate()
+    {
+        if (view is null)
+            return;
+        CurrentName = view.Name;
+        CurrentIsAlertingByDefault = view.IsAlertingByDefault;
+        predicate.SetCurrent(view.Predicate);
+        visibility.SetCurrent(view.Visibility);
+        foreach (var column in FolioColumns.Where(column => !column.IsCreated))
+        {
+            if (view.Columns.TryGetValue(column.Id, out var viewColumn))
+            {
+                column.CurrentName = viewColumn.Name;
+                column.FolioFormula.SetCurrent(viewColumn.Display);
+            }
+            else
+                column.IsDeletedElsewhere = true;
+        }
+        foreach (var parameter in FolioParameters.Where(parameter => !parameter.IsCreated))
+        {
+            if (view.Parameters.TryGetValue(parameter.Id, out var viewParameter))
+                parameter.CurrentName = viewParameter.Name;
+            else
+                parameter.IsDeletedElsewhere = true;
+        }
+    }
+
+    /// <summary>
+    /// Checks every formula and works out whether the view, its columns and its parameters are
+    /// changed, conflicted and valid.
+    /// </summary>
+    void UpdateUnderGate()
+    {
+        var context = Context;
+        foreach (var formula in Formulas)
+            formula.Update(context);
+        foreach (var column in FolioColumns)
+        {
+            column.IsChanged = column.IsCreated || column.IsDeleted || column.Name != column.BaselineName || column.FolioFormula.IsChanged;
+            column.IsConflicted = column.IsDeletedElsewhere || !column.IsCreated && (column.CurrentName != column.BaselineName || column.FolioFormula.IsConflicted);
+            column.IsValid = column.IsDeleted || !string.IsNullOrWhiteSpace(column.Name) && column.FolioFormula.IsValid;
+        }
+        var formulas = Formulas.ToList();
+        foreach (var parameter in FolioParameters)
+        {
+            parameter.IsChanged = parameter.IsCreated || parameter.IsDeleted || parameter.Name != parameter.BaselineName;
+            parameter.IsConflicted = parameter.IsDeletedElsewhere || !parameter.IsCreated && parameter.CurrentName != parameter.BaselineName;
+            parameter.IsValid = parameter.IsDeleted || !string.IsNullOrWhiteSpace(parameter.Name);
+            parameter.References = [.. formulas.Where(formula => Refers(formula.Value, parameter.Id))];
+        }
+        IsNameChanged = Mode is ViewEditorMode.Creating || name != baselineName;
+        IsNameConflicted = Mode is ViewEditorMode.Modifying && currentName != baselineName;
+        IsChanged = IsNameChanged || isAlertingByDefault != baselineIsAlertingByDefault || formulas.Any(formula => formula.IsChanged) || FolioColumns.Any(column => column.IsChanged) || FolioParameters.Any(parameter => parameter.IsChanged);
+        IsConflicted = IsDeletedElsewhere || IsNameConflicted || predicate.IsConflicted || visibility.IsConflicted || FolioColumns.Any(column => column.IsConflicted) || FolioParameters.Any(parameter => parameter.IsConflicted);
+        IsValid = !IsDeletedElsewhere && !string.IsNullOrWhiteSpace(name) && predicate.IsValid && visibility.IsValid && FolioColumns.All(column => column.IsValid) && FolioParameters.All(parameter => parameter.IsValid);
+    }
+
+    static bool Refers(IFormulaNode? node, Guid parameterId) => node switch
+    {
+        FormulaFunctionCallNode { FormulaFunction: FormulaFunction.DateTimeParameter or FormulaFunction.GuidParameter or FormulaFunction.StringParameter, Parameters: [FormulaGuidNode { Guid: var id }] } => id == parameterId,
+        FormulaFunctionCallNode { Parameters: var arguments } => arguments.Any(argument => Refers(argument, parameterId)),
+        FormulaFormulaNode { Value: var value } => Refers(value, parameterId),
+        _ => false
+    };
+
+    /// <summary>
+    /// The changes a commit sends: for a new view, all of it; for a stored one, what changed.
+    /// </summary>
+    ViewChanges CreateChanges()
+    {
+        using (gate.EnterScope())
+        {
+            var isCreating = Mode is ViewEditorMode.Creating;
+            return new(ViewId,
+                isCreating ? kind.Match(user => user.EntityScope, selection => selection.EntityScope, _ => null, _ => null) : null,
+                isCreating || name != baselineName ? name : null,
+                isCreating || predicate.IsChanged, predicate.Value,
+                isCreating || visibility.IsChanged, visibility.Value,
+                [.. FolioParameters.Where(parameter => parameter.IsCreated && !parameter.IsDeleted).Select(parameter => new ViewParameterDefinition(parameter.Id, parameter.Name, parameter.DataType, parameter.TraitId))],
+                FolioParameters.Where(parameter => !parameter.IsCreated && !parameter.IsDeleted && parameter.Name != parameter.BaselineName).ToDictionary(parameter => parameter.Id, parameter => parameter.Name),
+                [.. FolioParameters.Where(parameter => !parameter.IsCreated && parameter.IsDeleted).Select(parameter => parameter.Id)],
+                [.. FolioColumns.Where(column => column.IsCreated && !column.IsDeleted).Select(column => new ViewColumnDefinition(column.Id, column.Name, column.FolioFormula.Value!))],
+                [.. FolioColumns.Where(column => !column.IsCreated && !column.IsDeleted && column.IsChanged).Select(column => new ViewColumnDefinition(column.Id, column.Name, column.FolioFormula.Value!))],
+                [.. FolioColumns.Where(column => !column.IsCreated && column.IsDeleted).Select(column => column.Id)],
+                isCreating || isAlertingByDefault != baselineIsAlertingByDefault ? isAlertingByDefault : null);
+        }
+    }
+
+    void HandleViewManagerChanged(object? sender, NotifyCollectionChangedEventArgs e)
+    {
+        using (gate.EnterScope())
+        {
+            if (Mode is ViewEditorMode.Modifying && view is not null && TryGetView(ViewId) is null)
+                IsDeletedElsewhere = true;
+            UpdateUnderGate();
+        }
+    }
+
+    void HandleViewManagerParametersChanged(object? sender, PropertyChangedEventArgs e) => ObserveChanges();
+
+    void HandleViewParameterPropertyChanged(object? sender, PropertyChangedEventArgs e) => ObserveChanges();
+
+    void HandleViewColumnPropertyChanged(Guid columnId) => ObserveChanges();
+
+    /// <summary>
+    /// Works out the status of the editor again against the view as stored now.
+    /// </summary>
+    internal void ObserveChanges()
+    {
+        using (gate.EnterScope())
+        {
+            if (IsDisposed)
+                return;
+            RefreshCurrentUnderGate();
+            UpdateUnderGate();
+        }
+    }
+
+    internal void ObserveColumnsStatus(Lock statusGate)
+    {
+        using (statusGate.EnterScope())
+            UpdateUnderGate();
+    }
+
+    internal void ObserveFormulaStatus(Lock statusGate) => ObserveColumnsStatus(statusGate);
+
+    internal void ObserveParametersStatus(Lock statusGate) => ObserveColumnsStatus(statusGate);
+
+    internal ValueTask SetColumnNameAsync(FolioViewEditorColumn column, string value)
+    {
+        column.SetName(value);
+        ObserveChanges();
+        return ValueTask.CompletedTask;
+    }
+
+    internal ValueTask SetFormulaValueAsync(FolioViewEditorFormula formula, IFormulaNode? value)
+    {
+        formula.SetPendingValue(value);
+        ObserveChanges();
+        return ValueTask.CompletedTask;
+    }
+
+    internal ValueTask SetViewParameterNameAsync(FolioViewEditorParameter parameter, string value)
+    {
+        parameter.SetName(value);
+        ObserveChanges();
+        return ValueTask.CompletedTask;
+    }
+
+    internal FormulaCheck CheckFormula(IFormulaNode formula, IFormulaCheckingContext context) => formulaChecker.Check(formula, context);
+
+    internal IFormulaBuilder StartBuilding(IFormulaNode? formula, bool isRequired) =>
+        lifetimeScope.Resolve<Func<FormulaBuilderOptions, IFormulaBuilder>>()(new() { Context = Context, Formula = formula, IsRequired = isRequired, Parameters = ParameterDataTypes, RootType = RootType });
+
+    internal IFormulaText StartTyping(IFormulaTextNames names, bool isRequired) =>
+        lifetimeScope.Resolve<Func<FormulaTextOptions, IFormulaText>>()(new() { Context = Context, IsRequired = isRequired, Names = names, Parameters = ParameterDataTypes, RootType = RootType });
+
+    internal IFormulaPatternApplication? Recognize(IFormulaNode? formula) =>
+        formula is null ? null : formulaPatterns.TryRecognize(formula, RequireResolvedKind(), Context, ParameterDataTypes);
+
+    /// <inheritdoc/>
+    public IViewEditorColumn CreateColumn(string name, IFormulaNode display)
+    {
+        var column = new FolioViewEditorColumn(this, new ViewColumnDefinition(Guid.NewGuid(), name, display), BindingKind.CreationRequired);
+        columns.Add(column);
+        ObserveChanges();
+        return column;
+    }
+
+    /// <inheritdoc/>
+    public IViewEditorColumn CreateColumn(IFormulaPatternApplication application)
+    {
+        foreach (var parameter in application.CreatedParameters)
+            parameters.Add(new FolioViewEditorParameter(this, parameter, BindingKind.CreationRequired));
+        var column = (FolioViewEditorColumn)CreateColumn(application.Name ?? application.Pattern.Name, application.Formula!);
+        issuedApplications.AddOrUpdate(application, new IssuedApplication(column.FolioFormula, column.Name));
+        return column;
+    }
+
+    /// <inheritdoc/>
+    public IViewEditorParameter CreateParameter(string name, DataType dataType, Guid? traitId)
+    {
+        var parameter = new FolioViewEditorParameter(this, new ViewParameterDefinition(Guid.NewGuid(), name, dataType, traitId), BindingKind.CreationRequired);
+        parameters.Add(parameter);
+        ObserveChanges();
+        return parameter;
+    }
+
+    /// <inheritdoc/>
+    public IViewEditorParameter LetViewersChooseEntity(IEntityScope scope) => scope switch
+    {
+        BuiltInEntityScope { BuiltInType: var builtInType } => CreateParameter(builtInType.ToString(), builtInType switch
+        {
+            BuiltInType.Person => DataType.Person,
+            BuiltInType.WorkItem => DataType.WorkItem,
+            BuiltInType.Assignment => DataType.Assignment,
+            BuiltInType.TimeSlice => DataType.TimeSlice,
+            BuiltInType.Trait => DataType.Trait,
+            _ => DataType.ListValue
+        }, null),
+        TraitEntityScope { TraitId: var traitId } => CreateParameter("Choice", DataType.ListValue, traitId),
+        _ => throw new ArgumentOutOfRangeException(nameof(scope))
+    };
+
+    /// <inheritdoc/>
+    public void ResetName() => Name = Mode is ViewEditorMode.Modifying ? baselineName : ComputeAvailableName(kind);
+
+    /// <inheritdoc/>
+    public IFormulaPatternApplication StartApplyingColumnPattern(FormulaPattern pattern)
+    {
+        var application = formulaPatterns.StartApplying(pattern, Context, ParameterDataTypes, subject: RequireResolvedKind());
+        return application;
+    }
+
+    /// <inheritdoc/>
+    public IFormulaPatternDraft StartDraftingColumnPattern(IViewEditorColumn column) =>
+        formulaPatterns.StartDrafting(column.Display.Value, column.Name ?? string.Empty, RequireResolvedKind(), Context, FolioParameters.ToDictionary(parameter => parameter.Id, parameter => parameter.Name));
+
+    /// <summary>
+    /// The condition a column's example value gives for the filter, with the parameters it lets
+    /// viewers choose created; the predicate then also requires it.
+    /// </summary>
+    internal IReadOnlyList<IViewEditorParameter> AddExampleFilter(FolioViewEditorColumn column, IViewEntryValue example, ViewEditorExampleFilter filter)
+    {
+        var display = column.FolioFormula.Value!;
+        var value = example is ViewEntryEntityValue entity ? entity.Id : example.AsObject;
+        var created = new List<IViewEditorParameter>();
+        IFormulaNode call(FormulaFunction function, params IFormulaNode[] arguments) => new FormulaFunctionCallNode(function, arguments);
+        IFormulaNode parameterOf(string parameterName)
+        {
+            var (dataType, function) = value switch
+            {
+                DateTimeOffset => (DataType.DateTime, FormulaFunction.DateTimeParameter),
+                Guid => (DataType.Id, FormulaFunction.GuidParameter),
+                _ => (DataType.SingleLineText, FormulaFunction.StringParameter)
+            };
+            var parameter = CreateParameter(parameterName, dataType, null);
+            created.Add(parameter);
+            return call(function, new FormulaGuidNode(null, parameter.Id));
+        }
+        var literal = LiteralOf(value);
+        var condition = filter switch
+        {
+            ViewEditorExampleFilter.Like => call(FormulaFunction.Equal, display, literal!),
+            ViewEditorExampleFilter.Unlike => call(FormulaFunction.Not, call(FormulaFunction.Equal, display, literal!)),
+            ViewEditorExampleFilter.AtLeast => call(FormulaFunction.Not, call(FormulaFunction.LessThan, display, literal!)),
+            ViewEditorExampleFilter.AtMost => call(FormulaFunction.Not, call(FormulaFunction.GreaterThan, display, literal!)),
+            ViewEditorExampleFilter.LetViewersChoose => call(FormulaFunction.Equal, display, parameterOf(column.Name)),
+            _ => call(FormulaFunction.And, call(FormulaFunction.Not, call(FormulaFunction.LessThan, display, parameterOf($"{column.Name} from"))), call(FormulaFunction.Not, call(FormulaFunction.GreaterThan, display, parameterOf($"{column.Name} to"))))
+        };
+        predicate.Value = predicate.Value is null or FormulaBooleanNode { Value: true } ? condition : call(FormulaFunction.And, predicate.Value, condition);
+        return created;
+    }
+
+    /// <summary>
+    /// The filters a column's example value can give: equal or not for any value, at least and at
+    /// most for ordered ones, and a choice left to viewers for text, ids and dates (and a range of
+    /// dates).
+    /// </summary>
+    internal static IReadOnlyList<ViewEditorExampleFilter> GetExampleFilters(IViewEntryValue example)
+    {
+        var value = example is ViewEntryEntityValue entity ? entity.Id : example.AsObject;
+        if (LiteralOf(value) is null)
+            return [];
+        List<ViewEditorExampleFilter> filters = [ViewEditorExampleFilter.Like, ViewEditorExampleFilter.Unlike];
+        if (value is long or double or decimal or DateTimeOffset or TimeSpan)
+            filters.AddRange([ViewEditorExampleFilter.AtLeast, ViewEditorExampleFilter.AtMost]);
+        if (value is string or Guid or DateTimeOffset)
+            filters.Add(ViewEditorExampleFilter.LetViewersChoose);
+        if (value is DateTimeOffset)
+            filters.Add(ViewEditorExampleFilter.LetViewersChooseRange);
+        return filters;
+    }
+
+    static IFormulaNode? LiteralOf(object? value) => value switch
+    {
+        string text => new FormulaStringNode(text),
+        long number => new FormulaLongNode(number),
+        double number => new FormulaDoubleNode(number),
+        decimal number => new FormulaDecimalNode(number),
+        DateTimeOffset dateTime => new FormulaDateTimeNode(dateTime),
+        TimeSpan timeSpan => new FormulaTimeSpanNode(timeSpan),
+        bool boolean => new FormulaBooleanNode(boolean),
+        Guid id => new FormulaGuidNode(null, id),
+        _ => null
+    };
+
+    protected override bool Dispose(bool disposing)
+    {
+        if (disposing)
+        {
+            ((INotifyCollectionChanged)viewManager.Views).CollectionChanged -= HandleViewManagerChanged;
+            if (view is not null)
+                view.PropertyChanged -= HandleViewManagerParametersChanged;
+            foreach (var parameter in FolioParameters)
+                if (parameter.ViewParameter is INotifyPropertyChanged notifyParameter)
+                    notifyParameter.PropertyChanged -= HandleViewParameterPropertyChanged;
+        }
+        return true;
+    }
 }

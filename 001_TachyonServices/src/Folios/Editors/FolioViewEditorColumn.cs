@@ -103,4 +103,33 @@ public class FolioViewEditorColumn(FolioViewEditor editor, ViewColumnDefinition 
     }
 
     internal string? ProposedName { get; set; }
+
+    /// <summary>
+    /// The display formula, as the editor reads it.
+    /// </summary>
+    internal FolioViewEditorFormula FolioFormula => folioDisplay;
+
+    /// <summary>
+    /// The view's column this one is bound to, when there is one.
+    /// </summary>
+    internal Tachyon.Services.Views.IViewColumn? Definition { get; init; }
+
+    internal void SetName(string value) => SetField(ref name, value, nameof(Name));
+
+    public IReadOnlyList<IViewEditorParameter> AddExampleFilter(IViewEntryValue example, ViewEditorExampleFilter filter) => editor.AddExampleFilter(this, example, filter);
+
+    public void Delete()
+    {
+        IsDeleted = true;
+        editor.ObserveChanges();
+    }
+
+    public IReadOnlyList<ViewEditorExampleFilter> GetExampleFilters(IViewEntryValue example) => FolioViewEditor.GetExampleFilters(example);
+
+    public void Reset()
+    {
+        IsDeleted = false;
+        SetName(baselineName);
+        folioDisplay.Reset();
+    }
 }

@@ -85,4 +85,67 @@ public class FolioViewEditorFormula : PropertyChangeNotifier, IViewEditorFormula
             editor.ObserveChanges();
         }, TaskContinuationOptions.ExecuteSynchronously | TaskContinuationOptions.OnlyOnFaulted);
     }
+
+    /// <summary>
+    /// A column's display formula: bound to the view's, or to be created.
+    /// </summary>
+    internal FolioViewEditorFormula(FolioViewEditor editor, IFormulaNode display, bool isBound)
+    {
+        this.editor = editor;
+        role = ViewEditorFormulaRole.Display;
+        isRequired = true;
+        pendingValue = display;
+        if (isBound)
+            BaselineValue = currentValue = display;
+    }
+
+    /// <summary>
+    /// The view's predicate or visibility.
+    /// </summary>
+    internal FolioViewEditorFormula(FolioViewEditor editor, ViewEditorFormulaRole role)
+    {
+        this.editor = editor;
+        this.role = role;
+        isRequired = role is ViewEditorFormulaRole.Predicate;
+    }
+
+    /// <summary>
+    /// Sets the value as loaded, which is also the value stored and the value edited.
+    /// </summary>
+    internal void InitializeBaseline(IFormulaNode value, IRuntimeFormulaNode? runtimeValue)
+    {
+        BaselineValue = CurrentValue = pendingValue = value;
+        BaselineRuntimeValue = CurrentRuntimeValue = RuntimeValue = runtimeValue;
+    }
+
+    internal void SetPendingValue(IFormulaNode? value) => SetField(ref pendingValue, value, nameof(Value));
+
+    /// <summary>
+    /// Takes the value as stored now; a value other than the one loaded is a conflict.
+    /// </summary>
+    internal void SetCurrent(IFormulaNode? value)
+    {
+        CurrentValue = value;
+        IsConflicted = !FormulaNodeEqualityComparer.Instance.Equals(value, BaselineValue);
+    }
+
+    /// <summary>
+    /// Checks the value, and works out whether it is changed and valid.
+    /// </summary>
+    internal void Update(IFormulaCheckingContext context)
+    {
+        Check = pendingValue is null ? null : editor.CheckFormula(pendingValue, context);
+        IsValid = pendingValue is null ? !isRequired : Check!.IsValid;
+        IsChanged = !FormulaNodeEqualityComparer.Instance.Equals(pendingValue, BaselineValue);
+    }
+
+    public void Apply(IFormulaPatternApplication application) => Value = application.Formula;
+
+    public IFormulaPatternApplication? Recognize() => editor.Recognize(pendingValue);
+
+    public void Reset() => Value = CurrentValue ?? BaselineValue;
+
+    public IFormulaBuilder StartBuilding() => editor.StartBuilding(pendingValue, isRequired);
+
+    public IFormulaText StartTyping(IFormulaTextNames names) => editor.StartTyping(names, isRequired);
 }

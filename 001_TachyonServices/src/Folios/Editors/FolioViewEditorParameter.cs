@@ -107,4 +107,24 @@ public class FolioViewEditorParameter(FolioViewEditor editor, ViewParameterDefin
     readonly Guid? traitId = viewParameter.TraitId;
 
     public Guid? TraitId => traitId;
+
+    /// <summary>
+    /// The view's parameter this one is bound to, when there is one.
+    /// </summary>
+    internal Tachyon.Services.Views.IViewParameter? ViewParameter { get; init; }
+
+    internal void SetName(string value) => SetField(ref name, value, nameof(Name));
+
+    public void Delete()
+    {
+        IsDeleted = true;
+        editor.ObserveChanges();
+    }
+
+    public void Reset()
+    {
+        IsDeleted = false;
+        SetName(baselineName);
+        editor.ObserveChanges();
+    }
 }
