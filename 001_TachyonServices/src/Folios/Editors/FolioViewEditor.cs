@@ -155,7 +155,10 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
         }
         try
         {
-            if (await viewManager.ApplyViewChangesAsync(CreateChanges()).ConfigureAwait(false))
+            // A new view is created with its formulas and parameters first; its columns follow in
+            // the view manager's apply.
+            if ((Mode is ViewEditorMode.Modifying || await viewManager.CreateUserViewAsync(ViewId, kind.AsT0.EntityScope, name!, predicate.Value!, visibility.Value!, FolioParameters.Where(parameter => !parameter.IsDeleted).ToDictionary(parameter => parameter.Id, parameter => (parameter.Name, parameter.DataType, parameter.TraitId))).ConfigureAwait(false))
+                && await viewManager.ApplyViewChangesAsync(CreateChanges()).ConfigureAwait(false))
             {
                 IsCommitted = true;
                 return true;
@@ -447,7 +450,8 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
     };
 
     /// <summary>
-    /// The changes a commit sends: for a new view, all of it; for a stored one, what changed.
+    /// The changes a commit sends: for a new view (created with its formulas and parameters), its
+    /// columns; for a stored one, what changed.
     /// </summary>
     ViewChanges CreateChanges()
     {
@@ -455,11 +459,11 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
         {
             var isCreating = Mode is ViewEditorMode.Creating;
             return new(ViewId,
-                isCreating ? kind.Match(user => user.EntityScope, selection => selection.EntityScope, _ => null, _ => null) : null,
-                isCreating || name != baselineName ? name : null,
-                isCreating || predicate.IsChanged, predicate.Value,
-                isCreating || visibility.IsChanged, visibility.Value,
-                [.. FolioParameters.Where(parameter => parameter.IsCreated && !parameter.IsDeleted).Select(parameter => new ViewParameterDefinition(parameter.Id, parameter.Name, parameter.DataType, parameter.TraitId))],
+                null,
+                !isCreating && name != baselineName ? name : null,
+                !isCreating && predicate.IsChanged, predicate.Value,
+                !isCreating && visibility.IsChanged, visibility.Value,
+                [.. FolioParameters.Where(parameter => !isCreating && parameter.IsCreated && !parameter.IsDeleted).Select(parameter => new ViewParameterDefinition(parameter.Id, parameter.Name, parameter.DataType, parameter.TraitId))],
                 FolioParameters.Where(parameter => !parameter.IsCreated && !parameter.IsDeleted && parameter.Name != parameter.BaselineName).ToDictionary(parameter => parameter.Id, parameter => parameter.Name),
                 [.. FolioParameters.Where(parameter => !parameter.IsCreated && parameter.IsDeleted).Select(parameter => parameter.Id)],
                 [.. FolioColumns.Where(column => column.IsCreated && !column.IsDeleted).Select(column => new ViewColumnDefinition(column.Id, column.Name, column.FolioFormula.Value!))],
