@@ -1,5 +1,6 @@
 using Tachyon.Data;
 using Tachyon.Services.Dynamo;
+using Tachyon.Services.Formulas;
 
 namespace Tachyon.Services.Folios.Editors;
 
@@ -47,4 +48,41 @@ internal static class DynamoEntityLookupExtensions
         }
         return values;
     }
+
+    /// <summary>
+    /// A context checking formulas against the graph's traits (and the parameters given).
+    /// </summary>
+    public static FormulaCheckingContext CheckingContextOf(this IDynamoQueryable core, IReadOnlyDictionary<Guid, DataType>? parameters = null)
+    {
+        using var query = core.QueryEntities(new BuiltInEntityScope(BuiltInType.Trait));
+        var traits = query.OfType<IDynamoTrait>().ToList();
+        return new(parameters ?? new Dictionary<Guid, DataType>(), traits.ToDictionary(trait => trait.Id, trait => trait.DataType), traits.ToDictionary(trait => trait.Id, trait =>
+        {
+            using var subjectQuery = core.QueryIntrinsicValue(trait, IntrinsicValue.TraitSubject, scalarMode: QueryScalarMode.First);
+            return (ITraitSubject)subjectQuery.Value;
+        }));
+    }
+
+    /// <summary>
+    /// The type of the graph's entities of a scope, which formulas about them start from.
+    /// </summary>
+    public static Type EntityTypeOf(IEntityScope scope) => scope switch
+    {
+        BuiltInEntityScope { BuiltInType: BuiltInType.Person } => typeof(IDynamoPerson),
+        BuiltInEntityScope { BuiltInType: BuiltInType.WorkItem } => typeof(IDynamoWorkItem),
+        BuiltInEntityScope { BuiltInType: BuiltInType.Assignment } => typeof(IDynamoAssignment),
+        BuiltInEntityScope { BuiltInType: BuiltInType.TimeSlice } => typeof(IDynamoTimeSlice),
+        BuiltInEntityScope { BuiltInType: BuiltInType.Trait } => typeof(IDynamoTrait),
+        _ => typeof(IDynamoListValue)
+    };
+
+    /// <summary>
+    /// The subject of the traits describing the entities of a scope.
+    /// </summary>
+    public static ITraitSubject TraitSubjectOf(IEntityScope scope) => scope switch
+    {
+        BuiltInEntityScope { BuiltInType: var builtInType } => new BuiltInTraitSubject(builtInType),
+        TraitEntityScope { TraitId: var traitId } => new TraitTraitSubject(traitId),
+        _ => throw new ArgumentOutOfRangeException(nameof(scope))
+    };
 }
