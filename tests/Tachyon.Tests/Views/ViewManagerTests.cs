@@ -170,18 +170,22 @@ public sealed class ViewManagerTests : IDisposable, IFormulaTextNames
     }
 
     [Fact]
-    public async Task ChartSumsTheTimeOfEachWorkItem()
+    public async Task ChartSumsTheTimeSlicesOfEachDay()
     {
-        await CreateViewAsync("""Not(Equal(TraitValue([Team]), ""))""");
-        using var chart = await Views.OpenChartAsync(viewId, personId, new ChartDefinition { CategoryColumnId = nameColumnId, Measure = ChartMeasure.Sum, MeasureColumnId = timeColumnId, Order = ChartOrder.Largest });
+        await CreateViewAsync("True");
+        Guid slicesViewId = Guid.NewGuid(), startColumnId = Guid.NewGuid(), lengthColumnId = Guid.NewGuid();
+        Assert.True(await Views.CreateUserViewAsync(slicesViewId, new BuiltInEntityScope(BuiltInType.TimeSlice), "Slices", Formula("True"), Formula("True"), new Dictionary<Guid, (string Name, DataType DataType, Guid? TraitId)>()));
+        Assert.True(await Views.CreateColumnAsync(slicesViewId, startColumnId, "Start", Formula("TimeSliceRangeStart")));
+        Assert.True(await Views.CreateColumnAsync(slicesViewId, lengthColumnId, "Length", Formula("TimeSliceRangeLength")));
 
+        using var chart = await Views.OpenChartAsync(slicesViewId, personId, new ChartDefinition { CategoryColumnId = startColumnId, CategoryBucket = ChartDateBucket.Day, Measure = ChartMeasure.Sum, MeasureColumnId = lengthColumnId, Order = ChartOrder.Natural });
         Assert.Equal(ChartInvalidity.None, chart.Data.Invalidity);
-        Assert.Equal(["Report", "Budget", "Cleanup"], chart.Data.Categories.Select(category => category.Value.AsObject));
-        Assert.Equal([TimeSpan.FromHours(3), TimeSpan.FromHours(0.5), TimeSpan.Zero], chart.Data.Cells.Select(cells => Assert.Single(cells).AsObject));
+        Assert.Equal([monday.Date, monday.Date.AddDays(1)], chart.Data.Categories.Select(category => ((DateTimeOffset)category.Value.AsObject!).Date));
+        Assert.Equal([TimeSpan.FromHours(1), TimeSpan.FromHours(2.5)], chart.Data.Cells.Select(cells => Assert.Single(cells).AsObject));
         Assert.Equal(TimeSpan.FromHours(3.5), chart.Data.GrandTotal.AsObject);
         using var csv = new StringWriter();
         await chart.WriteCsvAsync(csv);
-        Assert.Contains("Report,3:00:00,3:00:00", csv.ToString());
+        Assert.Contains("2026-01-06 00:00:00,2:30:00,2:30:00", csv.ToString());
     }
 
     [Fact]
