@@ -136,13 +136,25 @@ public partial class FolioView
 	}
 
 	Task InitializeSystemAsync(IEntityScope entityScope) =>
-		InitializeSystemAsync(() => dataStore.GetSystemViewAsync(entityScope), id => dataStore.CreateSystemViewAsync(id, entityScope, entityScope.ToString() ?? string.Empty));
+		InitializeSystemAsync(() => dataStore.GetSystemViewAsync(entityScope), id => dataStore.CreateSystemViewAsync(id, entityScope, SystemViewName(entityScope)));
 
 	Task InitializeSystemAsync(ITraitSubject traitSubject) =>
-		InitializeSystemAsync(() => dataStore.GetSystemViewAsync(traitSubject), id => dataStore.CreateSystemViewAsync(id, traitSubject, traitSubject.ToString() ?? string.Empty));
+		InitializeSystemAsync(() => dataStore.GetSystemViewAsync(traitSubject), id => dataStore.CreateSystemViewAsync(id, traitSubject, SystemViewName(traitSubject)));
 
 	Task InitializeActiveAssignmentsAsync() =>
 		InitializeSystemAsync(dataStore.GetActiveAssignmentsViewAsync, id => dataStore.CreateActiveAssignmentsViewAsync(id, "Active assignments"));
+
+	/// <summary>
+	/// A system view is named for the built-in type or the trait of its scope or subject.
+	/// </summary>
+	static string SystemViewName(object scopeOrSubject) => scopeOrSubject switch
+	{
+		BuiltInEntityScope builtIn => builtIn.BuiltInType.ToString(),
+		BuiltInTraitSubject builtIn => builtIn.BuiltInType.ToString(),
+		TraitEntityScope trait => trait.TraitId.ToString(),
+		TraitTraitSubject trait => trait.TraitId.ToString(),
+		_ => string.Empty
+	};
 
 	/// <summary>
 	/// A system view is read from the store, and created there the first time it is needed.

@@ -54,6 +54,17 @@ public partial class FolioViewManager
     }
 
     /// <summary>
+    /// A user view whose entity scope changed is read again from the store in place of the one that was.
+    /// </summary>
+    async Task ReplaceUserViewAsync(IView view, IEntityScope entityScope)
+    {
+        using (_viewsGate.EnterScope())
+            _views.Remove(view);
+        await view.TerminateAsync();
+        await InitializeSystemViewAsync(CreateView(new UserViewOptions { Id = view.Id, EntityScope = entityScope, CollectionSynchronizationReaderWriterLock = _collectionSynchronizationReaderWriterLock, PeopleQuery = _peopleQuery }));
+    }
+
+    /// <summary>
     /// Keeps a selection view for each entity scope: the built-in types and the list values of each list trait.
     /// </summary>
     Task ProcessEntityScopesCollectionChangeQueueAsync() =>

@@ -145,7 +145,10 @@ public partial class FolioViewManager
             try
             {
                 await _dataStore.ApplyViewChangesAsync(changes, new Dictionary<Guid, IFormulaNode>());
-                await target.ApplyChangesAsync(changes);
+                if (changes.EntityScope is not null && target.Kind.IsT0)
+                    await ReplaceUserViewAsync(target, changes.EntityScope);
+                else
+                    await target.ApplyChangesAsync(changes);
                 _log.ApplyViewChangesApplied(changes.ViewId);
                 return true;
             }
