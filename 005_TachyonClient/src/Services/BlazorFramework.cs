@@ -18,4 +18,23 @@ public class BlazorFramework : PropertyChangeNotifier, IBlazorFramework
     public ILifetimeScope MainLayoutLifetimeScope { get; set; } = null!;
 
     public ViewportSize ViewportSize { get; set; }
+
+    int waitingCount;
+
+    public bool IsWaiting => waitingCount > 0;
+
+    public async Task<T> ExecuteWithWaitCursorAsync<T>(Func<Task<T>> work)
+    {
+        if (Interlocked.Increment(ref waitingCount) == 1)
+            OnPropertyChanged(nameof(IsWaiting));
+        try
+        {
+            return await work();
+        }
+        finally
+        {
+            if (Interlocked.Decrement(ref waitingCount) == 0)
+                OnPropertyChanged(nameof(IsWaiting));
+        }
+    }
 }

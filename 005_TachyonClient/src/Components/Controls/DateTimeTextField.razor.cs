@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
-using Tachyon.Client.Services.TextParsing;
 
 namespace Tachyon.Client.Components.Controls
 {
@@ -12,11 +11,11 @@ namespace Tachyon.Client.Components.Controls
     /// Text box that parses typed date-time text into a value and also offers a picker;
     /// ValueChanged fires only when the value actually changes.
     /// </summary>
-    public class DateTimeTextField : ComponentBase
+    public partial class DateTimeTextField : ComponentBase
     {
         bool isPickerOpen, isPickerViewPending;
         DateTimeOffset? knownValue;
-        MudExtensions.MudDateTimePicker<DateTimeOffset?> picker;
+        MudDatePicker picker;
         string text;
         MudTextField<string> textField;
 
@@ -76,7 +75,7 @@ namespace Tachyon.Client.Components.Controls
             {
                 isPickerOpen = false;
                 await textField.SetText(text);
-                await ((MudFormComponent<string, string>)textField).ValidateAsync();
+                await ((MudFormComponent<string, string>)textField).Validate();
             }
         }
 
@@ -93,19 +92,42 @@ namespace Tachyon.Client.Components.Controls
             text = newText;
             // Unparseable text yields null, so the bound value is cleared while the text stays as
             // typed.
-            await SetValueAsync(DateTimeTextParser.Parse(newText)?.ToDateTimeOffset());
+            await SetValueAsync(DateTimeOffset.TryParse(newText, CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal, out var parsed) ? parsed : null);
         }
+
+        /// <summary>
+        /// A value set from outside shows as its text; text being typed stays as typed.
+        /// </summary>
+        protected override void OnParametersSet()
+        {
+            if (Value != knownValue)
+            {
+                knownValue = Value;
+                text = Value?.ToLocalTime().ToString("g", CultureInfo.CurrentCulture);
+            }
+        }
+
+        /// <summary>
+        /// The picker chooses a day and keeps the time of day typed (or midnight).
+        /// </summary>
+        Task HandlePickerDateChangedAsync(DateTime? date) =>
+            HandlePickerValueChangedAsync(date is { } day ? new DateTimeOffset(day.Date + (Value?.ToLocalTime().TimeOfDay ?? TimeSpan.Zero), TimeZoneInfo.Local.GetUtcOffset(day.Date)) : null);
 
         async Task SetValueAsync(DateTimeOffset? value)
         {
             if (Value != value)
+            {
+                knownValue = value;
+                if (value is not null)
+                    text = value.Value.ToLocalTime().ToString("g", CultureInfo.CurrentCulture);
                 await ValueChanged.InvokeAsync(value);
+            }
         }
 
         /// <summary>
         /// Before the text field has rendered there is nothing to validate and this completes at
         /// once.
         /// </summary>
-        public Task ValidateAsync() => ((MudFormComponent<string, string>)textField)?.ValidateAsync() ?? Task.CompletedTask;
+        public Task ValidateAsync() => ((MudFormComponent<string, string>)textField)?.Validate() ?? Task.CompletedTask;
     }
 }

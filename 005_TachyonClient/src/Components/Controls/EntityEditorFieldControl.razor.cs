@@ -1,12 +1,12 @@
 using System;
 using System.Threading.Tasks;
 using Epiforge.Extensions.Blazor;
+using Epiforge.Extensions.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using MudBlazor;
 using Nito.AsyncEx;
-using Tachyon.Client.Models;
 using Tachyon.Client.Services;
 using Tachyon.Data;
 using Tachyon.Services.Editors;
@@ -17,10 +17,9 @@ namespace Tachyon.Client.Components.Controls
     /// Editor for one field's value; it loads the current value into the typed property matching
     /// the field's data type and can offer a list of choices.
     /// </summary>
-    public class EntityEditorFieldControl : ReactiveComponentBase
+    public partial class EntityEditorFieldControl : ReactiveComponentBase
     {
-        MudExtensions.MudSelectExtended<IEntityEditorFieldValueChoice> choiceSelect;
-        readonly EntryValueBinderCache entryValueBinders = new();
+        MudSelect<IEntityEditorFieldValueChoice> choiceSelect;
         ElementReference inputContainer;
         bool isEditingMultiLineText, isFocusRequestHandled, isMultiLineTextFocusPending;
         MudTextField<string> multiLineTextField;
@@ -74,9 +73,58 @@ namespace Tachyon.Client.Components.Controls
 
         async Task HandleCreateChoiceOnClickAsync()
         {
-            var entityIds = await DialogService.SelectCreateEntitiesAsync(Field.Editor, parameterizedField?.ValueType.Iri);
+            var entityIds = await DialogService.ShowCreateChoiceDialogAsync(BlazorFramework, Field);
             if (entityIds?.Count > 0)
-                parameterizedField!.Values.AddFromEntity(entityIds[0]);
+                Field.Value = entityIds[0];
+        }
+
+        IEntityEditorField? watchedField;
+
+        /// <summary>
+        /// The field renders again as its value, validity or choices change.
+        /// </summary>
+        protected override void OnParametersSet() =>
+            Watch(Field, out watchedField);
+
+        /// <summary>
+        /// Whether the field is chosen from its choices (an entity or a list value) rather than typed.
+        /// </summary>
+        bool IsChoice => Field.DataType is DataType.Id or DataType.Subject or DataType.DataType or DataType.ListValue or DataType.Person or DataType.WorkItem or DataType.Assignment or DataType.TimeSlice or DataType.Trait;
+
+        bool IsReadOnly => Field.ReadOnlyReason is not EntityEditorFieldReadOnlyReason.None;
+
+        string? ErrorText => Field.Invalidity switch
+        {
+            EntityEditorFieldInvalidity.Required => $"{Field.Name} is required",
+            EntityEditorFieldInvalidity.ReferenceDeleted => "That was deleted",
+            _ => null
+        };
+
+        static string ChoiceText(IEntityEditorFieldValueChoice? choice) =>
+            choice is null ? string.Empty : choice.Entry?.Values.Values.FirstOrDefault() is { } value ? TimingFormulaValueControl.Format(value) : choice.Value.ToString() ?? string.Empty;
+
+        /// <summary>
+        /// Writes a value the person gave back to the field.
+        /// </summary>
+        void SetValue(object? value) =>
+            Field.Value = value;
+
+        void SetRange(DateTimeOffset? start, DateTimeOffset? end)
+        {
+            (RangeStartValue, RangeEndValue) = (start, end);
+            if (start is { } rangeStart && end is { } rangeEnd && rangeStart <= rangeEnd)
+                SetValue(new DateTimeOffsetRange(rangeStart, rangeEnd));
+            else if (start is null && end is null)
+                SetValue(null);
+        }
+
+        void SetTimeSpanText(string? text)
+        {
+            TimeSpanText = text;
+            if (string.IsNullOrWhiteSpace(text))
+                SetValue(null);
+            else if (TimeSpan.TryParse(text, System.Globalization.CultureInfo.CurrentCulture, out var length))
+                SetValue(length);
         }
 
         async Task HandleInputOnKeyDownAsync(KeyboardEventArgs e)
@@ -121,83 +169,68 @@ namespace Tachyon.Client.Components.Controls
             var field = Field;
             // A field without a path has no value to load; any leftover values on the previous
             // parameterized field are cleared first.
-            if (!(field?.Path.IsSet ?? false))
+            if (field is null)
             {
-                if ((parameterizedField is IEntityEditorParameterizedField) && (parameterizedField.Values.Count > 0))
-                    parameterizedField.Values.Clear();
                 parameterizedField = field;
                 return;
             }
-            var value = field.Values.Always();
-            var valueType = field.ValueType;
-            var isMultiLineText = valueType is TextDataType textDataType && textDataType.IsMultiline;
+            var value = field.Value;
+            var valueType = field.DataType;
+            var isMultiLineText = valueType is DataType.MultiLineText;
             // Multiline text needs no choices, so it returns before the asynchronous choice
             // update.
             if (isMultiLineText)
             {
                 isEditingMultiLineText = false;
                 isMultiLineTextFocusPending = false;
-                TextValue = value.AsString;
+                TextValue = value as string;
                 parameterizedField = field;
                 return;
             }
             // Resumes on the captured context so the properties below are set on the renderer's
             // thread.
-            await field.Values.EntityEditor.UpdateChoicesAsync(field).ConfigureAwait(true);
+            await field.Initialization.ConfigureAwait(true);
             // If Field changed while choices were loading, a newer call owns the state, so this
             // stale one stops.
-            if (field.Index != Field.Index)
+            if (field != Field)
                 return;
-            if (field.Values.Count > 0 && field is IEntityEditorParameterizedField)
-                field.Values.Clear();
             switch (valueType)
             {
-                case BooleanDataType:
-                    BooleanValue = value.AsBoolean;
+                case DataType.Boolean:
+                    BooleanValue = value as bool?;
                     break;
-                case DecimalDataType:
-                    DecimalValue = value.AsDecimal;
+                case DataType.Decimal:
+                    DecimalValue = value as decimal?;
                     break;
-                case DateOnlyDataType:
-                case DateTimeDataType:
-                case DateTimeOffsetDataType:
-                case TimeOnlyDataType:
-                    var dateTime = value.AsDateTimeOffset;
-                    switch (valueType)
-                    {
-                        case DateOnlyDataType:
-                            // Date-only fields drop the time of day.
-                            dateTime = dateTime?.Date;
-                            break;
-                    }
+                case DataType.DateTime:
+                    var dateTime = value as DateTimeOffset?;
                     DateTimeValue = dateTime;
                     pendingRangeStart = null;
                     pendingRangeEnd = null;
                     break;
-                case DateTimeRangeDataType:
-                    var rangeValue = value.AsRange;
+                case DataType.DateTimeRange:
+                    var rangeValue = value as DateTimeOffsetRange?;
                     RangeStartValue = rangeValue?.Start;
                     RangeEndValue = rangeValue?.End;
                     pendingRangeEnd = null;
                     pendingRangeStart = null;
                     break;
-                case FloatDataType:
-                    FloatValue = value.AsDouble;
+                case DataType.Float:
+                    FloatValue = value as double?;
                     break;
-                case IntegerDataType:
-                    IntegerValue = value.AsInt64;
+                case DataType.Integer:
+                    IntegerValue = value as long?;
                     break;
-                case TextDataType:
-                    TextValue = value.AsString;
+                case DataType.SingleLineText:
+                    TextValue = value as string;
                     break;
-                case TimeSpanDataType:
-                    TimeSpanText = value.AsTimeSpan?.ToString();
+                case DataType.TimeSpan:
+                    TimeSpanText = (value as TimeSpan?)?.ToString();
                     pendingTimeSpanText = null;
                     break;
             }
-            // IRI and trait values are not matched against the choice list.
-            if ((valueType is not IriDataType) && (valueType is not TraitDataType) && field.Footprint.IsSet)
-                SelectedChoice = field.Values.EntityEditor.FindChoice(value);
+            // A value is matched against the choice list, where the field offers one.
+            SelectedChoice = field.Choices.FirstOrDefault(choice => Equals(choice.Value, value));
             parameterizedField = field;
         }
 
@@ -225,7 +258,7 @@ namespace Tachyon.Client.Components.Controls
                     InvokeAsync(() =>
                     {
                         if (multiLineTextField is not null && outerIsMultiLineTextFocusPending)
-                            multiLineTextField.FocusAsync().ContinueWith(t =>
+                            multiLineTextField.FocusAsync().AsTask().ContinueWith(t =>
                             {
                                 t.DismissCancellation();
                             }).Forget();

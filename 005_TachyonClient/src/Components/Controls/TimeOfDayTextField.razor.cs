@@ -31,6 +31,18 @@ public partial class TimeOfDayTextField : ComponentBase
     public EventCallback<TimeSpan> ValueChanged { get; set; }
 
     /// <summary>
+    /// A value set from outside shows as its text.
+    /// </summary>
+    protected override void OnParametersSet()
+    {
+        if (knownValue != Value)
+        {
+            knownValue = Value;
+            text = Value.ToString(@"hh\:mm\:ss\.FFFFFFF");
+        }
+    }
+
+    /// <summary>
     /// Text that fails to parse puts the current value back, so the field never keeps unparsed
     /// input.
     /// </summary>

@@ -4,8 +4,8 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using MudBlazor;
 using Tachyon.Client.Services;
+using Tachyon.Data;
 using Tachyon.Services;
-using Tachyon.Session.Services;
 
 namespace Tachyon.Client.Components.Controls;
 
@@ -67,14 +67,8 @@ public partial class TimingControl : ReactiveComponentBase
         if (animation is not null)
         {
             var formula = ClientSession!.TimingFormulas.FirstOrDefault(candidate => candidate.Id == timingFormulaId);
-            // When the formula is not in the list, the current formula's assignment is used
-            // instead if its id matches.
-            if (formula is null
-                && ClientSession.CurrentTimingFormula?.Id == timingFormulaId
-                && ClientSession.CurrentTimingFormula.CurrentUser is TimingFormulaAssignmentCurrentUser currentUser)
-                formula = (ITimingFormula)currentUser.TimingFormulaAssignment.TimingFormula;
             if (formula is not null
-                && !await BlazorFramework.TryWriteToClipboardAsync(formula.ToString(CultureInfo.CurrentCulture)))
+                && !await TryWriteToClipboardAsync(TimingFormulaValueControl.Format(formula.Kind is TimingFormulaKind.Readout ? ClientSession.TimingReadout : ClientSession.TimingLabel)))
                 await DialogService.ShowMessageBox("Timing Service", markupMessage: new($"<p>Couldn’t copy <code>{formula}</code> to the clipboard.</p>"), yesText: "OK");
         }
         StateHasChanged();
@@ -82,7 +76,7 @@ public partial class TimingControl : ReactiveComponentBase
 
     async Task HandleManageOnClickAsync()
     {
-        await DialogService.ShowAsync<TimingFormulasDialog>(ClientSession!.FormulasKind());
+        await DialogService.ShowTimingFormulasDialogAsync(BlazorFramework, ClientSession!);
     }
 
     /// <summary>
@@ -102,7 +96,7 @@ public partial class TimingControl : ReactiveComponentBase
         // ends before the stop is awaited.
         await runningAnimation.InvokeVoidAsync("finish");
         await DestroyAnimationAsync(runningAnimation);
-        await ClientSession!.StopAsync();
+        await ClientSession!.StopTimingAsync();
         isStopping = false;
         StateHasChanged();
     }
@@ -115,18 +109,18 @@ public partial class TimingControl : ReactiveComponentBase
         await base.OnAfterRenderAsync(firstRender);
         // The loading flag keeps a render that overlaps a load in progress from starting a second
         // animation.
-        if (ClientSession is null || ClientSession.Disposed || isAnimationLoading)
+        if (ClientSession is null || isAnimationLoading)
             return;
-        if (ClientSession.IsRunning && animation is null)
+        if (ClientSession.TimingTimeSliceId is not null && animation is null)
         {
             // The loop retries until an animation exists or the session stops, and a lost script
             // connection ends it.
-            while (ClientSession.IsRunning && animation is null)
+            while (ClientSession.TimingTimeSliceId is not null && animation is null)
             {
                 isAnimationLoading = true;
                 try
                 {
-                    animation = await JSRuntime.InvokeAsync<IJSObjectReference>("meerkat.animateOpacity", animationClassName, ClientSession.CurrentMilestone, ClientSession.SessionDuration);
+                    animation = await JSRuntime.InvokeAsync<IJSObjectReference>("meerkat.animateOpacity", animationClassName, ClientSession.TimingResumedFrom, null);
                 }
                 catch (JSDisconnectedException)
                 {
@@ -138,13 +132,37 @@ public partial class TimingControl : ReactiveComponentBase
                 }
             }
         }
-        else if (!ClientSession.IsRunning && animation is not null)
+        else if (ClientSession.TimingTimeSliceId is null && animation is not null)
         {
             // The field is cleared before awaiting teardown so a later render cannot destroy the
             // same animation twice.
             var runningAnimation = animation;
             animation = null;
             await DestroyAnimationAsync(runningAnimation);
+        }
+    }
+
+    IClientSession? watchedClientSession;
+
+    [Inject]
+    IAppClipboard Clipboard { get; set; } = default!;
+
+    /// <summary>
+    /// The control renders again whenever the session's timing changes.
+    /// </summary>
+    protected override void OnParametersSet() =>
+        Watch(ClientSession, out watchedClientSession);
+
+    async Task<bool> TryWriteToClipboardAsync(string text)
+    {
+        try
+        {
+            await Clipboard.SetTextAsync(text);
+            return true;
+        }
+        catch (JSException)
+        {
+            return false;
         }
     }
 

@@ -7,7 +7,7 @@ using Tachyon.Services;
 
 namespace Tachyon.Client.Components.Controls;
 
-public class TimingFormulaValueControl : ReactiveComponentBase
+public partial class TimingFormulaValueControl : ReactiveComponentBase
 {
     private bool areParametersSet;
     private IClientSession clientSession;
@@ -25,6 +25,24 @@ public class TimingFormulaValueControl : ReactiveComponentBase
 
     Task HandleOnClickAsync(MouseEventArgs e) =>
         OnClick.InvokeAsync(e);
+
+    /// <summary>
+    /// The value renders again whenever the session's timing values change.
+    /// </summary>
+    protected override void OnParametersSet() =>
+        Watch(ClientSession, out clientSession);
+
+    /// <summary>
+    /// The text a timing formula's value shows: an entity by its label, a length as hours, minutes and seconds.
+    /// </summary>
+    public static string Format(IViewEntryValue? value) => value switch
+    {
+        null or ViewEntryNullValue => string.Empty,
+        ViewEntryEntityValue entity => entity.Label,
+        ViewEntryTimeSpanValue { Value: var length } => $"{(int)length.TotalHours}:{length:mm\\:ss}",
+        ViewEntryFaultValue fault => fault.Message,
+        _ => Convert.ToString(value.AsObject, System.Globalization.CultureInfo.CurrentCulture) ?? string.Empty
+    };
 
     public override Task SetParametersAsync(ParameterView parameters)
     {

@@ -56,7 +56,8 @@ public partial class TimingSwitchPicker : ComponentBase, IDisposable
         isCommitting = isChange;
         try
         {
-            await TimingSwitch.SetEntityIdAsync(ClientSession.Context, selectedEntityId);
+            if (selectedEntityId is { } entityId && pager is not null)
+                await (ClientSession.TimingTimeSliceId is null ? ClientSession.StartTimingAsync(ScopeOf(pager.Perspective.View), entityId) : ClientSession.ChangeTimingAsync(ScopeOf(pager.Perspective.View), entityId));
         }
         finally
         {
@@ -71,7 +72,7 @@ public partial class TimingSwitchPicker : ComponentBase, IDisposable
             return;
         // The create call is awaited, so another call may have set the pager meanwhile; the first
         // pager assigned wins and a later one is not stored.
-        var localPager = await ClientSession.Views.PerspectiveOf<Timing>().CreatePagerAsync(limit: 300, wraps: false);
+        var localPager = await ClientSession.OpenSwitchPagerAsync();
         if (pager is null)
             pager = localPager;
     }
@@ -97,14 +98,7 @@ public partial class TimingSwitchPicker : ComponentBase, IDisposable
         // A blank search never creates an item; Enter uses the same check.
         if (string.IsNullOrWhiteSpace(searchText))
             return;
-        var error = await InLiveContext(liveContext => TimingSwitch.SetValueAsOfNewTimingAsync(liveContext, searchText));
-        // On error the picker stays open with the search text kept so it can be corrected.
-        if (error is not null)
-        {
-            errorText = error;
-            return;
-        }
-        await CreateWorkItem.InvokeAsync();
+        await CreateWorkItem.InvokeAsync(new() { Name = searchText, ViewId = pager?.Perspective.View.Id });
         searchText = string.Empty;
         isOpen = false;
     }
@@ -136,14 +130,13 @@ public partial class TimingSwitchPicker : ComponentBase, IDisposable
 
     async Task HandleViewOnClickAsync(Guid viewId)
     {
-        var view = await InLiveContext(liveContext => liveContext.Views.WithViewIdAsync(viewId));
-        if (view is null)
+        if (ClientSession.ViewPerspectives.All(viewPerspective => viewPerspective.View.Id != viewId))
             errorText = "That view is no longer available because it either moved or was deleted.";
         else
-            await ClientSession.Views.OpenAsync(view);
+            await ClientSession.SetSwitchViewAsync(viewId);
         StateHasChanged();
-        // Runs after the error or the open view has been rendered.
-        await pager.SeekOrReleaseGroupAsync();
+        // Runs after the error or the chosen view has been rendered.
+        await ReopenPagerAsync();
     }
 
     public async Task OpenAsync()
@@ -161,7 +154,7 @@ public partial class TimingSwitchPicker : ComponentBase, IDisposable
         {
             // Subscribed once on first render and the session remembered so that the same instance
             // is the one later unsubscribed.
-            ClientSession.ContextPropertyChanged += ClientSession_ContextPropertyChanged;
+            ClientSession.PropertyChanged += ClientSession_ContextPropertyChanged;
             subscribedClientSession = ClientSession;
         }
 
@@ -195,7 +188,7 @@ public partial class TimingSwitchPicker : ComponentBase, IDisposable
             // An open picker keeps its pager, and a pager already released is not disposed twice.
             if (isOpen || pager is null)
                 return;
-            await pager.DisposeAsync();
+            pager.Dispose();
             pager = null;
             isPagerReopenRequested = true;
             StateHasChanged();
@@ -219,6 +212,102 @@ public partial class TimingSwitchPicker : ComponentBase, IDisposable
         areParametersSet = true;
 
         return base.SetParametersAsync(parameters);
+    }
+
+    /// <summary>
+    /// The entity scope a view lists, in which its entities are timed.
+    /// </summary>
+    static IEntityScope ScopeOf(IView view) => view.Kind.Match(
+        user => user.EntityScope,
+        selection => selection.EntityScope,
+        traitSubject => new BuiltInEntityScope(BuiltInType.WorkItem),
+        activeAssignments => new BuiltInEntityScope(BuiltInType.Assignment));
+
+    /// <summary>
+    /// Opens the pager (or keeps the one open), stops any pending release of it, and lists its entries as choices.
+    /// </summary>
+    async Task OpenPagerAsync()
+    {
+        if (isOpeningPager)
+            return;
+        isOpeningPager = true;
+        try
+        {
+            pagerReleaseCancellationTokenSource?.Cancel();
+            pagerReleaseCancellationTokenSource = null;
+            await EnsurePagerAsync();
+            UpdateChoices();
+            selectedEntityId = ClientSession?.TimingWorkItemId;
+            isScrollRequested = true;
+        }
+        finally
+        {
+            isOpeningPager = false;
+        }
+        StateHasChanged();
+    }
+
+    async Task ReopenPagerAsync()
+    {
+        pager?.Dispose();
+        pager = null;
+        ++pagerVersion;
+        await OpenPagerAsync();
+    }
+
+    /// <summary>
+    /// The choices are the pager's entries whose first value has the search text, the timed one marked.
+    /// </summary>
+    void UpdateChoices() =>
+        choices = pager is null ? [] : [.. pager.Entries
+            .Select(entry => new Choice(entry.EntityId, TimingFormulaValueControl.Format(entry.Values.Values.FirstOrDefault()), entry.EntityId == ClientSession?.TimingWorkItemId))
+            .Where(choice => string.IsNullOrWhiteSpace(searchText) || choice.Text.Contains(searchText, StringComparison.CurrentCultureIgnoreCase))
+            .OrderBy(choice => choice.Text, StringComparer.CurrentCultureIgnoreCase)];
+
+    Task HandleSearchTextChangedAsync(string text)
+    {
+        searchText = text;
+        errorText = string.Empty;
+        UpdateChoices();
+        return Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// The timing, or the switch view, changed: the list shows it while open.
+    /// </summary>
+    void ClientSession_ContextPropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
+    {
+        if (e.PropertyName is nameof(IClientSession.SwitchViewId))
+            InvokeAsync(ReopenPagerAsync).Forget();
+        else if (e.PropertyName is nameof(IClientSession.TimingWorkItemId))
+            InvokeAsync(() =>
+            {
+                UpdateChoices();
+                StateHasChanged();
+            }).Forget();
+    }
+
+    /// <summary>
+    /// Closing the picker releases its pager after a while, unless it is opened again first.
+    /// </summary>
+    void Close()
+    {
+        isOpen = false;
+        pagerReleaseCancellationTokenSource?.Cancel();
+        pagerReleaseCancellationTokenSource = new CancellationTokenSource();
+        ReleasePagerLaterAsync(pagerReleaseCancellationTokenSource.Token).Forget();
+    }
+
+    public void Dispose()
+    {
+        if (isDisposed)
+            return;
+        isDisposed = true;
+        if (subscribedClientSession is not null)
+            subscribedClientSession.PropertyChanged -= ClientSession_ContextPropertyChanged;
+        pagerReleaseCancellationTokenSource?.Cancel();
+        pager?.Dispose();
+        pager = null;
     }
 
     sealed record Choice(Guid EntityId, string Text, bool IsTimed);

@@ -114,23 +114,6 @@ public static partial class DialogExtensions
             return (await dialog.Result)?.Data as ColumnPatternDialogResult ?? ColumnPatternDialogResult.Canceled;
         });
 
-        public Task<IReadOnlyList<Guid>> ShowCreateChoiceDialogAsync(IBlazorFramework blazorFramework, IEntityEditorField field) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-        {
-            var editor = await field.ValueEntityEditorAsync();
-            return await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor);
-        });
-
-        // The first editor is created eagerly. The factory lets the dialog start creating further
-        // entities with the same scope and defaults.
-        public Task<IReadOnlyList<Guid>> ShowCreateEntityDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IEntityScope scope, IReadOnlyDictionary<IntrinsicValue, object?>? defaults = null) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-            await dialogService.ShowEntityEditorDialogAsync(blazorFramework, await clientSession.StartCreatingEntityAsync(scope, defaults), () => clientSession.StartCreatingEntityAsync(scope, defaults)));
-
-        public Task<IReadOnlyList<Guid>> ShowCreateTraitDialogAsync(IBlazorFramework blazorFramework, IEntityEditor editor) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-        {
-            var traitEditor = await editor.StartCreatingTraitAsync();
-            return await dialogService.ShowEntityEditorDialogAsync(blazorFramework, traitEditor);
-        });
-
         public Task<Guid?> ShowCreateViewDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IEntityScope scope) => StaticDispatcher.DispatchAsync(async Task<Guid?> () =>
         {
             var editor = await clientSession.StartCreatingViewAsync(scope);
@@ -158,37 +141,6 @@ public static partial class DialogExtensions
             await dialogService.SavePresetForLaterAsync("Your Data", async file => await clientSession.SavePresetAsync(file.FullName, contents));
             return true;
         });
-
-        public Task<IReadOnlyList<Guid>> ShowCreateWorkItemToTimeDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, string? name, Guid? nameTraitId) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-        {
-            var editor = await clientSession.StartCreatingEntityAsync(Scope<WorkItemToTime>.New);
-            // The name is applied only when a trait id is given and the editor has a field for
-            // that trait. Otherwise it is silently skipped. A null name is still set.
-            if (nameTraitId is { } nonNullNameTraitId && editor.Fields.FirstOrDefault(field => field.TraitId == nonNullNameTraitId) is { } nameTraitField)
-                await nameTraitField.SetValueAsync(name);
-            return await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor);
-        });
-
-        // Without a caption, the entity type's public name is humanized, so "WorkItem" becomes
-        // "Edit Work Item".
-        private async Task<IReadOnlyList<Guid>> ShowEntityEditorDialogAsync(IBlazorFramework blazorFramework, IEntityEditor editor, Func<ValueTask<IEntityEditor>>? startCreatingNextAsync = null, string? caption = null)
-        {
-            caption ??= "Edit " + editor.Scope.EntityType.GetPublicName().Humanize(LetterCasing.Title);
-            var dialog = await dialogService.ShowAsync<EntityEditorDialog>(caption, DialogParameters<EntityEditorDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Editor, editor).Add(d => d.StartCreatingNextAsync, startCreatingNextAsync));
-            var dialogResult = await dialog.Result;
-            // Only a confirmed dialog yields ids. Both ids give two entries, Entity first, then
-            // NewEntityId; one id gives one entry; neither gives an empty list. The time slice
-            // overloads count any entry as success.
-            return dialogResult?.Data is true
-                ? editor.NewEntityId is not null
-                    ? editor.Entity is not null
-                        ? [editor.Entity.Value, editor.NewEntityId.Value]
-                        : [editor.NewEntityId.Value]
-                    : editor.Entity is not null
-                        ? [editor.Entity.Value]
-                        : []
-                : [];
-        }
 
         // The same StartCreatingViewAsync name takes a view id here, unlike the scope-based call
         // used to create a fresh view.
@@ -248,12 +200,6 @@ public static partial class DialogExtensions
             var dialog = await dialogService.ShowAsync<MergeTimeDialog>("Merge Time", DialogParameters<MergeTimeDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.Merger, merger));
             var dialogResult = await dialog.Result;
             return dialogResult?.Data is true;
-        });
-
-        public Task<IReadOnlyList<Guid>> ShowModifyEntitiesDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IEntityScope scope, IReadOnlyList<Guid> entityIds) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-        {
-            var editor = await clientSession.StartEditingEntityAsync(scope, entityIds);
-            return await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor);
         });
 
         public Task<Guid?> ShowModifyViewDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, Guid viewId, Action<IViewEditor>? prepare = null) => StaticDispatcher.DispatchAsync(async Task<Guid?> () =>
@@ -350,14 +296,6 @@ public static partial class DialogExtensions
                     : []
                 : [];
         }
-
-        public Task<bool> ShowTimingFormulasDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
-        {
-            var formulasEditor = await clientSession.StartEditingTimingFormulasAsync();
-            var dialog = await dialogService.ShowAsync<TimingFormulasDialog>("Timing Formulas", DialogParameters<TimingFormulasDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Formulas, formulasEditor));
-            var dialogResult = await dialog.Result;
-            return dialogResult?.Data is true;
-        });
 
         private async Task<Guid?> ShowViewEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IViewEditor editor, bool isAddingColumn = false)
         {

@@ -216,5 +216,61 @@ public static partial class DialogExtensions
             var dialog = await dialogService.ShowAsync<SuccessDialog>(caption, new DialogParameters<SuccessDialog> { { d => d.Caption, caption }, { d => d.Text, text } });
             await dialog.Result;
         });
+
+        public Task<bool> ShowTimingFormulasDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            var formulasEditor = await clientSession.StartEditingTimingFormulasAsync();
+            var dialog = await dialogService.ShowAsync<TimingFormulasDialog>("Timing Formulas", DialogParameters<TimingFormulasDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.ClientSession, clientSession).Add(d => d.Editor, formulasEditor));
+            var dialogResult = await dialog.Result;
+            return dialogResult?.Data is true;
+        });
+
+        public Task<IReadOnlyList<Guid>> ShowCreateChoiceDialogAsync(IBlazorFramework blazorFramework, IEntityEditorField field) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+        {
+            var editor = await field.Editor.StartCreatingChoiceAsync(field);
+            return editor is null ? [] : await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor);
+        });
+
+        // The first editor is created eagerly. The factory lets the dialog start creating further
+        // entities with the same scope and defaults.
+        public Task<IReadOnlyList<Guid>> ShowCreateEntityDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IEntityScope scope, IReadOnlyDictionary<IntrinsicValue, object?>? defaults = null) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+            await dialogService.ShowEntityEditorDialogAsync(blazorFramework, await clientSession.StartCreatingEntityAsync(scope, defaults), () => clientSession.StartCreatingEntityAsync(scope, defaults)));
+
+        public Task<IReadOnlyList<Guid>> ShowCreateTraitDialogAsync(IBlazorFramework blazorFramework, IEntityEditor editor) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+        {
+            var traitEditor = await editor.StartCreatingTraitAsync();
+            return traitEditor is null ? [] : await dialogService.ShowEntityEditorDialogAsync(blazorFramework, traitEditor);
+        });
+
+        public Task<IReadOnlyList<Guid>> ShowCreateWorkItemToTimeDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, string? name, Guid? nameTraitId) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+        {
+            var editor = await clientSession.StartCreatingEntityAsync(new BuiltInEntityScope(BuiltInType.WorkItem));
+            await editor.Initialization;
+            // The name goes to the given trait's field, or without one to the work item's name (its required trait
+            // field); where the editor has no such field it is silently skipped. A null name is still set.
+            if (editor.TraitFields.FirstOrDefault(field => field.Source.IsT1 && (nameTraitId is { } nonNullNameTraitId ? field.Source.AsT1 == nonNullNameTraitId : field.IsRequired)) is { } nameTraitField)
+                nameTraitField.Value = name;
+            return await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor);
+        });
+
+        // Without a caption, the entity type's public name is humanized, so "WorkItem" becomes
+        // "Edit Work Item".
+        private async Task<IReadOnlyList<Guid>> ShowEntityEditorDialogAsync(IBlazorFramework blazorFramework, IEntityEditor editor, Func<ValueTask<IEntityEditor>>? startCreatingNextAsync = null, string? caption = null)
+        {
+            caption ??= "Edit " + (editor.Scope is BuiltInEntityScope scope ? scope.BuiltInType.ToString() : "List Value").Humanize(LetterCasing.Title);
+            var dialog = await dialogService.ShowAsync<EntityEditorDialog>(caption, DialogParameters<EntityEditorDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Editor, editor).Add(d => d.StartCreatingNextAsync, startCreatingNextAsync));
+            var dialogResult = await dialog.Result;
+            // Only a confirmed dialog yields ids: those it created, or else those it modified. The time slice
+            // overloads count any entry as success.
+            return dialogResult?.Data is IReadOnlyList<Guid> entityIds
+                ? entityIds.Count > 0 ? entityIds : editor.EntityIds
+                : [];
+        }
+
+        public Task<IReadOnlyList<Guid>> ShowModifyEntitiesDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IEntityScope scope, IReadOnlyList<Guid> entityIds) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+        {
+            var editor = await clientSession.StartModifyingEntitiesAsync(scope, entityIds);
+            return await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor);
+        });
     }
 }

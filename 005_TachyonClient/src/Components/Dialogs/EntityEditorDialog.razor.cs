@@ -6,10 +6,8 @@ using MudBlazor;
 using MudBlazor.Extensions;
 using Tachyon.Client.Components.Controls;
 using Tachyon.Client.Services;
-using Tachyon.Presets.Traits;
 using Tachyon.Services.Editors;
-using Vsg = Tachyon.Presets.Traits.Vsg;
-using Workitem = Tachyon.Presets.Traits.Workitem;
+using Microsoft.JSInterop;
 
 namespace Tachyon.Client.Components.Dialogs;
 
@@ -20,7 +18,6 @@ namespace Tachyon.Client.Components.Dialogs;
 public partial class EntityEditorDialog : ReactiveComponentBase
 {
     private IEntityEditor? currentEditor;
-    private readonly EntryValueBinderCache entryValueBinders = new();
     private ElementReference fieldsContainer;
     private Guid? focusRequestedTraitId;
     private MudForm form = null!;
@@ -54,7 +51,7 @@ public partial class EntityEditorDialog : ReactiveComponentBase
     /// Whether the editor of this dialog is committable.
     /// </summary>
     private bool IsCommittable =>
-        Editor is { CanCommit: true };
+        currentEditor is { IsValid: true };
 
     [CascadingParameter]
     private IMudDialogInstance? MudDialog { get; set; }
@@ -74,22 +71,11 @@ public partial class EntityEditorDialog : ReactiveComponentBase
     {
         // When a parameterized field is open its items belong to the owned editor, so that editor
         // becomes the container.
-        var container = parameterizedEditor is not null ? ownedEditor! : Editor!;
-        if (isCreatingContinuously && StartCreatingNextAsync is not null)
+        var container = currentEditor ?? Editor!;
+        var traitIds = await DialogService.ShowCreateTraitDialogAsync(BlazorFramework, container);
+        if (traitIds.Count > 0)
         {
-            // The parameterized editor is committed before its owner so the owner's commit
-            // includes the new field.
-            await parameterizedEditor!.CommitAsync();
-            await ownedEditor!.CommitAsync();
-            parameterizedEditor = null;
-            currentEditor = container;
-        }
-        else
-        {
-            var editor = container.BeginAddParameterizedItem(GetFieldKindId);
-            parameterizedEditor = editor;
-            currentEditor = editor;
-            icon = editor.Icon;
+            focusRequestedTraitId = traitIds[0];
             FocusField();
         }
         await InvokeAsync(StateHasChanged);
@@ -104,21 +90,17 @@ public partial class EntityEditorDialog : ReactiveComponentBase
         isCommitting = true;
         try
         {
-            var container = parameterizedEditor is not null ? ownedEditor! : Editor!;
+            var container = ownedEditor ?? Editor!;
             if (isCreatingContinuously && StartCreatingNextAsync is not null)
             {
-                await parameterizedEditor!.CommitAsync();
-                // Both commits are started before either is awaited; only the original editor's
-                // commit is awaited before the next entity begins.
-                var originalEditCommittedTask = Editor!.CommitAsync();
-                var newEditCommittedTask = container.CommitAsync();
-                await originalEditCommittedTask;
+                // The entity is committed before the next one begins.
+                createdEntityIds.AddRange(await container.CommitAsync());
                 container = await StartCreatingNextAsync();
             }
             else
             {
                 // The dialog result is whatever the editor's commit returns.
-                MudDialog!.Close(await Editor!.CommitAsync());
+                MudDialog!.Close(createdEntityIds.Concat(await container.CommitAsync()).ToList());
                 return;
             }
             // The next entity's editor becomes owned and current, and the field state and icon are
@@ -144,10 +126,34 @@ public partial class EntityEditorDialog : ReactiveComponentBase
         {
             // Cleared before the await so a render during focusing does not focus again.
             isFieldFocusPending = false;
-            await BlazorFramework.FocusFirstFocusableChildAsync(fieldsContainer);
+            await JSRuntime.InvokeVoidAsync("tachyon.sharedRuntime.focusElement", fieldsContainer);
         }
         await base.OnAfterRenderAsync(firstRender);
     }
+
+    /// <summary>
+    /// The entities created so far while creating continuously.
+    /// </summary>
+    private readonly List<Guid> createdEntityIds = [];
+
+    [Inject]
+    private IJSRuntime JSRuntime { get; set; } = null!;
+
+    /// <summary>
+    /// The dialog shows its editor's fields, and renders again as they change.
+    /// </summary>
+    protected override void OnParametersSet()
+    {
+        if (currentEditor is null && Editor is not null)
+        {
+            currentEditor = Editor;
+            FocusField();
+        }
+        Watch(currentEditor, out currentEditor);
+    }
+
+    private void FocusField() =>
+        isFieldFocusPending = true;
 
     [Inject]
     private IDialogService DialogService { get; set; } = null!;

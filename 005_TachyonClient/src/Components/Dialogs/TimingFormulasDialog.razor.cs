@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Epiforge.Extensions.Blazor;
 using Microsoft.AspNetCore.Components;
@@ -17,7 +18,7 @@ namespace Tachyon.Client.Components.Dialogs;
 /// <summary>
 /// A dialog for editing an entity's <see cref="TimingFormula" /> collection.
 /// </summary>
-public class TimingFormulasDialog : ReactiveComponentBase
+public partial class TimingFormulasDialog : ReactiveComponentBase
 {
     /// <summary>
     /// Every kind the enum defines, in enum order.
@@ -25,8 +26,6 @@ public class TimingFormulasDialog : ReactiveComponentBase
     static readonly IReadOnlyList<TimingFormulaKind> kinds = (IReadOnlyList<TimingFormulaKind>)Enum.GetValues<TimingFormulaKind>();
 
     bool isCommitting;
-
-    FormulaLabels? labels;
 
     /// <summary>
     /// Each formula maps to its recognized node and whether it matched a user pattern.
@@ -66,38 +65,23 @@ public class TimingFormulasDialog : ReactiveComponentBase
     [Inject] IDialogService? DialogService { get; set; }
 
     /// <summary>
-    /// Vendor and Recurring kinds first ask for a column pattern and add it to a builder as a
-    /// conditional or plain run; the formula dialog opens for every kind either way.
+    /// A new formula of a kind starts as a copy of that kind's default formula, to be renamed and made the default.
     /// </summary>
-    async Task HandleAddOnClickAsync(TimingFormulaKind kind)
+    Task HandleAddOnClickAsync(TimingFormulaKind kind)
     {
-        var (labels, editor) = (this.labels!, Editor!);
-        if (kind is TimingFormulaKind.Vendor or TimingFormulaKind.Recurring)
-        {
-            var builder = FormulaBuilder.Create(labels.Root);
-            var columnPatternResult = await ColumnPatternDialog.ShowAsync(DialogService, patternBuilder: TimingFormulaIntentBuilder.CreateWithAllSlotsBoundAndCommitted());
-            if (columnPatternResult.WasSuccessful)
-                if (kind is TimingFormulaKind.Vendor)
-                    await builder.AddConditionalRunAsync(columnPatternResult.PatternBuilder, true);
-                else if (kind is TimingFormulaKind.Recurring)
-                    await builder.AddNonconditionalRunAsync(columnPatternResult.PatternBuilder);
-        }
-        var formulaResult = await TimingFormulaDialog.ShowAsync(DialogService, kind: kind);
-        // The formula is added only when the dialog succeeds and returns a non-null formula.
-        if (formulaResult is { WasSuccessful: true, Result: var formula and not null })
-            await editor.AddFormulaAsync(kind, formula);
+        var editor = Editor!;
+        if (editor.Formulas.FirstOrDefault(formula => formula.Kind == kind && formula.IsDefault) is { } defaultFormula)
+            editor.CreateFormula(kind, $"{defaultFormula.Name} (copy)", defaultFormula.Formula.Value);
+        return Task.CompletedTask;
     }
 
+    ReadOnlyObservableCollection<ITimingFormulasEditorFormula>? watchedFormulas;
+
     /// <summary>
-    /// When the pattern dialog is cancelled, the formula's answers stay as they were.
+    /// The dialog renders again as formulas are added or removed.
     /// </summary>
-    async Task HandleChangeAnswersOnClickAsync(ITimingFormulasEditorFormula formula)
-    {
-        var columnPatternResult = await ColumnPatternDialog.ShowAsync(DialogService, patternBuilder: TimingFormulaPatternEditor.CreateIntentBuilder(formula.Pattern!));
-        if (!columnPatternResult.WasSuccessful)
-            return;
-        await formula.AnswerPatternAsync(columnPatternResult.PatternBuilder);
-    }
+    protected override void OnParametersSet() =>
+        Watch(Editor?.Formulas, out watchedFormulas);
 
     async Task HandleOkOnClickAsync()
     {
@@ -116,37 +100,5 @@ public class TimingFormulasDialog : ReactiveComponentBase
             // Reset even if the commit throws, so CanCommit becomes true again.
             isCommitting = false;
         }
-    }
-
-    /// <summary>
-    /// Saving a pattern takes two steps, a column pattern and then its metadata, and cancelling
-    /// either step ends without dispatching.
-    /// </summary>
-    async Task HandleSaveAsPatternOnClickAsync(ITimingFormulasEditorFormula formula)
-    {
-        var columnPatternResult = await ColumnPatternDialog.ShowAsync(DialogService, patternBuilder: TimingFormulaPatternEditor.CreateIntentBuilder(formula.Pattern!));
-        if (!(columnPatternResult.WasSuccessful && columnPatternResult.PatternBuilder is var tokens))
-            return;
-        var dialogResult = await TimingFormulaPatternDialog.ShowAsync(DialogService, default, tokens);
-        if (!dialogResult.WasSuccessful)
-            return;
-        if (dialogResult is not { Result: { Id: var id, Label: var label, HexColor: var hexColor } metadata })
-            return;
-        // Each save creates a new entity and a new attachment, so saving twice makes two patterns.
-        var entityId = Guid.NewGuid();
-        var attachmentId = Guid.NewGuid();
-        await ClientSession!.DispatchAsync(new CreateTimingFormulaPatternPropose(entityId, attachmentId, metadata.Label!, hexColor, null, formula.Pattern!, null));
-    }
-
-    protected override async Task OnInitializedAsync()
-    {
-        // The labels are built from every tracked timing formula pattern in the session context.
-        labels = new([.. ClientSession!.Context.TimingFormulaPatterns.ReferenceWhere(Any.Of<TimingFormulaPattern>()).EnableTracking()])
-        {
-            // Questions are answered only when their timestamp expression asserts some bitemporal
-            // kind.
-            IsResponderEnabled = question => ((IFormulaNode<IFormulaIntent<BitemporalTimestampExpression>>)question.Node).Intent.Expression.Assertion != BitemporalAssertion.NotBitemporal,
-        };
-        await base.OnInitializedAsync();
     }
 }

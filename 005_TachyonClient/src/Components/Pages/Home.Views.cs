@@ -7,11 +7,6 @@ namespace Tachyon.Client.Components.Pages {
 
         SelectionLabels? traitSelectionNames;
         /// <summary>
-        /// Stays null until the timing control has rendered, and the Switch shortcut does nothing
-        /// until then.
-        /// </summary>
-        TimingControl? timingControl;
-        /// <summary>
         /// Stays null until the view perspective control has rendered, and the Create shortcut does
         /// nothing until then.
         /// </summary>
@@ -28,17 +23,6 @@ namespace Tachyon.Client.Components.Pages {
         public Task CreateShortcutAsync() =>
             selectedViewPerspective is not null && viewPerspectiveControl is { } vpc
                 ? vpc.CreateAsync()
-                : Task.CompletedTask;
-
-        /// <summary>
-        /// JavaScript interop entry point for the global Task-away-switch shortcut.
-        /// Delegates to <see cref="TimingControl.OpenSwitchAsync"/>; no-ops when the connection
-        /// hasn't been established yet or the timing control isn't rendered.
-        /// </summary>
-        [JSInvokable]
-        public Task SwitchShortcutAsync() =>
-            clientSession is not null && timingControl is { } tc
-                ? tc.OpenSwitchAsync()
                 : Task.CompletedTask;
 
         #endregion Shortcut Handlers

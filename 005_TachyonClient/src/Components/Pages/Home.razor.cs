@@ -61,6 +61,11 @@ namespace Tachyon.Client.Components.Pages {
         /// The Create shortcut acts only while a view perspective is selected here.
         /// </summary>
         IViewPerspective? selectedViewPerspective;
+        /// <summary>
+        /// Stays null until the timing control has rendered, and the Switch shortcut does nothing
+        /// until then.
+        /// </summary>
+        TimingControl? timingControl;
         MudMenu? viewsMenu;
         string? workspaceName;
 
@@ -160,6 +165,31 @@ namespace Tachyon.Client.Components.Pages {
 
         Task HandleSwitchWorkspaceOnClickAsync() => OpenWorkspaceAsync(allowCancel: true);
 
+        /// <summary>
+        /// JavaScript interop entry point for the global Task-away-switch shortcut.
+        /// Delegates to <see cref="TimingControl.OpenSwitchAsync"/>; no-ops when the connection
+        /// hasn't been established yet or the timing control isn't rendered.
+        /// </summary>
+        [JSInvokable]
+        public Task SwitchShortcutAsync() =>
+            clientSession is not null && timingControl is { } tc
+                ? tc.OpenSwitchAsync()
+                : Task.CompletedTask;
+
+        /// <summary>
+        /// Creates a work item (named as asked, in the entity editor) and times it: the timing control's and the
+        /// stopwatch's Create.
+        /// </summary>
+        async Task CreateWorkItemAndStartTimingAsync(StopwatchWorkItemCreation creation)
+        {
+            if (clientSession is not { } session)
+                return;
+            var scope = new BuiltInEntityScope(BuiltInType.WorkItem);
+            var workItemIds = await DialogService.ShowCreateWorkItemToTimeDialogAsync(BlazorFramework, session, creation.Name, session.TraitFieldNameTraitId);
+            if (workItemIds.Count > 0)
+                await (session.TimingTimeSliceId is null ? session.StartTimingAsync(scope, workItemIds[^1]) : session.ChangeTimingAsync(scope, workItemIds[^1]));
+        }
+
         #endregion Creation
 
         #region Workspace
@@ -213,6 +243,7 @@ namespace Tachyon.Client.Components.Pages {
             workspaceScope = scope;
             BlazorFramework.MainLayoutLifetimeScope = scope;
             Watch(session, out clientSession);
+            Stopwatch.Attach(session, CreateWorkItemAndStartTimingAsync);
             workspaceName = name;
             Settings.LastWorkspaceName = name;
             Settings.SetWorkspaceLastUsed(name, DateTimeOffset.Now);
@@ -228,6 +259,7 @@ namespace Tachyon.Client.Components.Pages {
             if (clientSession is { } session)
             {
                 clientSession = null;
+                Stopwatch.Detach();
                 workspaceName = null;
                 selectedViewPerspective = null;
                 await session.EndSessionAsync();
