@@ -84,7 +84,8 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioTimeframeEditorTimeSlice>().InstancePerDependency().ExternallyOwned();
         builder.RegisterType<FolioAwayResolver>().InstancePerDependency();
         builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
-        // The workspace's list value trait conventions (made from their options).
+        // The workspace's client session, its alerts, and its list value trait conventions (made from their options).
+        builder.RegisterType<FolioClientSession>().As<IClientSession>().InstancePerLifetimeScope();
         builder.RegisterType<FolioListValueTraitConventions>().As<IListValueTraitConventions>().InstancePerDependency();
         // Views: the manager (which also finds active assignments) reads the workspace's views when it opens;
         // the views, their columns, pagers and charts are made for each use (a chart in a child scope that

@@ -34,7 +34,6 @@ namespace Tachyon.Services.Folios
         event EventHandler<ClientSessionAlertedEventArgs>? alerted;
         event EventHandler<ClientSessionFaultedEventArgs>? faulted;
 
-        readonly FolioClientSessionAlerts alerts;
         PersonAway? away;
         readonly System.Threading.Lock awayGate = new();
         TimeSpan awayMinimumLength = TimeSpan.FromMinutes(5);
@@ -133,7 +132,6 @@ namespace Tachyon.Services.Folios
             Statuses = new(statuses);
             TimingFormulas = new(timingFormulas);
             ViewPerspectives = new(viewPerspectives);
-            alerts = lifetimeScope.Resolve<FolioClientSessionAlerts>(new TypedParameter(typeof(Func<bool>), () => isAwayDeferred), new TypedParameter(typeof(Action<ClientSessionAlertedEventArgs>), (Action<ClientSessionAlertedEventArgs>)(e => alerted?.Invoke(this, e))), new TypedParameter(typeof(SynchronizationContext), this.synchronizationContext));
             dataStore.Faulted += DataStoreFaulted;
             dynamoCore.PersonTimingSliceChanged += PersonTimingSliceChanged;
             dynamoCore.EntityDeleted += EntityDeleted;

@@ -1,0 +1,230 @@
+using INotifyPropertyChanged = System.ComponentModel.INotifyPropertyChanged;
+using Autofac;
+using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.Time.Testing;
+using Tachyon.Data;
+using Tachyon.Data.Sqlite;
+using Tachyon.Services;
+using Tachyon.Services.Dynamo;
+using Tachyon.Services.Views;
+
+namespace Tachyon.Tests.Session;
+
+/// <summary>
+/// The client session of a workspace file, resolved from the workspace's scope as the README says
+/// (RegisterWorkspace and RegisterSqliteWorkspace), with a fake clock.
+/// </summary>
+public sealed class ClientSessionTests : IDisposable
+{
+    static readonly DateTimeOffset start = new(2026, 1, 5, 9, 0, 0, TimeSpan.Zero);
+    static readonly Dictionary<Guid, ITraitValue> none = [];
+
+    readonly Guid nameTraitId = Guid.NewGuid(), reportId = Guid.NewGuid(), mailId = Guid.NewGuid();
+    readonly List<string> paths = [];
+    readonly FakeTimeProvider time = new(start);
+    readonly IContainer container;
+
+    public ClientSessionTests()
+    {
+        var builder = new ContainerBuilder().RegisterTachyonServices();
+        builder.RegisterInstance(time).As<TimeProvider>();
+        builder.RegisterInstance(new ClockOptions { TimeZone = TimeZoneInfo.Utc });
+        container = builder.Build();
+    }
+
+    public void Dispose()
+    {
+        container.Dispose();
+        SqliteConnection.ClearAllPools();
+        foreach (var path in paths)
+            File.Delete(path);
+    }
+
+    string NewPath()
+    {
+        var path = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.tachyon");
+        paths.Add(path);
+        return path;
+    }
+
+    async Task<(ILifetimeScope Workspace, IClientSession Session)> OpenAsync(string path)
+    {
+        var workspace = container.BeginLifetimeScope(builder => builder.RegisterWorkspace().RegisterSqliteWorkspace(path));
+        var session = workspace.Resolve<IClientSession>();
+        await session.InitializeAsync();
+        return (workspace, session);
+    }
+
+    static async Task CloseAsync(ILifetimeScope workspace, IClientSession session)
+    {
+        await session.TerminateAsync();
+        await workspace.Resolve<IDataStore>().TerminateAsync();
+        workspace.Dispose();
+    }
+
+    /// <summary>
+    /// A set-up workspace with two named work items and a label and a readout timing formula.
+    /// </summary>
+    async Task<(ILifetimeScope Workspace, IClientSession Session)> SetUpAsync(string path)
+    {
+        var (workspace, session) = await OpenAsync(path);
+        Assert.False(await session.IsWorkspaceSetupAsync());
+        await session.SetupWorkspaceAsync("Ada");
+        var core = workspace.Resolve<IDynamoCore>();
+        await core.ApplyTransactionAsync(new DynamoTransaction(
+        [
+            new CreateTraits([new Trait(nameTraitId, new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.SingleLineText, none)]),
+            new CreateWorkItems([new WorkItem(reportId, new Dictionary<Guid, ITraitValue> { [nameTraitId] = new StringTraitValue(DataType.SingleLineText, "Report") }), new WorkItem(mailId, new Dictionary<Guid, ITraitValue> { [nameTraitId] = new StringTraitValue(DataType.SingleLineText, "Mail") })]),
+        ], "work", session.PerspectivePersonId));
+        var labelId = Guid.NewGuid();
+        var readoutId = Guid.NewGuid();
+        await workspace.Resolve<ITimingFormulaManager>().ApplyTimingFormulaChangesAsync(new TimingFormulaChanges(
+        [
+            new TimingFormulaDefinition(labelId, TimingFormulaKind.Label, "Name", new FormulaFunctionCallNode(FormulaFunction.TraitValue, [new FormulaGuidNode(BuiltInType.Trait, nameTraitId)])),
+            new TimingFormulaDefinition(readoutId, TimingFormulaKind.Readout, "Time", new FormulaFunctionCallNode(FormulaFunction.Sum, [new FormulaSubjectNode(new BuiltInTraitSubject(BuiltInType.TimeSlice)), new FormulaFormulaNode(new FormulaIntrinsicValueNode(IntrinsicValue.TimeSliceRangeLength))])),
+        ], null, null, null));
+        await session.SetTimingFormulaAsync(labelId);
+        await session.SetTimingFormulaAsync(readoutId);
+        return (workspace, session);
+    }
+
+    static Task<T> WhenAsync<T>(INotifyPropertyChanged source, string propertyName, Func<T?> read, Func<T?, bool> fits)
+    {
+        var reached = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+        void Check() { if (read() is { } value && fits(value)) reached.TrySetResult(value); }
+        source.PropertyChanged += (_, e) => { if (e.PropertyName == propertyName) Check(); };
+        Check();
+        return reached.Task.WaitAsync(TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task SetUpTimedWorkspaceOpensAgainWithItsPersonAndTime()
+    {
+        var path = NewPath();
+        var (workspace, session) = await SetUpAsync(path);
+        var personId = session.PerspectivePersonId;
+        await session.StartTimingAsync(new BuiltInEntityScope(BuiltInType.WorkItem), reportId);
+        Assert.Equal(reportId, session.TimingWorkItemId);
+        Assert.Equal("Report", (await WhenAsync(session, nameof(IClientSession.TimingLabel), () => session.TimingLabel as ViewEntryStringValue, _ => true)).Value);
+        time.Advance(TimeSpan.FromMinutes(3));
+        await WhenAsync(session, nameof(IClientSession.TimingReadout), () => session.TimingReadout as ViewEntryTimeSpanValue, readout => readout!.Value >= TimeSpan.FromMinutes(3));
+        var timeSliceId = session.TimingTimeSliceId!.Value;
+        await session.StopTimingAsync();
+        Assert.Null(session.TimingTimeSliceId);
+        await CloseAsync(workspace, session);
+
+        (workspace, session) = await OpenAsync(path);
+        Assert.True(await session.IsWorkspaceSetupAsync());
+        Assert.Equal(personId, session.PerspectivePersonId);
+        var core = workspace.Resolve<IDynamoCore>();
+        var personNameTraitId = (await workspace.Resolve<IDataStore>().TryGetWorkspaceGuidMetadatum(WorkspaceMetadatumKey.PersonNameTraitId))!.Value;
+        using (var name = await core.QueryTraitValueAsync(core.TryGetPerson(personId)!, core.TryGetTrait(personNameTraitId)!))
+            Assert.Equal("Ada", name.Value);
+        Assert.Equal(new DateTimeOffsetRange(start, start.AddMinutes(3)), core.TryGetTimeSlice(timeSliceId)!.Range);
+        await CloseAsync(workspace, session);
+    }
+
+    [Fact]
+    public async Task PresetOfAWorkspaceSetsUpAnotherWithItsTraitsAndViews()
+    {
+        var (workspace, session) = await SetUpAsync(NewPath());
+        var viewId = Guid.NewGuid();
+        var viewManager = workspace.Resolve<IViewManager>();
+        Assert.True(await viewManager.CreateUserViewAsync(viewId, new BuiltInEntityScope(BuiltInType.WorkItem), "Items", new FormulaBooleanNode(true), new FormulaBooleanNode(true), new Dictionary<Guid, (string, DataType, Guid?)>()));
+        Assert.True(await viewManager.CreateColumnAsync(viewId, Guid.NewGuid(), "Name", new FormulaFunctionCallNode(FormulaFunction.TraitValue, [new FormulaGuidNode(BuiltInType.Trait, nameTraitId)])));
+        using var preset = new MemoryStream();
+        await session.CreatePresetAsync(new PresetOptions { Name = "Mine" }, preset);
+        preset.Position = 0;
+        Assert.Empty(await session.CheckPresetAsync(preset));
+        await CloseAsync(workspace, session);
+
+        (workspace, session) = await OpenAsync(NewPath());
+        preset.Position = 0;
+        await session.SetupWorkspaceAsync("Grace", preset);
+        Assert.NotNull(workspace.Resolve<IDynamoCore>().TryGetTrait(nameTraitId));
+        var view = Assert.Single(workspace.Resolve<IViewManager>().Views, view => view.Id == viewId);
+        Assert.Equal(("Items", "Name"), (view.Name, Assert.Single(view.Columns.Values).Name));
+        await CloseAsync(workspace, session);
+    }
+
+    [Fact]
+    public async Task PresetViewNamingAMissingTraitIsAFault()
+    {
+        var (workspace, session) = await OpenAsync(NewPath());
+        var missingTraitId = Guid.NewGuid();
+        using var preset = new MemoryStream();
+        await PresetSerializer.WriteAsync(preset, new PresetDocument
+        {
+            Name = "Broken",
+            UserViews = [new PresetUserView { Id = Guid.NewGuid(), Name = "Items", EntityScope = new BuiltInEntityScope(BuiltInType.WorkItem), Columns = [new PresetViewColumn { Id = Guid.NewGuid(), Name = "Due", Display = new FormulaFunctionCallNode(FormulaFunction.TraitValue, [new FormulaGuidNode(BuiltInType.Trait, missingTraitId)]) }] }]
+        });
+        preset.Position = 0;
+        var fault = Assert.Single(await session.CheckPresetAsync(preset));
+        Assert.Equal("$.UserViews[0].Columns[0].Display", fault.Location);
+        Assert.Contains(missingTraitId.ToString(), fault.Problem);
+        await CloseAsync(workspace, session);
+    }
+
+    [Fact]
+    public async Task Grindstone4DatabaseIsImportedWithItsTime()
+    {
+        var (workspace, session) = await OpenAsync(NewPath());
+        Guid me = Guid.NewGuid(), colleague = Guid.NewGuid(), item = Guid.NewGuid(), mine = Guid.NewGuid(), theirs = Guid.NewGuid();
+        var database = new Grindstone4Database
+        {
+            Attributes = [], AttributeValues = [], EnumerationValues = [], Interests = [], PeriodsTiming = [], PersonId = me,
+            People = [new Grindstone4Person { Id = me, Name = "Ada" }, new Grindstone4Person { Id = colleague, Name = "Grace" }],
+            Items = [new Grindstone4Item { Id = item, Name = "Report" }],
+            Periods = [new Grindstone4Period { Id = mine, ItemId = item, PersonId = me, Start = start, End = start.AddHours(1) }, new Grindstone4Period { Id = theirs, ItemId = item, PersonId = colleague, Start = start, End = start.AddHours(2) }],
+            Views = [new Grindstone4View { Id = Guid.NewGuid(), Name = "Items", Type = Grindstone4ViewType.Item, Filters = [] }, new Grindstone4View { Id = Guid.NewGuid(), Name = "Values", Type = Grindstone4ViewType.EnumerationValue, Filters = [] }]
+        };
+        using var preset = new MemoryStream();
+        await PresetSerializer.WriteAsync(preset, new PresetDocument { Name = "Empty" });
+        preset.Position = 0;
+        var result = await session.SetupWorkspaceAsync(database, preset);
+        Assert.Equal(["Values"], result.ViewsLeftBehind);
+        Assert.Equal(me, session.PerspectivePersonId);
+        var core = workspace.Resolve<IDynamoCore>();
+        Assert.Equal((colleague, TimeSpan.FromHours(2)), (core.TryGetTimeSlice(theirs)!.Assignment.Person.Id, core.TryGetTimeSlice(theirs)!.Range.End - start));
+        Assert.Equal(item, core.TryGetTimeSlice(mine)!.Assignment.WorkItem.Id);
+        await CloseAsync(workspace, session);
+    }
+
+    [Fact]
+    public async Task SavedCopyOpensWithTheSameData()
+    {
+        var (workspace, session) = await SetUpAsync(NewPath());
+        var personId = session.PerspectivePersonId;
+        var copy = NewPath();
+        await using (var destination = File.Create(copy))
+            await session.SaveCopyAsFolioAsync(destination);
+        await CloseAsync(workspace, session);
+
+        (workspace, session) = await OpenAsync(copy);
+        Assert.Equal(personId, session.PerspectivePersonId);
+        Assert.NotNull(workspace.Resolve<IDynamoCore>().TryGetWorkItem(reportId));
+        await CloseAsync(workspace, session);
+    }
+
+    [Fact]
+    public async Task AwayPeriodIsResolvedOntoAWorkItem()
+    {
+        var (workspace, session) = await SetUpAsync(NewPath());
+        await session.StartTimingAsync(new BuiltInEntityScope(BuiltInType.WorkItem), reportId);
+        var reportTimeSliceId = session.TimingTimeSliceId!.Value;
+        time.Advance(TimeSpan.FromMinutes(10));
+        await session.LeaveAsync(start.AddMinutes(10), AwayReason.Idle);
+        Assert.Equal(start.AddMinutes(10), session.Away.Left);
+        time.Advance(TimeSpan.FromMinutes(20));
+        await session.ReturnAsync(start.AddMinutes(30));
+        await session.ResolveAwayAsync(new AwayResolution { Outcome = AwayOutcome.Assign, KeepTiming = true, SubjectScope = new BuiltInEntityScope(BuiltInType.WorkItem), SubjectId = mailId });
+
+        var core = workspace.Resolve<IDynamoCore>();
+        Assert.Null(session.Away);
+        Assert.Equal(new DateTimeOffsetRange(start, start.AddMinutes(10)), core.TryGetTimeSlice(reportTimeSliceId)!.Range);
+        var mail = Assert.Single(core.TryGetPerson(session.PerspectivePersonId)!.Core.QueryEntities(new BuiltInEntityScope(BuiltInType.TimeSlice)).OfType<IDynamoTimeSlice>(), timeSlice => timeSlice.Assignment.WorkItem.Id == mailId);
+        Assert.Equal(new DateTimeOffsetRange(start.AddMinutes(10), start.AddMinutes(30)), mail.Range);
+        Assert.Equal(reportId, session.TimingWorkItemId);
+        await CloseAsync(workspace, session);
+    }
+}
