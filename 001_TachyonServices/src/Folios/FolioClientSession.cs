@@ -680,7 +680,8 @@ namespace Tachyon.Services.Folios
 
         async Task ProcessViewPerspectivesQueryChangesQueueAsync()
         {
-            for (;;)
+            // The queue is completed when the session ends.
+            while (await viewPerspectivesQueryChangesQueue.OutputAvailableAsync())
             {
                 var element = await viewPerspectivesQueryChangesQueue.DequeueAsync();
                 // Only (true, query, count) elements rebuild perspectives. Every element, whatever
@@ -711,7 +712,8 @@ namespace Tachyon.Services.Folios
 
         async Task ProcessFormulaPatternDeletionsQueueAsync()
         {
-            for (;;)
+            // The queue is completed when the session ends.
+            while (await formulaPatternDeletionsQueue.OutputAvailableAsync())
             {
                 var formulaPatternDeletions = await formulaPatternDeletionsQueue.DequeueAsync();
                 // Formula patterns are repaired before action patterns, and the enlistment is
@@ -724,7 +726,8 @@ namespace Tachyon.Services.Folios
 
         async Task ProcessTimingChangesQueueAsync()
         {
-            for (;;)
+            // The queue is completed when the session ends.
+            while (await timingChangesQueue.OutputAvailableAsync())
             {
                 var element = await timingChangesQueue.DequeueAsync();
                 switch (element)
@@ -1394,6 +1397,25 @@ namespace Tachyon.Services.Folios
             if (listValueTraitConventions is not null)
                 await listValueTraitConventions.TerminateAsync();
             sessionEnded.Set();
+        }
+
+        protected override bool Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                dataStore.Faulted -= DataStoreFaulted;
+                dynamoCore.PersonTimingSliceChanged -= PersonTimingSliceChanged;
+                dynamoCore.EntityDeleted -= EntityDeleted;
+                if (timingFormulasManager is not null)
+                    timingFormulasManager.Changed -= TimingFormulasManagerChanged;
+                timingChangesQueue.CompleteAdding();
+                viewPerspectivesQueryChangesQueue.CompleteAdding();
+                formulaPatternDeletionsQueue.CompleteAdding();
+                timingLabelFormula.Observation = timingReadoutFormula.Observation = null;
+                listValueTraitConventions?.Dispose();
+                sessionEnded.Set();
+            }
+            return true;
         }
 
         public Task WaitForSessionEndedAsync() => sessionEnded.WaitAsync();
