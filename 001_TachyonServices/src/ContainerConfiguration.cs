@@ -83,6 +83,10 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioTimeframeEditor>().AsSelf().As<ITimeframeEditor>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
         builder.RegisterType<FolioTimeframeEditorTimeSlice>().InstancePerDependency().ExternallyOwned();
         builder.RegisterType<FolioAwayResolver>().InstancePerDependency();
+        builder.RegisterType<FolioStatusesEditor>().As<IStatusesEditor>().InstancePerDependency();
+        builder.RegisterType<FolioActionsEditor>().As<IActionsEditor>().InstancePerDependency();
+        builder.RegisterType<FolioTimingFormulasEditor>().As<ITimingFormulasEditor>().InstancePerDependency();
+        builder.RegisterType<FolioViewEditor>().As<IViewEditor>().InstancePerDependency();
         builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
         // The workspace's client session, its alerts, and its list value trait conventions (made from their options).
         builder.RegisterType<FolioClientSession>().As<IClientSession>().InstancePerLifetimeScope();
