@@ -9,8 +9,10 @@ using Tachyon.Services.Epiforge;
 using Tachyon.Services.Folios;
 using Tachyon.Services.Folios.Actions;
 using Tachyon.Services.Folios.Editors;
+using Tachyon.Services.Folios.Statuses;
 using Tachyon.Services.Folios.Views;
 using Tachyon.Services.Formulas;
+using Tachyon.Services.Statuses;
 using Tachyon.Services.Views;
 
 namespace Tachyon.Services;
@@ -74,6 +76,10 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioTimingFormulaManager>().As<ITimingFormulaManager>().InstancePerLifetimeScope();
         // Actions, prepared on rows and invoked through one engine transaction.
         builder.RegisterType<FolioActionManager>().As<IActionManager>().InstancePerLifetimeScope();
+        // Statuses, evaluated live for each person, and the alerts a session raises when a status or view turns alerting
+        // (made for each session, with its hold, its raise and its context).
+        builder.RegisterType<FolioStatusManager>().As<IStatusManager>().InstancePerLifetimeScope();
+        builder.RegisterType<FolioClientSessionAlerts>().InstancePerDependency();
         // Editors, made for each use from their options (resolve Func<EntityEditorOptions, IEntityEditor>, ...).
         builder.RegisterType<FolioEntityEditor>().As<IEntityEditor>().InstancePerDependency();
         builder.RegisterType<FolioEntityEditorField>().AsSelf().As<IEntityEditorField>().InstancePerDependency();

@@ -17,7 +17,7 @@ public sealed class ManagerWorkspace : IAsyncDisposable
     public static readonly DateTimeOffset Monday = new(2026, 1, 5, 9, 0, 0, TimeSpan.Zero);
     static readonly Dictionary<Guid, ITraitValue> none = [];
 
-    public readonly Guid NameTraitId = Guid.NewGuid(), PersonId = Guid.NewGuid(), ReportId = Guid.NewGuid(), InvoiceId = Guid.NewGuid();
+    public readonly Guid NameTraitId = Guid.NewGuid(), DoneTraitId = Guid.NewGuid(), PersonId = Guid.NewGuid(), ReportId = Guid.NewGuid(), InvoiceId = Guid.NewGuid();
     public readonly FakeTimeProvider Time = new(Monday);
     readonly IContainer container;
     readonly string path = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.tachyon");
@@ -42,7 +42,7 @@ public sealed class ManagerWorkspace : IAsyncDisposable
         await workspace.Scope.Resolve<IDataStore>().InitializeAsync();
         await workspace.Core.ApplyTransactionAsync(new(
         [
-            new CreateTraits([new Trait(workspace.NameTraitId, new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.SingleLineText, none)]),
+            new CreateTraits([new Trait(workspace.NameTraitId, new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.SingleLineText, none), new Trait(workspace.DoneTraitId, new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.Boolean, none)]),
             new CreatePeople([new Person(workspace.PersonId, none)]),
             new CreateWorkItems(
             [
@@ -58,6 +58,15 @@ public sealed class ManagerWorkspace : IAsyncDisposable
     /// </summary>
     public Task StartTimingAsync(Guid workItemId) =>
         Core.ApplyTransactionAsync(new([new StartTiming(PersonId, BuiltInType.WorkItem, workItemId, Guid.NewGuid(), Guid.NewGuid())], "start", PersonId));
+
+    /// <summary>
+    /// The value of a trait of an entity, as the graph has it now.
+    /// </summary>
+    public async Task<object?> TraitValueAsync(Guid workItemId, Guid traitId)
+    {
+        using var query = await Core.QueryTraitValueAsync(Core.TryGetWorkItem(workItemId)!, Core.TryGetTrait(traitId)!);
+        return query.Value;
+    }
 
     public async ValueTask DisposeAsync()
     {

@@ -44,4 +44,44 @@ public sealed class FolioPersonStatus : PropertyChangeNotifier, IPersonStatus
 
     /// <inheritdoc/>
     public IViewEntryValue Value { get => value; private set => Set(ref this.value, in value); }
+
+    /// <summary>
+    /// Whether the status alerts for the person; it is alerting while its value is true.
+    /// </summary>
+    bool isAlertingOn;
+
+    /// <summary>
+    /// Starts observing the status's value for the person.
+    /// </summary>
+    internal void Observe(FolioViewEntryValue observation, bool isAlertingOn)
+    {
+        this.observation = observation;
+        this.isAlertingOn = isAlertingOn;
+        observation.PropertyChanged += ObservationPropertyChanged;
+        Refresh();
+    }
+
+    internal void SetAlertingOn(bool isAlertingOn)
+    {
+        this.isAlertingOn = isAlertingOn;
+        Refresh();
+    }
+
+    internal void Release()
+    {
+        observation.PropertyChanged -= ObservationPropertyChanged;
+        observation.Dispose();
+    }
+
+    void ObservationPropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e) =>
+        Refresh();
+
+    void Refresh()
+    {
+        using (gate.EnterScope())
+        {
+            Value = observation.Value;
+            IsAlerting = isAlertingOn && Value?.AsObject is true;
+        }
+    }
 }

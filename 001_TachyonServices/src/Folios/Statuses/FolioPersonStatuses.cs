@@ -26,4 +26,23 @@ internal sealed class FolioPersonStatuses : SyncDisposable, IPersonStatuses
 
     /// <inheritdoc/>
     public ReadOnlyObservableCollection<IPersonStatus> Statuses { get; }
+
+    internal FolioPersonStatuses(FolioStatusManager manager, FolioPersonStatusSet set)
+    {
+        this.manager = manager;
+        this.set = set;
+        PersonId = set.PersonId;
+        Statuses = set.Statuses;
+    }
+
+    /// <inheritdoc/>
+    public IDisposable ObserveStatuses(Action<IReadOnlyList<IPersonStatus>> observer) =>
+        set.ObserveStatuses(observer);
+
+    protected override bool Dispose(bool disposing)
+    {
+        if (disposing)
+            manager.Release(set);
+        return true;
+    }
 }

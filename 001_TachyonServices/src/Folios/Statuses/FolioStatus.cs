@@ -54,4 +54,21 @@ public sealed class FolioStatus : PropertyChangeNotifier, IStatus
 
     /// <inheritdoc/>
     public IFormulaNode Visibility { get => visibility; private set => Set(ref visibility, value); }
+
+    internal FolioStatus(Guid id) => Id = id;
+
+    /// <summary>
+    /// Takes a definition with the runtime forms of its formulas and the data type its formula
+    /// gives.
+    /// </summary>
+    internal void Update(StatusDefinition definition, IRuntimeFormulaNode runtimeFormula, IRuntimeFormulaNode runtimeVisibility, DataType? displayDataType)
+    {
+        Name = definition.Name;
+        Formula = definition.Formula;
+        Visibility = definition.Visibility!;
+        IsAlertingByDefault = definition.IsAlertingByDefault;
+        DisplayDataType = displayDataType;
+        RuntimeFormula = runtimeFormula;
+        RuntimeVisibility = runtimeVisibility;
+    }
 }
