@@ -89,7 +89,13 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioTimeframeEditor>().AsSelf().As<ITimeframeEditor>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
         builder.RegisterType<FolioTimeframeEditorTimeSlice>().InstancePerDependency().ExternallyOwned();
         builder.RegisterType<FolioAwayResolver>().InstancePerDependency();
+        builder.RegisterType<FolioStatusesEditor>().As<IStatusesEditor>().InstancePerDependency();
+        builder.RegisterType<FolioActionsEditor>().As<IActionsEditor>().InstancePerDependency();
+        builder.RegisterType<FolioTimingFormulasEditor>().As<ITimingFormulasEditor>().InstancePerDependency();
+        builder.RegisterType<FolioViewEditor>().As<IViewEditor>().InstancePerDependency();
         builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
+        // The workspace's list value trait conventions (made from their options).
+        builder.RegisterType<FolioListValueTraitConventions>().As<IListValueTraitConventions>().InstancePerDependency();
         // Views: the manager (which also finds active assignments) reads the workspace's views when it opens;
         // the views, their columns, pagers and charts are made for each use (a chart in a child scope that
         // holds its definition), and their makers dispose them.
