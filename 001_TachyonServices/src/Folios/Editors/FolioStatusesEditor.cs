@@ -133,7 +133,7 @@ public partial class FolioStatusesEditor : SyncDisposable, IStatusesEditor
         Update();
     }
 
-    void HandleStatuses(IReadOnlyList<Statuses.IStatus> stored)
+    void HandleStatuses(IReadOnlyList<Tachyon.Services.Statuses.IStatus> stored)
     {
         if (!isInitialized || isDisposing)
             return;

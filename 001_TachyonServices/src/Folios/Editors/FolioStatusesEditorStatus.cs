@@ -125,7 +125,7 @@ public class FolioStatusesEditorStatus : SyncDisposable, IStatusesEditorStatus
     /// <summary>
     /// Takes the status as stored now; anything other than what was loaded is a conflict.
     /// </summary>
-    internal void SetCurrent(Statuses.IStatus? status)
+    internal void SetCurrent(Tachyon.Services.Statuses.IStatus? status)
     {
         if (status is null)
             IsDeletedElsewhere = !IsCreated;
