@@ -34,6 +34,7 @@ namespace Tachyon.Services.Folios
         event EventHandler<ClientSessionAlertedEventArgs>? alerted;
         event EventHandler<ClientSessionFaultedEventArgs>? faulted;
 
+        readonly FolioClientSessionAlerts alerts;
         PersonAway? away;
         readonly System.Threading.Lock awayGate = new();
         TimeSpan awayMinimumLength = TimeSpan.FromMinutes(5);
@@ -132,6 +133,8 @@ namespace Tachyon.Services.Folios
             Statuses = new(statuses);
             TimingFormulas = new(timingFormulas);
             ViewPerspectives = new(viewPerspectives);
+            // Alerts are held back while the person is away.
+            alerts = lifetimeScope.Resolve<FolioClientSessionAlerts>(new TypedParameter(typeof(Func<bool>), (Func<bool>)(() => Away is not null || isAwayDeferred)), new TypedParameter(typeof(Action<ClientSessionAlertedEventArgs>), (Action<ClientSessionAlertedEventArgs>)(e => alerted?.Invoke(this, e))), new TypedParameter(typeof(SynchronizationContext), this.synchronizationContext));
             dataStore.Faulted += DataStoreFaulted;
             dynamoCore.PersonTimingSliceChanged += PersonTimingSliceChanged;
             dynamoCore.EntityDeleted += EntityDeleted;
@@ -904,6 +907,7 @@ namespace Tachyon.Services.Folios
             AwayReturned = null;
             IsAwayReportPending = false;
             isAwayDeferred = false;
+            alerts.Release();
             await RefreshAsync();
         }
 
@@ -1396,6 +1400,7 @@ namespace Tachyon.Services.Folios
                 await viewPerspectivesQuery.DiscardAsync();
             if (listValueTraitConventions is not null)
                 await listValueTraitConventions.TerminateAsync();
+            alerts.Terminate();
             sessionEnded.Set();
         }
 
@@ -1560,6 +1565,7 @@ namespace Tachyon.Services.Folios
         void SetupStatuses(IReadOnlyList<IPersonStatus> observed)
         {
             observedPersonStatuses = observed;
+            alerts.TrackStatuses(observed);
             synchronizationContext.Post(_ =>
             {
                 statuses.Clear();
@@ -1576,6 +1582,10 @@ namespace Tachyon.Services.Folios
             await synchronizationContext;
             foreach (var viewPerspective in snapshot.Except(viewPerspectives).ToList())
                 viewPerspectives.Add(viewPerspective);
+            // The alerts follow the person's perspectives, and label entities from the selections.
+            if (selectionPerspectives is not null)
+                alerts.SetSelectionPerspectives(selectionPerspectives.Where(pair => pair.Value is IFolioViewPerspective).ToDictionary(pair => pair.Key, pair => (IFolioViewPerspective)pair.Value));
+            alerts.TrackPerspectives(viewPerspectives.OfType<IFolioViewPerspective>());
             if (expectedViewPerspectiveCount is int count && count != snapshot.Count)
                 Trace.TraceWarning($"Tachyon Folio expected {count} view perspectives and has {snapshot.Count}.");
         }
