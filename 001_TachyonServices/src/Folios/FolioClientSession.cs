@@ -523,6 +523,9 @@ namespace Tachyon.Services.Folios
                 personStatusesObservation = personStatuses.ObserveStatuses(SetupStatuses);
             }
             viewPerspectivesQuery = await viewManager.GetViewPerspectivesAsync(personId);
+            // The session's perspectives follow the person's as views come and go.
+            var perspectivesQuery = viewPerspectivesQuery;
+            perspectivesQuery.CollectionChanged += (_, _) => { if (!IsDisposed) viewPerspectivesQueryChangesQueue.Enqueue((true, perspectivesQuery, perspectivesQuery.Count)); };
             await viewPerspectivesQueryChangesQueue.EnqueueAsync((true, viewPerspectivesQuery, viewPerspectivesQuery.Count));
             if (await dataStore.GetPersonDashboardAsync(personId) is { } tiles)
                 dashboardTiles.AddRange(tiles);
@@ -1582,9 +1585,10 @@ namespace Tachyon.Services.Folios
             await synchronizationContext;
             foreach (var viewPerspective in snapshot.Except(viewPerspectives).ToList())
                 viewPerspectives.Add(viewPerspective);
-            // The alerts follow the person's perspectives, and label entities from the selections.
-            if (selectionPerspectives is not null)
-                alerts.SetSelectionPerspectives(selectionPerspectives.Where(pair => pair.Value is IFolioViewPerspective).ToDictionary(pair => pair.Key, pair => (IFolioViewPerspective)pair.Value));
+            // The alerts follow the person's perspectives, and label entities from the selections
+            // (those the session has now).
+            selectionPerspectives = await GetSelectionPerspectivesAsync();
+            alerts.SetSelectionPerspectives(selectionPerspectives.Where(pair => pair.Value is IFolioViewPerspective).ToDictionary(pair => pair.Key, pair => (IFolioViewPerspective)pair.Value));
             alerts.TrackPerspectives(viewPerspectives.OfType<IFolioViewPerspective>());
             if (expectedViewPerspectiveCount is int count && count != snapshot.Count)
                 Trace.TraceWarning($"Tachyon Folio expected {count} view perspectives and has {snapshot.Count}.");

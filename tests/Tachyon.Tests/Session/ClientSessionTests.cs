@@ -136,6 +136,9 @@ public sealed class ClientSessionTests : IDisposable
         await session.CreatePresetAsync(new PresetOptions { Name = "Mine" }, preset);
         preset.Position = 0;
         Assert.Empty(await session.CheckPresetAsync(preset));
+        Assert.Equal(2, (await session.GetPresetContentsAsync()).TraitCount);
+        preset.Position = 0;
+        Assert.Contains("\"Items\"", await session.GetAgentSetupHandoffAsync(preset, PresetSource.Author));
         await CloseAsync(workspace, session);
 
         (workspace, session) = await OpenAsync(NewPath());
