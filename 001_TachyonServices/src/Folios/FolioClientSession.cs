@@ -305,7 +305,8 @@ namespace Tachyon.Services.Folios
         async Task ApplyTimingFormulasRefreshAsync()
         {
             Trace.TraceInformation("Tachyon Folio applying timing formulas refresh.");
-            // Everything is read before moving to the UI context, so no store call runs on it.
+            // Everything is read from the manager before moving to the UI context, so no store
+            // call runs on it.
             var (definitions, wiredFormulaIds) = timingFormulasManager?.GetSnapshot() ?? ([.. folioTimingFormulas.Values.Select(formula => new TimingFormulaDefinition(formula.Id, formula.Kind, formula.Name, formula.Formula!))], new Dictionary<TimingFormulaKind, Guid>());
             var personTimingFormulaIds = perspectivePersonId == Guid.Empty ? new Dictionary<TimingFormulaKind, Guid>() : await dataStore.GetPersonTimingFormulasAsync(perspectivePersonId);
             await synchronizationContext;
@@ -599,8 +600,8 @@ namespace Tachyon.Services.Folios
                     await viewManager.UpdateViewAsync(view.Id, view.Name, systemView.Predicate, systemView.Visibility ?? view.Visibility);
                 await MergeColumnsAsync(view, systemView.Columns, systemView.ColumnOrder, systemView.Ordering, systemView.OrderingDescending, personId);
             }
-            // Orderings are applied after every user view has been created, because the columns
-            // and perspectives they need may not exist until then.
+            // Orderings are applied after every user view has been created and alerting has been
+            // set, because the perspectives they need may not exist until then.
             foreach (var userView in preset.UserViews ?? [])
             {
                 var id = presetViewIds[userView.Id] = userView.Id;
@@ -985,7 +986,7 @@ namespace Tachyon.Services.Folios
         {
             ArgumentNullException.ThrowIfNull(destination);
             if (!CanSaveCopyAsFolio)
-                throw new InvalidOperationException("cannot save a copy of a workspace that is not set up");
+                throw new InvalidOperationException("cannot save a copy of a Folio that does not contain data");
             // The copy is a workspace file of its own, with the same data.
             var snapshot = await dataStore.ReadSnapshotAsync();
             await lifetimeScope.Resolve<IFolioWriter>().WriteAsync(snapshot, perspectivePersonId, destination);
