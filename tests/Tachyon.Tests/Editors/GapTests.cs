@@ -23,7 +23,9 @@ public class GapTests
         Assert.Equal(workspace.FirstSliceId, gap.PreviousTimeSliceId);
         Assert.Equal(workspace.SecondSliceId, gap.NextTimeSliceId);
 
-        var ids = await detector.FillAsync([gap], new BuiltInEntityScope(BuiltInType.WorkItem), workspace.OtherWorkItemId, "fill");
+        using var filler = await detector.StartFillingAsync([gap]);
+        filler.SetSubject(new BuiltInEntityScope(BuiltInType.WorkItem), workspace.OtherWorkItemId);
+        var ids = await filler.CommitAsync("fill");
 
         var filled = workspace.Core.TryGetTimeSlice(Assert.Single(ids));
         Assert.Equal(gap.Range, filled.Range);

@@ -1,0 +1,34 @@
+using Autofac;
+using Tachyon.Data;
+using Tachyon.Services.Editors;
+using Tachyon.Services.Folios.Editors;
+using Tachyon.Services.Views;
+
+namespace Tachyon.Tests.Editors;
+
+/// <summary>
+/// The view editor, opened from the workspace scope as registered, with its options.
+/// </summary>
+public class ViewEditorTests
+{
+    [Fact]
+    public async Task CreatesAViewWithAColumnAndAParameterThatTheViewManagerLists()
+    {
+        await using var workspace = await EditorWorkspace.CreateAsync();
+        var views = workspace.Scope.Resolve<IViewManager>();
+        using var editor = workspace.Scope.Resolve<Func<ViewEditorOptions, IViewEditor>>()(new() { Scope = new BuiltInEntityScope(BuiltInType.WorkItem) });
+        await editor.Initialization;
+        Assert.Equal(ViewEditorMode.Creating, editor.Mode);
+        editor.Name = "Due work";
+        var parameter = editor.CreateParameter("Since", DataType.DateTime, null);
+        editor.CreateColumn("Name", new FormulaFunctionCallNode(FormulaFunction.TraitValue, [new FormulaGuidNode(BuiltInType.Trait, workspace.NameTraitId)]));
+        Assert.True(editor.IsValid);
+
+        Assert.True(await editor.CommitAsync());
+
+        var view = Assert.Single(views.Views, view => view.Id == editor.ViewId);
+        Assert.Equal("Due work", view.Name);
+        Assert.Equal("Name", Assert.Single(view.Columns.Values).Name);
+        Assert.Equal(parameter.Id, Assert.Single(view.Parameters.Values).Id);
+    }
+}
