@@ -9,8 +9,10 @@ using Tachyon.Services.Epiforge;
 using Tachyon.Services.Folios;
 using Tachyon.Services.Folios.Actions;
 using Tachyon.Services.Folios.Editors;
+using Tachyon.Services.Folios.Statuses;
 using Tachyon.Services.Folios.Views;
 using Tachyon.Services.Formulas;
+using Tachyon.Services.Statuses;
 using Tachyon.Services.Views;
 
 namespace Tachyon.Services;
@@ -74,6 +76,10 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioTimingFormulaManager>().As<ITimingFormulaManager>().InstancePerLifetimeScope();
         // Actions, prepared on rows and invoked through one engine transaction.
         builder.RegisterType<FolioActionManager>().As<IActionManager>().InstancePerLifetimeScope();
+        // Statuses, evaluated live for each person, and the alerts a session raises when a status or view turns alerting
+        // (made for each session, with its hold, its raise and its context).
+        builder.RegisterType<FolioStatusManager>().As<IStatusManager>().InstancePerLifetimeScope();
+        builder.RegisterType<FolioClientSessionAlerts>().InstancePerDependency();
         // Editors, made for each use from their options (resolve Func<EntityEditorOptions, IEntityEditor>, ...).
         builder.RegisterType<FolioEntityEditor>().As<IEntityEditor>().InstancePerDependency();
         builder.RegisterType<FolioEntityEditorField>().AsSelf().As<IEntityEditorField>().InstancePerDependency();
@@ -83,8 +89,13 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioTimeframeEditor>().AsSelf().As<ITimeframeEditor>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
         builder.RegisterType<FolioTimeframeEditorTimeSlice>().InstancePerDependency().ExternallyOwned();
         builder.RegisterType<FolioAwayResolver>().InstancePerDependency();
+        builder.RegisterType<FolioStatusesEditor>().As<IStatusesEditor>().InstancePerDependency();
+        builder.RegisterType<FolioActionsEditor>().As<IActionsEditor>().InstancePerDependency();
+        builder.RegisterType<FolioTimingFormulasEditor>().As<ITimingFormulasEditor>().InstancePerDependency();
+        builder.RegisterType<FolioViewEditor>().As<IViewEditor>().InstancePerDependency();
         builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
-        // The workspace's list value trait conventions (made from their options).
+        // The workspace's client session, its alerts, and its list value trait conventions (made from their options).
+        builder.RegisterType<FolioClientSession>().As<IClientSession>().InstancePerLifetimeScope();
         builder.RegisterType<FolioListValueTraitConventions>().As<IListValueTraitConventions>().InstancePerDependency();
         // Views: the manager (which also finds active assignments) reads the workspace's views when it opens;
         // the views, their columns, pagers and charts are made for each use (a chart in a child scope that

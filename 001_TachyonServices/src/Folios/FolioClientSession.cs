@@ -133,7 +133,8 @@ namespace Tachyon.Services.Folios
             Statuses = new(statuses);
             TimingFormulas = new(timingFormulas);
             ViewPerspectives = new(viewPerspectives);
-            alerts = lifetimeScope.Resolve<FolioClientSessionAlerts>(new TypedParameter(typeof(Func<bool>), () => isAwayDeferred), new TypedParameter(typeof(Action<ClientSessionAlertedEventArgs>), (Action<ClientSessionAlertedEventArgs>)(e => alerted?.Invoke(this, e))), new TypedParameter(typeof(SynchronizationContext), this.synchronizationContext));
+            // Alerts are held back while the person is away.
+            alerts = lifetimeScope.Resolve<FolioClientSessionAlerts>(new TypedParameter(typeof(Func<bool>), (Func<bool>)(() => Away is not null || isAwayDeferred)), new TypedParameter(typeof(Action<ClientSessionAlertedEventArgs>), (Action<ClientSessionAlertedEventArgs>)(e => alerted?.Invoke(this, e))), new TypedParameter(typeof(SynchronizationContext), this.synchronizationContext));
             dataStore.Faulted += DataStoreFaulted;
             dynamoCore.PersonTimingSliceChanged += PersonTimingSliceChanged;
             dynamoCore.EntityDeleted += EntityDeleted;
@@ -682,7 +683,8 @@ namespace Tachyon.Services.Folios
 
         async Task ProcessViewPerspectivesQueryChangesQueueAsync()
         {
-            for (;;)
+            // The queue is completed when the session ends.
+            while (await viewPerspectivesQueryChangesQueue.OutputAvailableAsync())
             {
                 var element = await viewPerspectivesQueryChangesQueue.DequeueAsync();
                 // Only (true, query, count) elements rebuild perspectives. Every element, whatever
@@ -713,7 +715,8 @@ namespace Tachyon.Services.Folios
 
         async Task ProcessFormulaPatternDeletionsQueueAsync()
         {
-            for (;;)
+            // The queue is completed when the session ends.
+            while (await formulaPatternDeletionsQueue.OutputAvailableAsync())
             {
                 var formulaPatternDeletions = await formulaPatternDeletionsQueue.DequeueAsync();
                 // Formula patterns are repaired before action patterns, and the enlistment is
@@ -726,7 +729,8 @@ namespace Tachyon.Services.Folios
 
         async Task ProcessTimingChangesQueueAsync()
         {
-            for (;;)
+            // The queue is completed when the session ends.
+            while (await timingChangesQueue.OutputAvailableAsync())
             {
                 var element = await timingChangesQueue.DequeueAsync();
                 switch (element)
@@ -903,6 +907,7 @@ namespace Tachyon.Services.Folios
             AwayReturned = null;
             IsAwayReportPending = false;
             isAwayDeferred = false;
+            alerts.Release();
             await RefreshAsync();
         }
 
@@ -1395,7 +1400,27 @@ namespace Tachyon.Services.Folios
                 await viewPerspectivesQuery.DiscardAsync();
             if (listValueTraitConventions is not null)
                 await listValueTraitConventions.TerminateAsync();
+            alerts.Terminate();
             sessionEnded.Set();
+        }
+
+        protected override bool Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                dataStore.Faulted -= DataStoreFaulted;
+                dynamoCore.PersonTimingSliceChanged -= PersonTimingSliceChanged;
+                dynamoCore.EntityDeleted -= EntityDeleted;
+                if (timingFormulasManager is not null)
+                    timingFormulasManager.Changed -= TimingFormulasManagerChanged;
+                timingChangesQueue.CompleteAdding();
+                viewPerspectivesQueryChangesQueue.CompleteAdding();
+                formulaPatternDeletionsQueue.CompleteAdding();
+                timingLabelFormula.Observation = timingReadoutFormula.Observation = null;
+                listValueTraitConventions?.Dispose();
+                sessionEnded.Set();
+            }
+            return true;
         }
 
         public Task WaitForSessionEndedAsync() => sessionEnded.WaitAsync();
@@ -1540,6 +1565,7 @@ namespace Tachyon.Services.Folios
         void SetupStatuses(IReadOnlyList<IPersonStatus> observed)
         {
             observedPersonStatuses = observed;
+            alerts.TrackStatuses(observed);
             synchronizationContext.Post(_ =>
             {
                 statuses.Clear();
@@ -1556,6 +1582,10 @@ namespace Tachyon.Services.Folios
             await synchronizationContext;
             foreach (var viewPerspective in snapshot.Except(viewPerspectives).ToList())
                 viewPerspectives.Add(viewPerspective);
+            // The alerts follow the person's perspectives, and label entities from the selections.
+            if (selectionPerspectives is not null)
+                alerts.SetSelectionPerspectives(selectionPerspectives.Where(pair => pair.Value is IFolioViewPerspective).ToDictionary(pair => pair.Key, pair => (IFolioViewPerspective)pair.Value));
+            alerts.TrackPerspectives(viewPerspectives.OfType<IFolioViewPerspective>());
             if (expectedViewPerspectiveCount is int count && count != snapshot.Count)
                 Trace.TraceWarning($"Tachyon Folio expected {count} view perspectives and has {snapshot.Count}.");
         }
