@@ -7,6 +7,8 @@ using NSubstitute;
 using Tachyon.Client;
 using Tachyon.Client.Components.Pages;
 using Tachyon.Client.Services;
+using Tachyon.Data.Sqlite;
+using Tachyon.Services;
 using Tachyon.Services.Epiforge;
 using Tachyon.Tests.Epiforge;
 
@@ -27,7 +29,7 @@ public sealed class MauiProgramTests : IDisposable
     }
 
     [Fact]
-    public async Task ContainerResolvesHomesServices()
+    public async Task ContainerResolvesHomeAndAWorkspaceSession()
     {
         await using var app = MauiProgram.CreateMauiApp(builder =>
         {
@@ -44,6 +46,8 @@ public sealed class MauiProgramTests : IDisposable
         // Home takes these through its constructor, and the rest through [Inject].
         Assert.All(typeof(Home).GetConstructors().Single().GetParameters(), parameter => Assert.NotNull(container.Resolve(parameter.ParameterType)));
         Assert.All(typeof(Home).GetProperties(BindingFlags.Instance | BindingFlags.NonPublic).Where(property => property.IsDefined(typeof(InjectAttribute))), property => Assert.NotNull(container.Resolve(property.PropertyType)));
+        await using var workspace = container.BeginLifetimeScope(builder => builder.RegisterWorkspace().RegisterSqliteWorkspace(Path.Join(appData, "Workspace.tachyon")));
+        Assert.NotNull(workspace.Resolve<IClientSession>());
     }
 
     sealed class MemoryPreferences : IAppPreferences
