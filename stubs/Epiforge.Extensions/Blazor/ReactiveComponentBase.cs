@@ -75,6 +75,11 @@ public abstract class ReactiveComponentBase : ComponentBase, IDisposable
             collection.CollectionChanged += HandleCollectionChanged;
     }
 
+    /// <summary>
+    /// Renders the component again because data it shows has changed.
+    /// </summary>
+    protected void NotifyDataChanged() => Render();
+
     void HandleCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e) => Render();
 
     void HandlePropertyChanged(object? sender, PropertyChangedEventArgs e) => Render();

@@ -1,6 +1,7 @@
 using Epiforge.Extensions.Blazor;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
+using System.Collections.ObjectModel;
 using System.Linq.Expressions;
 using Tachyon.Data;
 using Tachyon.Services.Editors;
@@ -113,18 +114,87 @@ public partial class TimeframeBar : ReactiveComponentBase
                 Editor.TimeSlices.Select(timeSlice => new
                 {
                     id = timeSlice.Id,
-                    role = timeSlice.Role.ToStyleName(),
-                    colorIndex = Subjects.ColorIndex(timeSlice.Subject),
+                    role = timeSlice.IsCreated ? "created" : timeSlice.IsChanged ? "changed" : "stored",
+                    colorIndex = Subjects.ColorIndex(TimeframeSubjectCatalog.Of(timeSlice)),
                     colorVersion = Subjects.Version,
-                    start = timeSlice.RelativeTimeframe.StartsAt.ToUnixTimeMilliseconds(),
-                    end = timeSlice.RelativeTimeframe.EndsAt.ToUnixTimeMilliseconds()
+                    start = timeSlice.Range.Start.ToUnixTimeMilliseconds(),
+                    end = timeSlice.Range.End.ToUnixTimeMilliseconds()
                 }),
                 barReference,
-                Editor.Timeframe.Length(),
-                Editor.Timeframe.Overlay,
-                Editor.Timeframe.Scale,
-                Editor.Timeframe.CalendarPattern,
+                Editor.Range.Length.TotalMilliseconds,
+                TimeframeSubjectCatalog.Colors,
+                new { start = Editor.Range.Start.ToUnixTimeMilliseconds(), end = Editor.Range.End.ToUnixTimeMilliseconds() },
+                Orientation.ToString().ToLowerInvariant(),
                 SelectedTimeSlice?.Id);
+    }
+
+    ITimeframeEditorTimeSlice? Find(Guid id) =>
+        Editor?.TimeSlices.FirstOrDefault(timeSlice => timeSlice.Id == id);
+
+    /// <summary>
+    /// Selects a time slice (or none) for the dialog to act on.
+    /// </summary>
+    async Task SelectTimeSliceAsync(ITimeframeEditorTimeSlice? timeSlice, bool isPreviewClear)
+    {
+        if (timeSlice == SelectedTimeSlice && !isPreviewClear)
+            return;
+        SelectedTimeSlice = timeSlice;
+        await SelectedTimeSliceChanged.InvokeAsync(timeSlice);
+    }
+
+    /// <summary>
+    /// A time slice dragged to a new start or end.
+    /// </summary>
+    Task MoveTimeSliceAsync(Guid id, IReadOnlyList<(TimeframeSubject, DateTimeOffsetRange)>? baseline, DateTimeOffset start, DateTimeOffset end)
+    {
+        if (Find(id) is { } timeSlice && start < end)
+            timeSlice.SetRange(new DateTimeOffsetRange(start, end));
+        return Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// A stretch painted with the brush becomes a time slice of the brush's subject.
+    /// </summary>
+    async Task PaintTimeframeAsync(TimeframeSubject? brush, IReadOnlyList<(TimeframeSubject, DateTimeOffsetRange)>? baseline, DateTimeOffset start, DateTimeOffset end)
+    {
+        if (Editor is null || brush is null || start >= end)
+            return;
+        await SelectTimeSliceAsync(Editor.AddTimeSlice(brush.Scope, brush.Id, new DateTimeOffsetRange(start, end)), isPreviewClear: false);
+    }
+
+    /// <summary>
+    /// A time slice recolored with the brush takes the brush's subject.
+    /// </summary>
+    Task ChangeTimeframeAsync(ITimeframeEditorTimeSlice timeSlice, TimeframeSubject? subject)
+    {
+        if (subject is not null)
+            timeSlice.SetSubject(subject.Scope, subject.Id);
+        return Task.CompletedTask;
+    }
+
+    async Task RemoveTimeSliceAsync(Guid id, IReadOnlyList<(TimeframeSubject, DateTimeOffsetRange)>? baseline)
+    {
+        if (Find(id) is { } timeSlice)
+        {
+            if (timeSlice == SelectedTimeSlice)
+                await SelectTimeSliceAsync(null, isPreviewClear: false);
+            timeSlice.Remove();
+        }
+    }
+
+    ReadOnlyObservableCollection<ITimeframeEditorTimeSlice>? watchedTimeSlices;
+
+    /// <summary>
+    /// The bar is drawn again as time slices come and go.
+    /// </summary>
+    protected override void OnParametersSet() =>
+        Watch(Editor?.TimeSlices, out watchedTimeSlices);
+
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing)
+            barReference?.Dispose();
+        base.Dispose(disposing);
     }
 
     [JSInvokable]
@@ -139,7 +209,7 @@ public partial class TimeframeBar : ReactiveComponentBase
         await CompleteAsync(async () =>
         {
             if (Find(id) is ITimeframeEditorTimeSlice timeSlice)
-                await ChangeTimeframeAsync(timeSlice, Subjects.BindEntry(timeSlice, timeSlice.Subject));
+                await ChangeTimeframeAsync(timeSlice, Brush);
         });
 
     [JSInvokable]

@@ -257,13 +257,6 @@ public static partial class DialogExtensions
             return dialogResult?.Data is true;
         });
 
-        public Task<bool> ShowTimeSliceDetailsDialogAsync(IBlazorFramework blazorFramework, ITimeframeEditorTimeSlice timeSlice) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
-        {
-            var editor = await timeSlice.StartEditingDetailsAsync();
-            // True when the editor dialog confirmed and yielded at least one id.
-            return (await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor)).Count > 0;
-        });
-
         public Task<bool> ShowTimeSliceDetailsDialogAsync(IBlazorFramework blazorFramework, IGapFiller gapFiller) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
         {
             var editor = await gapFiller.StartEditingDetailsAsync();
@@ -275,27 +268,6 @@ public static partial class DialogExtensions
             var editor = await merger.StartEditingDetailsAsync();
             return (await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor)).Count > 0;
         });
-
-        // Opening by time slice id allows committing unchanged; the person-and-range overload
-        // below leaves that off.
-        public Task<IReadOnlyList<Guid>> ShowTimeframeEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, Guid timeSliceId, string caption) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-            await dialogService.ShowTimeframeEditorDialogAsync(blazorFramework, clientSession, await clientSession.StartEditingTimeframeAsync(timeSliceId), caption, true));
-
-        public Task<IReadOnlyList<Guid>> ShowTimeframeEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, Guid personId, DateTimeOffsetRange range, string caption) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-            await dialogService.ShowTimeframeEditorDialogAsync(blazorFramework, clientSession, await clientSession.StartEditingTimeframeAsync(personId, range), caption));
-
-        // Not dispatched itself. Returns the editor's entity id only when the dialog returns true
-        // and the editor has an entity.
-        private async Task<IReadOnlyList<Guid>> ShowTimeframeEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, ITimeframeEditor editor, string caption, bool canCommitUnchanged = false)
-        {
-            var dialog = await dialogService.ShowAsync<TimeframeEditorDialog>(caption, DialogParameters<TimeframeEditorDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.CanCommitUnchanged, canCommitUnchanged).Add(d => d.Editor, editor));
-            var dialogResult = await dialog.Result;
-            return dialogResult?.Data is true
-                ? editor.Entity is not null
-                    ? [editor.Entity.Value]
-                    : []
-                : [];
-        }
 
         private async Task<Guid?> ShowViewEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IViewEditor editor, bool isAddingColumn = false)
         {

@@ -272,5 +272,28 @@ public static partial class DialogExtensions
             var editor = await clientSession.StartModifyingEntitiesAsync(scope, entityIds);
             return await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor);
         });
+
+        public Task<bool> ShowTimeSliceDetailsDialogAsync(IBlazorFramework blazorFramework, ITimeframeEditorTimeSlice timeSlice) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            var editor = await timeSlice.StartEditingTraitValuesAsync();
+            // True when the editor dialog confirmed and yielded at least one id.
+            return editor is not null && (await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor)).Count > 0;
+        });
+
+        // Opening by time slice id allows committing unchanged; the person-and-range overload
+        // below leaves that off.
+        public Task<IReadOnlyList<Guid>> ShowTimeframeEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, Guid timeSliceId, string caption) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+            await dialogService.ShowTimeframeEditorDialogAsync(blazorFramework, clientSession, await clientSession.StartEditingTimeframeAsync(timeSliceId), caption, true));
+
+        public Task<IReadOnlyList<Guid>> ShowTimeframeEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, Guid personId, DateTimeOffsetRange range, string caption) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+            await dialogService.ShowTimeframeEditorDialogAsync(blazorFramework, clientSession, await clientSession.StartEditingTimeframeAsync(personId, range), caption));
+
+        // Not dispatched itself. Returns the time slices the commit wrote when the dialog commits.
+        private async Task<IReadOnlyList<Guid>> ShowTimeframeEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, ITimeframeEditor editor, string caption, bool canCommitUnchanged = false)
+        {
+            var dialog = await dialogService.ShowAsync<TimeframeEditorDialog>(caption, DialogParameters<TimeframeEditorDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.CanCommitUnchanged, canCommitUnchanged).Add(d => d.ClientSession, clientSession).Add(d => d.Editor, editor));
+            var dialogResult = await dialog.Result;
+            return dialogResult?.Data as IReadOnlyList<Guid> ?? [];
+        }
     }
 }

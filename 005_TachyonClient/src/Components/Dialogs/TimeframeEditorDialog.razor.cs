@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -18,7 +19,7 @@ namespace Tachyon.Client.Components.Dialogs;
 /// <summary>
 /// A dialog for assigning subjects to the time slices of a timeframe editor and committing them.
 /// </summary>
-public class TimeframeEditorDialog : ReactiveComponentBase
+public partial class TimeframeEditorDialog : ReactiveComponentBase
 {
     /// <summary>
     /// Searches ask for one more than this, so a full result set shows the caller that more matches
@@ -26,7 +27,7 @@ public class TimeframeEditorDialog : ReactiveComponentBase
     /// </summary>
     const int pickerLimit = 50;
 
-    static readonly Tachyon.Data.IEntityScope workItemScope = Tachyon.Data.IEntityScope.Builtin | Tachyon.Data.IEntityScope.Organization | Tachyon.Data.IEntityScope.User;
+    static readonly Tachyon.Data.IEntityScope workItemScope = new BuiltInEntityScope(BuiltInType.WorkItem);
 
     /// <summary>
     /// Holds (Subject, Range) pairs; only the ranges are compared against the editor's time slices
@@ -110,10 +111,7 @@ public class TimeframeEditorDialog : ReactiveComponentBase
     {
         if (timeSlice != selectedTimeSlice)
             selectedTimeSlice = timeSlice;
-        if (timeSlice.WorkItemId.HasValue)
-            isEditingDetails = (await WorkItemEditorDialog.ShowAsync(DialogService, workId: timeSlice.WorkItemId.Value)).WasSuccessful;
-        else
-            isEditingDetails = (await WorkItemEditorDialog.ShowAsync(DialogService)).WasSuccessful;
+        isEditingDetails = await DialogService!.ShowTimeSliceDetailsDialogAsync(BlazorFramework!, timeSlice);
     }
 
     /// <summary>
@@ -124,12 +122,27 @@ public class TimeframeEditorDialog : ReactiveComponentBase
         isCreatingWorkItem = true;
         try
         {
-            await WorkItemEditorDialog.ShowAsync(DialogService);
+            await DialogService!.ShowCreateEntityDialogAsync(BlazorFramework!, ClientSession!, workItemScope);
         }
         finally
         {
             isCreatingWorkItem = false;
         }
+    }
+
+    ReadOnlyObservableCollection<ITimeframeEditorTimeSlice>? watchedTimeSlices;
+
+    /// <summary>
+    /// The dialog renders again as the editor's time slices come, go or change.
+    /// </summary>
+    protected override void OnParametersSet() =>
+        Watch(Editor?.TimeSlices, out watchedTimeSlices);
+
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing)
+            subjects?.Dispose();
+        base.Dispose(disposing);
     }
 
     async Task HandleOkOnClickAsync()
@@ -154,21 +167,18 @@ public class TimeframeEditorDialog : ReactiveComponentBase
     {
         // Nothing is sent unless an editor is open and a brush is set, and nothing is sent when
         // the picked subject's reference equals the brush's.
-        if (openedEditor is not null && brush is not null && !Equals(subject!.Reference, brush.Reference))
-            await HandleSubjectChangedAsync(selectedTimeSlice!, subject);
+        if (openedEditor is not null && selectedTimeSlice is not null && subject is not null && !Equals(subject, TimeframeSubjectCatalog.Of(selectedTimeSlice)))
+            await HandleSubjectChangedAsync(selectedTimeSlice, subject);
+        brush = subject;
     }
 
     /// <summary>
-    /// The new subject goes through the client session as a datagram keyed by the slice's origin
-    /// ordinal; with no session the call does nothing.
+    /// The time slice takes the new subject.
     /// </summary>
-    async Task HandleSubjectChangedAsync(ITimeframeEditorTimeSlice timeSlice, TimeframeSubject subject)
+    Task HandleSubjectChangedAsync(ITimeframeEditorTimeSlice timeSlice, TimeframeSubject subject)
     {
-        await ClientSession?.UpdateInAsync(new ITimeframeEditor.TimeSliceSubjectUpdatedDatagram(timeSlice.OriginOrdinal)
-        {
-            Subject = subject.Reference,
-            TimeSource = (RetrodictiveDataSource)subject.Reference.Target,
-        });
+        timeSlice.SetSubject(subject.Scope, subject.Id);
+        return Task.CompletedTask;
     }
 
     /// <summary>
@@ -177,12 +187,17 @@ public class TimeframeEditorDialog : ReactiveComponentBase
     /// </summary>
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
+        foreach (var timeSlice in Editor?.TimeSlices ?? Enumerable.Empty<ITimeframeEditorTimeSlice>())
+            Watch(timeSlice, out _);
         if (firstRender)
         {
-            if (ClientSession is not null && subjects is null)
-                subjects = await TimeframeSubjectCatalog.CreateAsync(ClientSession);
+            if (Editor is not null && subjects is null)
+                subjects = await TimeframeSubjectCatalog.CreateAsync(Editor);
             if (Editor is not null && openedEditor is null)
+            {
                 openedEditor = Editor;
+                baseline = [.. Editor.TimeSlices.Select(timeSlice => (TimeframeSubjectCatalog.Of(timeSlice), timeSlice.Range))];
+            }
             StateHasChanged();
         }
         // When the picker is closed and shows something other than the brush, the picker is

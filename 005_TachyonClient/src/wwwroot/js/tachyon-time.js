@@ -55,4 +55,80 @@
             return { dispose() { document.removeEventListener("keydown", handler); } };
         }
     };
+
+    // TimeframeBar: draws the time slices of a timeframe (start and end in Unix milliseconds, within the scale's start and
+    // end) as colored blocks. Clicking a block selects it; dragging its edges moves its start or end; dragging across
+    // the bar paints a new time slice with the brush; Delete or Backspace removes the selected one.
+    window.timeframeBar = {
+        render(element, baseline, slices, reference, length, colors, scale, orientation, selectedId) {
+            if (!element)
+                return;
+            element.replaceChildren();
+            element.style.position = "relative";
+            element.tabIndex = 0;
+            const span = Math.max(1, scale.end - scale.start);
+            const toTime = x => Math.round(scale.start + Math.min(1, Math.max(0, x / element.clientWidth)) * span / 60000) * 60000;
+            const pointerX = event => event.clientX - element.getBoundingClientRect().left;
+            for (const slice of slices) {
+                const block = document.createElement("div");
+                block.className = `timeframe-slice-block ${slice.role}${slice.id === selectedId ? " selected" : ""}`;
+                block.dataset.id = slice.id;
+                Object.assign(block.style, {
+                    position: "absolute", top: "4px", bottom: "4px", borderRadius: "3px", cursor: "pointer",
+                    left: `${(slice.start - scale.start) / span * 100}%`, width: `${(slice.end - slice.start) / span * 100}%`,
+                    background: colors[slice.colorIndex % colors.length],
+                    outline: slice.id === selectedId ? "2px solid currentColor" : "none"
+                });
+                for (const edge of ["start", "end"]) {
+                    const handle = document.createElement("div");
+                    handle.className = `timeframe-slice-${edge}`;
+                    Object.assign(handle.style, { position: "absolute", top: 0, bottom: 0, width: "6px", cursor: "ew-resize", [edge === "start" ? "left" : "right"]: "-3px" });
+                    handle.addEventListener("pointerdown", event => {
+                        event.stopPropagation();
+                        handle.setPointerCapture(event.pointerId);
+                        const move = e => {
+                            const left = (toTime(pointerX(e)) - scale.start) / span * 100;
+                            if (edge === "start")
+                                block.style.width = `${parseFloat(block.style.left) + parseFloat(block.style.width) - left}%`, block.style.left = `${left}%`;
+                            else
+                                block.style.width = `${left - parseFloat(block.style.left)}%`;
+                        };
+                        handle.addEventListener("pointermove", move);
+                        handle.addEventListener("pointerup", e => {
+                            handle.removeEventListener("pointermove", move);
+                            const time = toTime(pointerX(e));
+                            reference.invokeMethodAsync("MoveAsync", slice.id, edge === "start" ? time : slice.start, edge === "end" ? time : slice.end);
+                        }, { once: true });
+                    });
+                    block.appendChild(handle);
+                }
+                block.addEventListener("pointerdown", event => event.stopPropagation());
+                block.addEventListener("click", event => {
+                    event.stopPropagation();
+                    reference.invokeMethodAsync("SelectAsync", slice.id);
+                });
+                block.addEventListener("dblclick", event => {
+                    event.stopPropagation();
+                    reference.invokeMethodAsync("RecolorAsync", slice.id);
+                });
+                element.appendChild(block);
+            }
+            element.onpointerdown = event => {
+                const from = toTime(pointerX(event));
+                element.setPointerCapture(event.pointerId);
+                element.onpointerup = e => {
+                    element.onpointerup = null;
+                    const to = toTime(pointerX(e));
+                    if (to !== from)
+                        reference.invokeMethodAsync("PaintAsync", Math.min(from, to), Math.max(from, to));
+                    else
+                        reference.invokeMethodAsync("SelectAsync", null);
+                };
+            };
+            element.onkeydown = event => {
+                if ((event.key === "Delete" || event.key === "Backspace") && selectedId)
+                    reference.invokeMethodAsync("RemoveAsync", selectedId);
+            };
+        }
+    };
 })();
