@@ -170,7 +170,7 @@ public sealed partial class FolioActionManager : SyncDisposable, IActionManager
 					actions.Remove(deleted);
 			foreach (var definition in changes.UpdatedActions.Concat(changes.CreatedActions))
 				Load(definition);
-			workQueue.Enqueue(actions.ToList());
+			workQueue.TryEnqueue(actions.ToList());
 			return true;
 		}
 	}

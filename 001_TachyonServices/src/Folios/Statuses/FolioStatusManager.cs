@@ -128,7 +128,7 @@ public sealed partial class FolioStatusManager : SyncDisposable, IStatusManager
             Load(definition, replacedRuntimeFormulas.TryGetValue(definition.Id, out var replaced) ? replaced : default);
         foreach (var set in personStatusSets.Values)
             set.Update(folioStatuses.Values, statusId => IsAlerting(statusId, set.PersonId));
-        workQueue.Enqueue(statuses.ToList());
+        workQueue.TryEnqueue(statuses.ToList());
         return true;
     }
 
