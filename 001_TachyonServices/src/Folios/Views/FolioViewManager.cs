@@ -77,8 +77,7 @@ public partial class FolioViewManager
     /// </summary>
     readonly AsyncProducerConsumerQueue<object> _entityScopesCollectionChangeQueue = new();
     /// <summary>
-    /// TerminateAsync sets this event. InitializeAsync waits on it, which keeps Initialization
-    /// pending for the life of the manager.
+    /// TerminateAsync sets this event, which ends the processor of the queue.
     /// </summary>
     readonly AsyncManualResetEvent _entityScopesCollectionChangeQueueTerminated = new();
     readonly IExpressionObserver _expressionObserver;
@@ -146,7 +145,10 @@ public partial class FolioViewManager
             try
             {
                 await _dataStore.ApplyViewChangesAsync(changes, new Dictionary<Guid, IFormulaNode>());
-                await target.ApplyChangesAsync(changes);
+                if (changes.EntityScope is not null && target.Kind.IsT0)
+                    await ReplaceUserViewAsync(target, changes.EntityScope);
+                else
+                    await target.ApplyChangesAsync(changes);
                 _log.ApplyViewChangesApplied(changes.ViewId);
                 return true;
             }
@@ -560,6 +562,8 @@ public partial class FolioViewManager
             try { await Task.WhenAll(_views.ToList().Select(_ => _.TerminateAsync().AsTask())); }
             catch (Exception e) { _log.TerminatingViewTerminationException(viewManagerType: GetType().FullName!, e); }
         }
+        foreach (var query in new IDisposable[] { _builtInScopes, _builtInTraitSubjects, _listValueTraitsScopes, _listValueTraitsTraitSubjects, _listValueTraitsQuery, _listValueTraitsEntitiesQuery, _listValueTraits, _peopleQuery, _peopleEntitiesQuery, _people })
+            query.Dispose();
         _log.TerminatingCompleted(managerType: GetType().FullName!);
     }
 
