@@ -10,14 +10,14 @@ namespace Tachyon.Tests.Folios;
 
 /// <summary>
 /// A workspace on a SQLite file in a temp folder, resolved as the program registers it, with a fake
-/// clock, a person and two named work items.
+/// clock, a person (set up through the client session, when there is one) and two named work items.
 /// </summary>
 public sealed class ManagerWorkspace : IAsyncDisposable
 {
     public static readonly DateTimeOffset Monday = new(2026, 1, 5, 9, 0, 0, TimeSpan.Zero);
     static readonly Dictionary<Guid, ITraitValue> none = [];
 
-    public readonly Guid NameTraitId = Guid.NewGuid(), DoneTraitId = Guid.NewGuid(), PersonId = Guid.NewGuid(), ReportId = Guid.NewGuid(), InvoiceId = Guid.NewGuid();
+    public readonly Guid NameTraitId = Guid.NewGuid(), DoneTraitId = Guid.NewGuid(), ReportId = Guid.NewGuid(), InvoiceId = Guid.NewGuid();
     public readonly FakeTimeProvider Time = new(Monday);
     readonly IContainer container;
     readonly string path = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.tachyon");
@@ -36,14 +36,28 @@ public sealed class ManagerWorkspace : IAsyncDisposable
 
     public IDynamoCore Core { get; }
 
-    public static async Task<ManagerWorkspace> OpenAsync()
+    public Guid PersonId { get; private set; } = Guid.NewGuid();
+
+    public IClientSession? Session { get; private set; }
+
+    public static async Task<ManagerWorkspace> OpenAsync(bool withSession = false)
     {
         var workspace = new ManagerWorkspace();
-        await workspace.Scope.Resolve<IDataStore>().InitializeAsync();
+        if (withSession)
+        {
+            workspace.Session = workspace.Scope.Resolve<IClientSession>();
+            await workspace.Session.InitializeAsync();
+            await workspace.Session.SetupWorkspaceAsync("Ada");
+            workspace.PersonId = workspace.Session.PerspectivePersonId;
+        }
+        else
+        {
+            await workspace.Scope.Resolve<IDataStore>().InitializeAsync();
+            await workspace.Core.ApplyTransactionAsync(new([new CreatePeople([new Person(workspace.PersonId, none)])], "person", workspace.PersonId));
+        }
         await workspace.Core.ApplyTransactionAsync(new(
         [
             new CreateTraits([new Trait(workspace.NameTraitId, new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.SingleLineText, none), new Trait(workspace.DoneTraitId, new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.Boolean, none)]),
-            new CreatePeople([new Person(workspace.PersonId, none)]),
             new CreateWorkItems(
             [
                 new WorkItem(workspace.ReportId, new Dictionary<Guid, ITraitValue> { [workspace.NameTraitId] = new StringTraitValue(DataType.SingleLineText, "Write the report") }),
@@ -70,6 +84,8 @@ public sealed class ManagerWorkspace : IAsyncDisposable
 
     public async ValueTask DisposeAsync()
     {
+        if (Session is not null)
+            await Session.TerminateAsync();
         await Scope.Resolve<IDataStore>().TerminateAsync();
         await Scope.DisposeAsync();
         await container.DisposeAsync();

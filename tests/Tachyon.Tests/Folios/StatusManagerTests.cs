@@ -1,6 +1,6 @@
 using Autofac;
 using Tachyon.Data;
-using Tachyon.Services.Dynamo;
+using Tachyon.Services;
 using Tachyon.Services.Statuses;
 
 namespace Tachyon.Tests.Folios;
@@ -10,24 +10,23 @@ public sealed class StatusManagerTests
     [Fact]
     public async Task StatusTimedPastADurationAlertsAndStopsWhenTurnedOff()
     {
-        await using var workspace = await ManagerWorkspace.OpenAsync();
-        var manager = workspace.Scope.Resolve<IStatusManager>();
+        await using var workspace = await ManagerWorkspace.OpenAsync(withSession: true);
+        var session = workspace.Session!;
         var statusId = Guid.NewGuid();
         var timed = new FormulaFunctionCallNode(FormulaFunction.Sum, [new FormulaSubjectNode(new BuiltInTraitSubject(BuiltInType.TimeSlice)), new FormulaFormulaNode(new FormulaIntrinsicValueNode(IntrinsicValue.TimeSliceRangeLength))]);
         var timedPastHalfAnHour = new FormulaFunctionCallNode(FormulaFunction.GreaterThan, [timed, new FormulaTimeSpanNode(TimeSpan.FromMinutes(30))]);
-        Assert.True(await manager.ApplyStatusChangesAsync(new StatusChanges([new StatusDefinition(statusId, "Long stretch", timedPastHalfAnHour, null, true)], null, null)));
-        using var personStatuses = await manager.OpenPersonStatusesAsync(workspace.PersonId);
-        var status = Assert.Single(personStatuses.Statuses);
-        Assert.False(status.IsAlerting);
+        Assert.True(await workspace.Scope.Resolve<IStatusManager>().ApplyStatusChangesAsync(new StatusChanges([new StatusDefinition(statusId, "Long stretch", timedPastHalfAnHour, null, true)], null, null)));
+        var alerted = new TaskCompletionSource<ClientSessionAlertedEventArgs>(TaskCreationOptions.RunContinuationsAsynchronously);
+        session.Alerted += (_, e) => alerted.TrySetResult(e);
 
-        await workspace.StartTimingAsync(workspace.ReportId);
-        var ticked = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
-        workspace.Core.TimingSlicesTick += (_, _) => ticked.TrySetResult();
+        await session.StartTimingAsync(new BuiltInEntityScope(BuiltInType.WorkItem), workspace.ReportId);
         workspace.Time.Advance(TimeSpan.FromMinutes(31));
-        await ticked.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        var alert = await alerted.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Equal((ClientSessionAlertSource.Status, statusId, "Long stretch"), (alert.Source, alert.StatusId, alert.Name));
+        var status = Assert.Single(session.Statuses, status => status.Status.Id == statusId);
         Assert.True(status.IsAlerting);
 
-        Assert.True(await manager.SetPersonStatusAlertingAsync(workspace.PersonId, statusId, false));
+        await session.SetStatusAlertingAsync(statusId, false);
         Assert.False(status.IsAlerting);
     }
 }
