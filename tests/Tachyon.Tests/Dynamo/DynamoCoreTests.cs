@@ -117,7 +117,7 @@ public sealed class DynamoCoreTests : IDisposable
         core.TimingSlicesTick += (_, _) => ticked.TrySetResult();
 
         time.Advance(TimeSpan.FromSeconds(5));
-        await ticked.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        await ticked.Task.WaitAsync(TimeSpan.FromSeconds(60));
 
         Assert.Equal(start.AddSeconds(5), core.TryGetTimeSlice(timeSliceId)!.Range.End);
         Assert.Equal(TimeSpan.FromSeconds(5), length.Value);

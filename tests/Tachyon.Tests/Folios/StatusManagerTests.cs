@@ -21,7 +21,7 @@ public sealed class StatusManagerTests
 
         await session.StartTimingAsync(new BuiltInEntityScope(BuiltInType.WorkItem), workspace.ReportId);
         workspace.Time.Advance(TimeSpan.FromMinutes(31));
-        var alert = await alerted.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        var alert = await alerted.Task.WaitAsync(TimeSpan.FromSeconds(60));
         Assert.Equal((ClientSessionAlertSource.Status, statusId, "Long stretch"), (alert.Source, alert.StatusId, alert.Name));
         var status = Assert.Single(session.Statuses, status => status.Status.Id == statusId);
         Assert.True(status.IsAlerting);

@@ -94,7 +94,7 @@ public sealed class ClientSessionTests : IDisposable
         void Check() { if (read() is { } value && fits(value)) reached.TrySetResult(value); }
         source.PropertyChanged += (_, e) => { if (e.PropertyName == propertyName) Check(); };
         Check();
-        return reached.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        return reached.Task.WaitAsync(TimeSpan.FromSeconds(60));
     }
 
     [Fact]

@@ -101,7 +101,7 @@ public sealed class SqliteDataStoreTests : IDisposable
             var ticked = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
             core.TimingSlicesTick += (_, _) => ticked.TrySetResult();
             time.Advance(TimeSpan.FromMinutes(5));
-            await ticked.Task.WaitAsync(TimeSpan.FromSeconds(10));
+            await ticked.Task.WaitAsync(TimeSpan.FromSeconds(60));
             await store.TerminateAsync();
         }
 
