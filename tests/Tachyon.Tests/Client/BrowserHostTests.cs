@@ -5,6 +5,10 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Tachyon.BrowserHost;
+using Tachyon.Client.Services;
+using Tachyon.Data;
+using Tachyon.Services;
+using Tachyon.Services.Dynamo;
 using Tachyon.Client.Components.Layout;
 using Tachyon.Client.Components.Pages;
 
@@ -33,22 +37,42 @@ public sealed class BrowserHostTests : IAsyncLifetime {
 		Assert.Contains("_content/Tachyon.Client.UI/js/tachyon.js", page);
 	}
 
-	[Fact(Skip = "Waits for the client session (FolioClientSession) to come into the build.")]
+	[Fact]
 	public async Task CreatesSetsUpAndReopensAWorkspace () {
-		await using var context = new BunitContext();
+		await using (var first = Start()) {
+			var layout = RenderHome(first);
+			layout.WaitForElement("button.new-workspace").Click();
+			layout.WaitForElement(".folio-name input").Input("Consulting");
+			layout.WaitForElement("button.folio-submit:not([disabled])").Click();
+			layout.WaitForElement(".person-name input", TimeSpan.FromSeconds(10)).Input("Ada Lovelace");
+			layout.Find("button.setup-next").Click();
+			layout.WaitForElement("button.setup-finish").Click();
+			layout.WaitForAssertion(() => Assert.Contains("Consulting is open", layout.Find(".workspace-ready").TextContent), TimeSpan.FromSeconds(10));
+		}
+		// Started again, the app lists the workspace and opens it with its person, without setting it up again.
+		await using var second = Start();
+		var reopened = RenderHome(second);
+		reopened.WaitForElement(".workspace-list .workspace").Click();
+		reopened.WaitForAssertion(() => Assert.Contains("Consulting is open", reopened.Find(".workspace-ready").TextContent), TimeSpan.FromSeconds(10));
+		Assert.Empty(reopened.FindAll(".person-name"));
+		var workspace = second.Services.GetRequiredService<IBlazorFramework>().MainLayoutLifetimeScope!;
+		var session = workspace.Resolve<IClientSession>();
+		var core = workspace.Resolve<IDynamoCore>();
+		var personNameTraitId = (await workspace.Resolve<IDataStore>().TryGetWorkspaceGuidMetadatum(WorkspaceMetadatumKey.PersonNameTraitId))!.Value;
+		using var name = await core.QueryTraitValueAsync(core.TryGetPerson(session.PerspectivePersonId)!, core.TryGetTrait(personNameTraitId)!);
+		Assert.Equal("Ada Lovelace", name.Value);
+	}
+
+	/// <summary>A renderer whose services are the host's, as <see cref="BrowserHostApp.ConfigureContainer"/> registers them.</summary>
+	BunitContext Start () {
+		var context = new BunitContext();
 		context.JSInterop.Mode = JSRuntimeMode.Loose;
 		context.Services.AddLogging();
 		context.Services.AddSingleton(host.Services.GetRequiredService<IHostApplicationLifetime>());
 		context.Services.UseServiceProviderFactory(new AutofacServiceProviderFactory(), container => BrowserHostApp.ConfigureContainer(container, data, new Uri("http://127.0.0.1:9/api/v1/")));
-		var layout = context.Render<MainLayout>(parameters => parameters.Add(l => l.Body, builder => { builder.OpenComponent<Home>(0); builder.CloseComponent(); }));
-
-		layout.WaitForElement("button.new-workspace").Click();
-		layout.WaitForElement(".folio-name input").Input("Consulting");
-		layout.WaitForElement("button.folio-submit:not([disabled])").Click();
-		layout.WaitForElement(".person-name input", TimeSpan.FromSeconds(10)).Input("Ada Lovelace");
-		layout.Find("button.setup-next").Click();
-		layout.WaitForElement("button.setup-finish").Click();
-		layout.WaitForAssertion(() => Assert.Contains("Consulting is open", layout.Find(".workspace-ready").TextContent), TimeSpan.FromSeconds(10));
-		Assert.True(File.Exists(Path.Join(data.FullName, "Workspaces", "Consulting.tachyon")));
+		return context;
 	}
+
+	static IRenderedComponent<MainLayout> RenderHome (BunitContext context) =>
+		context.Render<MainLayout>(parameters => parameters.Add(l => l.Body, builder => { builder.OpenComponent<Home>(0); builder.CloseComponent(); }));
 }

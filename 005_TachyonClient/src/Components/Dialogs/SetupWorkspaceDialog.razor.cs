@@ -209,7 +209,9 @@ public partial class SetupWorkspaceDialog : ComponentBase
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
         await base.OnAfterRenderAsync(firstRender);
-        if (firstRender)
+        // The stepper shows its first step only once its steps have registered, after its own first render; the
+        // name field focuses itself then (AutoFocus).
+        if (firstRender && step1FormFirstControl is not null)
             await step1FormFirstControl.FocusAsync();
     }
 

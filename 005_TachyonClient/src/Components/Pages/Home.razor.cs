@@ -231,12 +231,14 @@ namespace Tachyon.Client.Components.Pages {
                 workspaceName = null;
                 selectedViewPerspective = null;
                 await session.EndSessionAsync();
-                session.Dispose();
+                await session.TerminateAsync();
             }
             if (workspaceScope is { } scope)
             {
                 workspaceScope = null;
                 BlazorFramework.MainLayoutLifetimeScope = null;
+                // The store's queued writes finish before the workspace's scope lets go of it.
+                await scope.Resolve<IDataStore>().TerminateAsync();
                 await scope.DisposeAsync();
             }
         }
