@@ -7,6 +7,11 @@ public interface ISettings : IAwaySettings, IEpiforgeSettings
 {
     Backdrops Backdrop { get; set; }
 
+    /// <summary>
+    /// Whether the app's window fills the screen.
+    /// </summary>
+    bool IsFullScreen { get; set; }
+
     string? LastWorkspaceName { get; set; }
 
     bool SelectWorkspaceDialogAcknowledgesMealsAndBedTime { get; set; }

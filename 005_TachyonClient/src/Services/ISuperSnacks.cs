@@ -14,3 +14,17 @@ public interface ISuperSnacks
 
     void StopHoarding();
 }
+
+/// <summary>
+/// Snacks offered as plain text at one severity.
+/// </summary>
+public static class SuperSnacksExtensions
+{
+    public static void Info(this ISuperSnacks superSnacks, string message) => superSnacks.OfferRefreshments(Plain(message), Severity.Info);
+
+    public static void Error(this ISuperSnacks superSnacks, string message) => superSnacks.OfferRefreshments(Plain(message), Severity.Error);
+
+    public static void Success(this ISuperSnacks superSnacks, string message) => superSnacks.OfferRefreshments(Plain(message), Severity.Success);
+
+    static MarkupString Plain(string message) => new(System.Net.WebUtility.HtmlEncode(message));
+}

@@ -9,7 +9,7 @@ public static class PresetFiles
 {
     public const string Extension = ".gs5preset";
 
-    static DirectoryInfo SavedDirectory { get; } = new(Path.Join(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), AppDescription.Instance.StorageSpecialFolderName, "Presets"));
+    static DirectoryInfo SavedDirectory => new(Path.Join(AppDirectories.AppData.FullName, "My Presets"));
 
     /// <summary>
     /// Checks the file name first and only reads the file when that misses; both checks ignore
@@ -28,7 +28,7 @@ public static class PresetFiles
     {
         await using var fileStream = file.OpenRead();
         // A null parse result becomes InvalidDataException naming the file.
-        return await PresetDocument.ReadFromAsync(fileStream) ?? throw new InvalidDataException($"'{file.Name}' is invalid.");
+        return await PresetSerializer.ReadAsync(fileStream) ?? throw new InvalidDataException($"'{file.Name}' is invalid.");
     }
 
     public static async Task<PresetDocument> ReadBuiltInAsync(string id)
@@ -38,7 +38,7 @@ public static class PresetFiles
         // Tachyon.Client.Assets.Presets.Basic.gs5preset.
         var presetName = $"Tachyon.Client.Assets.Presets.{id}{Extension}";
         await using var resourceStream = assembly.GetManifestResourceStream(presetName) ?? throw new FileNotFoundException($"'{id}' is not a known built-in preset.");
-        return await PresetDocument.ReadFromAsync(resourceStream) ?? throw new InvalidDataException($"'{id}' is not a valid built-in preset.");
+        return await PresetSerializer.ReadAsync(resourceStream) ?? throw new InvalidDataException($"'{id}' is not a valid built-in preset.");
     }
 
     public static async Task<FileInfo> SaveAsync(ReadOnlyMemory<byte> preset, FileInfo? replacing = null)
@@ -47,7 +47,7 @@ public static class PresetFiles
         if (replacing is null)
             SavedDirectory.Create();
         // Parsed before any file is touched, so invalid bytes throw without leaving a file behind.
-        var presetData = await PresetDocument.ReadAsync(preset) ?? throw new ArgumentException($"The specified {nameof(preset)} is invalid.", nameof(preset));
+        var presetData = await PresetSerializer.ReadAsync(new MemoryStream(preset.ToArray())) ?? throw new ArgumentException($"The specified {nameof(preset)} is invalid.", nameof(preset));
         // New saves use the legalized preset name; replacements pass the raw name to
         // FileSystem.GetAlternateFileName.
         FileInfo file = replacing is null ? new(Path.Join(SavedDirectory.FullName, FileSystem.MakeFilenameLegal($"{presetData.Name}{Extension}"))) : new(FileSystem.GetAlternateFileName(Path.Join(SavedDirectory.FullName, $"{presetData.Name}{Extension}")));

@@ -14,6 +14,7 @@ static class SettingDefaults
     public const Backdrops Backdrop = Backdrops.GrindstoneSparking;
     public const bool IsEpiforgeCommunicationEnabled = false;
     public const bool IsFirstRunComplete = false;
+    public const bool IsFullScreen = false;
     public const bool IsUsageTrackingEnabled = false;
     public const string? LastWorkspaceName = null;
     public const bool SelectWorkspaceDialogAcknowledgesMealsAndBedTime = true;

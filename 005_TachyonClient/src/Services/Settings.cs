@@ -68,6 +68,12 @@ class Settings(IAppPreferences appPreferences) : PropertyChangeNotifier, ISettin
         set => appPreferences.Set(nameof(IsEpiforgeCommunicationEnabled), value);
     }
 
+    public bool IsFullScreen
+    {
+        get => appPreferences.Get(nameof(IsFullScreen), SettingDefaults.IsFullScreen);
+        set => appPreferences.Set(nameof(IsFullScreen), value);
+    }
+
     public bool IsFirstRunComplete
     {
         get => appPreferences.Get(nameof(IsFirstRunComplete), SettingDefaults.IsFirstRunComplete);

@@ -3,11 +3,11 @@ using Microsoft.Extensions.Logging;
 using MudBlazor;
 using System.Threading.Tasks;
 using Tachyon.Client.Services;
-using Tachyon.Client.ViewModels;
+using Tachyon.Services.Epiforge;
 
 namespace Tachyon.Client.Components.Controls;
 
-public class HelpButton : ComponentBase
+public partial class HelpButton : ComponentBase
 {
 	[Parameter]
 	public string? Address { get; set; }
@@ -29,9 +29,9 @@ public class HelpButton : ComponentBase
 
 	async Task HandleOnClickAsync()
 	{
-		// A null Address is passed on as a null link; any failure to open is logged with the
+		// A null Address opens the help pages' first page; any failure to open is logged with the
 		// address.
-		if (!await AppShell.OpenLinkAsync(Address is null ? null : new(Address)))
+		if (!await AppShell.OpenUrlAsync(EpiforgeLinks.GetHelpUrl(Address ?? "")))
 			Logger.LogError("{Uri} could not be opened", Address);
 	}
 }

@@ -1,4 +1,3 @@
-using CodeBeam.MudBlazor.Extensions;
 using Epiforge.Extensions.Blazor;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
@@ -13,7 +12,7 @@ namespace Tachyon.Client.Components.Dialogs;
 /// <summary>
 /// Provides the view binding for the <see cref="CreatePresetDialog" />.
 /// </summary>
-public class CreatePresetDialog : ReactiveComponentBase
+public partial class CreatePresetDialog : ReactiveComponentBase
 {
     string? authorLink;
     string? authorName;
@@ -24,11 +23,11 @@ public class CreatePresetDialog : ReactiveComponentBase
     bool savesForLater;
     readonly HashSet<Guid> starterWorkItemIds = [];
 
-    string? AuthorLinkError { get; }
+    string? AuthorLinkError => string.IsNullOrWhiteSpace(authorLink) || AuthorUrl is not null ? null : "The link must be a web address.";
 
-    Uri? AuthorUrl { get; }
+    Uri? AuthorUrl => Uri.TryCreate(authorLink, UriKind.Absolute, out var url) ? url : null;
 
-    bool CanCreate { get; }
+    bool CanCreate => !string.IsNullOrWhiteSpace(name) && AuthorLinkError is null;
 
     /// <summary>
     /// Gets or sets the client session.
@@ -46,18 +45,6 @@ public class CreatePresetDialog : ReactiveComponentBase
     IMudDialogInstance MudDialog { get; set; } = null!;
 
     /// <summary>
-    /// Gets or sets the person labels.
-    /// </summary>
-    [Parameter]
-    public SelectionLabels? PersonLabels { get; set; }
-
-    /// <summary>
-    /// Gets or sets the item labels.
-    /// </summary>
-    [Parameter]
-    public SelectionLabels? WorkItemLabels { get; set; }
-
-    /// <summary>
     /// Builds the preset into memory, optionally saves it to a file, then closes the dialog with
     /// the stream as the result.
     /// </summary>
@@ -72,26 +59,15 @@ public class CreatePresetDialog : ReactiveComponentBase
             try
             {
                 var clientSession = ClientSession;
-                // A null description falls back to the one in the load information; only the
-                // "accompanying" setting, in any letter case, includes the chosen starter items in
-                // the preview.
-                var options = new PresetOptions(
-                    Name: name!,
-                    AuthorName: authorName!,
-                    AuthorUrl: AuthorUrl,
-                    Description: description ?? Contents.LoadInformation["description"],
-                    Preview: new(
-                        choices: Contents.Choices,
-                        shownStarterWorkItemIds: App.Instance.Configuration["Features:Presets:PreselectedStarterWorkItems"]?.ToLowerInvariant() switch
-                        {
-                            "accompanying" => starterWorkItemIds,
-                            _ => []
-                        },
-                        viewModeIsOutline: Contents.ViewModeIsOutline),
-                    Debut: App.Instance.ClientSession is null ? (PresetPreviewDebut.SelectWorkspaceTemplate | PresetPreviewDebut.PickingWorkTemplate) : 0u,
-                    WorkItemLabels: WorkItemLabels?.ToPresetVocabularyItem(),
-                    PersonLabels: PersonLabels?.ToPresetVocabularyItem(),
-                    ViewModeIsOutline: Contents.ViewModeIsOutline);
+                // The choices are one to a line; the author is named only when a name is given.
+                var options = new PresetOptions
+                {
+                    Name = name!.Trim(),
+                    Author = string.IsNullOrWhiteSpace(authorName) ? null : new PresetAttribution { Name = authorName.Trim() },
+                    Choices = (choices ?? "").Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries),
+                    Description = description,
+                    StarterWorkItemIds = [.. starterWorkItemIds]
+                };
                 // Not disposed here because the same stream is handed to the caller in the dialog
                 // result.
                 var preset = new MemoryStream();
@@ -99,9 +75,9 @@ public class CreatePresetDialog : ReactiveComponentBase
                 // the UI.
                 await Task.Run(() => clientSession.CreatePresetAsync(options, preset).AsTask());
                 // The bytes are copied with ToArray, so the stream stays at whatever position
-                // creation left it when returned.
+                // creation left it when returned. A preset saved for later is offered when a workspace is set up.
                 if (savesForLater)
-                    await FileSaver.SaveAsync(replacing => PresetFiles.SaveAsync(preset.ToArray(), replacing), "Save Preset As (You Can Share It!)");
+                    await PresetFiles.SaveAsync(preset.ToArray());
                 MudDialog.Close(DialogResult.Ok(preset));
             }
             finally

@@ -137,28 +137,6 @@ public static partial class DialogExtensions
             return await dialogService.ShowViewEditorDialogAsync(blazorFramework, clientSession, editor);
         });
 
-        public Task<bool> ShowCreatePresetDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
-        {
-            // AsTask turns the ValueTask into the Task that the Func<Task<T>> overload takes. A
-            // null result means the busy dialog was canceled or ended without contents.
-            var contents = await dialogService.ShowBusyDialogAsync("Selecting What to Preset", "Please be patient while presettable things are discovered...", () => clientSession.GetPresetContentsAsync().AsTask());
-            if (contents is null)
-                return false;
-            // Collections and TimeSlices are assumed non-null. ToQuantity pluralizes, so a count
-            // of 3 gives "Select 3 Collections to Preset" and a count of 1 gives "Select 1
-            // Collection to Preset".
-            var collectionLabels = new SelectionLabels($"Select {"Collection".ToQuantity(contents.Collections!.Count)} to Preset");
-            var timeSliceLabels = new SelectionLabels($"Select {"Time Slice".ToQuantity(contents.TimeSlices!.Count)} to Preset");
-            var dialog = await dialogService.ShowAsync<CreatePresetDialog>("Create Preset", DialogParameters<CreatePresetDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.CollectionLabels, collectionLabels).Add(d => d.Contents, contents).Add(d => d.TimeSliceLabels, timeSliceLabels));
-            var dialogResult = await dialog.Result;
-            if (dialogResult?.Data is not true)
-                return false;
-            // The true returned below means the preset dialog was confirmed. It does not report
-            // whether the user picked a file or whether a file was written.
-            await dialogService.SavePresetForLaterAsync("Your Data", async file => await clientSession.SavePresetAsync(file.FullName, contents));
-            return true;
-        });
-
         public Task<IReadOnlyList<Guid>> ShowCreateWorkItemToTimeDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, string? name, Guid? nameTraitId) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
         {
             var editor = await clientSession.StartCreatingEntityAsync(Scope<WorkItemToTime>.New);
@@ -234,14 +212,6 @@ public static partial class DialogExtensions
             await dialog.Result;
         });
 
-        public Task<string?> ShowGrindstone4PasswordDialogAsync(string fileName, bool isRetry) => StaticDispatcher.DispatchAsync(async Task<string?> () =>
-        {
-            var dialog = await dialogService.ShowAsync<Grindstone4PasswordDialog>("Import Grindstone Database", new DialogParameters<Grindstone4PasswordDialog> { { d => d.FileName, fileName }, { d => d.IsRetry, isRetry } });
-            var dialogResult = await dialog.Result;
-            // Null covers both cancellation and data that is not a string.
-            return dialogResult is null || dialogResult.Canceled ? null : dialogResult.Data as string;
-        });
-
         public Task<bool> ShowMergeTimeDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IReadOnlyList<Guid> timeSliceIds) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
         {
             var merger = await clientSession.StartMergingTimeAsync(timeSliceIds);
@@ -282,12 +252,6 @@ public static partial class DialogExtensions
             return dialogResult?.Data is true;
         });
 
-        public Task ShowSettingsDialogAsync(string? selectedCategory = null) => StaticDispatcher.DispatchAsync(async Task () =>
-        {
-            var dialog = await dialogService.ShowAsync<SettingsDialog>("Settings", new DialogParameters<SettingsDialog> { { d => d.SelectedCategory, selectedCategory } });
-            await dialog.Result;
-        });
-
         public Task<bool> ShowStatusesDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
         {
             var editor = await clientSession.StartEditingStatusesAsync();
@@ -300,15 +264,6 @@ public static partial class DialogExtensions
                 await clientSession.CancelEditingStatusesAsync();
             // The return repeats the test above in positive form and must stay in step with it.
             return dialogResult is not null && !dialogResult.Canceled && dialogResult.Data is true;
-        });
-
-        public Task<bool> ShowSupportRequestDialogAsync(IBlazorFramework blazorFramework, SupportRequestKind kind, PendingCrashReport? crashReport = null) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
-        {
-            // Feedback gives "Send a Feedback to Support", CrashReport gives "Send a Crash Report
-            // to Support", and any other kind gives "Send a Query or Issue to Support".
-            var dialog = await dialogService.ShowAsync<SupportRequestDialog>($"Send a {(kind is SupportRequestKind.Feedback ? "Feedback" : kind is SupportRequestKind.CrashReport ? "Crash Report" : "Query or Issue")} to Support", DialogParameters<SupportRequestDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.CrashReport, crashReport).Add(d => d.Kind, kind));
-            var dialogResult = await dialog.Result;
-            return dialogResult?.Data is true;
         });
 
         public Task<bool> ShowTimeSliceDetailsDialogAsync(IBlazorFramework blazorFramework, ITimeframeEditorTimeSlice timeSlice) => StaticDispatcher.DispatchAsync(async Task<bool> () =>

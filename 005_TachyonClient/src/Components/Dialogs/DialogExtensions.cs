@@ -160,10 +160,31 @@ public static partial class DialogExtensions
             return dialogResult?.Data is true;
         });
 
+        public Task<bool> ShowCreatePresetDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            // AsTask turns the ValueTask into the Task that the Func<Task<T>> overload takes. A
+            // null result means the busy dialog was canceled or ended without contents.
+            var contents = await dialogService.ShowBusyDialogAsync("Selecting What to Preset", "Please be patient while presettable things are discovered...", () => clientSession.GetPresetContentsAsync().AsTask());
+            if (contents is null)
+                return false;
+            var dialog = await dialogService.ShowAsync<CreatePresetDialog>("Create Preset", DialogParameters<CreatePresetDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.ClientSession, clientSession).Add(d => d.Contents, contents));
+            var dialogResult = await dialog.Result;
+            // The dialog has created the preset (and saved it, when asked to) once it returns it.
+            return dialogResult?.Data is MemoryStream;
+        });
+
         public Task ShowErrorDialogAsync(string caption, string text) => StaticDispatcher.DispatchAsync(async Task () =>
         {
             var dialog = await dialogService.ShowAsync<ErrorDialog>(caption, new DialogParameters<ErrorDialog> { { d => d.Caption, caption }, { d => d.Text, text } });
             await dialog.Result;
+        });
+
+        public Task<string?> ShowGrindstone4PasswordDialogAsync(string fileName, bool isRetry) => StaticDispatcher.DispatchAsync(async Task<string?> () =>
+        {
+            var dialog = await dialogService.ShowAsync<Grindstone4PasswordDialog>("Import Grindstone Database", new DialogParameters<Grindstone4PasswordDialog> { { d => d.FileName, fileName }, { d => d.IsRetry, isRetry } });
+            var dialogResult = await dialog.Result;
+            // Null covers both cancellation and data that is not a string.
+            return dialogResult is null || dialogResult.Canceled ? null : dialogResult.Data as string;
         });
 
         public Task ShowInfoDialogAsync(string caption, string text) => StaticDispatcher.DispatchAsync(async Task () =>
@@ -202,6 +223,12 @@ public static partial class DialogExtensions
             return dialogResult is null || dialogResult.Canceled ? null : (Tuple<string, ILifetimeScope>?)dialogResult.Data;
         });
 
+        public Task ShowSettingsDialogAsync(string? selectedCategory = null) => StaticDispatcher.DispatchAsync(async Task () =>
+        {
+            var dialog = await dialogService.ShowAsync<SettingsDialog>("Settings", new DialogParameters<SettingsDialog> { { d => d.SelectedCategory, selectedCategory } });
+            await dialog.Result;
+        });
+
         public Task<SetupWorkspaceDialogResult> ShowSetupWorkspaceDialogAsync(IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<SetupWorkspaceDialogResult> () =>
         {
             // The caption depends on HasSupportPrincipal. A missing result falls back to a fresh
@@ -215,6 +242,15 @@ public static partial class DialogExtensions
         {
             var dialog = await dialogService.ShowAsync<SuccessDialog>(caption, new DialogParameters<SuccessDialog> { { d => d.Caption, caption }, { d => d.Text, text } });
             await dialog.Result;
+        });
+
+        public Task<bool> ShowSupportRequestDialogAsync(IBlazorFramework blazorFramework, SupportRequestKind kind, PendingCrashReport? crashReport = null) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            // Enhancement gives "Send a Feedback to Support", Crash gives "Send a Crash Report
+            // to Support", and any other kind gives "Send a Query or Issue to Support".
+            var dialog = await dialogService.ShowAsync<SupportRequestDialog>($"Send a {(kind is SupportRequestKind.Enhancement ? "Feedback" : kind is SupportRequestKind.Crash ? "Crash Report" : "Query or Issue")} to Support", DialogParameters<SupportRequestDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.CrashReport, crashReport).Add(d => d.Kind, kind));
+            var dialogResult = await dialog.Result;
+            return dialogResult?.Data is true;
         });
     }
 }

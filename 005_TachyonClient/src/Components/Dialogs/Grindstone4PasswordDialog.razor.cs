@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.CompilerServices;
 using MudBlazor;
 using Epiforge.Extensions.Blazor;
-using static Tachyon.Client.LocalizedStrings;
 
 namespace Tachyon.Client.Components.Dialogs;
 

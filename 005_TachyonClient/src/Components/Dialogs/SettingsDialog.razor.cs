@@ -2,11 +2,14 @@ using Epiforge.Extensions.Blazor;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
+using Tachyon.Client.Internals;
 using Tachyon.Client.Services;
 using Tachyon.Data;
 using Tachyon.Services;
 
 namespace Tachyon.Client.Components.Dialogs;
+
+using Backdrops = Tachyon.Client.Services.Backdrops;
 
 public partial class SettingsDialog : ReactiveComponentBase
 {
@@ -31,11 +34,16 @@ public partial class SettingsDialog : ReactiveComponentBase
     /// Null until initialization reads the start-at-login state, so the stopwatch options stay
     /// unavailable until then and on mobile.
     /// </summary>
-    bool IsStopwatchAvailable => startAtLoginState is { IsMobile: false };
+    bool IsStopwatchAvailable => startAtLoginState is not null && !ServiceProvider.GetRequiredService<IAppShell>().IsPhone;
 
     bool IsUsageTrackingEnabled { get; set; }
 
-    bool IsUsageTrackingOffered => BlazorFramework.IsUsageTrackingOffered;
+    bool IsUsageTrackingOffered => Platform.UsesTelemetry;
+
+    /// <summary>
+    /// Support requests and crash reports are sent only while this is on.
+    /// </summary>
+    bool IsEpiforgeCommunicationEnabled { get; set; }
 
     public const string UsageTrackingDetails = "At most once a day: a random install ID, Grindstone's version, " +
         "your operating system and your language. Never anything from a workspace.";
@@ -67,30 +75,29 @@ public partial class SettingsDialog : ReactiveComponentBase
     async Task HandleOkOnClickAsync()
     {
         var startAtLoginState = await StartAtLogin.GetStateAsync();
-        if (StartsAtLogin != startAtLoginState.RespectivelyIsStarting)
-            await StartAtLogin.SetRespectivelyIsStartingAsync(StartsAtLogin);
+        if (StartsAtLogin != IsStarting(startAtLoginState))
+            await StartAtLogin.SetEnabledAsync(StartsAtLogin);
         Settings.IsFullScreen = isFullScreen;
         Settings.IsUsageTrackingEnabled = IsUsageTrackingEnabled;
+        Settings.IsEpiforgeCommunicationEnabled = IsEpiforgeCommunicationEnabled;
         Settings.StartAtLoginMinimized = StartAtLoginMinimized;
         Settings.AwayAsksWhenNotTiming = AwayAsksWhenNotTiming;
-        Settings.AwayMinimumSeconds = AwayMinimumSeconds;
-        // The set is handed over as is, and it is the same instance read from Settings at open, so
-        // edits to it already touch that instance before OK.
+        Settings.AwayMinimumLength = TimeSpan.FromSeconds(AwayMinimumSeconds);
         Settings.AwayReasons = AwayReasons;
         Settings.AwayAsksAfterWorkspaceClosed = AwayAsksAfterWorkspaceClosed;
-        Settings.AwayIdleMinutes = AwayIdleMinutes;
+        Settings.AwayIdleThreshold = TimeSpan.FromMinutes(AwayIdleMinutes);
         Settings.Backdrop = Backdrop;
         Settings.SelectWorkspaceDialogAcknowledgesMealsAndBedTime = SelectWorkspaceDialogAcknowledgesMealsAndBedTime;
         Settings.SelectWorkspaceDialogAcknowledgesSpecialDays = SelectWorkspaceDialogAcknowledgesSpecialDays;
         Settings.SelectWorkspaceDialogAcknowledgesTimeOfDay = SelectWorkspaceDialogAcknowledgesTimeOfDay;
         Settings.StopwatchVisibility = StopwatchVisibility;
-        Settings.StopwatchBackgroundDelaySeconds = StopwatchBackgroundDelaySeconds;
+        Settings.StopwatchBackgroundDelay = TimeSpan.FromSeconds(StopwatchBackgroundDelaySeconds);
         // Closed without a result; callers learn nothing from the dialog's return and must read
         // Settings.
         MudDialog.Close();
     }
 
-    async Task HandleOpenStartupSettingsOnClickAsync() => await StartAtLogin.OpenSettingsAsync();
+    async Task HandleOpenStartupSettingsOnClickAsync() => await StartAtLogin.OpenSystemSettingsAsync();
 
     [Inject] ISettings Settings { get; set; } = default!;
 
@@ -110,20 +117,26 @@ public partial class SettingsDialog : ReactiveComponentBase
         // initialization.
         startAtLoginState = await StartAtLogin.GetStateAsync();
         // Value is safe to read here because GetStateAsync has just assigned the nullable field.
-        StartsAtLogin = startAtLoginState.Value.RespectivelyIsStarting;
+        StartsAtLogin = IsStarting(startAtLoginState.Value);
         IsUsageTrackingEnabled = Settings.IsUsageTrackingEnabled;
+        IsEpiforgeCommunicationEnabled = Settings.IsEpiforgeCommunicationEnabled;
         StartAtLoginMinimized = Settings.StartAtLoginMinimized;
         AwayAsksWhenNotTiming = Settings.AwayAsksWhenNotTiming;
-        AwayMinimumSeconds = Settings.AwayMinimumSeconds;
-        // The same set instance is shared with Settings rather than copied.
-        AwayReasons = Settings.AwayReasons;
+        AwayMinimumSeconds = (int)Settings.AwayMinimumLength.TotalSeconds;
+        // A copy of the set is edited, so nothing reaches Settings before OK.
+        AwayReasons = [.. Settings.AwayReasons];
         AwayAsksAfterWorkspaceClosed = Settings.AwayAsksAfterWorkspaceClosed;
-        AwayIdleMinutes = Settings.AwayIdleMinutes;
+        AwayIdleMinutes = (int)Settings.AwayIdleThreshold.TotalMinutes;
         Backdrop = Settings.Backdrop;
         SelectWorkspaceDialogAcknowledgesMealsAndBedTime = Settings.SelectWorkspaceDialogAcknowledgesMealsAndBedTime;
         SelectWorkspaceDialogAcknowledgesSpecialDays = Settings.SelectWorkspaceDialogAcknowledgesSpecialDays;
         SelectWorkspaceDialogAcknowledgesTimeOfDay = Settings.SelectWorkspaceDialogAcknowledgesTimeOfDay;
         StopwatchVisibility = Settings.StopwatchVisibility;
-        StopwatchBackgroundDelaySeconds = Settings.StopwatchBackgroundDelaySeconds;
+        StopwatchBackgroundDelaySeconds = (int)Settings.StopwatchBackgroundDelay.TotalSeconds;
     }
+
+    /// <summary>
+    /// Whether the app starts at login in this state (approved or awaiting approval).
+    /// </summary>
+    static bool IsStarting(StartAtLoginState state) => state is StartAtLoginState.Enabled or StartAtLoginState.AwaitingApproval or StartAtLoginState.EnabledByPolicy;
 }

@@ -251,6 +251,7 @@ namespace Tachyon.Client.Components.Pages {
         {
             if (disposing)
                 CloseWorkspaceAsync().Forget();
+            GlobalExceptionCatcher.CrashReportRequested -= HandleCrashReportRequested;
             base.Dispose(disposing);
         }
 
