@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Logging;
 using Microsoft.JSInterop;
 using MudBlazor;
 using System;
@@ -42,6 +43,9 @@ public partial class AgentSetupConversation : ComponentBase
     [Inject]
     private IJSRuntime? JSRuntime { get; set; }
 
+    [Inject]
+    private ILogger<AgentSetupConversation>? Logger { get; set; }
+
     /// <summary>Where the agent starts — a new preset, or the preset assigned to the Grindstone.</summary>
     [Parameter]
     public AgentSetupStartingPoint StartingPoint { get; set; } = null!;
@@ -63,8 +67,7 @@ public partial class AgentSetupConversation : ComponentBase
 
     /// <summary>An agent message which asserts a preset only after its document checks out.</summary>
     /// <param name="Document">The preset document the message asserts — <em>this exact document</em>.</param>
-    /// <param name="Preview">The document's consequence preview.</param>
-    private sealed record PreviewMessage(PresetDocument Document, PresetPreview Preview) : Message;
+    private sealed record PreviewMessage(PresetDocument Document) : Message;
 
     /// <summary>The fault messages whose instructions the user has already set aside to hand over.</summary>
     private readonly HashSet<FaultsMessage> copiedFaultsMessages = [];
@@ -95,7 +98,7 @@ public partial class AgentSetupConversation : ComponentBase
     private async Task CheckAsync(byte[] bytes)
     {
         using var buffer = new MemoryStream(bytes);
-        var faults = await PresetFault.DetectAsync(ClientSession!, buffer);
+        var faults = await ClientSession!.CheckPresetAsync(buffer);
         // Any new check, passing or failing, discards the composed handoff and every copied mark,
         // so nothing copied earlier is shown as copied for the new preset.
         handoff = null;
@@ -111,11 +114,11 @@ public partial class AgentSetupConversation : ComponentBase
         // DetectAsync has read the stream to its end; rewinding lets LoadAsync parse the same
         // bytes from the start, so the document built is exactly the one that was checked.
         buffer.Position = 0;
-        var document = await PresetDocument.LoadAsync(buffer);
+        var document = await PresetSerializer.ReadAsync(buffer);
         // PresetChanged is raised only for a preset with no faults; a faulty preset leaves the
         // parent holding whatever it last received.
         await PresetChanged.InvokeAsync(new() { Bytes = bytes, Document = document });
-        messages.Add(new PreviewMessage(document, PresetPreview.Create(document)));
+        messages.Add(new PreviewMessage(document));
         wasMessageAdded = true;
     }
 
@@ -126,7 +129,7 @@ public partial class AgentSetupConversation : ComponentBase
         {
             // Each fault's instructions are separated by a blank line; with two faults the
             // clipboard holds "A", two line breaks, then "B".
-            await Clipboard!.WriteTextAsync(string.Join($"{Environment.NewLine}{Environment.NewLine}", faultsMessage.Faults.Select(fault => fault.Instructions)));
+            await Clipboard!.SetTextAsync(string.Join($"{Environment.NewLine}{Environment.NewLine}", faultsMessage.Faults.Select(fault => $"{fault.Location}: {fault.Problem}{(fault.ValidInstead is { Count: > 0 } validInstead ? $" Valid instead: {string.Join(", ", validInstead)}." : "")}")));
             // Recorded by reference to this message instance, so a later message holding equal
             // faults still counts as not copied only if it is a different record with different
             // contents.
@@ -139,7 +142,7 @@ public partial class AgentSetupConversation : ComponentBase
         {
             // This local hides the field; GetHandoffAsync has already stored it in the field.
             var handoff = await GetHandoffAsync();
-            await Clipboard!.WriteTextAsync(handoff);
+            await Clipboard!.SetTextAsync(handoff);
             isInstructionsCopied = true;
         });
 
@@ -147,7 +150,7 @@ public partial class AgentSetupConversation : ComponentBase
     private async Task HandlePastePresetOnClickAsync() =>
         await RunAsync(async () =>
         {
-            var text = await Clipboard!.ReadTextAsync();
+            var text = await Clipboard!.GetTextAsync() ?? "";
             // Pasted text is encoded as UTF-8 so it is checked through the same byte path as a
             // chosen file.
             await CheckAsync(System.Text.Encoding.UTF8.GetBytes(text));
@@ -158,14 +161,14 @@ public partial class AgentSetupConversation : ComponentBase
         await RunAsync(async () =>
         {
             using var handoffBytes = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(await GetHandoffAsync()));
-            await FileSaver!.SaveAsync(handoffBytes, handoffFileName);
+            await FileSaver!.SaveAsync(handoffFileName, handoffBytes);
         });
 
     /// <summary>Lets the user pick a preset and checks it.</summary>
     private async Task HandleChooseFileOnClickAsync() =>
         await RunAsync(async () =>
         {
-            var selected = await FilePicker!.PickFileAsync();
+            var selected = await FilePicker!.PickAsync("Choose a Preset", ".gs5preset");
             // A cancelled pick ends quietly without a message or a check.
             if (selected is null)
                 return;
@@ -184,7 +187,7 @@ public partial class AgentSetupConversation : ComponentBase
             // Opened inside the try so a failure to open the stream is reported like a failure to
             // check it.
             await using var source = StartingPoint.Open();
-            var faults = await PresetFault.DetectAsync(ClientSession!, source);
+            var faults = await ClientSession!.CheckPresetAsync(source);
             // Kept so the count of faults in the starting document stays known after later checks
             // replace the conversation's focus.
             startingFaultCount = faults.Count;
@@ -200,7 +203,7 @@ public partial class AgentSetupConversation : ComponentBase
         catch (Exception ex)
         {
             messages.Add(new NoticeMessage($"Something went wrong while checking the Sketch. ({ex.Message})"));
-            await ClientSession!.PublishAsync(new DiagnosticMessage(TraceEventType.Error, "Setup agent failed", ex));
+            Logger?.LogError(ex, "Setup agent failed");
         }
     }
 
@@ -228,7 +231,7 @@ public partial class AgentSetupConversation : ComponentBase
         // The handoff is always composed from the starting point, never from a preset chosen or
         // pasted since.
         await using var source = StartingPoint.Open();
-        handoff = await GrindstoneInstructions.ComposeAsync(source, StartingPoint.Source, StartingPoint.Text);
+        handoff = await ClientSession!.GetAgentSetupHandoffAsync(source, StartingPoint.Source);
         return handoff;
     }
 
@@ -251,7 +254,7 @@ public partial class AgentSetupConversation : ComponentBase
             // failed click leaves the component usable.
             messages.Add(new NoticeMessage($"Something went wrong while checking the Sketch. ({ex.Message})"));
             wasMessageAdded = true;
-            await ClientSession!.PublishAsync(new DiagnosticMessage(TraceEventType.Error, "Setup agent failed", ex));
+            Logger?.LogError(ex, "Setup agent failed");
         }
         finally
         {

@@ -122,6 +122,25 @@ public partial class SelectWorkspaceDialog : Epiforge.Extensions.Blazor.Reactive
             await AppShell.OpenUrlAsync(url).ConfigureAwait(true);
     }
 
+    async Task HandleSupportRequestOnClickAsync(Tachyon.Services.Epiforge.SupportRequestKind kind)
+    {
+        // Anything but an explicit yes, including a dismissed box (null), cancels without posting.
+        if (await DialogService.ShowMessageBox(
+            title: "Are You Sure?",
+            markupMessage: (MarkupString)"Please take a moment to review the <a href=\"https://vendor.example/legal/privacy\" target=\"_blank\" rel=\"noreferrer\">Vendor Privacy Policy</a> before submitting this support request.",
+            yesText: "Submit Support Request",
+            cancelText: "Cancel") is not true)
+            return;
+        // The request is written in the support request dialog; the thank-you message appears once it is sent or
+        // kept to be sent.
+        if (!await DialogService.ShowSupportRequestDialogAsync(BlazorFramework, kind))
+            return;
+        await DialogService.ShowMessageBox(
+            title: "Thank You! Your Request Has Been Received",
+            markupMessage: (MarkupString)"Thank you for submitting your support request — you should receive a reply within 48 hours. If you would like to share any more information, please email <a href=\"mailto:support@vendor.example\" rel=\"noreferrer\">support@vendor.example</a>.",
+            yesText: "Close");
+    }
+
     protected override async Task OnInitializedAsync()
     {
         await base.OnInitializedAsync().ConfigureAwait(true);

@@ -92,6 +92,22 @@ public partial class SetupWorkspaceDialog : ComponentBase
         await InvokeAsync(StateHasChanged);
     }
 
+    async Task HandleBuildOnThisWithAiOnClickAsync()
+    {
+        var isProceedingContinue = await DialogService.ShowMessageBox("Have an AI set this workspace up? (preview)",
+            markupMessage: new MarkupString(Markdig.Markdown.ToHtml($"""
+                This opens **Grindstone Copilot**, your local Grindstone server's assistant — a preview feature, and straightforward to turn off in Settings (under the Copilot category) if you'd rather not use it. Copilot builds a preset specifically for this workspace, following what you describe and guided by the UI's {GenerativeUIKitHintName} skill.
+                
+                > This **isn't a chat you ask questions of** — it **builds a preset and hands it back here for you to review before creating the workspace**.
+                
+                Requires that Grindstone's [AI Services](/Settings) are set up, sign‑in, and internet access while it's working; Copilot can use web search if you enable it for it.
+                """, MarkdownRendering.Pipeline)),
+            "Build it", cancelText: "Keep it simple");
+        // ShowMessageBox yields null when dismissed, so only an explicit "Build it" proceeds.
+        if (isProceedingContinue == true)
+            GoToCopilot();
+    }
+
     /// <summary>
     /// Step 2 is revalidated here because Finish can be reached without the stepper's forward
     /// check.
@@ -100,6 +116,14 @@ public partial class SetupWorkspaceDialog : ComponentBase
     {
         if (!await IsStep2ValidAsync())
             return;
+
+        // In the agent step, Finish takes the preset the agent gave back once it checks out.
+        if (presetOption is 0 && isGoingToAgentStep)
+        {
+            if (agentPreset is { } preset)
+                MudDialog.Close(DialogResult.Ok(new SetupWorkspaceDialogResult { OpenPreset = () => new MemoryStream(preset.Bytes.ToArray()), PersonName = personName }));
+            return;
+        }
 
         if (presetOption is 0)
         {
@@ -234,6 +258,11 @@ public partial class SetupWorkspaceDialog : ComponentBase
 
     const string BuiltInPresetPrefix = "Tachyon.Client.Assets.Presets.";
 
+    /// <summary>
+    /// What the agent setup hand-off calls the instructions it gives the agent.
+    /// </summary>
+    const string GenerativeUIKitHintName = "preset-building";
+
     static async Task<PresetDocument> ReadPresetAsync(Stream stream)
     {
         await using (stream)
@@ -245,7 +274,7 @@ public partial class SetupWorkspaceDialog : ComponentBase
     /// </summary>
     void GoToCopilot()
     {
-        startingPoint = new AgentSetupStartingPoint { Open = () => new MemoryStream(), Source = PresetSource.GeneralTimeTracking };
+        startingPoint = new AgentSetupStartingPoint { Open = () => typeof(SetupWorkspaceDialog).Assembly.GetManifestResourceStream($"{BuiltInPresetPrefix}GeneralTimeTracking.gs5preset")!, Source = PresetSource.GeneralTimeTracking };
         startingPointKey = new();
         isGoingToAgentStep = true;
     }
@@ -254,7 +283,8 @@ public partial class SetupWorkspaceDialog : ComponentBase
     [
         new() { Icon = Icons.Material.Filled.Inventory2, IsSelected = presetOption is 3, Select = () => presetOption = 3, Title = "Built In", Subtitle = "Start from a preset that comes with the app" },
         new() { Icon = Icons.Material.Filled.Bookmarks, IsSelected = presetOption is 2, Select = () => presetOption = 2, Title = "Saved", Subtitle = "Start from a preset you saved" },
-        new() { Icon = Icons.Material.Filled.FileOpen, IsSelected = presetOption is 1, Select = () => presetOption = 1, Title = "From a File", Subtitle = "Start from a preset file" }
+        new() { Icon = Icons.Material.Filled.FileOpen, IsSelected = presetOption is 1, Select = () => presetOption = 1, Title = "From a File", Subtitle = "Start from a preset file" },
+        new() { Icon = Icons.Material.Filled.SmartToy, IsSelected = presetOption is 0, Select = () => presetOption = 0, Title = "With an Agent", Subtitle = "Have an AI agent build a preset" }
     ];
 
     [Inject] IDialogService DialogService { get; set; } = default!;
