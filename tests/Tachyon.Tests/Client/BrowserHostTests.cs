@@ -33,7 +33,7 @@ public sealed class BrowserHostTests : IAsyncLifetime {
 		Assert.Contains("_content/Tachyon.Client.UI/js/tachyon.js", page);
 	}
 
-	[Fact(Skip = "Waits for the client session (FolioClientSession) to come into the build.")]
+	[Fact]
 	public async Task CreatesSetsUpAndReopensAWorkspace () {
 		await using var context = new BunitContext();
 		context.JSInterop.Mode = JSRuntimeMode.Loose;
