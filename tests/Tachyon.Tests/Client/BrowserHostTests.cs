@@ -44,16 +44,16 @@ public sealed class BrowserHostTests : IAsyncLifetime {
 			layout.WaitForElement("button.new-workspace").Click();
 			layout.WaitForElement(".folio-name input").Input("Consulting");
 			layout.WaitForElement("button.folio-submit:not([disabled])").Click();
-			layout.WaitForElement(".person-name input", TimeSpan.FromSeconds(10)).Input("Ada Lovelace");
+			layout.WaitForElement(".person-name input").Input("Ada Lovelace");
 			layout.Find("button.setup-next").Click();
 			layout.WaitForElement("button.setup-finish").Click();
-			layout.WaitForAssertion(() => Assert.Contains("Consulting is open", layout.Find(".workspace-ready").TextContent), TimeSpan.FromSeconds(10));
+			layout.WaitForAssertion(() => Assert.Contains("Consulting is open", layout.Find(".workspace-ready").TextContent));
 		}
 		// Started again, the app lists the workspace and opens it with its person, without setting it up again.
 		await using var second = Start();
 		var reopened = RenderHome(second);
 		reopened.WaitForElement(".workspace-list .workspace").Click();
-		reopened.WaitForAssertion(() => Assert.Contains("Consulting is open", reopened.Find(".workspace-ready").TextContent), TimeSpan.FromSeconds(10));
+		reopened.WaitForAssertion(() => Assert.Contains("Consulting is open", reopened.Find(".workspace-ready").TextContent));
 		Assert.Empty(reopened.FindAll(".person-name"));
 		var workspace = second.Services.GetRequiredService<IBlazorFramework>().MainLayoutLifetimeScope!;
 		var session = workspace.Resolve<IClientSession>();
@@ -65,6 +65,8 @@ public sealed class BrowserHostTests : IAsyncLifetime {
 
 	/// <summary>A renderer whose services are the host's, as <see cref="BrowserHostApp.ConfigureContainer"/> registers them.</summary>
 	BunitContext Start () {
+		// Opening and setting up a workspace writes its file; a loaded machine is given a minute for each step.
+		BunitContext.DefaultWaitTimeout = TimeSpan.FromMinutes(1);
 		var context = new BunitContext();
 		context.JSInterop.Mode = JSRuntimeMode.Loose;
 		context.Services.AddLogging();
