@@ -11,6 +11,7 @@ using Tachyon.Client.Components.Pages;
 namespace Tachyon.Tests.Client;
 
 /// <summary>The browser host on a data folder of its own: the page it serves, and the first screen as it joins it.</summary>
+[Collection(nameof(BrowserHostTests))]
 public sealed class BrowserHostTests : IAsyncLifetime {
 	readonly DirectoryInfo data = Directory.CreateTempSubdirectory();
 	WebApplication host = null!;

@@ -1,0 +1,155 @@
+using AngleSharp.Dom;
+using Autofac;
+using Autofac.Extensions.DependencyInjection;
+using Bunit;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using MudBlazor;
+using SupportServer;
+using Tachyon.BrowserHost;
+using Tachyon.Client.Components.Dialogs;
+using Tachyon.Client.Components.Layout;
+using Tachyon.Client.Components.Pages;
+using Tachyon.Client.Services;
+using Tachyon.Services.Epiforge;
+
+namespace Tachyon.Tests.Client;
+
+/// <summary>The jobs Home's menu reaches (settings, support requests, presets, saving a copy), through the components
+/// as the browser host joins them, on a data folder of their own and with the support stand-in.</summary>
+[Collection(nameof(BrowserHostTests))]
+public sealed class HomeMenuTests : IAsyncLifetime {
+	readonly DirectoryInfo data = Directory.CreateTempSubdirectory();
+	WebApplication host = null!;
+	StandIn server = null!;
+
+	public async Task InitializeAsync () {
+		server = await StandIn.StartAsync();
+		host = BrowserHostApp.Build(["--data", data.FullName, "--urls", "http://127.0.0.1:0", "--support", server.BaseAddress.ToString()]);
+		await host.StartAsync();
+	}
+
+	public async Task DisposeAsync () {
+		await host.DisposeAsync();
+		await server.DisposeAsync();
+		data.Delete(recursive: true);
+	}
+
+	/// <summary>A start of the program: the host's registration on the data folder, with <paramref name="configure"/>
+	/// after it.</summary>
+	BunitContext Start (Action<ContainerBuilder>? configure = null) {
+		var context = new BunitContext();
+		context.JSInterop.Mode = JSRuntimeMode.Loose;
+		context.Services.AddLogging();
+		context.Services.AddSingleton(host.Services.GetRequiredService<IHostApplicationLifetime>());
+		context.Services.UseServiceProviderFactory(new AutofacServiceProviderFactory(), container => {
+			BrowserHostApp.ConfigureContainer(container, data, server.BaseAddress);
+			configure?.Invoke(container);
+		});
+		return context;
+	}
+
+	static IRenderedComponent<MainLayout> RenderHome (BunitContext context) =>
+		context.Render<MainLayout>(parameters => parameters.Add(l => l.Body, builder => { builder.OpenComponent<Home>(0); builder.CloseComponent(); }));
+
+	/// <summary>Makes a new workspace from the workspace list and sets it up for Ada.</summary>
+	static void CreateWorkspace (IRenderedComponent<MainLayout> layout, string name) {
+		layout.WaitForElement("button.new-workspace").Click();
+		layout.WaitForElement(".folio-name input").Input(name);
+		layout.WaitForElement("button.folio-submit:not([disabled])").Click();
+		layout.WaitForElement(".person-name input", TimeSpan.FromSeconds(30)).Input("Ada Lovelace");
+		layout.Find("button.setup-next").Click();
+	}
+
+	static void WaitForOpen (IRenderedComponent<MainLayout> layout, string name) =>
+		layout.WaitForAssertion(() => Assert.Contains($"{name} is open", layout.Find(".workspace-ready").TextContent), TimeSpan.FromSeconds(30));
+
+	static void ChooseFromMenu (IRenderedComponent<MainLayout> layout, string item) {
+		layout.Find("button[aria-label='Main menu']").Click();
+		layout.WaitForElement(item).Click();
+	}
+
+	[Fact]
+	public async Task SettingChangedIsKeptAcrossARestart () {
+		await using (var context = Start()) {
+			var layout = context.Render<MainLayout>();
+			Assert.False(context.Services.GetRequiredService<ISettings>().IsEpiforgeCommunicationEnabled);
+			_ = layout.InvokeAsync(() => context.Services.GetRequiredService<IDialogService>().ShowSettingsDialogAsync("Privacy"));
+			layout.WaitForElement(".settings-communication input").Change(true);
+			layout.Find("button.settings-ok").Click();
+			layout.WaitForAssertion(() => Assert.Empty(layout.FindAll(".settings-dialog")));
+		}
+		await using (var context = Start())
+			Assert.True(context.Services.GetRequiredService<ISettings>().IsEpiforgeCommunicationEnabled);
+	}
+
+	[Fact]
+	public async Task SupportRequestReachesTheStandInAndAnEmptyOneIsRefused () {
+		await using var context = Start();
+		var layout = context.Render<MainLayout>();
+		var settings = context.Services.GetRequiredService<ISettings>();
+		settings.IsEpiforgeCommunicationEnabled = true;
+		settings.IsFirstRunComplete = true;
+		_ = layout.InvokeAsync(() => context.Services.GetRequiredService<IDialogService>().ShowSupportRequestDialogAsync(context.Services.GetRequiredService<IBlazorFramework>(), SupportRequestKind.Question));
+
+		Assert.True(layout.WaitForElement("button.support-request-send").HasAttribute("disabled"));
+		layout.Find(".support-request-name input").Change("Ada");
+		layout.Find(".support-request-message textarea").Input("The readout stops.");
+		layout.WaitForElement("button.support-request-send:not([disabled])").Click();
+
+		layout.WaitForAssertion(() => Assert.Single(server.Received.SupportRequests), TimeSpan.FromSeconds(30));
+		var received = server.Received.SupportRequests[0];
+		Assert.Equal("Ada", (string?)received["name"]);
+		Assert.Equal("The readout stops.", (string?)received["message"]);
+		Assert.Equal((int)SupportRequestKind.Question, (int?)received["kind"]);
+	}
+
+	[Fact]
+	public async Task CreatedPresetIsOfferedWhenAWorkspaceIsSetUp () {
+		await using var context = Start();
+		var layout = RenderHome(context);
+		CreateWorkspace(layout, "Consulting");
+		layout.WaitForElement("button.setup-finish").Click();
+		WaitForOpen(layout, "Consulting");
+
+		ChooseFromMenu(layout, ".menu-create-preset");
+		layout.WaitForElement(".preset-name input", TimeSpan.FromSeconds(30)).Input("Consulting Preset");
+		layout.Find(".preset-saves-for-later input").Change(true);
+		layout.WaitForElement("button.preset-create:not([disabled])").Click();
+		layout.WaitForAssertion(() => Assert.Empty(layout.FindAll(".create-preset-dialog")), TimeSpan.FromSeconds(30));
+
+		ChooseFromMenu(layout, ".mud-menu-item");
+		CreateWorkspace(layout, "Second");
+		layout.WaitForElements(".preset-card")[1].Click();
+		layout.WaitForAssertion(() => Assert.Contains("Consulting Preset", layout.Find(".preset-summary").TextContent));
+	}
+
+	[Fact]
+	public async Task SavedCopyOpensAsAWorkspace () {
+		await using var context = Start(container => container.RegisterType<WorkspacesFolderSaver>().As<IAppFileSaver>());
+		var layout = RenderHome(context);
+		CreateWorkspace(layout, "Consulting");
+		layout.WaitForElement("button.setup-finish").Click();
+		WaitForOpen(layout, "Consulting");
+
+		ChooseFromMenu(layout, ".menu-save-copy");
+		Assert.Equal("Consulting Copy", layout.WaitForElement(".folio-name input").GetAttribute("value"));
+		layout.WaitForElement("button.folio-submit:not([disabled])").Click();
+		layout.WaitForAssertion(() => Assert.True(File.Exists(Path.Join(data.FullName, "Workspaces", "Consulting Copy.tachyon"))), TimeSpan.FromSeconds(30));
+
+		ChooseFromMenu(layout, ".mud-menu-item");
+		layout.WaitForElements(".workspace").First(workspace => workspace.TextContent.Contains("Consulting Copy")).Click();
+		WaitForOpen(layout, "Consulting Copy");
+		Assert.Empty(layout.FindAll(".person-name"));
+	}
+
+	/// <summary>Saves where the person would choose on the Mac: here, beside the other workspaces.</summary>
+	sealed class WorkspacesFolderSaver : IAppFileSaver {
+		public async Task<AppFileSaveResult> SaveAsync (string fileName, Stream stream) {
+			await using var file = File.Create(Path.Join(AppDirectories.Workspaces.FullName, fileName));
+			await stream.CopyToAsync(file);
+			return new AppFileSaveResult();
+		}
+	}
+}
