@@ -121,7 +121,8 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 
 		ChooseFromMenu(layout, ".mud-menu-item");
 		CreateWorkspace(layout, "Second");
-		layout.WaitForElements(".preset-card")[1].Click();
+		layout.WaitForElement(".built-in-preset");
+		layout.FindAll(".preset-card")[1].Click();
 		layout.WaitForAssertion(() => Assert.Contains("Consulting Preset", layout.Find(".preset-summary").TextContent));
 	}
 
