@@ -1547,9 +1547,11 @@ namespace Tachyon.Services.Folios
                     TimingReadoutFormulaId = formulaId;
                     OnPropertyChanged(nameof(TimingReadoutFormulaId));
                 }
-                // The current value is published at once; later ones come through the queue.
-                timingChangesQueue.Enqueue(timingFormula);
             }
+            // The current values are published at once, once both observations are in place (the
+            // queue publishes only then); later ones come through the queue.
+            timingChangesQueue.Enqueue(timingLabelFormula);
+            timingChangesQueue.Enqueue(timingReadoutFormula);
         }
 
         async Task RemoveViewPerspectivesAsync(IReadOnlyList<IViewPerspective> stalePerspectives)
