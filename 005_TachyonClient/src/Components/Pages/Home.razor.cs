@@ -263,12 +263,14 @@ namespace Tachyon.Client.Components.Pages {
                 workspaceName = null;
                 selectedViewPerspective = null;
                 await session.EndSessionAsync();
-                session.Dispose();
+                await session.TerminateAsync();
             }
             if (workspaceScope is { } scope)
             {
                 workspaceScope = null;
                 BlazorFramework.MainLayoutLifetimeScope = null;
+                // The store's queued writes finish before the workspace's scope lets go of it.
+                await scope.Resolve<IDataStore>().TerminateAsync();
                 await scope.DisposeAsync();
             }
         }
@@ -283,6 +285,7 @@ namespace Tachyon.Client.Components.Pages {
         {
             if (disposing)
                 CloseWorkspaceAsync().Forget();
+            GlobalExceptionCatcher.CrashReportRequested -= HandleCrashReportRequested;
             base.Dispose(disposing);
         }
 
