@@ -135,15 +135,6 @@ public static partial class DialogExtensions
             return dialogResult?.Data is true;
         });
 
-        public Task<IReadOnlyList<Guid>> ShowFillGapsDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IGapDetector detector, IReadOnlyList<DetectedGap> gaps) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-        {
-            var gapFiller = await clientSession.StartFillingGapAsync(detector, gaps);
-            var dialog = await dialogService.ShowAsync<GapFillerDialog>("Fill Detected Gap", DialogParameters<GapFillerDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Filler, gapFiller));
-            var dialogResult = await dialog.Result;
-            // Data that is not a Guid list, including a dismissal, becomes an empty list.
-            return dialogResult?.Data as IReadOnlyList<Guid> ?? [];
-        });
-
         public Task<bool> ShowFormulaBuilderDialogAsync(IBlazorFramework blazorFramework, IFormulaBuilder builder, IFormulaText text, string caption, string description, FormulaLabels labels) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
         {
             var dialog = await dialogService.ShowAsync<FormulaBuilderDialog>(caption, DialogParameters<FormulaBuilderDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Builder, builder).Add(d => d.Description, description).Add(d => d.Labels, labels).Add(d => d.Text, text));
@@ -155,13 +146,6 @@ public static partial class DialogExtensions
             var dialog = await dialogService.ShowAsync<FormulaChoiceDialog>("Choose Element", DialogParameters<FormulaChoiceDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Labels, labels).Add(d => d.Slot, slot));
             // Raw dialog data, null on dismissal. Callers must type-test it.
             return (await dialog.Result)?.Data;
-        });
-
-        public Task ShowGapDetectorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task () =>
-        {
-            var detector = await clientSession.StartEditingGapDetectorAsync();
-            var dialog = await dialogService.ShowAsync<GapDetectorDialog>("Gap Detector", DialogParameters<GapDetectorDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.Detector, detector));
-            await dialog.Result;
         });
 
         public Task<bool> ShowMergeTimeDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IReadOnlyList<Guid> timeSliceIds) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
@@ -210,12 +194,6 @@ public static partial class DialogExtensions
                 await clientSession.CancelEditingStatusesAsync();
             // The return repeats the test above in positive form and must stay in step with it.
             return dialogResult is not null && !dialogResult.Canceled && dialogResult.Data is true;
-        });
-
-        public Task<bool> ShowTimeSliceDetailsDialogAsync(IBlazorFramework blazorFramework, IGapFiller gapFiller) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
-        {
-            var editor = await gapFiller.StartEditingDetailsAsync();
-            return (await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor)).Count > 0;
         });
 
         public Task<bool> ShowTimeSliceDetailsDialogAsync(IBlazorFramework blazorFramework, IMergeEditor merger) => StaticDispatcher.DispatchAsync(async Task<bool> () =>

@@ -331,5 +331,27 @@ public static partial class DialogExtensions
             var dialogResult = await dialog.Result;
             return dialogResult?.Data is true;
         });
+
+        public Task<IReadOnlyList<Guid>> ShowFillGapsDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IGapDetector detector, IReadOnlyList<DetectedGap> gaps) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+        {
+            var gapFiller = await detector.StartFillingAsync(gaps);
+            var dialog = await dialogService.ShowAsync<FillGapsDialog>("Fill Detected Gap", DialogParameters<FillGapsDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.ClientSession, clientSession).Add(d => d.Filler, gapFiller));
+            var dialogResult = await dialog.Result;
+            // Data that is not a Guid list, including a dismissal, becomes an empty list.
+            return dialogResult?.Data as IReadOnlyList<Guid> ?? [];
+        });
+
+        public Task ShowGapDetectorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task () =>
+        {
+            var detector = await clientSession.StartDetectingGapsAsync();
+            var dialog = await dialogService.ShowAsync<GapDetectorDialog>("Gap Detector", DialogParameters<GapDetectorDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.ClientSession, clientSession).Add(d => d.Detector, detector));
+            await dialog.Result;
+        });
+
+        public Task<bool> ShowTimeSliceDetailsDialogAsync(IBlazorFramework blazorFramework, IGapFiller gapFiller) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            var editor = await gapFiller.StartEditingTraitValuesAsync();
+            return editor is not null && (await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor)).Count > 0;
+        });
     }
 }

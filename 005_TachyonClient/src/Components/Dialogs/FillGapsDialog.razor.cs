@@ -6,7 +6,6 @@ using System.Collections.Immutable;
 using Tachyon.Client.Components.Controls;
 using Tachyon.Client.Services;
 using Tachyon.Data;
-using Tachyon.Presets.Traits;
 using Tachyon.Services;
 using Tachyon.Services.Editors;
 
@@ -20,7 +19,7 @@ public partial class FillGapsDialog : ReactiveComponentBase
 {
     private const int pickerLimit = 50;
     private static readonly IEntityScope workItemScope =
-        IEntityScopeProvider.Create("Private.Home.Work");
+        new BuiltInEntityScope(BuiltInType.WorkItem);
     private bool isCommitting;
     private bool isCreatingWorkItem;
     private bool isEditingDetails;
@@ -29,7 +28,7 @@ public partial class FillGapsDialog : ReactiveComponentBase
     private TimeframeSubjectCatalog? subjects;
 
     private bool CanCommit =>
-        openedFiller is { CanCommit: true };
+        openedFiller is { SubjectId: not null, IsCommitted: false } && !isCommitting;
 
     [Parameter]
     public required IClientSession ClientSession { get; set; }
@@ -41,29 +40,21 @@ public partial class FillGapsDialog : ReactiveComponentBase
     private IMudDialogInstance? MudDialog { get; set; }
 
     /// <summary>
-    /// Picking a subject with a trait other than Vsg opens its details editor once per dialog, then
-    /// records it as the chosen subject.
+    /// Records the picked subject as the one the gaps are filled with.
     /// </summary>
-    private async Task ChooseAsync(TimeframeSubject subject)
+    private Task ChooseAsync(TimeframeSubject subject)
     {
-        // isEditingDetails stops later picks from reopening the editor.
-        if (!isEditingDetails && subject.Subject.Trait is not (null or Vsg))
-        {
-            isEditingDetails = true;
-            var editor = new SubjectEntityEditor(Filler.BeginAddParameterizedItem(Workitem.Id), ClientSession.ModelRepository, subject.Subject.Trait);
-            await DialogService.ShowEntityEditorAsync(editor);
-        }
-        openedFiller!.ChosenSubject = subject.Subject.Trait;
+        openedFiller!.SetSubject(subject.Scope, subject.Id);
+        return Task.CompletedTask;
     }
 
     private async Task HandleDetailsOnClickAsync()
     {
-        // Details can be edited only for a chosen subject that is not Vsg.
-        if (openedFiller!.ChosenSubject is not null and not Vsg)
+        // Details (the new time's trait values) can be edited only once a subject is chosen.
+        if (openedFiller!.SubjectId is not null)
         {
             isEditingDetails = true;
-            var editor = new EntityEditor(ClientSession.ModelRepository, openedFiller.ChosenSubject);
-            if (await DialogService.ShowEntityEditorAsync(editor) == false)
+            if (await DialogService.ShowTimeSliceDetailsDialogAsync(BlazorFramework, openedFiller) == false)
                 return;
         }
     }
@@ -73,13 +64,12 @@ public partial class FillGapsDialog : ReactiveComponentBase
         isCreatingWorkItem = true;
         try
         {
-            // The editor is assumed non-null and its commit to yield exactly one work item; Single
-            // throws otherwise.
-            var editor = (await DialogService.ShowEntityEditorAsync(ClientSession.ModelRepository, workItemScope, typeof(Worktrack)))!;
-            var workItem = (await editor.CommitAsync()).Single();
-            // Setting the picker value shows the new work item, marked not logged, as selected.
-            picker.Value = new TimeframeSubject(workItem, isLogged: false);
-            openedFiller!.ChosenSubject = workItem;
+            // Nothing is chosen when the entity editor is canceled.
+            if (await DialogService.ShowCreateEntityDialogAsync(BlazorFramework, ClientSession, workItemScope) is not [var workItem])
+                return;
+            // Setting the picker value shows the new work item as selected.
+            picker.Value = new TimeframeSubject { Id = workItem };
+            openedFiller!.SetSubject(workItemScope, workItem);
         }
         finally
         {
@@ -110,9 +100,11 @@ public partial class FillGapsDialog : ReactiveComponentBase
     {
         if (firstRender)
         {
-            // Loads the work item scope once, after the first render, so new work items can be
-            // created in it.
-            await ClientSession.EnsureScopeLoadedAsync(workItemScope);
+            // Adopts the filler and loads its subjects once, after the first render.
+            openedFiller = Filler;
+            subjects = await TimeframeSubjectCatalog.CreateAsync(Filler);
+            Watch(Filler, out _);
+            StateHasChanged();
         }
         await base.OnAfterRenderAsync(firstRender);
     }

@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components.CompilerServices;
 using MudBlazor;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using Epiforge.Extensions.Blazor;
 using Nito.AsyncEx;
 using Tachyon.Client.Components.Controls;
@@ -43,6 +44,46 @@ public partial class GapDetectorDialog : ReactiveComponentBase
 
     [Parameter]
     public IGapDetector Detector { get; set; } = default!;
+
+    private ReadOnlyObservableCollection<DetectedGap>? watchedGaps;
+
+    /// <summary>
+    /// The list renders again as gaps are found or filled.
+    /// </summary>
+    protected override void OnParametersSet()
+    {
+        Watch(Detector, out _);
+        Watch(Detector?.Gaps, out watchedGaps);
+    }
+
+    private void Toggle(DetectedGap gap, bool isSelected)
+    {
+        if (isSelected)
+            selectedGaps.Add(gap);
+        else
+            selectedGaps.Remove(gap);
+    }
+
+    /// <summary>
+    /// Fills the selected gaps (those still open) through the fill gaps dialog.
+    /// </summary>
+    private async Task HandleFillOnClickAsync()
+    {
+        using (await saveLock.LockAsync())
+        {
+            isFilling = true;
+            try
+            {
+                var gaps = Detector.Gaps.Where(selectedGaps.Contains).ToList();
+                if (gaps.Count > 0 && (await DialogService.ShowFillGapsDialogAsync(BlazorFramework, ClientSession, Detector, gaps)).Count > 0)
+                    selectedGaps.ExceptWith(gaps);
+            }
+            finally
+            {
+                isFilling = false;
+            }
+        }
+    }
 
     [Inject]
     private IDialogService DialogService { get; set; } = default!;
