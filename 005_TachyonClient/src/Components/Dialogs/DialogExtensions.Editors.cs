@@ -164,10 +164,6 @@ public static partial class DialogExtensions
             return await dialogService.ShowViewEditorDialogAsync(blazorFramework, clientSession, editor);
         });
 
-        // The editor is passed in already started, and uncommitted changes may be committed
-        // unchanged.
-        public Task<IReadOnlyList<Guid>> ShowResolveAwayTimeframeDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, ITimeframeEditor editor) => StaticDispatcher.DispatchAsync(() => dialogService.ShowTimeframeEditorDialogAsync(blazorFramework, clientSession, editor, "While You Were Away", true));
-
         public Task<bool> ShowSavePatternDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IActionPatternDraft draft, FormulaLabels labels) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
         {
             var dialog = await dialogService.ShowAsync<SavePatternDialog>(draft.IsLoaded ? "Save Action Pattern" : "Save Action Pattern For Later", DialogParameters<SavePatternDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Draft, draft).Add(d => d.Labels, labels));
@@ -211,28 +207,5 @@ public static partial class DialogExtensions
                 ? null
                 : dialogResult.Data as Guid?;
         }
-
-        public Task<bool> ShowWelcomeBackDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
-        {
-            var lapse = clientSession.Lapse;
-            ITimeframeEditor timeframeEditor;
-            // Without a lapse a default timeframe editor is used. With one, the editor covers the
-            // lapse's start to end and is named after its humanized form.
-            if (lapse is null)
-                timeframeEditor = await clientSession.StartEditingTimeframeAsync();
-            else
-            {
-                timeframeEditor = await clientSession.StartEditingTimeframeAsync("Welcome Back - " + lapse.Humanize(), lapse.StartedAt, lapse.EndedAt);
-                // Sources are always left in the time zone for a lapse; the property is only
-                // assigned when it is currently false.
-                if (!timeframeEditor.SourcesAreInTimeZone)
-                    timeframeEditor.SourcesAreInTimeZone = true;
-            }
-            // The principal's name is the caption.
-            var dialog = await dialogService.ShowAsync<WelcomeBackDialog>(clientSession.PrincipalName, DialogParameters<WelcomeBackDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.TimeframeEditor, timeframeEditor));
-            var dialogResult = await dialog.Result;
-            // Only a non-canceled dialog returning true counts as accepted.
-            return dialogResult is not null && !dialogResult.Canceled && dialogResult.Data is true;
-        });
     }
 }

@@ -353,5 +353,19 @@ public static partial class DialogExtensions
             var editor = await gapFiller.StartEditingTraitValuesAsync();
             return editor is not null && (await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor)).Count > 0;
         });
+
+        // The editor is passed in already started, and uncommitted changes may be committed
+        // unchanged.
+        public Task<IReadOnlyList<Guid>> ShowResolveAwayTimeframeDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, ITimeframeEditor editor) => StaticDispatcher.DispatchAsync(() => dialogService.ShowTimeframeEditorDialogAsync(blazorFramework, clientSession, editor, "While You Were Away", true));
+
+        public Task<bool> ShowWelcomeBackDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            // The editor covers the away, from leaving to returning (or to now while not yet back).
+            var timeframeEditor = await clientSession.StartResolvingAwayAsync();
+            var dialog = await dialogService.ShowAsync<WelcomeBackDialog>("Welcome Back", DialogParameters<WelcomeBackDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.ClientSession, clientSession).Add(d => d.Editor, timeframeEditor));
+            var dialogResult = await dialog.Result;
+            // Only a non-canceled dialog returning true counts as accepted.
+            return dialogResult is not null && !dialogResult.Canceled && dialogResult.Data is true;
+        });
     }
 }

@@ -34,8 +34,8 @@ namespace Tachyon.Client.Components.Dialogs
         const string timedFallbackColor = "#81c784";
 
         static readonly TimeSpan clockCountUp = TimeSpan.FromSeconds(2.5);
-        static readonly IEntityScope personScope = EntityScope.Types(EntityType.Person);
-        static readonly IEntityScope workItemScope = EntityScope.Types(EntityType.Area, EntityType.Commitment, EntityType.Initiative, EntityType.Problem);
+        static readonly IEntityScope personScope = new BuiltInEntityScope(BuiltInType.Person);
+        static readonly IEntityScope workItemScope = new BuiltInEntityScope(BuiltInType.WorkItem);
 
         Choice? choice;
         TimeframeSubject? chosenSubject;
@@ -45,7 +45,6 @@ namespace Tachyon.Client.Components.Dialogs
         DotNetObjectReference<WelcomeBackDialog>? keysReference;
         bool? keepTiming;
         ITimeframeEditor? openedEditor;
-        SelectionLabels personNames = default!;
         MudBlazor.MudAutocomplete<TimeframeSubject> picker = default!;
         TimeSpan? shownLength;
         TimeframeSubjectCatalog? subjects;
@@ -53,11 +52,10 @@ namespace Tachyon.Client.Components.Dialogs
         ElementReference welcomeBackElement;
 
         /// <summary>
-        /// Assign can commit only with a known work item that has an assignment color; keep and
-        /// discard always can.
+        /// Assign can commit only with a chosen subject; keep, discard and complicated always can.
         /// </summary>
-        bool CanCommit => choice == Choice.Discard || choice == Choice.Keep
-            || (choice == Choice.Assign && chosenSubject is TimeframeSubject { Trait: TimeframeSubject.WorkItemTrait { Source: TimeframeSubject.WorkItemSource.Known }, AssignmentColorHex: not null });
+        bool CanCommit => choice is Choice.Discard or Choice.Keep or Choice.Complicated
+            || (choice == Choice.Assign && chosenSubject is not null);
 
         /// <summary>
         /// The client session the dialog resolves the gap against.
@@ -122,9 +120,7 @@ namespace Tachyon.Client.Components.Dialogs
 
         async Task HandleNewWorkItemOnClickAsync()
         {
-            var ids = await DialogService.ShowAsync<NewWorkItemDialog>(Editor.Name, new DialogParameters {
-                [nameof(NewWorkItemDialog.ClientSession)] = ClientSession
-            }, BlazorFramework.DialogOptions(new() { MaxWidth = MaxWidth.Small }).WithWidth(MaxWidth.Small)).GetReturnValueAsync<IReadOnlyList<Guid>>();
+            var ids = await DialogService.ShowCreateEntityDialogAsync(BlazorFramework, ClientSession, workItemScope);
             if (ids is { Count: > 0 })
             {
                 // Marks the dialog busy while new items hydrate, and resets in finally even if
@@ -133,9 +129,8 @@ namespace Tachyon.Client.Components.Dialogs
                 await InvokeAsync(StateHasChanged);
                 try
                 {
-                    await ClientSession.HydrateAsync(ids);
                     // With several new items, the last one created becomes the chosen subject.
-                    await HandlePickerValueChangedAsync(TimeframeSubject.KnownWorkItem(ids[^1], Editor.Name, Color.Warning));
+                    await HandlePickerValueChangedAsync(new TimeframeSubject { Id = ids[^1] });
                 }
                 finally
                 {
@@ -154,19 +149,12 @@ namespace Tachyon.Client.Components.Dialogs
             {
                 // Prefers the editor opened on first render so the resolution uses the same editor
                 // the dialog decided with.
-                var editor = openedEditor ?? ClientSession.TimeframeEditor;
-                var result = choice switch {
-                    Choice.Discard => new WelcomeBackDialogResult(TimeframeSubjectTransformation.Replace(TimeframeSubject.Empty), new PresetSelection(), keepTiming),
-                    Choice.Assign when chosenSubject is { Trait: TimeframeSubject.WorkItemTrait { Source: TimeframeSubject.WorkItemSource.Known } trait } =>
-                        new WelcomeBackDialogResult(TimeframeSubjectTransformation.Replace(trait.HydratedDropping is TimeframeDropping dropping
-                            ? chosenSubject.Value with { Trait = trait with { HydratedDropping = dropping with { Name = Editor.Name } }, Colors = editor.Colors with { SubjectHex = editor.AssignmentColor! } }
-                            : chosenSubject.Value with { Colors = editor.Colors with { SubjectHex = editor.AssignmentColor! } }), new PresetSelection(), keepTiming),
-                    _ => new WelcomeBackDialogResult(TimeframeSubjectTransformation.Remain, new PresetSelection(), keepTiming)
-                };
-                var away = editor.AwayTransformation;
-                // The away range is re-keyed to this editor's id; no pending away transformation
-                // gives none.
-                var resolution = new AwayResolution(result.SubjectTransformation, result.Presets, editor.Id.ToString(), away is null ? null : new AwayTransformation(away.From, editor.Id.ToString(), away.To, away.AfterId, away.AfterName), result.KeepTiming);
+                var editor = openedEditor ?? Editor;
+                // A complicated away is first told in the timeframe editor, whose time is then kept.
+                if (choice == Choice.Complicated && (await DialogService.ShowResolveAwayTimeframeDialogAsync(BlazorFramework, ClientSession, editor)).Count == 0 && !editor.IsCommitted)
+                    return;
+                var resolution = new AwayResolution { Outcome = choice switch { Choice.Discard => AwayOutcome.Discard, Choice.Assign => AwayOutcome.Assign, _ => AwayOutcome.Keep }, KeepTiming = keepTiming ?? true, SubjectScope = chosenSubject?.Scope, SubjectId = chosenSubject?.Id ?? Guid.Empty };
+                var result = true;
                 var clientSession = ClientSession;
                 await Task.Run(() => clientSession.ResolveAwayAsync(resolution, null).AsTask());
                 // Closes only after resolution succeeds; if it throws, the dialog stays open.
@@ -206,21 +194,13 @@ namespace Tachyon.Client.Components.Dialogs
                 // Keys are tracked through a reference to this component, created once on first
                 // render.
                 await JSRuntime.InvokeVoidAsync("tachyon.welcomeBackDialog.trackKeys", keysReference);
-                ClientSession.ReleaseScope();
-                openedEditor = ClientSession.TimeframeEditor;
-                _ = openedEditor.AsINotifyPropertyChanged().ListenPropertyChanged(async (sender, e) =>
-                {
-                    if (e.PropertyName == nameof(ITimeframeEditor.AssignmentColor))
-                        await InvokeAsync(StateHasChanged);
-                });
-                // Assumes the decision always yields an away length; a null result throws here.
-                var length = (await openedEditor.DecideAsync(true))!.Value;
-#pragma warning disable CS4014
-                // Resetting forgiveness is not awaited so the clock can start counting at once;
-                // the scope is released on the render thread when it finishes.
-                ClientSession.ResetAwayForgivenessAsync(ClientSession.PresetsState.PresetsInEffect).AsTask().ContinueWith(async _ => await InvokeAsync(() => _ = ClientSession.ReleaseScopeAsync()));
-#pragma warning restore CS4014
+                openedEditor = Editor;
+                subjects = await TimeframeSubjectCatalog.CreateAsync(Editor);
+                // The away lasts from leaving until returning (or now, while not yet back).
+                var length = Editor.Range.Length;
+                isClockCounting = true;
                 await CountClockUpAsync(length);
+                isClockCounting = false;
             }
         }
 
@@ -228,15 +208,36 @@ namespace Tachyon.Client.Components.Dialogs
         protected override async Task OnInitializedAsync()
         {
             await base.OnInitializedAsync();
-            personNames = new(ClientSession, personScope, ClientSession.DisplayName.Person.Singular);
             subscribedClientSession = ClientSession;
-            isClockCounting = ClientSession.IsClockCounting;
+            keepTiming = ClientSession.TimingTimeSliceId is not null ? true : null;
         }
 
         /// <summary>
         /// Returns no results until the subject catalog is set.
         /// </summary>
         Task<IEnumerable<TimeframeSubject>> SearchSubjectsAsync(string? text, CancellationToken cancellationToken) => Task.FromResult<IEnumerable<TimeframeSubject>>(subjects?.Search(text, pickerLimit + 1) ?? []);
+
+        /// <summary>
+        /// The sentence that tells what the chosen answer does with the time away.
+        /// </summary>
+        string PreviewSentence => choice switch
+        {
+            Choice.Keep => "The time away stays as it was timed.",
+            Choice.Discard => "The time away is not counted.",
+            Choice.Assign => chosenSubject is null ? "Choose what you worked on." : $"The time away goes to {subjects?.Label(chosenSubject)}.",
+            Choice.Complicated => "You tell what you did, bit by bit, in the timeframe editor.",
+            _ => "What should happen to the time you were away?"
+        };
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                keysReference?.Dispose();
+                subjects?.Dispose();
+            }
+            base.Dispose(disposing);
+        }
 
         sealed record Preview(string Before, string Away, string After, string Sentence);
 

@@ -27,12 +27,6 @@ namespace Tachyon.Client.Components.Pages {
 
         #endregion Shortcut Handlers
 
-        /// <summary>
-        /// Passes isRequested: true so the prompt reads as opened by the user rather than triggered
-        /// by away detection.
-        /// </summary>
-        Task HandleWelcomeBackOnClickAsync() => ShowWelcomeBackAsync(isRequested: true);
-
     }
 
 }

@@ -190,6 +190,38 @@ namespace Tachyon.Client.Components.Pages {
                 await (session.TimingTimeSliceId is null ? session.StartTimingAsync(scope, workItemIds[^1]) : session.ChangeTimingAsync(scope, workItemIds[^1]));
         }
 
+        /// <summary>
+        /// Passes isRequested: true so the prompt reads as opened by the user rather than triggered
+        /// by away detection.
+        /// </summary>
+        Task HandleWelcomeBackOnClickAsync() => ShowWelcomeBackAsync(isRequested: true);
+
+        /// <summary>
+        /// Shows the welcome-back prompt for the away the session holds, once at a time: when the person returns (as
+        /// the away detection reports it), or when asked for.
+        /// </summary>
+        async Task ShowWelcomeBackAsync(bool isRequested)
+        {
+            if (isWelcomeBackShowing || clientSession is not { Away: not null } session || !(isRequested || session.IsAwayReportPending && session.AwayReturned is not null))
+                return;
+            isWelcomeBackShowing = true;
+            try
+            {
+                if (!await DialogService.ShowWelcomeBackDialogAsync(BlazorFramework, session) && session.Away is not null)
+                    await session.DeferAwayAsync();
+            }
+            finally
+            {
+                isWelcomeBackShowing = false;
+            }
+        }
+
+        void ClientSession_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName is nameof(IClientSession.AwayReturned) or nameof(IClientSession.IsAwayReportPending))
+                InvokeAsync(() => ShowWelcomeBackAsync(isRequested: false)).Forget();
+        }
+
         #endregion Creation
 
         #region Workspace
@@ -244,6 +276,7 @@ namespace Tachyon.Client.Components.Pages {
             BlazorFramework.MainLayoutLifetimeScope = scope;
             Watch(session, out clientSession);
             Stopwatch.Attach(session, CreateWorkItemAndStartTimingAsync);
+            session.PropertyChanged += ClientSession_PropertyChanged;
             workspaceName = name;
             Settings.LastWorkspaceName = name;
             Settings.SetWorkspaceLastUsed(name, DateTimeOffset.Now);
@@ -260,6 +293,7 @@ namespace Tachyon.Client.Components.Pages {
             {
                 clientSession = null;
                 Stopwatch.Detach();
+                session.PropertyChanged -= ClientSession_PropertyChanged;
                 workspaceName = null;
                 selectedViewPerspective = null;
                 await session.EndSessionAsync();

@@ -34,25 +34,27 @@
     // WelcomeBackDialog: digits choose, arrows move, Enter commits and Escape decides later.
     window.tachyon.welcomeBackDialog = {
         trackKeys(reference) {
-            const handler = event => {
+            if (this.handler)
+                document.removeEventListener("keydown", this.handler);
+            const invoke = (method, ...args) => reference.invokeMethodAsync(method, ...args).catch(() => document.removeEventListener("keydown", handler));
+            const handler = this.handler = event => {
                 if (event.target?.closest?.("input, textarea"))
                     return;
                 if (event.key >= "1" && event.key <= "4")
-                    reference.invokeMethodAsync("ChooseByNumberAsync", Number(event.key));
+                    invoke("ChooseByNumberAsync", Number(event.key));
                 else if (event.key === "ArrowDown" || event.key === "ArrowRight")
-                    reference.invokeMethodAsync("MoveChoiceAsync", 1);
+                    invoke("MoveChoiceAsync", 1);
                 else if (event.key === "ArrowUp" || event.key === "ArrowLeft")
-                    reference.invokeMethodAsync("MoveChoiceAsync", -1);
+                    invoke("MoveChoiceAsync", -1);
                 else if (event.key === "Enter")
-                    reference.invokeMethodAsync("CommitAsync");
+                    invoke("CommitAsync");
                 else if (event.key === "Escape")
-                    reference.invokeMethodAsync("DecideLaterAsync");
+                    invoke("DecideLaterAsync");
                 else
                     return;
                 event.preventDefault();
             };
             document.addEventListener("keydown", handler);
-            return { dispose() { document.removeEventListener("keydown", handler); } };
         }
     };
 
