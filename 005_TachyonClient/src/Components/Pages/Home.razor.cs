@@ -222,6 +222,17 @@ namespace Tachyon.Client.Components.Pages {
                 InvokeAsync(() => ShowWelcomeBackAsync(isRequested: false)).Forget();
         }
 
+        /// <summary>
+        /// A status or view alert of the session is shown as a notification, or by the stopwatch where none can be.
+        /// </summary>
+        void ClientSession_Alerted(object? sender, ClientSessionAlertedEventArgs e) =>
+            InvokeAsync(() =>
+            {
+                var alert = new ClientAlert { Source = e.Source, Title = e.Name, Message = TimingFormulaValueControl.Format(e.Value), StatusId = e.StatusId, ViewId = e.ViewId };
+                if (!AlertNotifier.Show(alert))
+                    Stopwatch.ShowAlert(alert);
+            }).Forget();
+
         #endregion Creation
 
         #region Workspace
@@ -277,6 +288,7 @@ namespace Tachyon.Client.Components.Pages {
             Watch(session, out clientSession);
             Stopwatch.Attach(session, CreateWorkItemAndStartTimingAsync);
             session.PropertyChanged += ClientSession_PropertyChanged;
+            session.Alerted += ClientSession_Alerted;
             workspaceName = name;
             Settings.LastWorkspaceName = name;
             Settings.SetWorkspaceLastUsed(name, DateTimeOffset.Now);
@@ -294,6 +306,7 @@ namespace Tachyon.Client.Components.Pages {
                 clientSession = null;
                 Stopwatch.Detach();
                 session.PropertyChanged -= ClientSession_PropertyChanged;
+                session.Alerted -= ClientSession_Alerted;
                 workspaceName = null;
                 selectedViewPerspective = null;
                 await session.EndSessionAsync();
