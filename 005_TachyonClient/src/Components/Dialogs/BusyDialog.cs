@@ -209,6 +209,8 @@ public class BusyDialog<T> : ComponentBase
         builder.OpenComponent<MudBlazor.MudDialog>(0);
         builder.AddComponentParameter(1, "Class", Class);
         builder.AddComponentParameter(2, "ContentClass", "important-overflow-y-hidden");
+        // Nothing in it takes focus: it may close before its focus trap would focus it, which fails in the browser.
+        builder.AddComponentParameter(60, "DefaultFocus", MudBlazor.DefaultFocus.None);
         builder.AddAttribute(3, "TitleContent", (RenderFragment)BuildTitleContent);
         // Sequence numbers are kept unique across all the nested fragment builders so that
         // Blazor's diffing matches frames consistently between renders.
