@@ -48,7 +48,8 @@ public sealed class BrowserHostTests : IAsyncLifetime {
 		layout.WaitForElement("button.folio-submit:not([disabled])").Click();
 		layout.WaitForElement(".person-name input", TimeSpan.FromSeconds(10)).Input("Ada Lovelace");
 		layout.Find("button.setup-next").Click();
-		layout.WaitForElement("button.setup-finish").Click();
+		// The setup dialog renders again as its presets load: the click is made on the button as it is then.
+		layout.WaitForAssertion(() => layout.Find("button.setup-finish").Click());
 		layout.WaitForAssertion(() => Assert.Contains("Consulting is open", layout.Find(".workspace-ready").TextContent), TimeSpan.FromSeconds(10));
 		Assert.True(File.Exists(Path.Join(data.FullName, "Workspaces", "Consulting.tachyon")));
 	}

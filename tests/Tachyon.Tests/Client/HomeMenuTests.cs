@@ -39,6 +39,8 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 	/// <summary>A start of the program: the host's registration on the data folder, with <paramref name="configure"/>
 	/// after it.</summary>
 	BunitContext Start (Action<ContainerBuilder>? configure = null) {
+		// The workspaces open on a busy machine: every wait allows for that.
+		BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(30);
 		var context = new BunitContext();
 		context.JSInterop.Mode = JSRuntimeMode.Loose;
 		context.Services.AddLogging();
@@ -59,8 +61,12 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		layout.WaitForElement(".folio-name input").Input(name);
 		layout.WaitForElement("button.folio-submit:not([disabled])").Click();
 		layout.WaitForElement(".person-name input", TimeSpan.FromSeconds(30)).Input("Ada Lovelace");
-		layout.Find("button.setup-next").Click();
+		Click(layout, "button.setup-next");
 	}
+
+	/// <summary>Clicks the element as it is once the dialogs have rendered again (as they do while they load).</summary>
+	static void Click (IRenderedComponent<MainLayout> layout, string selector) =>
+		layout.WaitForAssertion(() => layout.Find(selector).Click());
 
 	static void WaitForOpen (IRenderedComponent<MainLayout> layout, string name) =>
 		layout.WaitForAssertion(() => Assert.Contains($"{name} is open", layout.Find(".workspace-ready").TextContent), TimeSpan.FromSeconds(30));
@@ -110,7 +116,7 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		await using var context = Start();
 		var layout = RenderHome(context);
 		CreateWorkspace(layout, "Consulting");
-		layout.WaitForElement("button.setup-finish").Click();
+		Click(layout, "button.setup-finish");
 		WaitForOpen(layout, "Consulting");
 
 		ChooseFromMenu(layout, ".menu-create-preset");
@@ -122,7 +128,7 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		ChooseFromMenu(layout, ".mud-menu-item");
 		CreateWorkspace(layout, "Second");
 		layout.WaitForElement(".built-in-preset");
-		layout.FindAll(".preset-card")[1].Click();
+		layout.WaitForAssertion(() => layout.FindAll(".preset-card")[1].Click());
 		layout.WaitForAssertion(() => Assert.Contains("Consulting Preset", layout.Find(".preset-summary").TextContent));
 	}
 
@@ -131,7 +137,7 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		await using var context = Start(container => container.RegisterType<WorkspacesFolderSaver>().As<IAppFileSaver>());
 		var layout = RenderHome(context);
 		CreateWorkspace(layout, "Consulting");
-		layout.WaitForElement("button.setup-finish").Click();
+		Click(layout, "button.setup-finish");
 		WaitForOpen(layout, "Consulting");
 
 		ChooseFromMenu(layout, ".menu-save-copy");

@@ -176,7 +176,11 @@ namespace Tachyon.Client.Components.Pages {
         {
             await base.OnAfterRenderAsync(firstRender);
             if (firstRender)
+            {
+                homeShortcutsReference = DotNetObjectReference.Create(this);
+                await JSRuntime.InvokeVoidAsync("Tachyon.registerHomeShortcuts", homeShortcutsReference);
                 await OpenWorkspaceAsync(allowCancel: false);
+            }
         }
 
         /// <summary>
@@ -252,6 +256,7 @@ namespace Tachyon.Client.Components.Pages {
             if (disposing)
                 CloseWorkspaceAsync().Forget();
             GlobalExceptionCatcher.CrashReportRequested -= HandleCrashReportRequested;
+            homeShortcutsReference?.Dispose();
             base.Dispose(disposing);
         }
 

@@ -41,4 +41,17 @@
         });
     };
     window.Tachyon.scrollIntoView = (element, behavior, block) => element?.scrollIntoView({ behavior, block });
+
+    // Home: its global shortcuts, Ctrl+N (⌘N on a Mac) to create in the selected view and Ctrl+K (⌘K) to switch what is
+    // timed; Home's [JSInvokable] CreateShortcutAsync and SwitchShortcutAsync act on them.
+    window.Tachyon.registerHomeShortcuts = reference => {
+        const methods = { n: "CreateShortcutAsync", k: "SwitchShortcutAsync" };
+        document.addEventListener("keydown", e => {
+            const method = (e.ctrlKey || e.metaKey) && !e.altKey && !e.shiftKey ? methods[e.key.toLowerCase()] : undefined;
+            if (!method)
+                return;
+            e.preventDefault();
+            reference.invokeMethodAsync(method).catch(error => console.warn(`${method}: ${error}`));
+        });
+    };
 })();
