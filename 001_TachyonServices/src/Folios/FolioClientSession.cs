@@ -1525,8 +1525,8 @@ namespace Tachyon.Services.Folios
                     timingFormula.Formula = null;
                     timingFormula.Subject = null;
                 }
-                // The formulas are about the work item being timed.
-                else if (!ReferenceEquals(timingFormula.Formula, formula) || !Equals(timingFormula.Subject, timedSlice.Assignment.WorkItem))
+                // The formulas are about the work item being timed; an observation cleared by a timing change is made again.
+                else if (timingFormula.Observation is null || !ReferenceEquals(timingFormula.Formula, formula) || !Equals(timingFormula.Subject, timedSlice.Assignment.WorkItem))
                 {
                     timingFormula.RuntimeFormula = lifetimeScope.Resolve<IRuntimeFormulaTranscoder>().Materialize(formula);
                     var observation = expressionObserver.Observe(timingFormula.RuntimeFormula.BuildExpression(timingFormulaOptions), (IDynamoEntity)timedSlice.Assignment.WorkItem);
