@@ -1,4 +1,5 @@
 using System;
+using Epiforge.Extensions.Collections.Specialized;
 using Epiforge.Extensions.Components;
 using Tachyon.Data;
 using Tachyon.Services.Views;
@@ -15,16 +16,40 @@ namespace Tachyon.Client.Components.Controls
         string textValue;
         IViewEntryValue value;
 
+        public EntryValueBinder(IViewEntry entry, Guid columnId)
+        {
+            this.entry = entry;
+            this.columnId = columnId;
+            value = Read();
+            textValue = value.ToText();
+            entry.Values.DictionaryChanged += HandleValuesChanged;
+        }
+
         public string TextValue
         {
-            get;
-            set;
+            get => textValue;
+            set => SetBackedProperty(ref textValue, value);
         }
 
         public IViewEntryValue Value
         {
-            get;
-            set;
+            get => value;
+            set
+            {
+                if (SetBackedProperty(ref this.value, value))
+                    TextValue = value.ToText();
+            }
         }
+
+        protected override bool Dispose(bool disposing)
+        {
+            if (disposing)
+                entry.Values.DictionaryChanged -= HandleValuesChanged;
+            return true;
+        }
+
+        void HandleValuesChanged(object? sender, NotifyDictionaryChangedEventArgs<Guid, IViewEntryValue> e) => Value = Read();
+
+        IViewEntryValue Read() => entry.Values.TryGetValue(columnId, out var read) ? read : ViewEntryNullValue.Instance;
     }
 }

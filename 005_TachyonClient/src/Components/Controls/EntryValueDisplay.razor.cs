@@ -7,7 +7,7 @@ namespace Tachyon.Client.Components.Controls
     /// Shows a view entry value, or its text, optionally as a given data type; markdown text can
     /// open in a popover.
     /// </summary>
-    public class EntryValueDisplay : ComponentBase
+    public partial class EntryValueDisplay : ComponentBase
     {
         bool isTextPopoverOpen;
         string markdownPlainText;

@@ -9,7 +9,7 @@ namespace Tachyon.Client.Components.Controls
     /// <summary>
     /// Shows help for one formula builder slot.
     /// </summary>
-    public class FormulaHelpControl : ReactiveComponentBase
+    public partial class FormulaHelpControl : ReactiveComponentBase
     {
         [Parameter]
         public IFormulaBuilderSlot Slot { get; set; }

@@ -21,52 +21,64 @@ namespace Tachyon.Client.Components.Controls
         IDisposable,
         IFormulaTextNames
     {
-        /// <summary>
-        /// Only True and False are listed as built-in values.
-        /// </summary>
-        static readonly IReadOnlyList<BuiltInType> builtInTypes = new[]
-        {
-            BuiltInType.True,
-            BuiltInType.False
-        };
         readonly EntryValueBinderCache binders = new();
         readonly IClientSession clientSession;
         bool isDisposed;
         readonly List<(IEntityScope Scope, IViewPerspectivePager Pager)> pagers = new();
         int version;
 
-        public IViewEditor Editor { get; }
+        /// <summary>
+        /// Labels for the formulas of a view editor, or, without one, for formulas without parameters.
+        /// </summary>
+        public FormulaLabels(IClientSession clientSession, IViewEditor? editor = null)
+        {
+            this.clientSession = clientSession;
+            Editor = editor;
+        }
+
+        public IViewEditor? Editor { get; }
 
         public IEnumerable<TraitEntityScope> ListScopes => pagers.Select(t => t.Scope).OfType<TraitEntityScope>();
 
-        public IReadOnlyList<IViewEditorParameter> Parameters => Editor.Parameters;
+        public IReadOnlyList<IViewEditorParameter> Parameters => Editor?.Parameters ?? (IReadOnlyList<IViewEditorParameter>)[];
 
-        public int Version { get; private set; }
+        public int Version { get => version; private set => SetBackedProperty(ref version, value); }
+
+        public void Dispose()
+        {
+            isDisposed = true;
+            foreach (var (_, pager) in pagers)
+                pager.Dispose();
+            pagers.Clear();
+            binders.Dispose();
+        }
 
         /// <summary>
-        /// Creates a pager for each supported scope type, skipping other types, then loads the
-        /// first page of each at once. With no supported scopes it completes immediately.
+        /// Parameters are named by the editor; an entity type's names are the first column of its
+        /// entities.
         /// </summary>
-        public Task InitializeAsync()
+        public IReadOnlyList<FormulaTextName> GetNames(BuiltInType? builtInType) => builtInType is null
+            ? [.. Parameters.Where(parameter => !parameter.IsDeleted && parameter.Name is not null).Select(parameter => new FormulaTextName { Id = parameter.Id, Name = parameter.Name! })]
+            : [.. pagers.Where(t => t.Scope is BuiltInEntityScope scope && scope.BuiltInType == builtInType).SelectMany(t => t.Pager.Entries).Select(entry => new FormulaTextName { Id = entry.EntityId, Name = binders.Get(entry, entry.Values.Keys.FirstOrDefault()).TextValue })];
+
+        /// <summary>
+        /// Opens a selection pager for each entity type a formula names, then counts their entries
+        /// as the version, so bound labels refresh when entries arrive.
+        /// </summary>
+        public async Task InitializeAsync()
         {
-            var dataAccess = clientSession.GetViewEditSessionDataAccess();
-            foreach (var scope in Editor.Scopes)
+            foreach (var builtInType in new[] { BuiltInType.Person, BuiltInType.WorkItem, BuiltInType.Trait })
             {
-                switch (scope)
+                var scope = new BuiltInEntityScope(builtInType);
+                var pager = await clientSession.OpenViewPerspectivePagerForSelectionAsync(scope);
+                if (isDisposed)
                 {
-                    case EntityScope entityScope:
-                        pagers.Add((entityScope, new ViewPerspectivePager<EntityPerspective>(dataAccess, entityScope.EntityIri, null, ListSortDescription.None, ListFilter.None)));
-                        break;
-                    case ParameterScope parameterScope:
-                        pagers.Add((parameterScope, new QueriedParameterViewPerspectivePager(dataAccess, parameterScope.Query, parameterScope.ParameterPath, ListSortDescription.None, ListFilter.None)));
-                        break;
-                    case TraitEntityScope traitScope:
-                        pagers.Add((traitScope, new ViewPerspectivePager<TraitPerspective>(dataAccess, traitScope.TraitIri, null, ListSortDescription.None, ListFilter.None)));
-                        break;
+                    pager.Dispose();
+                    return;
                 }
+                pagers.Add((scope, pager));
+                pager.ObserveEntries(_ => Version = pagers.Sum(t => t.Pager.Entries.Count));
             }
-            var tasks = pagers.Select(x => x.Pager.ObtainPageAsync(0, null).AsTask()).ToArray();
-            return tasks.Length > 0 ? Task.WhenAll(tasks) : Task.CompletedTask;
         }
     }
 }

@@ -5,7 +5,6 @@ using System;
 using System.Threading.Tasks;
 using Tachyon.Client.Internals;
 using Tachyon.Data;
-using Tachyon.Resources;
 using Tachyon.Services.Formulas;
 
 namespace Tachyon.Client.Components.Controls;
@@ -29,7 +28,7 @@ public partial class FormulaTextEditor : ComponentBase, IAsyncDisposable
 	string? theme;
 
 	[Parameter]
-	public FormulaLabels Labels { get; set; } = FormulaLabels.ForColumn;
+	public FormulaLabels Labels { get; set; } = default!;
 
 	[Parameter]
 	public EventCallback<(string? input, FormulaTextParse parse)> OnParsed { get; set; }
@@ -51,19 +50,16 @@ public partial class FormulaTextEditor : ComponentBase, IAsyncDisposable
 		{
 			try
 			{
-				// Text is saved before the editor is torn down, while its content is still
-				// reachable.
-				if (Text is not null)
-					await Text.SaveAsync();
-				await editor.Trigger(source: markerOwner, handlerId: "editor.action.marker.removeAll");
-				await editor.Dispose();
+				await BlazorMonaco.Editor.Global.RemoveAllMarkers(JSRuntime, markerOwner);
+				editor.Dispose();
 			}
 			catch (InvalidOperationException) { }
 		}
 		if (modelUri is not null)
 		{
 			// The model is created separately from the editor, so it must be disposed separately.
-			try { await BlazorMonaco.Editor.Global.DisposeModel(JSRuntime, modelUri); }
+			Formula.Editors.TryRemove(modelUri, out _);
+			try { await (await BlazorMonaco.Editor.Global.GetModel(JSRuntime, modelUri)).DisposeModel(); }
 			catch (JSDisconnectedException) { }
 			modelUri = null;
 		}
@@ -83,14 +79,14 @@ public partial class FormulaTextEditor : ComponentBase, IAsyncDisposable
 
 	async Task HandleOnDidInitAsync()
 	{
-		// An explicit Value wins over the stored input; without either, Text must be non-null
-		// here.
-		var initialValue = Value is not null ? Value : await Text!.GetInputAsync();
-		var uri = $"{Text?.StorageKey ?? editorId}.{Text?.DocumentExtension ?? ".tachyonformula"}";
+		// The text starts from Value; without one the editor starts empty.
+		var initialValue = Value;
+		var uri = $"{editorId}.tachyonformula";
 		// The model gets the formula language so highlighting applies; a null input becomes an
 		// empty document.
 		var model = await BlazorMonaco.Editor.Global.CreateModel(JSRuntime, initialValue ?? "", Formula.Language, uri);
 		modelUri = model.Uri;
+		Formula.Editors[modelUri] = this;
 		await editor!.SetModel(model);
 		// Reads back from the editor and parses once so markers and OnParsed reflect the initial
 		// text.
@@ -103,7 +99,7 @@ public partial class FormulaTextEditor : ComponentBase, IAsyncDisposable
 	protected override async Task OnInitializedAsync()
 	{
 		await base.OnInitializedAsync();
-		theme = Text?.Theme ?? Theme.Dark;
+		theme = Formula.Theme;
 		// The registered theme name replaces the requested one.
 		theme = await Formula.RegisterThemeAsync(JSRuntime, theme);
 		reference ??= DotNetObjectReference.Create(this); // ??= allows this method to run multiple times while only ever allocating one reference object
@@ -111,14 +107,16 @@ public partial class FormulaTextEditor : ComponentBase, IAsyncDisposable
 
 	async Task ParseAsync(string value)
 	{
+		text = value;
 		var parse = Text!.Parse(value);
+		diagnostics = parse.Diagnostics;
 		// Markers are only set once a model exists; before init there is nothing to mark.
 		if (modelUri is not null)
 		{
-			try { await BlazorMonaco.Editor.Global.SetModelMarkers(JSRuntime, await editor!.GetModel(), markerOwner, parse.Markers); }
+			try { await BlazorMonaco.Editor.Global.SetModelMarkers(JSRuntime, await editor!.GetModel(), markerOwner, [.. parse.Diagnostics.Select(diagnostic => Formula.ToMarker(value, diagnostic))]); }
 			catch (JSDisconnectedException) { }
 		}
-		// Reports the parse's own input, not the raw editor value.
-		await OnParsed.InvokeAsync((parse.Input, parse));
+		// Reports the text parsed with the parse.
+		await OnParsed.InvokeAsync((value, parse));
 	}
 }

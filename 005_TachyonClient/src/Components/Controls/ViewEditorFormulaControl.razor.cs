@@ -12,7 +12,7 @@ using Tachyon.Services.Views;
 
 namespace Tachyon.Client.Components.Controls;
 
-public class ViewEditorFormulaControl : ReactiveComponentBase
+public partial class ViewEditorFormulaControl : ReactiveComponentBase
 {
     IFormulaBuilder displayBuilder;
     IFormulaNode displayedValue;
@@ -48,18 +48,18 @@ public class ViewEditorFormulaControl : ReactiveComponentBase
     async Task HandleEditOnClickAsync()
     {
         var formula = Formula;
-        var builder = await formula.NewBuilderAsync();
-        var result = await DialogService.ShowFormulaBuilderViewAsync(builder, caption: Caption, description: Description);
-        // A confirmed dialog that leaves the RPN unchanged is treated like cancel, so the display
+        var builder = formula.StartBuilding();
+        var result = await DialogService.ShowFormulaBuilderDialogAsync(BlazorFramework, builder, formula.StartTyping(Labels), Caption, Description, Labels);
+        // A confirmed dialog that leaves the formula unchanged is treated like cancel, so the display
         // is not rebuilt.
-        if (result == ConfirmOrCancelResult.Confirm && builder.Formula?.Rpn != formula?.Rpn)
+        if (result && builder.Formula is { } built && !Equals(built, formula.Value))
         {
             // The cached builder, value and formula are cleared so the display is rebuilt from the
             // new formula.
             displayBuilder = null!;
             displayedValue = null;
             displayedFormula = null;
-            Formula = builder.Formula;
+            formula.Value = built;
         }
     }
 

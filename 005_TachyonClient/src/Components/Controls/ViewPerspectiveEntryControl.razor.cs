@@ -4,7 +4,7 @@ using Tachyon.Services.Views;
 
 namespace Tachyon.Client.Components.Controls;
 
-public class ViewPerspectiveEntryControl : ReactiveComponentBase
+public partial class ViewPerspectiveEntryControl : ReactiveComponentBase
 {
     bool areParametersSet;
 

@@ -4,7 +4,7 @@ using Tachyon.Services.Views;
 
 namespace Tachyon.Client.Components.Controls;
 
-public class ViewPerspectiveEntryValueControl : ReactiveComponentBase
+public partial class ViewPerspectiveEntryValueControl : ReactiveComponentBase
 {
     bool areParametersSet;
 

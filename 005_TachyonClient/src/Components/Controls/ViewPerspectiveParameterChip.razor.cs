@@ -6,7 +6,7 @@ using Tachyon.Services.Views;
 
 namespace Tachyon.Client.Components.Controls;
 
-public class ViewPerspectiveParameterChip : ReactiveComponentBase
+public partial class ViewPerspectiveParameterChip : ReactiveComponentBase
 {
     readonly EntryValueBinderCache entryValueBinders = new();
 
@@ -19,29 +19,27 @@ public class ViewPerspectiveParameterChip : ReactiveComponentBase
     [Parameter] public IClientSession? ClientSession { get; set; }
 
     /// <summary>
-    /// Throws if the pager has no current entry or the column is missing, so read it only after the
-    /// pager is loaded.
+    /// The perspective's value of the parameter; a parameter without one shows the null value.
     /// </summary>
-    IViewEntryValue CurrentValue => pager!.CurrentEntry![parameterizedParameter!.Column]!;
+    IViewEntryValue CurrentValue => parameterizedPerspective?.ParameterValues.TryGetValue(parameterizedParameter!.Id, out var value) == true ? value : ViewEntryNullValue.Instance;
 
     [Parameter] public IViewParameter? Parameter { get; set; }
 
     [Parameter] public IViewPerspective? Perspective { get; set; }
 
     /// <summary>
-    /// The pager is fetched on every real parameter change, and the tracked parameter and
-    /// perspective are refreshed only when either reference differs.
+    /// The tracked parameter and perspective are refreshed only when either reference differs;
+    /// the chip follows the perspective's parameter values.
     /// </summary>
     protected override async Task OnParametersSetAsync()
     {
         await base.OnParametersSetAsync();
 
-        pager = await ClientSession!.GetViewPerspectivePagerAsync(Perspective!);
-
         if (!ReferenceEquals(Parameter, parameterizedParameter) || !ReferenceEquals(Perspective, parameterizedPerspective))
         {
             parameterizedParameter = Parameter!;
             parameterizedPerspective = Perspective!;
+            Watch(parameterizedPerspective.ParameterValues, out _);
         }
     }
 

@@ -8,7 +8,7 @@ using Tachyon.Services.Views;
 
 namespace Tachyon.Client.Components.Controls;
 
-public class ViewPerspectiveParameterControl : ReactiveComponentBase
+public partial class ViewPerspectiveParameterControl : ReactiveComponentBase
 {
     readonly EntryValueBinderCache entryValueBinders = new();
 
@@ -20,14 +20,14 @@ public class ViewPerspectiveParameterControl : ReactiveComponentBase
     DateTimeOffset? pendingRangeEnd;
     DateTimeOffset? pendingRangeStart;
     string? pendingTimeSpanText;
-    DateTimeTextField? rangeEndField;
-    DateTimeTextField? rangeStartField;
+    MudDatePicker? rangeEndField;
+    MudDatePicker? rangeStartField;
 
     bool? BooleanValue { get; set; }
 
     [Parameter] public IClientSession? ClientSession { get; set; }
 
-    IViewEntryValue CurrentValue => pager!.CurrentEntry![parameterizedParameter!.Column]!;
+    IViewEntryValue CurrentValue => parameterizedPerspective?.ParameterValues.TryGetValue(parameterizedParameter!.Id, out var value) == true ? value : ViewEntryNullValue.Instance;
 
     DateTimeOffset? DateTimeValue { get; set; }
 
@@ -54,51 +54,25 @@ public class ViewPerspectiveParameterControl : ReactiveComponentBase
     string? TimeSpanText { get; set; }
 
     /// <summary>
-    /// A new parameter or perspective adopts the stored value, or else a provisional one from the
-    /// current entry. An unchanged pair resynchronizes from the pager instead.
+    /// A new parameter or perspective adopts the stored value; an entity parameter opens a pager
+    /// on its entities to choose from. An unchanged pair resynchronizes from the perspective.
     /// </summary>
     protected override async Task OnParametersSetAsync()
     {
         await base.OnParametersSetAsync();
 
-        pager = await ClientSession!.GetViewPerspectivePagerAsync(Perspective!);
-
         if (!ReferenceEquals(Parameter, parameterizedParameter) || !ReferenceEquals(Perspective, parameterizedPerspective))
         {
             parameterizedParameter = Parameter!;
             parameterizedPerspective = Perspective!;
-
-            if (pager.PerspectiveParameters?.TryGetValue(parameterizedParameter, out var currentValue) ?? false)
-            {
-                // Resolving at the current UTC time yields the effective value, which can differ
-                // from the stored one for relative values.
-                var effectiveValue = currentValue?.Resolve(DateTimeOffset.UtcNow);
-                // Work-item reference values are not written back, since that would replace the
-                // reference.
-                if (!((effectiveValue as Data.IWorkItemIdEntryValue)?.IsReference ?? false))
-                    await SetValueAsync(currentValue);
-                else
-                {
-                    // Bumping inputKey makes the input re-render with fresh state while the
-                    // reference stays as stored.
-                    inputKey++;
-                    await InvokeAsync(StateHasChanged);
-                }
-            }
-            else
-            {
-                var provisionalValue = ClientSession.MakeViewExpressionBindingProvisionalValue(CurrentValue);
-                if (!((provisionalValue as Data.IWorkItemIdEntryValue)?.IsReference ?? false))
-                    await SetValueAsync(provisionalValue);
-            }
+            pager?.Dispose();
+            pager = null;
+            if (ChoiceScope is { } scope)
+                Watch(await ClientSession!.OpenViewPerspectivePagerForSelectionAsync(scope), out pager);
+            // Bumping inputKey makes the input re-render with fresh state.
+            inputKey++;
         }
-        else if (pager.PerspectiveParameters is not null)
-        {
-            // An existing stored value wins, otherwise the entry's provisional value is used, so
-            // the control follows changes made elsewhere.
-            var synchronizedValue = pager.PerspectiveParameters.TryGetValue(parameterizedParameter!, out var parameterValue) ? parameterValue : ClientSession.MakeViewExpressionBindingProvisionalValue(CurrentValue);
-            await SetValueAsync(synchronizedValue);
-        }
+        Show(CurrentValue);
     }
 
     public override Task SetParametersAsync(ParameterView parameters)
@@ -118,42 +92,35 @@ public class ViewPerspectiveParameterControl : ReactiveComponentBase
     }
 
     /// <summary>
-    /// Writes the value to the pager, then mirrors it into the typed fields the markup binds to.
-    /// Only the field matching the value's type is non-null.
+    /// Writes the value to the perspective, then mirrors it into the typed fields the markup binds to.
     /// </summary>
     async Task SetValueAsync(IViewEntryValue? value)
     {
-        pendingRangeEnd = (value as DateTimeRangeEntryValue)?.Until;
-        pendingRangeStart = (value as DateTimeRangeEntryValue)?.Since;
-        // Only durations from 15 seconds to 24 hours keep preformatted text; others are formatted
-        // again below.
-        pendingTimeSpanText = ((value as TimeSpanEntryValue) is { Duration: var duration } && duration >= TimeSpan.FromSeconds(15) && duration <= TimeSpan.FromHours(24)) ? Tachyon.Utility.DurationFormatter.Format(duration) : null;
-        // Read before the set, because setting the parameter may change the pager's mode.
-        var persist = pager!.CurrentMode == PerspectiveNavigationMode.ViewingCurrentlyParameterized;
-        // A null value uses the column's work-item kind. A provisional value uses its related
-        // kind, falling back to the column's. Other values are converted directly. The result is
-        // saved only if the set succeeds and the pager was viewing the currently parameterized
-        // perspective.
-        if (await pager.TrySetParameterForPerspectiveAsync(value switch { null => ClientSession!.MakeCanonicalViewParameterValue(parameterizedParameter!, parameterizedParameter!.Column.WorkItemKind), Data.IProvisionalValue provisionalValue => ClientSession!.MakeCanonicalViewParameterValue(parameterizedParameter!, provisionalValue.ProvisionallyRelatedTo ?? parameterizedParameter!.Column.WorkItemKind), _ => ClientSession!.MakeCanonicalViewParameterValue(parameterizedParameter!, value) }, null, originalPerspective: Perspective) && persist)
-        {
-            pager.ClearViewExpressionBindings();
-            await pager.SaveAsync();
-        }
+        await parameterizedPerspective!.SetParameterValueAsync(parameterizedParameter!, value ?? ViewEntryNullValue.Instance);
+        Show(value);
+    }
 
-        BooleanValue = value switch { BooleanEntryValue booleanValue => booleanValue.Value, _ => null };
-        DateTimeValue = value switch { DateTimeEntryValue dateTimeValue => dateTimeValue.Value, _ => null };
-        DecimalValue = value switch { DecimalEntryValue decimalValue => decimalValue.Value, IntegerEntryValue integerValue => integerValue.Value, _ => null };
+    /// <summary>
+    /// Mirrors the value into the typed fields the markup binds to. Only the field matching the
+    /// value's type is non-null.
+    /// </summary>
+    void Show(IViewEntryValue? value)
+    {
+        pendingRangeEnd = (value as ViewEntryDateTimeRangeValue)?.Value.End;
+        pendingRangeStart = (value as ViewEntryDateTimeRangeValue)?.Value.Start;
+        BooleanValue = value switch { ViewEntryBooleanValue booleanValue => booleanValue.Value, _ => null };
+        DateTimeValue = value switch { ViewEntryDateTimeValue dateTimeValue => dateTimeValue.Value, _ => null };
+        DecimalValue = value switch { ViewEntryDecimalValue decimalValue => decimalValue.Value, ViewEntryLongValue integerValue => integerValue.Value, _ => null };
         // Non-finite floats such as NaN or infinity become null, so the numeric field is shown
         // empty.
-        FloatValue = value switch { FloatEntryValue floatValue => floatValue.Value is double unwrapped ? (double.IsFinite(unwrapped) ? unwrapped : null) : null, IntegerEntryValue integerValue => integerValue.Value, _ => null };
-        IdValue = value switch { IdEntryValue idValue => idValue.Id, _ => null };
-        IntegerValue = value switch { IntegerEntryValue integerValue => integerValue.Value, _ => null };
-        RangeEndValue = pendingRangeEnd ?? (value as DateTimeRangeEntryValue)?.Until;
-        RangeStartValue = pendingRangeStart ?? (value as DateTimeRangeEntryValue)?.Since;
+        FloatValue = value switch { ViewEntryDoubleValue floatValue => double.IsFinite(floatValue.Value) ? floatValue.Value : null, ViewEntryLongValue integerValue => integerValue.Value, _ => null };
+        IdValue = value switch { ViewEntryEntityValue idValue => idValue.Id, ViewEntryGuidValue guidValue => guidValue.Value, _ => null };
+        IntegerValue = value switch { ViewEntryLongValue integerValue => integerValue.Value, _ => null };
+        RangeEndValue = pendingRangeEnd;
+        RangeStartValue = pendingRangeStart;
         // The pending fields are cleared so a later call cannot reuse stale values.
         pendingRangeEnd = pendingRangeStart = null;
-        TimeSpanText = pendingTimeSpanText ?? ((value as TimeSpanEntryValue)?.Duration is TimeSpan currentDuration ? Tachyon.Utility.DurationFormatter.Format(currentDuration) : null);
-        pendingTimeSpanText = null;
-        TextValue = value switch { TextEntryValue textValue => textValue.Value, _ => null };
+        TimeSpanText = (value as ViewEntryTimeSpanValue)?.Value is TimeSpan currentDuration ? currentDuration.ToString() : null;
+        TextValue = value switch { ViewEntryStringValue textValue => textValue.Value, _ => null };
     }
 }

@@ -5,7 +5,7 @@ using Tachyon.Services.Views;
 
 namespace Tachyon.Client.Components.Controls;
 
-public class ViewPerspectiveTreeItem : ReactiveComponentBase
+public partial class ViewPerspectiveTreeItem : ReactiveComponentBase
 {
     bool areParametersSet;
 

@@ -12,7 +12,7 @@ namespace Tachyon.Client.Components.Dialogs;
 /// <summary>
 /// Lets the user create or modify column formula patterns.
 /// </summary>
-public class ColumnPatternDialog : ReactiveComponentBase
+public partial class ColumnPatternDialog : ReactiveComponentBase
 {
     /// <summary>
     /// Maps each data type to the built-in type used for it; data types absent from this map have
@@ -20,13 +20,12 @@ public class ColumnPatternDialog : ReactiveComponentBase
     /// </summary>
     static readonly IReadOnlyDictionary<DataType, BuiltInType> entityTypes = new Dictionary<DataType, BuiltInType>
     {
-        [DataType.Text] = BuiltInType.Text,
-        [DataType.Switch] = BuiltInType.Switch,
-        [DataType.Date] = BuiltInType.Date,
-        [DataType.Time] = BuiltInType.Time,
-        [DataType.Percent] = BuiltInType.Percent,
-        [DataType.Money] = BuiltInType.Money,
-        [DataType.Stars] = BuiltInType.Stars
+        [DataType.Person] = BuiltInType.Person,
+        [DataType.WorkItem] = BuiltInType.WorkItem,
+        [DataType.Assignment] = BuiltInType.Assignment,
+        [DataType.TimeSlice] = BuiltInType.TimeSlice,
+        [DataType.Trait] = BuiltInType.Trait,
+        [DataType.ListValue] = BuiltInType.ListValue
     };
     static readonly Guid? newParameter = null;
     IFormulaPatternApplication? application;
@@ -89,26 +88,29 @@ public class ColumnPatternDialog : ReactiveComponentBase
     /// </summary>
     async Task HandleDeletePatternOnClickAsync(FormulaPattern pattern)
     {
-        // Without a session the package check and the engine delete are both skipped, and only the
-        // local list is changed after confirmation.
-        if (ClientSession is not null)
-        {
-            // Captured in a local so the query lambdas compare against the same session even if
-            // the parameter is reassigned while awaiting.
-            var clientSession = ClientSession;
-            // Deletion is refused silently when any application of the pattern sits on a column
-            // whose collection belongs to neither the loaded nor the activated package.
-            if (!await clientSession.LoadedPackage.Reference<bool>(pattern).Include(p => p.Applications.Select(a => a.Column.ParentCollection)).Select(p => !p.Applications.Any(a => a.Column.ParentCollection.Package != clientSession.LoadedPackage && a.Column.ParentCollection.Package != clientSession.ActivatedPackage))())
-                return;
-        }
         // Anything but an explicit yes, including dismissing the box (null), cancels the deletion.
-        if (await DialogService.ShowMessageBoxAsync("Delete This Pattern?", "Deletion cannot be undone without exiting the editor without saving changes.", yesText: "Delete", noText: "Cancel") is not true)
+        if (await DialogService.ShowMessageBox("Delete This Pattern?", "Deletion cannot be undone.", yesText: "Delete", cancelText: "Cancel") is not true)
             return;
+        // Without a session only the local list is changed after confirmation.
         if (ClientSession is not null)
-            await ClientSession.InferenceEngine.DeletePatternAsync(pattern);
+            await ClientSession.DeleteFormulaPatternAsync(pattern.Id);
         patterns.Remove(pattern);
     }
 
     [Inject]
     IDialogService DialogService { get; set; } = null!;
+
+    /// <summary>
+    /// Starts answering the pattern's questions.
+    /// </summary>
+    void StartApplyingPattern(FormulaPattern pattern) => Watch(StartApplying!(pattern), out application);
+
+    protected override void OnInitialized()
+    {
+        patterns.AddRange(Patterns);
+        // Modifying starts from the application given; creating starts from the list of patterns.
+        Watch(Application, out application);
+    }
+
+    void HandleOkOnClick(bool customize) => MudDialog.Close(DialogResult.Ok(new ColumnPatternDialogResult { Application = application, Customize = customize }));
 }

@@ -18,6 +18,11 @@ public class ColumnPatternDialogResult
     bool customize;
 
     /// <summary>
+    /// The result of a dialog closed without a pattern application.
+    /// </summary>
+    public static ColumnPatternDialogResult Canceled => new();
+
+    /// <summary>
     /// Gets or sets the column formula application.
     /// </summary>
     public IFormulaPatternApplication? Application

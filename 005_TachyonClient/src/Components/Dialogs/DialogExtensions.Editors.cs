@@ -94,26 +94,6 @@ public static partial class DialogExtensions
             return true;
         });
 
-        public Task<IReadOnlyList<Guid>> ShowAddViewColumnDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, Guid viewId) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-        {
-            var editor = await clientSession.StartEditingViewAsync(viewId);
-            editor.AddColumn();
-            return await dialogService.ShowViewEditorDialogAsync(blazorFramework, clientSession, editor, isAddingColumn: true) is { } editedViewId ? [editedViewId] : [];
-        });
-
-        // The method group StartApplyingColumnPattern is passed as the factory the dialog calls
-        // for the chosen pattern.
-        public Task<ColumnPatternDialogResult> ShowColumnPatternDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IViewEditor editor, IFormulaPatternApplication application, FormulaLabels labels) =>
-            dialogService.ShowColumnPatternDialogAsync(blazorFramework, clientSession, editor.ColumnPatterns, editor.StartApplyingColumnPattern, noun: "Column", application, labels);
-
-        public Task<ColumnPatternDialogResult> ShowColumnPatternDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IReadOnlyList<FormulaPattern> patterns, Func<FormulaPattern, IFormulaPatternApplication> startApplying, string noun, IFormulaPatternApplication application, FormulaLabels labels, string? icon = null) => StaticDispatcher.DispatchAsync(async Task<ColumnPatternDialogResult> () =>
-        {
-            // With noun "Column" the caption is "Column Pattern" and the dialog's Noun is "a
-            // Column".
-            var dialog = await dialogService.ShowAsync<ColumnPatternDialog>($"{noun} Pattern", DialogParameters<ColumnPatternDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Patterns, patterns).Add(d => d.StartApplying, startApplying).Add(d => d.Noun, $"a {noun}").Add(d => d.Icon, icon).Add(d => d.Application, application));
-            return (await dialog.Result)?.Data as ColumnPatternDialogResult ?? ColumnPatternDialogResult.Canceled;
-        });
-
         public Task<IReadOnlyList<Guid>> ShowCreateChoiceDialogAsync(IBlazorFramework blazorFramework, IEntityEditorField field) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
         {
             var editor = await field.ValueEntityEditorAsync();
@@ -129,12 +109,6 @@ public static partial class DialogExtensions
         {
             var traitEditor = await editor.StartCreatingTraitAsync();
             return await dialogService.ShowEntityEditorDialogAsync(blazorFramework, traitEditor);
-        });
-
-        public Task<Guid?> ShowCreateViewDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IEntityScope scope) => StaticDispatcher.DispatchAsync(async Task<Guid?> () =>
-        {
-            var editor = await clientSession.StartCreatingViewAsync(scope);
-            return await dialogService.ShowViewEditorDialogAsync(blazorFramework, clientSession, editor);
         });
 
         public Task<bool> ShowCreatePresetDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
@@ -190,21 +164,6 @@ public static partial class DialogExtensions
                 : [];
         }
 
-        // The same StartCreatingViewAsync name takes a view id here, unlike the scope-based call
-        // used to create a fresh view.
-        public Task<Guid?> ShowDuplicateViewDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, Guid viewId) => StaticDispatcher.DispatchAsync(async Task<Guid?> () =>
-        {
-            var editor = await clientSession.StartCreatingViewAsync(viewId);
-            return await dialogService.ShowViewEditorDialogAsync(blazorFramework, clientSession, editor);
-        });
-
-        public Task<bool> ShowExportToExcelDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, string workspaceName) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
-        {
-            var dialog = await dialogService.ShowAsync<ExportToExcelDialog>("Export...", DialogParameters<ExportToExcelDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.ClientSession, clientSession).Add(d => d.WorkspaceName, workspaceName));
-            var dialogResult = await dialog.Result;
-            return dialogResult?.Data is true;
-        });
-
         public Task<IReadOnlyList<Guid>> ShowFillGapsDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IGapDetector detector, IReadOnlyList<DetectedGap> gaps) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
         {
             var gapFiller = await clientSession.StartFillingGapAsync(detector, gaps);
@@ -212,19 +171,6 @@ public static partial class DialogExtensions
             var dialogResult = await dialog.Result;
             // Data that is not a Guid list, including a dismissal, becomes an empty list.
             return dialogResult?.Data as IReadOnlyList<Guid> ?? [];
-        });
-
-        public Task<bool> ShowFormulaBuilderDialogAsync(IBlazorFramework blazorFramework, IFormulaBuilder builder, IFormulaText text, string caption, string description, FormulaLabels labels) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
-        {
-            var dialog = await dialogService.ShowAsync<FormulaBuilderDialog>(caption, DialogParameters<FormulaBuilderDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Builder, builder).Add(d => d.Description, description).Add(d => d.Labels, labels).Add(d => d.Text, text));
-            return (await dialog.Result)?.Data is true;
-        });
-
-        public Task<object?> ShowFormulaChoiceDialogAsync(IBlazorFramework blazorFramework, IFormulaBuilderSlot slot, FormulaLabels labels) => StaticDispatcher.DispatchAsync(async Task<object?> () =>
-        {
-            var dialog = await dialogService.ShowAsync<FormulaChoiceDialog>("Choose Element", DialogParameters<FormulaChoiceDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Labels, labels).Add(d => d.Slot, slot));
-            // Raw dialog data, null on dismissal. Callers must type-test it.
-            return (await dialog.Result)?.Data;
         });
 
         public Task ShowGapDetectorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task () =>
@@ -256,14 +202,6 @@ public static partial class DialogExtensions
             return await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor);
         });
 
-        public Task<Guid?> ShowModifyViewDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, Guid viewId, Action<IViewEditor>? prepare = null) => StaticDispatcher.DispatchAsync(async Task<Guid?> () =>
-        {
-            var editor = await clientSession.StartEditingViewAsync(viewId);
-            // prepare runs before the dialog opens, so its changes are visible from the start.
-            prepare?.Invoke(editor);
-            return await dialogService.ShowViewEditorDialogAsync(blazorFramework, clientSession, editor);
-        });
-
         // The editor is passed in already started, and uncommitted changes may be committed
         // unchanged.
         public Task<IReadOnlyList<Guid>> ShowResolveAwayTimeframeDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, ITimeframeEditor editor) => StaticDispatcher.DispatchAsync(() => dialogService.ShowTimeframeEditorDialogAsync(blazorFramework, clientSession, editor, "While You Were Away", true));
@@ -271,13 +209,6 @@ public static partial class DialogExtensions
         public Task<bool> ShowSavePatternDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IActionPatternDraft draft, FormulaLabels labels) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
         {
             var dialog = await dialogService.ShowAsync<SavePatternDialog>(draft.IsLoaded ? "Save Action Pattern" : "Save Action Pattern For Later", DialogParameters<SavePatternDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Draft, draft).Add(d => d.Labels, labels));
-            var dialogResult = await dialog.Result;
-            return dialogResult?.Data is true;
-        });
-
-        public Task<bool> ShowSavePatternDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IFormulaPatternDraft draft, FormulaLabels labels) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
-        {
-            var dialog = await dialogService.ShowAsync<SavePatternDialog>(draft.IsLoaded ? "Save Formula Pattern" : "Save Formula Pattern For Later", DialogParameters<SavePatternDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Draft, draft).Add(d => d.Labels, labels));
             var dialogResult = await dialog.Result;
             return dialogResult?.Data is true;
         });
@@ -358,16 +289,6 @@ public static partial class DialogExtensions
             var dialogResult = await dialog.Result;
             return dialogResult?.Data is true;
         });
-
-        private async Task<Guid?> ShowViewEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IViewEditor editor, bool isAddingColumn = false)
-        {
-            var dialog = await dialogService.ShowAsync<ViewEditorDialog>("Edit View", DialogParameters<ViewEditorDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Editor, editor).Add(d => d.IsAddingColumn, isAddingColumn));
-            var dialogResult = await dialog.Result;
-            // Null covers cancellation, dismissal and data that is not a Guid.
-            return dialogResult is null || dialogResult.Canceled
-                ? null
-                : dialogResult.Data as Guid?;
-        }
 
         public Task<bool> ShowWelcomeBackDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
         {

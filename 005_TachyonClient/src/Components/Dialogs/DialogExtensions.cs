@@ -29,6 +29,12 @@ public static partial class DialogExtensions
 {
     extension(IDialogService dialogService)
     {
+        public Task<IReadOnlyList<Guid>> ShowAddViewColumnDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, Guid viewId) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+        {
+            var editor = await clientSession.StartModifyingViewAsync(viewId);
+            return await dialogService.ShowViewEditorDialogAsync(blazorFramework, clientSession, editor, isAddingColumn: true) is { } editedViewId ? [editedViewId] : [];
+        });
+
         // Backdrop clicks and the Escape key are disabled, so the user cannot dismiss the dialog
         // while the work runs. The returned task completes only when the dialog closes.
         public Task ShowBusyDialogAsync(string caption, string text, Func<Task> asyncAction, Color color = Color.Default, string? animationPath = null, string? animationWidth = null, string? animationHeight = null) => StaticDispatcher.DispatchAsync(async Task () =>
@@ -160,10 +166,56 @@ public static partial class DialogExtensions
             return dialogResult?.Data is true;
         });
 
+        // The method group StartApplyingColumnPattern is passed as the factory the dialog calls
+        // for the chosen pattern.
+        public Task<ColumnPatternDialogResult> ShowColumnPatternDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IViewEditor editor, IFormulaPatternApplication application, FormulaLabels labels) =>
+            dialogService.ShowColumnPatternDialogAsync(blazorFramework, clientSession, editor.ColumnPatterns, editor.StartApplyingColumnPattern, noun: "Column", application, labels);
+
+        public Task<ColumnPatternDialogResult> ShowColumnPatternDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IReadOnlyList<FormulaPattern> patterns, Func<FormulaPattern, IFormulaPatternApplication> startApplying, string noun, IFormulaPatternApplication application, FormulaLabels labels, string? icon = null) => StaticDispatcher.DispatchAsync(async Task<ColumnPatternDialogResult> () =>
+        {
+            // With noun "Column" the caption is "Column Pattern" and the dialog's Noun is "a
+            // Column".
+            var dialog = await dialogService.ShowAsync<ColumnPatternDialog>($"{noun} Pattern", DialogParameters<ColumnPatternDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Patterns, patterns).Add(d => d.StartApplying, startApplying).Add(d => d.Noun, $"a {noun}").Add(d => d.Icon, icon).Add(d => d.Application, application).Add(d => d.ClientSession, clientSession).Add(d => d.Labels, labels));
+            return (await dialog.Result)?.Data as ColumnPatternDialogResult ?? ColumnPatternDialogResult.Canceled;
+        });
+
+        public Task<Guid?> ShowCreateViewDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IEntityScope scope) => StaticDispatcher.DispatchAsync(async Task<Guid?> () =>
+        {
+            var editor = await clientSession.StartCreatingViewAsync(scope);
+            return await dialogService.ShowViewEditorDialogAsync(blazorFramework, clientSession, editor);
+        });
+
+        // A duplicate starts as a new view with the columns and parameters of the view with this id.
+        public Task<Guid?> ShowDuplicateViewDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, Guid viewId) => StaticDispatcher.DispatchAsync(async Task<Guid?> () =>
+        {
+            var editor = await clientSession.StartDuplicatingViewAsync(viewId);
+            return await dialogService.ShowViewEditorDialogAsync(blazorFramework, clientSession, editor);
+        });
+
         public Task ShowErrorDialogAsync(string caption, string text) => StaticDispatcher.DispatchAsync(async Task () =>
         {
             var dialog = await dialogService.ShowAsync<ErrorDialog>(caption, new DialogParameters<ErrorDialog> { { d => d.Caption, caption }, { d => d.Text, text } });
             await dialog.Result;
+        });
+
+        public Task<bool> ShowExportToExcelDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, string workspaceName) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            var dialog = await dialogService.ShowAsync<ExportToExcelDialog>("Export...", DialogParameters<ExportToExcelDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.ClientSession, clientSession).Add(d => d.WorkspaceName, workspaceName));
+            var dialogResult = await dialog.Result;
+            return dialogResult?.Data is true;
+        });
+
+        public Task<bool> ShowFormulaBuilderDialogAsync(IBlazorFramework blazorFramework, IFormulaBuilder builder, IFormulaText text, string caption, string description, FormulaLabels labels) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            var dialog = await dialogService.ShowAsync<FormulaBuilderDialog>(caption, DialogParameters<FormulaBuilderDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Builder, builder).Add(d => d.Description, description).Add(d => d.Labels, labels).Add(d => d.Text, text));
+            return (await dialog.Result)?.Data is true;
+        });
+
+        public Task<object?> ShowFormulaChoiceDialogAsync(IBlazorFramework blazorFramework, IFormulaBuilderSlot slot, FormulaLabels labels) => StaticDispatcher.DispatchAsync(async Task<object?> () =>
+        {
+            var dialog = await dialogService.ShowAsync<FormulaChoiceDialog>("Choose Element", DialogParameters<FormulaChoiceDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Labels, labels).Add(d => d.Slot, slot));
+            // Raw dialog data, null on dismissal. Callers must type-test it.
+            return (await dialog.Result)?.Data;
         });
 
         public Task ShowInfoDialogAsync(string caption, string text) => StaticDispatcher.DispatchAsync(async Task () =>
@@ -180,6 +232,14 @@ public static partial class DialogExtensions
             return dialogResult?.Data as string;
         });
 
+        public Task<Guid?> ShowModifyViewDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, Guid viewId, Action<IViewEditor>? prepare = null) => StaticDispatcher.DispatchAsync(async Task<Guid?> () =>
+        {
+            var editor = await clientSession.StartModifyingViewAsync(viewId);
+            // prepare runs before the dialog opens, so its changes are visible from the start.
+            prepare?.Invoke(editor);
+            return await dialogService.ShowViewEditorDialogAsync(blazorFramework, clientSession, editor);
+        });
+
         // Three states: true or false from the user's choice, and null when the dialog is
         // canceled, dismissed or returns non-bool data. Allowing cancel widens the dialog from
         // ExtraSmall to Small.
@@ -190,6 +250,13 @@ public static partial class DialogExtensions
             return dialogResult is null || dialogResult.Canceled
                 ? null
                 : dialogResult.Data as bool?;
+        });
+
+        public Task<bool> ShowSavePatternDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IFormulaPatternDraft draft, FormulaLabels labels) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            var dialog = await dialogService.ShowAsync<SavePatternDialog>("Save Formula Pattern", DialogParameters<SavePatternDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Draft, draft).Add(d => d.Labels, labels).Add(d => d.ClientSession, clientSession));
+            var dialogResult = await dialog.Result;
+            return dialogResult?.Data is true;
         });
 
         // Closeability follows allowCancel, so without it the user must pick a workspace.
@@ -216,5 +283,15 @@ public static partial class DialogExtensions
             var dialog = await dialogService.ShowAsync<SuccessDialog>(caption, new DialogParameters<SuccessDialog> { { d => d.Caption, caption }, { d => d.Text, text } });
             await dialog.Result;
         });
+
+        private async Task<Guid?> ShowViewEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IViewEditor editor, bool isAddingColumn = false)
+        {
+            var dialog = await dialogService.ShowAsync<ViewEditorDialog>("Edit View", DialogParameters<ViewEditorDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Editor, editor).Add(d => d.IsAddingColumn, isAddingColumn).Add(d => d.ClientSession, clientSession));
+            var dialogResult = await dialog.Result;
+            // Null covers cancellation, dismissal and data that is not a Guid.
+            return dialogResult is null || dialogResult.Canceled
+                ? null
+                : dialogResult.Data as Guid?;
+        }
     }
 }

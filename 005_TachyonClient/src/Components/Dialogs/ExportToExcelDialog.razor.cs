@@ -37,7 +37,7 @@ public partial class ExportToExcelDialog : ReactiveComponentBase
     public required string WorkspaceName { get; set; }
 
     /// <summary>
-    /// Exports every perspective of every perspective-capable view and closes only when the file is
+    /// Exports the chosen perspectives and closes only when the file is
     /// actually saved; any failure is shown in an error dialog.
     /// </summary>
     private async Task HandleExportOnClickAsync()
@@ -48,24 +48,25 @@ public partial class ExportToExcelDialog : ReactiveComponentBase
             using var workbook = new MemoryStream();
             // Materialized so the sheet enumeration works over a fixed list even if view
             // controllers change during export.
-            var views = ClientSession.ViewManager.ViewControllers
-                .OfType<IViewPerspectiveController>()
-                .SelectMany(viewController => viewController.ViewPerspectives, (viewController, viewPerspective) => (ViewName: viewController.PresentedName, Perspective: viewPerspective))
+            var views = ClientSession.ViewPerspectives
+                .Where(selectedPerspectives.Contains)
+                .Select(viewPerspective => (ViewName: viewPerspective.View.Name, Perspective: viewPerspective))
                 .ToList()
                 .AsReadOnly();
             // Run on the thread pool so writing the workbook does not block the UI; no
             // cancellation is wired in.
             await Task.Run(() => Tachyon.Services.Views.ViewXlsx.WriteAsync(workbook, GetSheetsAsync(views, CancellationToken.None), TimeZoneInfo.Local, CancellationToken.None));
-            var result = await FileSaver.SaveFileAsync($"{WorkspaceName}.xlsx", [FileFilter.XlsxWorkbooks], workbook.ToArray());
+            workbook.Position = 0;
+            var result = await FileSaver.SaveAsync($"{WorkspaceName}.xlsx", workbook);
             // A cancelled or failed save leaves the dialog open so the user can retry.
-            if (result == AppFileSaveResult.Saved)
+            if (result is { IsSuccessful: true, IsCancelled: false })
             {
-                MudDialog!.Close();
+                MudDialog!.Close(DialogResult.Ok(true));
             }
         }
         catch (Exception ex)
         {
-            await DialogService.ShowErrorAsync("Error exporting to Excel", ex);
+            await DialogService.ShowErrorDialogAsync("Error exporting to Excel", ex.Message);
         }
         finally
         {
@@ -88,9 +89,9 @@ public partial class ExportToExcelDialog : ReactiveComponentBase
         foreach (var (viewName, perspective) in views)
         {
             cancellationToken.ThrowIfCancellationRequested();
-            var viewPerspectiveSnapshot = await perspective.TakeSnapshotAsync();
+            var viewPerspectiveSnapshot = await perspective.GetSnapshotAsync(await perspective.GetEntityIdsAsync());
             cancellationToken.ThrowIfCancellationRequested();
-            yield return new ViewXlsxSheet(viewName, ViewXlsx.FormatViewPerspectiveName(viewPerspectiveSnapshot.Perspective), viewPerspectiveSnapshot);
+            yield return new ViewXlsxSheet(viewName, viewPerspectiveSnapshot);
         }
     }
 

@@ -7,7 +7,6 @@ using Tachyon.Client.Components.Controls;
 using Tachyon.Data;
 using Tachyon.Services;
 using Tachyon.Services.Formulas;
-using static Tachyon.Client.LocalizedStrings;
 
 namespace Tachyon.Client.Components.Dialogs;
 
@@ -26,7 +25,7 @@ public partial class FormulaChoiceDialog : ReactiveComponentBase
     /// Static and read-only, so the list of built-in types is built once and shared by all
     /// instances.
     /// </summary>
-    private static readonly IReadOnlyList<BuiltInType> builtInTypes;
+    private static readonly IReadOnlyList<BuiltInType> builtInTypes = Enum.GetValues<BuiltInType>();
 
     /// <summary>
     /// Each literal type keeps its own nullable value field, so null means nothing has been entered

@@ -12,7 +12,7 @@ namespace Tachyon.Client.Components.Dialogs;
 /// <summary>
 /// Dialog for confirming formula pattern details before it is saved.
 /// </summary>
-public class SavePatternDialog : ReactiveComponentBase
+public partial class SavePatternDialog : ReactiveComponentBase
 {
     bool isSaving;
 
@@ -21,14 +21,14 @@ public class SavePatternDialog : ReactiveComponentBase
     public IActionPatternDraft? ActionDraft { get; set; }
 
     /// <summary>
-    /// Saving requires a draft and, when an action draft is present, a non-empty action pattern
-    /// name, and every question must have non-empty expression text.
+    /// Saving requires a complete draft with a non-empty pattern name, and every question asked
+    /// must have non-empty text.
     /// </summary>
     bool CanSave =>
         !isSaving &&
-        Draft is not null &&
-        (ActionDraft is null || NotEmpty(ActionDraft.Pattern.Name)) &&
-        Questions.All(q => NotEmpty(q.Expression.Text));
+        (Draft?.IsComplete ?? ActionDraft?.IsComplete ?? false) &&
+        NotEmpty(Draft?.Name ?? ActionDraft?.Name) &&
+        Questions.All(q => !q.IsAsked || NotEmpty(q.Question));
 
     /// <summary>The client session to use.</summary>
     [Parameter]
@@ -49,21 +49,10 @@ public class SavePatternDialog : ReactiveComponentBase
     IMudDialogInstance MudDialog { get; set; } = default!;
 
     /// <summary>
-    /// Flattens every question in the draft: the main expression, the applicability filters, five
-    /// questions per case item, and one per dependency group. For example, two items and one
-    /// dependency group give at least 1 + 10 + 1 questions. It is rebuilt on each read and needs
-    /// Draft to be non-null.
+    /// The questions of the draft being saved, one for each value of the formula that a person
+    /// applying the pattern may be asked for.
     /// </summary>
-    IReadOnlyList<IFormulaPatternDraftQuestion> Questions =>
-    [
-        Draft!.Expression,
-        ..Draft!.InputApplicabilityFilter,
-        ..Draft.CaseGroups.SelectMany(g => g.Cases)
-                          .SelectMany(c => c.Items)
-                          .SelectMany(i => new[] { i.CompletenessWhen, i.DurationDays }
-                                                    .Concat(i.StartAfter).Concat(i.FinishBefore).Concat(i.ScheduleDirectionWhen)),
-        ..Draft.DependencyGroups.Select(g => g.DependencyExists)
-    ];
+    IReadOnlyList<IFormulaPatternDraftQuestion> Questions => Draft?.Questions ?? ActionDraft?.Questions ?? [];
 
     async Task HandleSaveOnClickAsync()
     {
@@ -73,18 +62,18 @@ public class SavePatternDialog : ReactiveComponentBase
             var clientSession = ClientSession!;
             // The dialog closes with true only if the waiting task reports true; otherwise it
             // stays open.
-            if (await DialogService.ShowWaitingForTaskToCompleteAsync("Saving Pattern",
+            if (await DialogService.ShowBusyDialogAsync("Saving Pattern",
                                                                       ActionDraft is not null ? "Your action pattern and formula pattern are being saved..." : "Your formula pattern is being saved...",
                                                                       async () =>
                                                                       {
                                                                           // The formula pattern is committed and saved before
                                                                           // the action pattern, so an action-pattern failure
                                                                           // still leaves the formula pattern saved.
-                                                                          var pattern = await Draft!.CommitAsync(Labels!.Unit);
-                                                                          await clientSession.SaveFormulaPatternAsync(pattern);
+                                                                          if (Draft?.Build() is { } pattern)
+                                                                              await clientSession.SaveFormulaPatternAsync(pattern);
                                                                           if (ActionDraft is { } actionDraft)
                                                                           {
-                                                                              var actionPattern = await actionDraft.SaveAsync();
+                                                                              var actionPattern = actionDraft.Build();
                                                                               await clientSession.SaveActionPatternAsync(actionPattern);
                                                                           }
                                                                           return true;

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Tachyon.Client.Components.Controls;
-using Tachyon.Client.Components.Dialogs.Internal;
 using Tachyon.Client.Services;
 using Tachyon.Data;
 using Tachyon.Services;
@@ -27,29 +26,28 @@ namespace Tachyon.Client.Components.Dialogs
         /// Offered as the choices for a new parameter's type; only these types can be given to a
         /// parameter added here.
         /// </summary>
-        static readonly IReadOnlyList<DataType> parameterDataTypes = [DataType.Text, DataType.Whole, DataType.Decimal, DataType.True, DataType.Duration, DataType.Date, DataType.Moment];
+        static readonly IReadOnlyList<DataType> parameterDataTypes = [DataType.SingleLineText, DataType.Integer, DataType.Decimal, DataType.Boolean, DataType.TimeSpan, DataType.DateTime, DataType.DateTimeRange];
 
         FormulaLabels labels = default!;
         bool areLabelsInitialized;
         bool isAddingColumnStarted;
         bool isCommitting;
-        DataType newParameterDataType = DataType.Text;
+        DataType newParameterDataType = DataType.SingleLineText;
         string newParameterName = "";
         Guid? newParameterTraitId;
-        readonly Dictionary<IViewEditorColumn, (IFormulaNode Recognition, bool IsUnderlined)> recognitions = [];
+        readonly Dictionary<IViewEditorColumn, IFormulaPatternApplication?> recognitions = [];
 
         /// <summary>
-        /// A name must be non-blank, well-formed for a parameter and accepted by the editor, so an
+        /// A name must be non-blank and not used by another parameter, so an
         /// empty or already-used name leaves the add button disabled.
         /// </summary>
-        bool CanAddParameter => !string.IsNullOrWhiteSpace(newParameterName) && ViewEditorParameter.IsValidName(newParameterName) && Editor.IsValidParameterName(newParameterName);
+        bool CanAddParameter => !string.IsNullOrWhiteSpace(newParameterName) && Editor.Parameters.All(parameter => parameter.Name != newParameterName);
 
         /// <summary>
-        /// Commit requires valid column and parameter names, no column name starting with the state
-        /// sigil (compared ignoring case), and no column or parameter sharing the view's own name.
+        /// Commit requires a valid editor (a name, valid formulas, columns and parameters), and no
+        /// column or parameter sharing the view's own name.
         /// </summary>
-        bool CanCommit => ViewEditorColumn.AreValidNames(Editor.Columns.Select(column => column.Name)) && Editor.Columns.All(column => !column.Name.EmptyIfNull().StartsWithIgnoringCase(Sigil.State))
-            && ViewEditorParameter.AreValidNames(Editor.Parameters.Select(parameter => parameter.Name))
+        bool CanCommit => Editor.IsValid && !isCommitting
             && Editor.Columns.All(column => column.Name != Editor.Name) && Editor.Parameters.All(parameter => parameter.Name != Editor.Name);
 
         /// <summary>
@@ -73,7 +71,7 @@ namespace Tachyon.Client.Components.Dialogs
         [CascadingParameter]
         IMudDialogInstance? MudDialog { get; set; }
 
-        string Name
+        string? Name
         {
             get => Editor.Name;
             set => Editor.Name = value;
@@ -87,62 +85,26 @@ namespace Tachyon.Client.Components.Dialogs
 
         async Task HandleAddColumnOnClickAsync()
         {
-            var name = Editor.NextColumnName();
-            var provider = ClientSession;
+            isAddingColumnStarted = true;
             var editor = Editor;
-            // The callback closes the dialog once trait lookups finish, so a generated formula
-            // ends the dialog there; only a blank formula falls through to the close after the
-            // await.
-            var (formula, resolvedImplicitDependencies, _) = await FormulaGenerator.GenerateAsync(async (node, traitDepends) =>
+            // The column comes from a column pattern; Customize opens the new column's formula in
+            // the formula builder at once.
+            var result = await DialogService.ShowColumnPatternDialogAsync(BlazorFramework, ClientSession, editor, null!, labels);
+            if (result.Application is { } application)
             {
-                _ = await labels.GetEntityNameDictionaryAsync(node.OfType<ProvisionalEntityIdentifierFormulaNode>().Select(node => node.Identifier), true);
-                // The trait lookups run without being awaited; the continuation reads their result
-                // as the column's persistence problem.
-                _ = Task.WhenAll(node.OfType<ProvisionalTraitIdentifierFormulaNode>().Where(node => node.Trait.Category is TraitCategory.Collection or TraitCategory.Variation).Select(node => provider.FindTraitAsync(node.Trait.Id))).ContinueWithSameOrDefaultContext(processProvisionalTraitIdentifiersTask =>
-                {
-                    // Maps each persisted, single-valued or aggregated section trait to its column
-                    // name; a missing column name becomes empty, and no persistence gives an empty
-                    // map.
-                    var columnNamesByTraitId = provider.Persistence?.SectionTraits.Values.Where(sectionTrait => sectionTrait.Trait.Category is TraitCategory.Persisted && sectionTrait.Persistence is TraitPersistence.Single or TraitPersistence.Static or TraitPersistence.Sum or TraitPersistence.Minimum or TraitPersistence.Maximum or TraitPersistence.Average)
-                        .ToImmutableDictionaryOrWithDefaultIfNull(sectionTrait => sectionTrait.Trait.Id, sectionTrait => sectionTrait.ColumnName ?? "") ?? ImmutableDictionary<Guid, string>.Empty;
-                    var persistence = new TraitPersistence.Dictionary<string>(columnNamesByTraitId);
-                    // Isolates only persisted traits that have no column yet, skipping the
-                    // timeframe trait; these tasks are started but not awaited.
-                    _ = Task.WhenAll(traitDepends.OfType<PersistedTrait>().Where(trait => trait.Persistence is TraitPersistence.Single or TraitPersistence.Static or TraitPersistence.Sum or TraitPersistence.Minimum or TraitPersistence.Maximum or TraitPersistence.Average && !columnNamesByTraitId.ContainsKey(trait.Id) && trait.Id != Trait.Timeframe!.Id)
-                        .Select(trait => persistence.IsolateTraitAsync(trait)));
-                    var traits = traitDepends.OfType<Trait>();
-                    var traitsAllowedInCollections = traits.Where(trait => trait.AreCollectionsAllowed).ToImmutableArray();
-                    var traitsNotAllowedInCollections = traits.Except(traitsAllowedInCollections).ToImmutableArray();
-                    // Traits that disallow collections are carried on the result only when some
-                    // exist, so the caller sees an empty list as absent.
-                    if (traitsNotAllowedInCollections.Any())
-                        MudDialog?.Close(DialogResult.Ok(new ViewEditorDialogResult(new ViewEditorColumn()
-                        {
-                            Name = name,
-                            Formula = editor.ProvisionalColumns.FirstOrDefault(column => string.Equals(column.Name, name, StringComparison.CurrentCultureIgnoreCase))?.Formula,
-                            PersistenceProblem = processProvisionalTraitIdentifiersTask.Result,
-                            TraitsNotAllowedInCollections = traitsNotAllowedInCollections
-                        })));
-                    else
-                        MudDialog?.Close(DialogResult.Ok(new ViewEditorDialogResult(new ViewEditorColumn()
-                        {
-                            Name = name,
-                            Formula = editor.ProvisionalColumns.FirstOrDefault(column => string.Equals(column.Name, name, StringComparison.CurrentCultureIgnoreCase))?.Formula,
-                            PersistenceProblem = processProvisionalTraitIdentifiersTask.Result
-                        })));
-                });
-            });
-            // A blank formula means the generator produced nothing to wait for, so the dialog
-            // closes here with an empty formula and the resolved implicit dependencies.
-            if (string.IsNullOrWhiteSpace(formula))
-                MudDialog?.Close(DialogResult.Ok(new ViewEditorDialogResult(new ViewEditorColumn { Name = name, Formula = "", ImplicitDependencies = resolvedImplicitDependencies })));
+                var column = editor.CreateColumn(application);
+                var builder = column.Display.StartBuilding();
+                if (result.Customize && await DialogService.ShowFormulaBuilderDialogAsync(BlazorFramework, builder, column.Display.StartTyping(labels), column.Name ?? "Column", "The formula the column shows for each entry.", labels) && builder.Formula is { } formula)
+                    column.Display.Value = formula;
+            }
+            await InvokeAsync(StateHasChanged);
         }
 
         async Task HandleAddParameterOnClickAsync()
         {
             if (CanAddParameter)
             {
-                Editor.AddParameter(newParameterName, newParameterDataType, newParameterTraitId);
+                Editor.CreateParameter(newParameterName, newParameterDataType, newParameterTraitId);
                 // Clearing the name keeps the data type and trait for the next parameter while
                 // making CanAddParameter false until a new name is typed.
                 newParameterName = "";
@@ -154,28 +116,25 @@ namespace Tachyon.Client.Components.Dialogs
         {
             // A cached recognition is used once and dropped, so the next open breaks the formula
             // down again.
-            var breakdown = recognitions.TryGetValue(column, out var recognition) ? recognition.Recognition : Editor.BreakDown(column.Formula.EmptyIfWhiteSpace());
+            var breakdown = recognitions.TryGetValue(column, out var recognition) ? recognition : column.Display.Recognize();
             recognitions.Remove(column);
-            var result = await DialogService.ShowAsync<ColumnPatternDialog>(L("Pattern Resolver Title"), new DialogParameters {
-                [nameof(ColumnPatternDialog.Breakdown)] = breakdown,
-                [nameof(ColumnPatternDialog.ClientSession)] = ClientSession,
-                [nameof(ColumnPatternDialog.Column)] = column,
-                [nameof(ColumnPatternDialog.Editor)] = Editor
-            }, BlazorFramework.DialogOptions(new() { MaxWidth = MaxWidth.Small }).WithWidth(MaxWidth.Small)).GetReturnValueAsync<ColumnPatternDialogResult>();
-            // The formula changes only when the pattern dialog returns both a repattern and a
-            // builder; any other result, including cancel, just re-renders.
-            if (result is { Repattern: string repattern, FormulaBuilder: IFormulaBuilder formulaBuilder })
-                column.Formula = repattern;
-            else
-                await InvokeAsync(StateHasChanged);
+            var result = await DialogService.ShowColumnPatternDialogAsync(BlazorFramework, ClientSession, Editor, breakdown!, labels);
+            // The formula changes only when the pattern dialog returns an application; any other
+            // result, including cancel, just re-renders.
+            if (result is { Application: IFormulaPatternApplication application })
+                column.Display.Apply(application);
+            await InvokeAsync(StateHasChanged);
         }
 
         async Task HandleDeleteParameterOnClickAsync(IViewEditorParameter parameter)
         {
             // Deletion needs both user confirmation and the editor's agreement before
             // re-rendering.
-            if (await MudDialog.DeleteConfirmationAsync(DialogService, this, parameter.Name) && Editor.DeleteParameter(parameter))
+            if (await DialogService.ShowMessageBox("Delete Parameter", $"Delete the parameter “{parameter.Name}”?", yesText: "Delete", cancelText: "Cancel") is true)
+            {
+                parameter.Delete();
                 StateHasChanged();
+            }
         }
 
         async Task HandleOkOnClickAsync()
@@ -189,7 +148,7 @@ namespace Tachyon.Client.Components.Dialogs
                 // Runs on the thread pool with the editor captured in a local; a false result
                 // keeps the dialog open and re-renders to show the state.
                 if (await Task.Run(() => editor.CommitAsync()))
-                    MudDialog!.Close(DialogResult.Ok(new ViewEditorDialogResult(labels.EntityNameETag)));
+                    MudDialog!.Close(DialogResult.Ok(editor.ViewId));
                 else
                     await InvokeAsync(StateHasChanged);
             }
@@ -201,9 +160,7 @@ namespace Tachyon.Client.Components.Dialogs
 
         async Task HandleSaveAsPatternOnClickAsync(IViewEditorColumn column)
         {
-            _ = await DialogService.ShowAsync<UpgradeDialog>(L("Save As Pattern Title"), new DialogParameters {
-                [nameof(UpgradeDialog.ClientSession)] = ClientSession, [nameof(UpgradeDialog.Message)] = L("Upgrade To Save As Pattern")
-            }, BlazorFramework.DialogOptions(new() { MaxWidth = MaxWidth.Small }).WithWidth(MaxWidth.Small));
+            _ = await DialogService.ShowSavePatternDialogAsync(BlazorFramework, ClientSession, Editor.StartDraftingColumnPattern(column), labels);
         }
 
         /// <inheritdoc/>
@@ -211,13 +168,15 @@ namespace Tachyon.Client.Components.Dialogs
         {
             await base.OnAfterRenderAsync(firstRender);
             if (firstRender)
-                _ = Editor.AsINotifyPropertyChanged().ListenPropertyChanged(async (sender, e) => await InvokeAsync(StateHasChanged));
+                Watch(Editor, out _);
         }
 
         /// <inheritdoc/>
         protected override async Task OnInitializedAsync()
         {
             await base.OnInitializedAsync();
+            labels = new FormulaLabels(ClientSession, Editor);
+            await labels.InitializeAsync();
             if (IsAddingColumn)
                 _ = Task.Delay(100).ContinueWith(async _ => await InvokeAsync(HandleAddColumnOnClickAsync));
             areLabelsInitialized = true;

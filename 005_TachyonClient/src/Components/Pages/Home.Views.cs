@@ -11,11 +11,6 @@ namespace Tachyon.Client.Components.Pages {
         /// until then.
         /// </summary>
         TimingControl? timingControl;
-        /// <summary>
-        /// Stays null until the view perspective control has rendered, and the Create shortcut does
-        /// nothing until then.
-        /// </summary>
-        ViewPerspectiveControl? viewPerspectiveControl;
 
         #region Shortcut Handlers
 

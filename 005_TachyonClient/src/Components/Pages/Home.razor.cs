@@ -61,6 +61,11 @@ namespace Tachyon.Client.Components.Pages {
         /// The Create shortcut acts only while a view perspective is selected here.
         /// </summary>
         IViewPerspective? selectedViewPerspective;
+        /// <summary>
+        /// Stays null until the view perspective control has rendered, and the Create shortcut does
+        /// nothing until then.
+        /// </summary>
+        ViewPerspectiveControl? viewPerspectiveControl;
         MudMenu? viewsMenu;
         string? workspaceName;
 
@@ -213,6 +218,7 @@ namespace Tachyon.Client.Components.Pages {
             workspaceScope = scope;
             BlazorFramework.MainLayoutLifetimeScope = scope;
             Watch(session, out clientSession);
+            Watch(session.ViewPerspectives, out _);
             workspaceName = name;
             Settings.LastWorkspaceName = name;
             Settings.SetWorkspaceLastUsed(name, DateTimeOffset.Now);
