@@ -133,7 +133,8 @@ namespace Tachyon.Services.Folios
             Statuses = new(statuses);
             TimingFormulas = new(timingFormulas);
             ViewPerspectives = new(viewPerspectives);
-            alerts = lifetimeScope.Resolve<FolioClientSessionAlerts>(new TypedParameter(typeof(Func<bool>), () => isAwayDeferred), new TypedParameter(typeof(Action<ClientSessionAlertedEventArgs>), (Action<ClientSessionAlertedEventArgs>)(e => alerted?.Invoke(this, e))), new TypedParameter(typeof(SynchronizationContext), this.synchronizationContext));
+            // Alerts are held back while the person is away.
+            alerts = lifetimeScope.Resolve<FolioClientSessionAlerts>(new TypedParameter(typeof(Func<bool>), (Func<bool>)(() => Away is not null || isAwayDeferred)), new TypedParameter(typeof(Action<ClientSessionAlertedEventArgs>), (Action<ClientSessionAlertedEventArgs>)(e => alerted?.Invoke(this, e))), new TypedParameter(typeof(SynchronizationContext), this.synchronizationContext));
             dataStore.Faulted += DataStoreFaulted;
             dynamoCore.PersonTimingSliceChanged += PersonTimingSliceChanged;
             dynamoCore.EntityDeleted += EntityDeleted;
@@ -304,7 +305,8 @@ namespace Tachyon.Services.Folios
         async Task ApplyTimingFormulasRefreshAsync()
         {
             Trace.TraceInformation("Tachyon Folio applying timing formulas refresh.");
-            // Everything is read before moving to the UI context, so no store call runs on it.
+            // Everything is read from the manager before moving to the UI context, so no store
+            // call runs on it.
             var (definitions, wiredFormulaIds) = timingFormulasManager?.GetSnapshot() ?? ([.. folioTimingFormulas.Values.Select(formula => new TimingFormulaDefinition(formula.Id, formula.Kind, formula.Name, formula.Formula!))], new Dictionary<TimingFormulaKind, Guid>());
             var personTimingFormulaIds = perspectivePersonId == Guid.Empty ? new Dictionary<TimingFormulaKind, Guid>() : await dataStore.GetPersonTimingFormulasAsync(perspectivePersonId);
             await synchronizationContext;
@@ -522,6 +524,9 @@ namespace Tachyon.Services.Folios
                 personStatusesObservation = personStatuses.ObserveStatuses(SetupStatuses);
             }
             viewPerspectivesQuery = await viewManager.GetViewPerspectivesAsync(personId);
+            // The session's perspectives follow the person's as views come and go.
+            var perspectivesQuery = viewPerspectivesQuery;
+            perspectivesQuery.CollectionChanged += (_, _) => { if (!IsDisposed) viewPerspectivesQueryChangesQueue.Enqueue((true, perspectivesQuery, perspectivesQuery.Count)); };
             await viewPerspectivesQueryChangesQueue.EnqueueAsync((true, viewPerspectivesQuery, viewPerspectivesQuery.Count));
             if (await dataStore.GetPersonDashboardAsync(personId) is { } tiles)
                 dashboardTiles.AddRange(tiles);
@@ -595,8 +600,8 @@ namespace Tachyon.Services.Folios
                     await viewManager.UpdateViewAsync(view.Id, view.Name, systemView.Predicate, systemView.Visibility ?? view.Visibility);
                 await MergeColumnsAsync(view, systemView.Columns, systemView.ColumnOrder, systemView.Ordering, systemView.OrderingDescending, personId);
             }
-            // Orderings are applied after every user view has been created, because the columns
-            // and perspectives they need may not exist until then.
+            // Orderings are applied after every user view has been created and alerting has been
+            // set, because the perspectives they need may not exist until then.
             foreach (var userView in preset.UserViews ?? [])
             {
                 var id = presetViewIds[userView.Id] = userView.Id;
@@ -682,7 +687,8 @@ namespace Tachyon.Services.Folios
 
         async Task ProcessViewPerspectivesQueryChangesQueueAsync()
         {
-            for (;;)
+            // The queue is completed when the session ends.
+            while (await viewPerspectivesQueryChangesQueue.OutputAvailableAsync())
             {
                 var element = await viewPerspectivesQueryChangesQueue.DequeueAsync();
                 // Only (true, query, count) elements rebuild perspectives. Every element, whatever
@@ -713,7 +719,8 @@ namespace Tachyon.Services.Folios
 
         async Task ProcessFormulaPatternDeletionsQueueAsync()
         {
-            for (;;)
+            // The queue is completed when the session ends.
+            while (await formulaPatternDeletionsQueue.OutputAvailableAsync())
             {
                 var formulaPatternDeletions = await formulaPatternDeletionsQueue.DequeueAsync();
                 // Formula patterns are repaired before action patterns, and the enlistment is
@@ -726,7 +733,8 @@ namespace Tachyon.Services.Folios
 
         async Task ProcessTimingChangesQueueAsync()
         {
-            for (;;)
+            // The queue is completed when the session ends.
+            while (await timingChangesQueue.OutputAvailableAsync())
             {
                 var element = await timingChangesQueue.DequeueAsync();
                 switch (element)
@@ -903,6 +911,7 @@ namespace Tachyon.Services.Folios
             AwayReturned = null;
             IsAwayReportPending = false;
             isAwayDeferred = false;
+            alerts.Release();
             await RefreshAsync();
         }
 
@@ -977,7 +986,7 @@ namespace Tachyon.Services.Folios
         {
             ArgumentNullException.ThrowIfNull(destination);
             if (!CanSaveCopyAsFolio)
-                throw new InvalidOperationException("cannot save a copy of a workspace that is not set up");
+                throw new InvalidOperationException("cannot save a copy of a Folio that does not contain data");
             // The copy is a workspace file of its own, with the same data.
             var snapshot = await dataStore.ReadSnapshotAsync();
             await lifetimeScope.Resolve<IFolioWriter>().WriteAsync(snapshot, perspectivePersonId, destination);
@@ -1395,7 +1404,27 @@ namespace Tachyon.Services.Folios
                 await viewPerspectivesQuery.DiscardAsync();
             if (listValueTraitConventions is not null)
                 await listValueTraitConventions.TerminateAsync();
+            alerts.Terminate();
             sessionEnded.Set();
+        }
+
+        protected override bool Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                dataStore.Faulted -= DataStoreFaulted;
+                dynamoCore.PersonTimingSliceChanged -= PersonTimingSliceChanged;
+                dynamoCore.EntityDeleted -= EntityDeleted;
+                if (timingFormulasManager is not null)
+                    timingFormulasManager.Changed -= TimingFormulasManagerChanged;
+                timingChangesQueue.CompleteAdding();
+                viewPerspectivesQueryChangesQueue.CompleteAdding();
+                formulaPatternDeletionsQueue.CompleteAdding();
+                timingLabelFormula.Observation = timingReadoutFormula.Observation = null;
+                listValueTraitConventions?.Dispose();
+                sessionEnded.Set();
+            }
+            return true;
         }
 
         public Task WaitForSessionEndedAsync() => sessionEnded.WaitAsync();
@@ -1540,6 +1569,7 @@ namespace Tachyon.Services.Folios
         void SetupStatuses(IReadOnlyList<IPersonStatus> observed)
         {
             observedPersonStatuses = observed;
+            alerts.TrackStatuses(observed);
             synchronizationContext.Post(_ =>
             {
                 statuses.Clear();
@@ -1556,6 +1586,11 @@ namespace Tachyon.Services.Folios
             await synchronizationContext;
             foreach (var viewPerspective in snapshot.Except(viewPerspectives).ToList())
                 viewPerspectives.Add(viewPerspective);
+            // The alerts follow the person's perspectives, and label entities from the selections
+            // (those the session has now).
+            selectionPerspectives = await GetSelectionPerspectivesAsync();
+            alerts.SetSelectionPerspectives(selectionPerspectives.Where(pair => pair.Value is IFolioViewPerspective).ToDictionary(pair => pair.Key, pair => (IFolioViewPerspective)pair.Value));
+            alerts.TrackPerspectives(viewPerspectives.OfType<IFolioViewPerspective>());
             if (expectedViewPerspectiveCount is int count && count != snapshot.Count)
                 Trace.TraceWarning($"Tachyon Folio expected {count} view perspectives and has {snapshot.Count}.");
         }
