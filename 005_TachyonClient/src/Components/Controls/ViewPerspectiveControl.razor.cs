@@ -707,6 +707,7 @@ public partial class ViewPerspectiveControl : ReactiveComponentBase
         openedPerspective.PropertyChanged += HandlePerspectivePropertyChanged;
         await openedPerspective.Initialization;
         Watch(openedPerspective.View.ObserveParametersOrderedByName(), out parameters);
+        Watch(openedPerspective.OrderedColumns, out _);
         ReloadEntries();
     }
 

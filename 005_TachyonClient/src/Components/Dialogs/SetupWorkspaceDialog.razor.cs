@@ -209,7 +209,7 @@ public partial class SetupWorkspaceDialog : ComponentBase
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
         await base.OnAfterRenderAsync(firstRender);
-        if (firstRender)
+        if (firstRender && step1FormFirstControl is not null)
             await step1FormFirstControl.FocusAsync();
     }
 
