@@ -113,7 +113,7 @@ public partial class FormulaTextEditor : ComponentBase, IAsyncDisposable
 		// Markers are only set once a model exists; before init there is nothing to mark.
 		if (modelUri is not null)
 		{
-			try { await BlazorMonaco.Editor.Global.SetModelMarkers(JSRuntime, await editor!.GetModel(), markerOwner, [.. parse.Diagnostics.Select(diagnostic => Formula.ToMarker(value, diagnostic))]); }
+			try { await BlazorMonaco.Editor.Global.SetModelMarkers(JSRuntime, await BlazorMonaco.Editor.Global.GetModel(JSRuntime, modelUri), markerOwner, [.. parse.Diagnostics.Select(diagnostic => Formula.ToMarker(value, diagnostic))]); }
 			catch (JSDisconnectedException) { }
 		}
 		// Reports the text parsed with the parse.

@@ -410,8 +410,13 @@ public partial class ViewPerspectiveControl : ReactiveComponentBase
         }
         else
         {
+            // Entering multi-selection keeps the entry selected so far.
             if (!multiSelection)
+            {
+                var previousEntry = selectedEntry;
                 MultiSelection = true;
+                SelectedEntry = previousEntry;
+            }
             // Clicking an already selected row in multi-selection takes it out of the selection
             // instead of reselecting it.
             if (SelectedEntry == e.Item)
