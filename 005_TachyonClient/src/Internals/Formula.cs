@@ -20,7 +20,7 @@ static class Formula
     public const string Theme = "vs";
 
     /// <summary>
-    /// The open formula editors by the URI of their model, so the completion provider finds the text it completes.
+    /// The open formula editors by the id that names their model, so the completion provider finds the text it completes.
     /// </summary>
     public static ConcurrentDictionary<string, FormulaTextEditor> Editors { get; } = new();
 
@@ -31,13 +31,13 @@ static class Formula
     public static async Task<string> RegisterThemeAsync(IJSRuntime jsRuntime, string theme)
     {
         if (await jsRuntime.InvokeAsync<bool>("Tachyon.Formulas.registerLanguage", Language))
-            await BlazorMonaco.Languages.Global.RegisterCompletionItemProvider(jsRuntime, Language, new CompletionItemProvider(ProvideCompletionItems, item => item) { TriggerCharacters = ["(", "[", "#", "@", ",", " "] });
+            await BlazorMonaco.Languages.Global.RegisterCompletionItemProvider(jsRuntime, Language, new CompletionItemProvider(["(", "[", "#", "@", ",", " "], (modelUri, position, context) => Task.FromResult(ProvideCompletionItems(modelUri, position, context)), Task.FromResult));
         return theme;
     }
 
     static CompletionList ProvideCompletionItems(string modelUri, Position position, CompletionContext context)
     {
-        if (!Editors.TryGetValue(modelUri, out var editor))
+        if (Editors.FirstOrDefault(pair => modelUri.Contains(pair.Key, StringComparison.Ordinal)).Value is not { } editor)
             return new() { Suggestions = [] };
         var text = editor.CurrentText;
         var offset = OffsetOf(text, position.LineNumber, position.Column);

@@ -58,7 +58,7 @@ public partial class FormulaTextEditor : ComponentBase, IAsyncDisposable
 		if (modelUri is not null)
 		{
 			// The model is created separately from the editor, so it must be disposed separately.
-			Formula.Editors.TryRemove(modelUri, out _);
+			Formula.Editors.TryRemove(editorId, out _);
 			try { await (await BlazorMonaco.Editor.Global.GetModel(JSRuntime, modelUri)).DisposeModel(); }
 			catch (JSDisconnectedException) { }
 			modelUri = null;
@@ -86,7 +86,7 @@ public partial class FormulaTextEditor : ComponentBase, IAsyncDisposable
 		// empty document.
 		var model = await BlazorMonaco.Editor.Global.CreateModel(JSRuntime, initialValue ?? "", Formula.Language, uri);
 		modelUri = model.Uri;
-		Formula.Editors[modelUri] = this;
+		Formula.Editors[editorId] = this;
 		await editor!.SetModel(model);
 		// Reads back from the editor and parses once so markers and OnParsed reflect the initial
 		// text.
