@@ -27,6 +27,7 @@ namespace Tachyon.Tests.Client;
 /// SelectWorkspaceDialog opens it) set up for Ada with named work items, a view of them, and the components shown
 /// with the host's services (bUnit stands in for the browser).
 /// </summary>
+[Collection(nameof(BrowserHostTests))]
 public sealed class ViewsUiTests : IAsyncLifetime {
 	static readonly Dictionary<Guid, ITraitValue> none = [];
 
@@ -49,6 +50,8 @@ public sealed class ViewsUiTests : IAsyncLifetime {
 		await session.InitializeAsync();
 		await session.SetupWorkspaceAsync("Ada");
 		await session.StartSessionAsync();
+		// The session lists the selection views of the six built-in types once it has read them.
+		await WaitForAsync(() => session.ViewPerspectives.Count(perspective => perspective.View.Kind.IsT1) >= 6 ? session : null);
 	}
 
 	public async Task DisposeAsync () {
