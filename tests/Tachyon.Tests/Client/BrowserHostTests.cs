@@ -47,7 +47,7 @@ public sealed class BrowserHostTests : IAsyncLifetime {
 			layout.WaitForElement("button.folio-submit:not([disabled])").Click();
 			layout.WaitForElement(".person-name input").Input("Ada Lovelace");
 			layout.Find("button.setup-next").Click();
-			layout.WaitForElement("button.setup-finish").Click();
+			layout.WaitForAssertion(() => layout.Find("button.setup-finish").Click());
 			layout.WaitForAssertion(() => Assert.Contains("Consulting is open", layout.Find(".workspace-ready").TextContent));
 		}
 		// Started again, the app lists the workspace and opens it with its person, without setting it up again.

@@ -6,11 +6,6 @@ namespace Tachyon.Client.Components.Pages {
     public partial class Home {
 
         SelectionLabels? traitSelectionNames;
-        /// <summary>
-        /// Stays null until the view perspective control has rendered, and the Create shortcut does
-        /// nothing until then.
-        /// </summary>
-        ViewPerspectiveControl? viewPerspectiveControl;
 
         #region Shortcut Handlers
 

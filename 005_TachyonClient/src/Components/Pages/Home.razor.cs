@@ -66,6 +66,11 @@ namespace Tachyon.Client.Components.Pages {
         /// until then.
         /// </summary>
         TimingControl? timingControl;
+        /// <summary>
+        /// Stays null until the view perspective control has rendered, and the Create shortcut does
+        /// nothing until then.
+        /// </summary>
+        ViewPerspectiveControl? viewPerspectiveControl;
         MudMenu? viewsMenu;
         string? workspaceName;
 
@@ -249,7 +254,11 @@ namespace Tachyon.Client.Components.Pages {
         {
             await base.OnAfterRenderAsync(firstRender);
             if (firstRender)
+            {
+                homeShortcutsReference = DotNetObjectReference.Create(this);
+                await JSRuntime.InvokeVoidAsync("Tachyon.registerHomeShortcuts", homeShortcutsReference);
                 await OpenWorkspaceAsync(allowCancel: false);
+            }
         }
 
         /// <summary>
@@ -289,6 +298,7 @@ namespace Tachyon.Client.Components.Pages {
             Stopwatch.Attach(session, CreateWorkItemAndStartTimingAsync);
             session.PropertyChanged += ClientSession_PropertyChanged;
             session.Alerted += ClientSession_Alerted;
+            Watch(session.ViewPerspectives, out _);
             workspaceName = name;
             Settings.LastWorkspaceName = name;
             Settings.SetWorkspaceLastUsed(name, DateTimeOffset.Now);
@@ -333,6 +343,7 @@ namespace Tachyon.Client.Components.Pages {
             if (disposing)
                 CloseWorkspaceAsync().Forget();
             GlobalExceptionCatcher.CrashReportRequested -= HandleCrashReportRequested;
+            homeShortcutsReference?.Dispose();
             base.Dispose(disposing);
         }
 
