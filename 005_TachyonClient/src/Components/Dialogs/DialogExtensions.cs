@@ -444,5 +444,19 @@ public static partial class DialogExtensions
                 ? null
                 : dialogResult.Data as Guid?;
         }
+
+        public Task<bool> ShowStatusesDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            var editor = await clientSession.StartEditingStatusesAsync();
+            await editor.Initialization;
+            var dialog = await dialogService.ShowAsync<StatusesDialog>("Status Editor", DialogParameters<StatusesDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.ClientSession, clientSession).Add(d => d.Editor, editor));
+            var dialogResult = await dialog.Result;
+            // Same rule as the actions editor: anything but an explicit true cancels the statuses
+            // editing session.
+            if (dialogResult is null || dialogResult.Canceled || (dialogResult.Data is not true))
+                editor.Dispose();
+            // The return repeats the test above in positive form and must stay in step with it.
+            return dialogResult is not null && !dialogResult.Canceled && dialogResult.Data is true;
+        });
     }
 }

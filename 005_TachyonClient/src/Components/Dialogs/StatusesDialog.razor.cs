@@ -7,8 +7,6 @@ using Tachyon.Data;
 using Tachyon.Services;
 using Tachyon.Services.Editors;
 using Tachyon.Services.Formulas;
-using Tachyon.Services.Formulas.Nodes;
-using Tachyon.Services.Presets;
 
 namespace Tachyon.Client.Components.Dialogs;
 
@@ -43,7 +41,7 @@ public partial class StatusesDialog : ReactiveComponentBase
     /// Committing is blocked while the framework reports pending changes, so the commit never runs
     /// against input that has not been applied yet.
     /// </summary>
-    bool CanCommit => !isCommitting && Editor is not null && !BlazorFramework.HasChanges;
+    bool CanCommit => !isCommitting && Editor is { IsValid: true };
 
     [Parameter, EditorRequired] public IClientSession? ClientSession { get; set; }
     [Parameter, EditorRequired] public IStatusesEditor? Editor { get; set; }
@@ -62,21 +60,16 @@ public partial class StatusesDialog : ReactiveComponentBase
         // ready yet.
         if (Editor is null || labels is null)
             return;
-        var (formula, text) = await Editor.FormulaBuilder.CreateDefaultAsync(new FormulaScope(Editor.QuestionId, Editor.Round));
-        var status = await Editor.CreateAsync("New rule", formula, text, FormulaExpectedResultType.Any, "");
-        recognitions[status] = Editor.FormulaBuilder.Recognize(status.Formula);
-        await BlazorFramework.StateHasChangedAsync();
+        Editor.CreateStatus("New status", new FormulaBooleanNode(false));
+        await InvokeAsync(StateHasChanged);
     }
 
     async Task HandleChangeAnswersOnClickAsync(IStatusesEditorStatus status)
     {
         if (Editor is null || labels is null)
             return;
-        await DialogService.ShowColumnPatternDialogAsync(new DialogOptions { CloseOnEscapeKey = true, MaxWidth = MaxWidth.Small, Position = DialogPosition.TopCenter },
-                                                         dialog => dialog.AcceptCommandBindingAsync(status.ValueEditor.Binding,
-                                                                                                Editor.Round,
-                                                                                                requireHeaders: true,
-                                                                                                sourceExtensions: PatternPickerSources.ForQuestion(Editor.QuestionPattern, ClientSession?.User)));
+        if (status.Recognize() is { } application && (await DialogService.ShowColumnPatternDialogAsync(BlazorFramework, ClientSession!, Editor.Patterns, Editor.StartApplyingPattern, "Status", application, labels)).Application is { } answered)
+            status.Apply(answered);
     }
 
     /// <summary>
@@ -96,7 +89,7 @@ public partial class StatusesDialog : ReactiveComponentBase
         finally
         {
             isCommitting = false;
-            await BlazorFramework.StateHasChangedAsync();
+            await InvokeAsync(StateHasChanged);
         }
         if (!success)
             return;
@@ -111,10 +104,19 @@ public partial class StatusesDialog : ReactiveComponentBase
     {
         if (ClientSession is null || Editor is null || labels is null)
             return;
-        await DialogService.ShowSavePatternDialogAsync(new DialogOptions { CloseOnEscapeKey = true, MaxWidth = MaxWidth.Small, Position = DialogPosition.TopCenter },
-                                                       dialog => dialog.AcceptColumnAsync(status.ValueEditor.Answers,
-                                                                                      $"{Editor.QuestionText} in {Editor.Round}",
-                                                                                      Editor.Round));
+        await DialogService.ShowSavePatternDialogAsync(BlazorFramework, ClientSession, Editor.StartDraftingPattern(status), labels);
+    }
+
+    System.Collections.ObjectModel.ReadOnlyObservableCollection<IStatusesEditorStatus>? watchedStatuses;
+
+    protected override void OnParametersSet() =>
+        Watch(Editor?.Statuses, out watchedStatuses);
+
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing)
+            labels?.Dispose();
+        base.Dispose(disposing);
     }
 
     protected override async Task OnInitializedAsync()
@@ -122,6 +124,6 @@ public partial class StatusesDialog : ReactiveComponentBase
         await base.OnInitializedAsync();
         // Initializing the labels here enables the add, change and save handlers, which return
         // early while the labels are null.
-        labels = new FormulaLabels(ValueLabel: "Value");
+        labels = new FormulaLabels(ClientSession!);
     }
 }
