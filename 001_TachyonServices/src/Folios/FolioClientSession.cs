@@ -76,6 +76,7 @@ namespace Tachyon.Services.Folios
         readonly SynchronizationContext synchronizationContext;
         readonly AsyncProducerConsumerQueue<object> timingChangesQueue = new();
         readonly AsyncManualResetEvent timingChangesQueueComplete = new();
+        readonly AsyncLock timingRefreshLock = new();
         Guid? timingAssignmentId;
         readonly Dictionary<TimingFormulaKind, Guid> timingFormulaChoices = [];
         readonly System.Threading.Lock timingFormulaChoicesGate = new();
@@ -1511,6 +1512,8 @@ namespace Tachyon.Services.Folios
         /// </summary>
         async Task RefreshTimingAsync()
         {
+            // One refresh at a time, so one that read no timed slice cannot clear what a later one observed.
+            using var refreshing = await timingRefreshLock.LockAsync();
             await synchronizationContext;
             var timedSlice = perspectivePersonId == Guid.Empty ? null : dynamoCore.TryGetPerson(perspectivePersonId)?.TimedSlice;
             foreach (var (kind, timingFormula) in new[] { (TimingFormulaKind.Label, timingLabelFormula), (TimingFormulaKind.Readout, timingReadoutFormula) })
