@@ -149,7 +149,7 @@ public sealed class ViewsUiTests : IAsyncLifetime {
 		Click(dialogs, ".column-pattern-dialog button.pattern-customize:not([disabled])");
 		Assert.Equal("Sum", dialogs.WaitForElement(".formula-builder-dialog .formula-function", TimeSpan.FromSeconds(10)).TextContent.Trim());
 		Assert.Equal("TimeSliceRangeLength", dialogs.FindAll(".formula-builder-dialog .formula-leaf").Last().TextContent.Trim());
-		Click(dialogs, ".formula-builder-dialog button.formula-cancel");
+		Click(dialogs, ".formula-builder-dialog button.formula-ok:not([disabled])");
 		Click(dialogs, ".view-editor-dialog button.view-editor-ok:not([disabled])");
 
 		var viewId = await created;

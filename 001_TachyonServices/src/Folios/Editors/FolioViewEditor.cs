@@ -321,16 +321,6 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
         _ => BuiltInType.ListValue
     };
 
-    Type RootType => RequireResolvedKind() switch
-    {
-        BuiltInType.Person => typeof(IDynamoPerson),
-        BuiltInType.WorkItem => typeof(IDynamoWorkItem),
-        BuiltInType.Assignment => typeof(IDynamoAssignment),
-        BuiltInType.TimeSlice => typeof(IDynamoTimeSlice),
-        BuiltInType.Trait => typeof(IDynamoTrait),
-        _ => typeof(IDynamoListValue)
-    };
-
     IReadOnlyDictionary<Guid, DataType> ParameterDataTypes => FolioParameters.Where(parameter => !parameter.IsDeleted).ToDictionary(parameter => parameter.Id, parameter => parameter.DataType);
 
     IFormulaCheckingContext Context => dynamoCore.Read(() => dynamoCore.CheckingContextOf(ParameterDataTypes));
@@ -536,11 +526,11 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
 
     internal FormulaCheck CheckFormula(IFormulaNode formula, IFormulaCheckingContext context) => formulaChecker.Check(formula, context);
 
-    internal IFormulaBuilder StartBuilding(IFormulaNode? formula, bool isRequired) =>
-        lifetimeScope.Resolve<Func<FormulaBuilderOptions, IFormulaBuilder>>()(new() { Context = Context, Formula = formula, IsRequired = isRequired, Parameters = ParameterDataTypes, RootType = RootType });
+    internal IFormulaBuilder StartBuilding(IFormulaNode? formula, bool isRequired, Type? rootType) =>
+        lifetimeScope.Resolve<Func<FormulaBuilderOptions, IFormulaBuilder>>()(new() { Context = Context, Formula = formula, IsRequired = isRequired, Parameters = ParameterDataTypes, RootType = rootType });
 
-    internal IFormulaText StartTyping(IFormulaTextNames names, bool isRequired) =>
-        lifetimeScope.Resolve<Func<FormulaTextOptions, IFormulaText>>()(new() { Context = Context, IsRequired = isRequired, Names = names, Parameters = ParameterDataTypes, RootType = RootType });
+    internal IFormulaText StartTyping(IFormulaTextNames names, bool isRequired, Type? rootType) =>
+        lifetimeScope.Resolve<Func<FormulaTextOptions, IFormulaText>>()(new() { Context = Context, IsRequired = isRequired, Names = names, Parameters = ParameterDataTypes, RootType = rootType });
 
     internal IFormulaPatternApplication? Recognize(IFormulaNode? formula) =>
         formula is null ? null : formulaPatterns.TryRecognize(formula, RequireResolvedKind(), Context, ParameterDataTypes);

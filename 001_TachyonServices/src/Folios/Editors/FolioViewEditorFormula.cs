@@ -145,7 +145,12 @@ public class FolioViewEditorFormula : PropertyChangeNotifier, IViewEditorFormula
 
     public void Reset() => Value = CurrentValue ?? BaselineValue;
 
-    public IFormulaBuilder StartBuilding() => editor.StartBuilding(pendingValue, isRequired);
+    /// <summary>
+    /// The predicate and the visibility are true or false; a column may show any value.
+    /// </summary>
+    Type? ResultType => role is ViewEditorFormulaRole.Display ? null : typeof(bool);
 
-    public IFormulaText StartTyping(IFormulaTextNames names) => editor.StartTyping(names, isRequired);
+    public IFormulaBuilder StartBuilding() => editor.StartBuilding(pendingValue, isRequired, ResultType);
+
+    public IFormulaText StartTyping(IFormulaTextNames names) => editor.StartTyping(names, isRequired, ResultType);
 }
