@@ -31,4 +31,22 @@ public class ViewEditorTests
         Assert.Equal("Name", Assert.Single(view.Columns.Values).Name);
         Assert.Equal(parameter.Id, Assert.Single(view.Parameters.Values).Id);
     }
+
+    [Fact]
+    public async Task ModifyingAViewStartsFromItsNameAndIsValid()
+    {
+        await using var workspace = await EditorWorkspace.CreateAsync();
+        var open = workspace.Scope.Resolve<Func<ViewEditorOptions, IViewEditor>>();
+        using var creator = open(new() { Scope = new BuiltInEntityScope(BuiltInType.WorkItem) });
+        await creator.Initialization;
+        creator.Name = "Due work";
+        Assert.True(await creator.CommitAsync());
+
+        using var editor = open(new() { ViewId = creator.ViewId });
+        await editor.Initialization;
+
+        Assert.Equal(ViewEditorMode.Modifying, editor.Mode);
+        Assert.Equal("Due work", editor.Name);
+        Assert.True(editor.IsValid);
+    }
 }

@@ -224,7 +224,7 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
                 case ViewEditorMode.Modifying:
                     predicate.InitializeBaseline(view.Predicate, runtimeFormulaTranscoder.Materialize(view.Predicate));
                     visibility.InitializeBaseline(view.Visibility, runtimeFormulaTranscoder.Materialize(view.Visibility));
-                    baselineName = currentName = view.Name;
+                    Name = baselineName = currentName = view.Name;
                     CurrentIsAlertingByDefault = baselineIsAlertingByDefault = isAlertingByDefault = view.IsAlertingByDefault;
                     break;
             }
