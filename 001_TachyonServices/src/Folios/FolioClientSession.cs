@@ -673,6 +673,12 @@ namespace Tachyon.Services.Folios
             ArgumentNullException.ThrowIfNull(entityScope);
             await synchronizationContext;
             var selectionPerspectives = await GetSelectionPerspectivesAsync();
+            // A selection view's perspective comes in once the view has taken in the people read from the workspace.
+            while (!selectionPerspectives.ContainsKey(entityScope) && viewManager.Views.Any(view => view.Kind.Value is SelectionViewKind { EntityScope: var scope } && scope.Equals(entityScope)))
+            {
+                await Task.Delay(50);
+                selectionPerspectives = await GetSelectionPerspectivesAsync();
+            }
             if (!selectionPerspectives.TryGetValue(entityScope, out var builtInViewPerspective))
                 throw new InvalidOperationException($"could not pager for selection — {entityScope.Type}");
             return await builtInViewPerspective.OpenPagerAsync(isFirstColumnOnly: true, new ViewPerspectivePagerPagination(null, 0));

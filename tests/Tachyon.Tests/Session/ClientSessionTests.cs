@@ -194,6 +194,19 @@ public sealed class ClientSessionTests : IDisposable
     }
 
     [Fact]
+    public async Task ReopenedWorkspaceOpensASelectionAtOnce()
+    {
+        var path = NewPath();
+        var (workspace, session) = await SetUpAsync(path);
+        await CloseAsync(workspace, session);
+
+        (workspace, session) = await OpenAsync(path);
+        using (var pager = await session.OpenViewPerspectivePagerForSelectionAsync(new BuiltInEntityScope(BuiltInType.WorkItem)))
+            Assert.NotNull(pager);
+        await CloseAsync(workspace, session);
+    }
+
+    [Fact]
     public async Task SavedCopyOpensWithTheSameData()
     {
         var (workspace, session) = await SetUpAsync(NewPath());
