@@ -40,6 +40,15 @@ public static class BrowserHostApp
         app.UseAntiforgery();
         app.MapStaticAssets();
         app.MapRazorComponents<App>().AddInteractiveServerRenderMode().AddAdditionalAssemblies(typeof(Tachyon.Client.Components.Routes).Assembly);
+        // The upload dialog posts the chosen file here (the circuit's own file streaming does not get its chunks through),
+        // and it is kept in the data folder's Uploads folder under its name.
+        app.MapPost("/uploads/{name}", async (string name, HttpRequest request) =>
+        {
+            var file = new FileInfo(Path.Join(Directory.CreateDirectory(Path.Join(AppDirectories.AppData.FullName, "Uploads")).FullName, Path.GetFileName(name)));
+            await using (var destination = file.Create())
+                await request.Body.CopyToAsync(destination);
+            return Results.NoContent();
+        }).WithMetadata(new Microsoft.AspNetCore.Mvc.RequestSizeLimitAttribute(512L * 1024 * 1024));
         // What the Mac head starts once its container is built.
         app.Lifetime.ApplicationStarted.Register(() =>
         {

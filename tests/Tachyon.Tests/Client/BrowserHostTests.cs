@@ -39,6 +39,14 @@ public sealed class BrowserHostTests : IAsyncLifetime {
 	}
 
 	[Fact]
+	public async Task KeepsAnUploadedFileWhole () {
+		using var client = new HttpClient { BaseAddress = new Uri(host.Urls.First()) };
+		var bytes = Enumerable.Range(0, 100_000).Select(index => (byte)index).ToArray();
+		(await client.PostAsync("/uploads/copy.tachyon", new ByteArrayContent(bytes))).EnsureSuccessStatusCode();
+		Assert.Equal(bytes, await File.ReadAllBytesAsync(Path.Join(data.FullName, "Uploads", "copy.tachyon")));
+	}
+
+	[Fact]
 	public async Task CreatesSetsUpAndReopensAWorkspace () {
 		await using (var first = Start()) {
 			var layout = RenderHome(first);
