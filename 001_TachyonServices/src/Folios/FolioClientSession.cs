@@ -1154,6 +1154,10 @@ namespace Tachyon.Services.Folios
                     await synchronizationContext;
                     dashboardTiles.Add(tile);
                 }
+                // The local tiles take the passed order, so a moved tile shows where it was moved to.
+                for (var index = 0; index < tiles.Count; index++)
+                    if (dashboardTiles.IndexOf(tiles[index]) is var at && at > index)
+                        dashboardTiles.Move(at, index);
             }
         }
 

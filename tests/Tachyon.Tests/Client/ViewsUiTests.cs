@@ -45,19 +45,29 @@ public sealed class ViewsUiTests : IAsyncLifetime {
 		context.Services.AddSingleton(host.Services.GetRequiredService<IHostApplicationLifetime>());
 		context.Services.UseServiceProviderFactory(new AutofacServiceProviderFactory(), container => BrowserHostApp.ConfigureContainer(container, data, new Uri("http://127.0.0.1:9/api/v1/")));
 		context.Render<MudPopoverProvider>();
-		workspace = context.Services.GetRequiredService<ILifetimeScope>().BeginLifetimeScope(builder => builder.RegisterWorkspace().RegisterSqliteWorkspace(Path.Join(data.FullName, "Views.tachyon")));
-		session = workspace.Resolve<IClientSession>();
-		await session.InitializeAsync();
-		await session.SetupWorkspaceAsync("Ada");
-		await session.StartSessionAsync();
+		await OpenWorkspaceAsync(setup: true);
 		// The session lists the selection views of the six built-in types once it has read them.
 		await WaitForAsync(() => session.ViewPerspectives.Count(perspective => perspective.View.Kind.IsT1) >= 6 ? session : null);
 	}
 
-	public async Task DisposeAsync () {
+	/// <summary>Opens the workspace's file in a scope of the host's container, as SelectWorkspaceDialog does.</summary>
+	async Task OpenWorkspaceAsync (bool setup) {
+		workspace = context.Services.GetRequiredService<ILifetimeScope>().BeginLifetimeScope(builder => builder.RegisterWorkspace().RegisterSqliteWorkspace(Path.Join(data.FullName, "Views.tachyon")));
+		session = workspace.Resolve<IClientSession>();
+		await session.InitializeAsync();
+		if (setup)
+			await session.SetupWorkspaceAsync("Ada");
+		await session.StartSessionAsync();
+	}
+
+	async Task CloseWorkspaceAsync () {
 		await session.TerminateAsync();
 		await workspace.Resolve<IDataStore>().TerminateAsync();
 		workspace.Dispose();
+	}
+
+	public async Task DisposeAsync () {
+		await CloseWorkspaceAsync();
 		await context.DisposeAsync();
 		await host.DisposeAsync();
 		SqliteConnection.ClearAllPools();
@@ -189,5 +199,21 @@ public sealed class ViewsUiTests : IAsyncLifetime {
 		var strings = workbook.WorkbookPart.SharedStringTablePart!.SharedStringTable.Elements<SharedStringItem>().Select(item => item.InnerText).ToList();
 		var cells = ((WorksheetPart)workbook.WorkbookPart.GetPartById(sheet.Id!)).Worksheet.Descendants<Cell>().Select(cell => cell.DataType?.Value == CellValues.SharedString ? strings[int.Parse(cell.CellValue!.Text)] : cell.InnerText).ToList();
 		Assert.Equal(["Name", "Item 1", "Item 2"], cells.Where(cell => cell is "Name" || cell.StartsWith("Item ")).ToList());
+	}
+
+	[Fact]
+	public async Task KeepsAChartPinnedToTheDashboardAfterTheWorkspaceReopens () {
+		var perspective = await ViewOfWorkItemsAsync(2);
+		var chart = context.Render<ViewPerspectiveChartControl>(parameters => parameters.Add(c => c.ClientSession, session).Add(c => c.Perspective, perspective));
+		Click(chart, "button.chart-pin:not([disabled])");
+		await WaitForAsync(() => session.DashboardTiles.OfType<DashboardChartTile>().FirstOrDefault());
+		chart.Dispose();
+
+		await CloseWorkspaceAsync();
+		await OpenWorkspaceAsync(setup: false);
+		var dashboard = context.Render<DashboardControl>(parameters => parameters.Add(c => c.ClientSession, session));
+
+		dashboard.WaitForAssertion(() => Assert.Equal("Items", dashboard.Find(".dashboard-chart-tile .dashboard-tile-name").TextContent.Trim()), TimeSpan.FromSeconds(10));
+		dashboard.WaitForAssertion(() => Assert.Contains(context.JSInterop.Invocations, invocation => invocation.Identifier == "tachyonCharts.render"), TimeSpan.FromSeconds(10));
 	}
 }

@@ -58,35 +58,32 @@ internal static class ChartPresentation {
     ChartDateBucket.Week,
     ChartDateBucket.Month,
     ChartDateBucket.Quarter,
-    ChartDateBucket.Year,
-    ChartDateBucket.Weekday,
-    ChartDateBucket.MonthOfYear,
-    ChartDateBucket.WeekOfYear
+    ChartDateBucket.Year
   ];
 
   public static IReadOnlyList<ChartKind> Kinds { get; } = [
     ChartKind.Bar,
     ChartKind.Column,
-    ChartKind.StackedBar,
-    ChartKind.StackedBarNormalized,
-    ChartKind.StackedColumn,
-    ChartKind.StackedColumnNormalized,
     ChartKind.Area,
-    ChartKind.StackedArea,
-    ChartKind.StackedAreaNormalized,
     ChartKind.Line,
     ChartKind.Radar,
     ChartKind.Pie,
-    ChartKind.Donut,
-    ChartKind.Points,
-    ChartKind.Bubble
+    ChartKind.Doughnut,
+    ChartKind.Table
   ];
 
   public static IReadOnlyList<ChartMeasure> Measures { get; } = [
     ChartMeasure.Count,
     ChartMeasure.Sum,
     ChartMeasure.Average,
+    ChartMeasure.Median,
     ChartMeasure.Minimum,
     ChartMeasure.Maximum
   ];
+
+  /// <summary>Whether the kind gives each category its own colour (a pie's slices), so a limit keeps the palette bounded.</summary>
+  public static bool ColorsCategories(ChartKind kind) => kind is ChartKind.Pie or ChartKind.Doughnut or ChartKind.Sunburst;
+
+  /// <summary>Whether a column of the type can be summed, averaged and compared.</summary>
+  public static bool IsMeasurable(DataType? dataType) => dataType is DataType.Integer or DataType.Float or DataType.Decimal or DataType.TimeSpan;
 }

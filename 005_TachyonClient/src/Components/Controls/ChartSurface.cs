@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Threading.Tasks;
 using Epiforge.Extensions.Blazor;
 using Microsoft.AspNetCore.Components;
@@ -14,7 +15,7 @@ using Tachyon.Services.Views;
 namespace Tachyon.Client.Components.Controls;
 
 /// <summary>A view's chart over its live result, which re-renders as the result settles.</summary>
-public class ChartSurface : ReactiveComponentBase {
+public partial class ChartSurface : ReactiveComponentBase {
   bool areParametersSet;
   IChart? chart;
   ElementReference chartElement;
@@ -26,7 +27,7 @@ public class ChartSurface : ReactiveComponentBase {
       field = value;
     }
   }
-  readonly string chartId = UId.New("chart", obfuscate: true);
+  readonly string chartId = $"chart-{Guid.NewGuid():N}";
   readonly AsyncLock chartLock = new();
   ChartDefinition? displayedDefinition;
   [Parameter] public ChartDefinition Definition {
@@ -64,7 +65,8 @@ public class ChartSurface : ReactiveComponentBase {
   /// </summary>
   async Task DetachAsync() {
     if (chart is IChart staleChart) {
-      staleChart.DataChanged -= HandleChartDataChangedAsync;
+      staleChart.PropertyChanged -= HandleChartDataChanged;
+      staleChart.Dispose();
       chart = null;
     }
     if (isAttached) {
@@ -82,7 +84,7 @@ public class ChartSurface : ReactiveComponentBase {
   /// Data changes can arrive off the renderer's context, so this only flags a redraw and marshals a
   /// re-render through InvokeAsync.
   /// </summary>
-  async Task HandleChartDataChangedAsync(object? sender) {
+  async void HandleChartDataChanged(object? sender, PropertyChangedEventArgs e) {
     isRenderPending = true;
     await InvokeAsync(StateHasChanged);
   }
@@ -121,14 +123,8 @@ public class ChartSurface : ReactiveComponentBase {
       try {
         // These callbacks can fire before CreateChartAsync returns, so they write straight into
         // fields rather than waiting for chart to be set.
-        createdChart = await clientSession.CreateChartAsync(perspective, definition, invalidityChanged: invalidity => this.invalidity = invalidity, excludedCountChanged: excludedCount => {
-          var shown = this.excludedCount;
-          this.excludedCount = excludedCount;
-          // The excluded count is raised only when it actually changes, so repeated equal reports
-          // don't notify the parent again; the notification is not awaited.
-          if (excludedCount != shown) this.ExcludedCountChanged.InvokeAsync(excludedCount).Forget();
-        });
-        createdChart.DataChanged += HandleChartDataChangedAsync;
+        createdChart = await clientSession.OpenChartAsync(perspective, definition);
+        createdChart.PropertyChanged += HandleChartDataChanged;
         chart = createdChart;
         // The chart element has to exist in the DOM before drawing, so rendering is deferred to
         // OnAfterRenderAsync.
@@ -138,7 +134,7 @@ public class ChartSurface : ReactiveComponentBase {
       } catch (Exception) {
         // Unhooking and resetting the state keeps a failed open from leaving a half-attached chart
         // that later data changes would redraw.
-        if (createdChart is not null) createdChart.DataChanged -= HandleChartDataChangedAsync;
+        if (createdChart is not null) createdChart.PropertyChanged -= HandleChartDataChanged;
         chart = null;
         isEmpty = false;
         excludedCount = 0;
@@ -165,7 +161,14 @@ public class ChartSurface : ReactiveComponentBase {
     }
     // Hidden series are dropped before drawing; when none are left the browser chart is destroyed
     // and isEmpty is set instead of drawing empty axes.
-    var series = renderedChart.Series.Where(static series => series.IsShown).ToArray();
+    var data = renderedChart.Data;
+    invalidity = data.Invalidity is ChartInvalidity.None ? null : data.Invalidity;
+    var shown = this.excludedCount;
+    this.excludedCount = data.ExcludedCount;
+    // The excluded count is raised only when it actually changes, so repeated equal reports
+    // don't notify the parent again; the notification is not awaited.
+    if (excludedCount != shown) this.ExcludedCountChanged.InvokeAsync(excludedCount).Forget();
+    var series = data.Series.Count > 0 ? data.Series.Select((group, index) => (Name: group.Value.ToText(), Index: index)).ToArray() : data.Categories.Count > 0 ? [(Name: renderedChart.Definition.Measure.ToString(), Index: 0)] : [];
     isEmpty = series.Length == 0;
     try {
       if (series.Length == 0) {
@@ -174,10 +177,10 @@ public class ChartSurface : ReactiveComponentBase {
           isAttached = false;
         }
       } else {
-        var domain = new ChartDomain(renderedChart.XValues.Select(x => x.Text), series.Select(series => new ChartSeriesDomain(
+        var domain = new ChartDomain(data.Categories.Select(x => x.Value.ToText()), series.Select(series => new ChartSeriesDomain(
           series.Name,
-          series.Values.Select(value => value.ValueAsDouble()))));
-        await JSRuntime.InvokeVoidAsync("tachyonCharts.render", chartId, chartElement, domain, renderedChart.Kind);
+          data.Cells.Select(cells => ValueAsDouble(cells[series.Index])))));
+        await JSRuntime.InvokeVoidAsync("tachyonCharts.render", chartId, chartElement, domain, renderedChart.Definition.Kind.ToString(), renderedChart.Definition.IsStacked);
         isAttached = true;
       }
     } catch (JSException) {
@@ -201,4 +204,22 @@ public class ChartSurface : ReactiveComponentBase {
     areParametersSet = true;
     return base.SetParametersAsync(parameters);
   }
+
+  protected override void Dispose(bool disposing) {
+    if (disposing) DetachAsync().Forget();
+    base.Dispose(disposing);
+  }
+
+  /// <summary>A cell as the number plotted: a duration in hours, a missing value as null.</summary>
+  static double? ValueAsDouble(IViewEntryValue value) => value.AsObject switch {
+    TimeSpan timeSpan => timeSpan.TotalHours,
+    IConvertible convertible and not string and not DateTime and not bool => convertible.ToDouble(System.Globalization.CultureInfo.InvariantCulture),
+    _ => null
+  };
 }
+
+/// <summary>What tachyonCharts.render draws: the category labels along one axis, and each series' values over them.</summary>
+public sealed record ChartDomain(IEnumerable<string> Labels, IEnumerable<ChartSeriesDomain> Series);
+
+/// <summary>One series of a <see cref="ChartDomain"/>.</summary>
+public sealed record ChartSeriesDomain(string Name, IEnumerable<double?> Values);

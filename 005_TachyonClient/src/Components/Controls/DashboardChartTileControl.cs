@@ -11,7 +11,7 @@ using Tachyon.Services.Views;
 namespace Tachyon.Client.Components.Controls;
 
 /// <summary>One chart on the dashboard: a card wrapping the chart the saved definition holds, with a header gathering the excluded-result count and the parent-view action above the chart, and a menu behind it: exporting the result as CSV, or removing the chart from the dashboard; the parent-view action opens the view the chart was charted from.</summary>
-public class DashboardChartTileControl : ReactiveComponentBase {
+public partial class DashboardChartTileControl : ReactiveComponentBase {
   bool areParametersSet;
   int excludedCount;
   [Parameter] public IClientSession ClientSession {
@@ -59,7 +59,8 @@ public class DashboardChartTileControl : ReactiveComponentBase {
         isExportingCsv = true;
         // ConfigureAwait(true) keeps the continuation on the renderer's context, which the dialog
         // service and component state need.
-        await perspective.ExportStreamAsResultToCsvAsync(writer).ConfigureAwait(true);
+        await surface!.Chart!.WriteCsvAsync(writer).ConfigureAwait(true);
+        await writer.FlushAsync().ConfigureAwait(true);
       } catch (Exception) {
         await DialogService.ShowMessageBox(exportCsvFailureTitle, $"An unexpected failure occurred while exporting the results of the view \"{perspective}.\"");
         return;
@@ -67,9 +68,9 @@ public class DashboardChartTileControl : ReactiveComponentBase {
         isExportingCsv = false;
       }
       // Only an unknown failure is reported; any other save result passes without a message.
-      var result = await FileSaver.SaveFileAsync("view.csv", "text/csv", memory.ToArray()).ConfigureAwait(true);
+      var result = await FileSaver.SaveAsync("view.csv", new MemoryStream(memory.ToArray())).ConfigureAwait(true);
       switch (result) {
-        case AppFileSaveResult.SaveFileUnknownFailure:
+        case { IsSuccessful: false, IsCancelled: false }:
           await DialogService.ShowMessageBox(exportCsvFailureTitle, $"An unexpected failure occurred while exporting the results of the view \"{perspective}.\"");
           break;
       }
@@ -79,9 +80,8 @@ public class DashboardChartTileControl : ReactiveComponentBase {
   async Task HandleOpenInViewOnClickAsync() {
     // Opens a new perspective built from the tile's saved query rather than reusing the
     // Perspective parameter.
-    var perspective = Tile.Query.ToPerspective(ClientSession);
-
-    await ShowPerspective.InvokeAsync(perspective);
+    if (ClientSession.ViewPerspectives.FirstOrDefault(perspective => perspective.View.Id == Tile.ViewId) is { } perspective)
+      await ShowPerspective.InvokeAsync(perspective);
   }
 
   Task HandleRemoveOnClickAsync() {

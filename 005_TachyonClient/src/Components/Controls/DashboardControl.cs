@@ -13,7 +13,7 @@ using Tachyon.Services.Views;
 namespace Tachyon.Client.Components.Controls;
 
 /// <summary>The dashboard surface: rendering each tile in the person's chosen order, with the header's quick-add offering a status the person is not already tiled with.</summary>
-public class DashboardControl : ReactiveComponentBase {
+public partial class DashboardControl : ReactiveComponentBase {
   bool areParametersSet;
   [Parameter] public IClientSession ClientSession {
     get => field;
@@ -47,11 +47,11 @@ public class DashboardControl : ReactiveComponentBase {
   async Task ChangeTilesAsync(string failureTitle, Func<IReadOnlyList<IDashboardTile>, IReadOnlyList<IDashboardTile>> change) {
     var clientSession = ClientSession;
     using (await tilesLock.LockAsync()) {
-      var currentTiles = await clientSession.ListDashboardTilesQuery().LastOrDefaultAsync();
+      var currentTiles = clientSession.DashboardTiles.ToList();
       var changedTiles = change(currentTiles);
       try {
         if (!currentTiles.SequenceEqual(changedTiles))
-          await clientSession.ReplaceDashboardTilesAsync(changedTiles);
+          await clientSession.SetDashboardTilesAsync(changedTiles);
       } catch (Exception) {
         await DialogService.ShowMessageBox(failureTitle, "An unexpected failure occurred while changing the dashboard.");
       }
@@ -61,9 +61,9 @@ public class DashboardControl : ReactiveComponentBase {
   Task HandleAddStatusOnClickAsync(IPersonStatus personStatus) {
     // Adding a status that already has a tile leaves the list unchanged, so no duplicate tile is
     // saved.
-    return ChangeTilesAsync("Unable to Add Status", tiles => tiles.OfType<DashboardStatusTile>().Any(tile => tile.Status == personStatus.Status)
+    return ChangeTilesAsync("Unable to Add Status", tiles => tiles.OfType<DashboardStatusTile>().Any(tile => tile.StatusId == personStatus.Status.Id)
       ? tiles
-      : [.. tiles, new DashboardStatusTile(personStatus.Status)]);
+      : [.. tiles, new DashboardStatusTile(Guid.NewGuid(), personStatus.Status.Id)]);
   }
 
   Task HandleRemoveAsync(IDashboardTile tile) {

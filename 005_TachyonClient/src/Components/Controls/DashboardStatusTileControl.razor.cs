@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using Epiforge.Extensions.Blazor;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
-using Tachyon.Client.Models;
 using Tachyon.Data;
 using Tachyon.Services;
 using Tachyon.Services.Statuses;
@@ -13,7 +12,7 @@ namespace Tachyon.Client.Components.Controls
     /// Tile showing one person's status, with buttons to edit its alerting settings and to remove
     /// it from the dashboard.
     /// </summary>
-    public class DashboardStatusTileControl : ReactiveComponentBase
+    public partial class DashboardStatusTileControl : ReactiveComponentBase
     {
         bool areParametersSet, isChangingAlerting;
 
@@ -40,34 +39,13 @@ namespace Tachyon.Client.Components.Controls
             // tile that was clicked even if parameters change while the dialog is open.
             var tile = Tile;
             var clientSession = ClientSession;
-            var alertingOption = Alerting.GetOption(tile.Alerting);
             // Set before the dialog opens so the markup can reflect that an alerting change is in
             // progress; the finally block always clears it, even on cancel or failure.
             isChangingAlerting = true;
             StateHasChanged();
             try
             {
-                // With no stored alerting option, the dialog opens with everything off and Info
-                // severity.
-                var dialogParameters = new DialogParameters<AlertingSettingsDialog>
-                {
-                    { dialog => dialog.ClientSession, clientSession },
-                    { dialog => dialog.AlertsOnValueChange, alertingOption?.AlertsOnValueChange ?? false },
-                    { dialog => dialog.NotificationsFilterText, alertingOption?.NotificationsFilterText },
-                    { dialog => dialog.NotificationsSeverity, alertingOption?.NotificationsSeverity ?? NotificationsSeverity.Info },
-                    { dialog => dialog.ShowNotification, alertingOption?.ShowNotification ?? false },
-                    { dialog => dialog.ShowPlatformNotification, alertingOption?.ShowPlatformNotification ?? false }
-                };
-                var dialog = await DialogService.ShowAsync<AlertingSettingsDialog>(AppResources.EditAlerting, dialogParameters, AlertingSettingsDialog.DialogOptions);
-                var dialogResult = await dialog.Result;
-                // A null result, a cancel or data of any other type leaves the tile unchanged.
-                if (dialogResult is not null && !dialogResult.Canceled && dialogResult.Data is AlertingSettingsDialogData alertingSettings)
-                {
-                    tile = await clientSession.GetClientEditSessionDataAccess().UpdateAlertingAsync(tile.DashboardPagelet, tile, alertingSettings);
-                    // The updated tile is assigned through the dispatcher because this
-                    // continuation may resume after other parameter updates.
-                    InvokeAsync(() => Tile = tile).Forget();
-                }
+                await clientSession.SetStatusAlertingAsync(tile.StatusId, !PersonStatus.IsAlerting);
             }
             finally
             {

@@ -2,7 +2,6 @@ using Epiforge.Extensions.Components;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Tachyon.Client.ViewModels;
 using Tachyon.Data;
 using Tachyon.Services;
 using Tachyon.Services.Views;
@@ -25,6 +24,15 @@ public sealed class SelectionLabels : PropertyChangeNotifier, IDisposable
 	int version;
 
 	public IReadOnlyList<Guid> EntityIds { get; }
+
+	/// <summary>Labels the entities of the scope, as the scope's selection view lists them.</summary>
+	public SelectionLabels(IClientSession clientSession, IEntityScope scope, string? noun = null)
+	{
+		this.clientSession = clientSession;
+		this.scope = scope;
+		binders = new();
+		EntityIds = [];
+	}
 	public int Version { get => version; private set => SetBackedProperty(ref version, value); }
 
 	public void Dispose()
@@ -54,7 +62,7 @@ public sealed class SelectionLabels : PropertyChangeNotifier, IDisposable
 		isOpeningPager = true;
 		try
 		{
-			var openedPager = await clientSession.OpenViewPerspectivePagerAsync(SelectionView.Instance, scope);
+			var openedPager = await clientSession.OpenViewPerspectivePagerForSelectionAsync(scope);
 			// Disposal while awaiting discards the opened pager rather than wiring events.
 			if (isDisposed || !isOpeningPager)
 				return;
@@ -63,9 +71,8 @@ public sealed class SelectionLabels : PropertyChangeNotifier, IDisposable
 			pager = openedPager;
 			// Each data or row event resets Version to the current row count, raising a change
 			// notification.
-			pager.PageDataRetrieved += (sender, _) => Version = pager.PageData.Count;
-			pager.RowsLoaded += (sender, _) => Version = pager.PageData.Count;
-			Version = pager.PageData.Count;
+			pager.ObserveEntries(entries => Version = entries.Count);
+			Version = pager.Entries.Count;
 		}
 		finally
 		{

@@ -14,7 +14,6 @@ using MudBlazor;
 using Tachyon.Client.Services;
 using Tachyon.Data;
 using Tachyon.Services;
-using Tachyon.Services.Services;
 using Tachyon.Services.Views;
 
 namespace Tachyon.Client.Components.Controls;
@@ -60,7 +59,7 @@ public partial class ViewPerspectiveChartControl : ReactiveComponentBase
     /// A local variation takes precedence. With none in flight, the chart follows the perspective's
     /// own definition.
     /// </summary>
-    ChartDefinition? ShownDefinition => requestedDefinition ?? Perspective?.ChartDefinition;
+    ChartDefinition? ShownDefinition => requestedDefinition ?? Perspective?.Chart ?? defaultDefinition;
 
     Task HandleCategoryBucketChangedAsync(ChartDateBucket bucket)
     {
@@ -94,14 +93,13 @@ public partial class ViewPerspectiveChartControl : ReactiveComponentBase
         return ShowAsync(current with { CategoryLimit = limit is > 0 ? limit : null });
     }
 
-    async Task HandleDefinitionShownAsync(ChartDefinition shownDefinition)
+    Task HandleDefinitionShownAsync(ChartDefinition shownDefinition)
     {
         // The definition and pending flag are recorded before the surface call, so ShownDefinition
         // already reflects it while that call is awaited.
         requestedDefinition = shownDefinition;
         isRememberPending = true;
-
-        await surface.ShowChartAsync(ChartRequest.From(shownDefinition));
+        return Task.CompletedTask;
     }
 
     async Task HandleExportCsvOnClickAsync()
@@ -114,41 +112,21 @@ public partial class ViewPerspectiveChartControl : ReactiveComponentBase
         isExportingCsv = true;
         try
         {
-            var csv = new StringBuilder();
-            var records = await surface.GetRecordsAsync();
-            foreach (var record in records)
-            {
-                for (var index = 0; index < record.Values.Count; index++)
-                {
-                    if (index > 0)
-                        csv.Append(',');
-
-                    // Invariant culture keeps numbers and dates identical regardless of the user's
-                    // locale. A null value becomes an empty field.
-                    csv.Append(EscapeCsvField(record.Values[index]?.ToString(CultureInfo.InvariantCulture) ?? ""));
-                }
-
-                // CRLF row endings follow the usual CSV convention. The last row is terminated
-                // too.
-                csv.Append("\r\n");
-            }
-
             // Every character not allowed in file names splits the name and is replaced by an
             // underscore, so "Q1/Q2" becomes "Q1_Q2".
-            var fileNameBase = string.Join("_", perspectiveSnapshot.Name.Split(Path.GetInvalidFileNameChars()));
+            var fileNameBase = string.Join("_", perspectiveSnapshot.View.Name.Split(Path.GetInvalidFileNameChars()));
             using var bytesStream = new MemoryStream();
             // With AutoFlush, the written text reaches the memory stream before ToArray reads it.
             // Encoding.UTF8 also writes a byte-order mark at the start.
             await using var writer = new StreamWriter(bytesStream, Encoding.UTF8) { AutoFlush = true };
-            await writer.WriteAsync(csv);
-            await FileSaver.SaveFileAsync($"{fileNameBase}.csv", bytesStream.ToArray());
+            await surface.Chart!.WriteCsvAsync(writer);
+            await FileSaver.SaveAsync($"{fileNameBase}.csv", new MemoryStream(bytesStream.ToArray()));
         }
         catch (Exception ex) when (ex is not OperationCanceledException)
         {
             // This is called before the snack is submitted, so the failure is shown once as a
             // snack rather than also by the general error handling.
-            PreventFromErrorMessageProcessing();
-            await SuperSnacks.SubmitErrorStringAsync($"Error exporting data (CSV): {(ex.InnerException ?? ex).Message}");
+            SuperSnacks.Error($"Error exporting data (CSV): {(ex.InnerException ?? ex).Message}");
         }
         finally
         {
@@ -169,7 +147,7 @@ public partial class ViewPerspectiveChartControl : ReactiveComponentBase
         var changed = current with { Kind = kind };
         // A row table has no subcategory levels or category limit. A dated category column is
         // reset to yearly buckets.
-        if (kind == ChartKind.RowTable)
+        if (kind == ChartKind.Table)
         {
             changed = changed with
             {
@@ -239,18 +217,13 @@ public partial class ViewPerspectiveChartControl : ReactiveComponentBase
         {
             // The pending flag is cleared only after RememberAsync succeeds. A failure leaves the
             // chart still marked unsaved.
-            await Perspective.RememberAsync();
+            await ClientSession.SetDashboardTilesAsync([.. ClientSession.DashboardTiles, new DashboardChartTile(Guid.NewGuid(), Perspective.View.Id, ShownDefinition)]);
             isRememberPending = false;
-            // The name of the perspective keyed by Guid.Empty is quoted only when it resolves to a
-            // non-empty string. Otherwise the message ends right after "perspective".
-            SuperSnacks.OfferRefresh("Chart added to the pinned perspective"
-                + (LocalizingAttributeTextProvider.GetSingularOrPluralOrSupplied(ClientSession.Perspectives[Guid.Empty].Name, CultureInfo.CurrentUICulture) is { Length: > 0 } name ? $" “{name}”" : null)
-                + '.');
+            SuperSnacks.Success("Chart added to the dashboard.");
         }
         catch (Exception ex) when (ex is not OperationCanceledException)
         {
-            PreventFromErrorMessageProcessing();
-            await SuperSnacks.SubmitErrorStringAsync($"Error adding the chart to the pinned perspective: {(ex.InnerException ?? ex).Message}");
+            SuperSnacks.Error($"Error adding the chart to the dashboard: {(ex.InnerException ?? ex).Message}");
         }
         finally
         {
@@ -389,4 +362,8 @@ public partial class ViewPerspectiveChartControl : ReactiveComponentBase
 
     [Inject]
     IAppFileSaver FileSaver { get; set; } = default!;
+
+    /// <summary>Whether the column shows dates, which a chart groups into buckets.</summary>
+    static bool IsColumnDated(IViewPerspective perspective, Guid? columnId)
+        => columnId is { } id && perspective.View.Columns.TryGetValue(id, out var column) && column.DisplayDataType is DataType.DateTime or DataType.DateTimeRange;
 }

@@ -48,10 +48,17 @@ namespace Tachyon.Client.Components.Pages {
         void HandleSelectedViewPerspectiveChanged(IViewPerspective? perspective)
         {
             if (perspective is not null)
-                selectedViewPerspective = perspective;
+                (selectedViewPerspective, isDashboardShown) = (perspective, false);
         }
 
-        void HandleShowPerspective(IViewPerspective perspective) => selectedViewPerspective = perspective;
+        void HandleShowPerspective(IViewPerspective perspective) => (selectedViewPerspective, isDashboardShown) = (perspective, false);
+
+        /// <summary>
+        /// Whether the dashboard is shown in place of a perspective.
+        /// </summary>
+        bool isDashboardShown;
+
+        void HandleDashboardOnClick() => (selectedViewPerspective, isDashboardShown) = (null, true);
 
         /// <summary>
         /// Opens the views menu for the view right-clicked.
