@@ -94,70 +94,6 @@ public static partial class DialogExtensions
             return true;
         });
 
-        public Task<IReadOnlyList<Guid>> ShowCreateChoiceDialogAsync(IBlazorFramework blazorFramework, IEntityEditorField field) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-        {
-            var editor = await field.ValueEntityEditorAsync();
-            return await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor);
-        });
-
-        // The first editor is created eagerly. The factory lets the dialog start creating further
-        // entities with the same scope and defaults.
-        public Task<IReadOnlyList<Guid>> ShowCreateEntityDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IEntityScope scope, IReadOnlyDictionary<IntrinsicValue, object?>? defaults = null) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-            await dialogService.ShowEntityEditorDialogAsync(blazorFramework, await clientSession.StartCreatingEntityAsync(scope, defaults), () => clientSession.StartCreatingEntityAsync(scope, defaults)));
-
-        public Task<IReadOnlyList<Guid>> ShowCreateTraitDialogAsync(IBlazorFramework blazorFramework, IEntityEditor editor) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-        {
-            var traitEditor = await editor.StartCreatingTraitAsync();
-            return await dialogService.ShowEntityEditorDialogAsync(blazorFramework, traitEditor);
-        });
-
-        public Task<IReadOnlyList<Guid>> ShowCreateWorkItemToTimeDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, string? name, Guid? nameTraitId) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-        {
-            var editor = await clientSession.StartCreatingEntityAsync(Scope<WorkItemToTime>.New);
-            // The name is applied only when a trait id is given and the editor has a field for
-            // that trait. Otherwise it is silently skipped. A null name is still set.
-            if (nameTraitId is { } nonNullNameTraitId && editor.Fields.FirstOrDefault(field => field.TraitId == nonNullNameTraitId) is { } nameTraitField)
-                await nameTraitField.SetValueAsync(name);
-            return await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor);
-        });
-
-        // Without a caption, the entity type's public name is humanized, so "WorkItem" becomes
-        // "Edit Work Item".
-        private async Task<IReadOnlyList<Guid>> ShowEntityEditorDialogAsync(IBlazorFramework blazorFramework, IEntityEditor editor, Func<ValueTask<IEntityEditor>>? startCreatingNextAsync = null, string? caption = null)
-        {
-            caption ??= "Edit " + editor.Scope.EntityType.GetPublicName().Humanize(LetterCasing.Title);
-            var dialog = await dialogService.ShowAsync<EntityEditorDialog>(caption, DialogParameters<EntityEditorDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Editor, editor).Add(d => d.StartCreatingNextAsync, startCreatingNextAsync));
-            var dialogResult = await dialog.Result;
-            // Only a confirmed dialog yields ids. Both ids give two entries, Entity first, then
-            // NewEntityId; one id gives one entry; neither gives an empty list. The time slice
-            // overloads count any entry as success.
-            return dialogResult?.Data is true
-                ? editor.NewEntityId is not null
-                    ? editor.Entity is not null
-                        ? [editor.Entity.Value, editor.NewEntityId.Value]
-                        : [editor.NewEntityId.Value]
-                    : editor.Entity is not null
-                        ? [editor.Entity.Value]
-                        : []
-                : [];
-        }
-
-        public Task<IReadOnlyList<Guid>> ShowFillGapsDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IGapDetector detector, IReadOnlyList<DetectedGap> gaps) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-        {
-            var gapFiller = await clientSession.StartFillingGapAsync(detector, gaps);
-            var dialog = await dialogService.ShowAsync<GapFillerDialog>("Fill Detected Gap", DialogParameters<GapFillerDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Filler, gapFiller));
-            var dialogResult = await dialog.Result;
-            // Data that is not a Guid list, including a dismissal, becomes an empty list.
-            return dialogResult?.Data as IReadOnlyList<Guid> ?? [];
-        });
-
-        public Task ShowGapDetectorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task () =>
-        {
-            var detector = await clientSession.StartEditingGapDetectorAsync();
-            var dialog = await dialogService.ShowAsync<GapDetectorDialog>("Gap Detector", DialogParameters<GapDetectorDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.Detector, detector));
-            await dialog.Result;
-        });
-
         public Task<bool> ShowMergeTimeDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IReadOnlyList<Guid> timeSliceIds) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
         {
             var merger = await clientSession.StartMergingTimeAsync(timeSliceIds);
@@ -166,16 +102,6 @@ public static partial class DialogExtensions
             return dialogResult?.Data is true;
         });
 
-        public Task<IReadOnlyList<Guid>> ShowModifyEntitiesDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IEntityScope scope, IReadOnlyList<Guid> entityIds) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-        {
-            var editor = await clientSession.StartEditingEntityAsync(scope, entityIds);
-            return await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor);
-        });
-
-        // The editor is passed in already started, and uncommitted changes may be committed
-        // unchanged.
-        public Task<IReadOnlyList<Guid>> ShowResolveAwayTimeframeDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, ITimeframeEditor editor) => StaticDispatcher.DispatchAsync(() => dialogService.ShowTimeframeEditorDialogAsync(blazorFramework, clientSession, editor, "While You Were Away", true));
-
         public Task<bool> ShowSavePatternDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IActionPatternDraft draft, FormulaLabels labels) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
         {
             var dialog = await dialogService.ShowAsync<SavePatternDialog>(draft.IsLoaded ? "Save Action Pattern" : "Save Action Pattern For Later", DialogParameters<SavePatternDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Draft, draft).Add(d => d.Labels, labels));
@@ -183,89 +109,10 @@ public static partial class DialogExtensions
             return dialogResult?.Data is true;
         });
 
-        public Task<bool> ShowStatusesDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
-        {
-            var editor = await clientSession.StartEditingStatusesAsync();
-            await editor.InitializationTask;
-            var dialog = await dialogService.ShowAsync<StatusesDialog>("Status Editor", DialogParameters<StatusesDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.Editor, editor));
-            var dialogResult = await dialog.Result;
-            // Same rule as the actions editor: anything but an explicit true cancels the statuses
-            // editing session.
-            if (dialogResult is null || dialogResult.Canceled || (dialogResult.Data is not true))
-                await clientSession.CancelEditingStatusesAsync();
-            // The return repeats the test above in positive form and must stay in step with it.
-            return dialogResult is not null && !dialogResult.Canceled && dialogResult.Data is true;
-        });
-
-        public Task<bool> ShowTimeSliceDetailsDialogAsync(IBlazorFramework blazorFramework, ITimeframeEditorTimeSlice timeSlice) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
-        {
-            var editor = await timeSlice.StartEditingDetailsAsync();
-            // True when the editor dialog confirmed and yielded at least one id.
-            return (await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor)).Count > 0;
-        });
-
-        public Task<bool> ShowTimeSliceDetailsDialogAsync(IBlazorFramework blazorFramework, IGapFiller gapFiller) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
-        {
-            var editor = await gapFiller.StartEditingDetailsAsync();
-            return (await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor)).Count > 0;
-        });
-
         public Task<bool> ShowTimeSliceDetailsDialogAsync(IBlazorFramework blazorFramework, IMergeEditor merger) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
         {
             var editor = await merger.StartEditingDetailsAsync();
             return (await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor)).Count > 0;
-        });
-
-        // Opening by time slice id allows committing unchanged; the person-and-range overload
-        // below leaves that off.
-        public Task<IReadOnlyList<Guid>> ShowTimeframeEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, Guid timeSliceId, string caption) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-            await dialogService.ShowTimeframeEditorDialogAsync(blazorFramework, clientSession, await clientSession.StartEditingTimeframeAsync(timeSliceId), caption, true));
-
-        public Task<IReadOnlyList<Guid>> ShowTimeframeEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, Guid personId, DateTimeOffsetRange range, string caption) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
-            await dialogService.ShowTimeframeEditorDialogAsync(blazorFramework, clientSession, await clientSession.StartEditingTimeframeAsync(personId, range), caption));
-
-        // Not dispatched itself. Returns the editor's entity id only when the dialog returns true
-        // and the editor has an entity.
-        private async Task<IReadOnlyList<Guid>> ShowTimeframeEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, ITimeframeEditor editor, string caption, bool canCommitUnchanged = false)
-        {
-            var dialog = await dialogService.ShowAsync<TimeframeEditorDialog>(caption, DialogParameters<TimeframeEditorDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.CanCommitUnchanged, canCommitUnchanged).Add(d => d.Editor, editor));
-            var dialogResult = await dialog.Result;
-            return dialogResult?.Data is true
-                ? editor.Entity is not null
-                    ? [editor.Entity.Value]
-                    : []
-                : [];
-        }
-
-        public Task<bool> ShowTimingFormulasDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
-        {
-            var formulasEditor = await clientSession.StartEditingTimingFormulasAsync();
-            var dialog = await dialogService.ShowAsync<TimingFormulasDialog>("Timing Formulas", DialogParameters<TimingFormulasDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Formulas, formulasEditor));
-            var dialogResult = await dialog.Result;
-            return dialogResult?.Data is true;
-        });
-
-        public Task<bool> ShowWelcomeBackDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
-        {
-            var lapse = clientSession.Lapse;
-            ITimeframeEditor timeframeEditor;
-            // Without a lapse a default timeframe editor is used. With one, the editor covers the
-            // lapse's start to end and is named after its humanized form.
-            if (lapse is null)
-                timeframeEditor = await clientSession.StartEditingTimeframeAsync();
-            else
-            {
-                timeframeEditor = await clientSession.StartEditingTimeframeAsync("Welcome Back - " + lapse.Humanize(), lapse.StartedAt, lapse.EndedAt);
-                // Sources are always left in the time zone for a lapse; the property is only
-                // assigned when it is currently false.
-                if (!timeframeEditor.SourcesAreInTimeZone)
-                    timeframeEditor.SourcesAreInTimeZone = true;
-            }
-            // The principal's name is the caption.
-            var dialog = await dialogService.ShowAsync<WelcomeBackDialog>(clientSession.PrincipalName, DialogParameters<WelcomeBackDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.TimeframeEditor, timeframeEditor));
-            var dialogResult = await dialog.Result;
-            // Only a non-canceled dialog returning true counts as accepted.
-            return dialogResult is not null && !dialogResult.Canceled && dialogResult.Data is true;
         });
     }
 }

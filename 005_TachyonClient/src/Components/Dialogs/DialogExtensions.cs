@@ -311,6 +311,85 @@ public static partial class DialogExtensions
             await dialog.Result;
         });
 
+        public Task<bool> ShowTimingFormulasDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            var formulasEditor = await clientSession.StartEditingTimingFormulasAsync();
+            var dialog = await dialogService.ShowAsync<TimingFormulasDialog>("Timing Formulas", DialogParameters<TimingFormulasDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.ClientSession, clientSession).Add(d => d.Editor, formulasEditor));
+            var dialogResult = await dialog.Result;
+            return dialogResult?.Data is true;
+        });
+
+        public Task<IReadOnlyList<Guid>> ShowCreateChoiceDialogAsync(IBlazorFramework blazorFramework, IEntityEditorField field) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+        {
+            var editor = await field.Editor.StartCreatingChoiceAsync(field);
+            return editor is null ? [] : await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor);
+        });
+
+        // The first editor is created eagerly. The factory lets the dialog start creating further
+        // entities with the same scope and defaults.
+        public Task<IReadOnlyList<Guid>> ShowCreateEntityDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IEntityScope scope, IReadOnlyDictionary<IntrinsicValue, object?>? defaults = null) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+            await dialogService.ShowEntityEditorDialogAsync(blazorFramework, await clientSession.StartCreatingEntityAsync(scope, defaults), () => clientSession.StartCreatingEntityAsync(scope, defaults)));
+
+        public Task<IReadOnlyList<Guid>> ShowCreateTraitDialogAsync(IBlazorFramework blazorFramework, IEntityEditor editor) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+        {
+            var traitEditor = await editor.StartCreatingTraitAsync();
+            return traitEditor is null ? [] : await dialogService.ShowEntityEditorDialogAsync(blazorFramework, traitEditor);
+        });
+
+        public Task<IReadOnlyList<Guid>> ShowCreateWorkItemToTimeDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, string? name, Guid? nameTraitId) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+        {
+            var editor = await clientSession.StartCreatingEntityAsync(new BuiltInEntityScope(BuiltInType.WorkItem));
+            await editor.Initialization;
+            // The name goes to the given trait's field, or without one to the work item's name (its required trait
+            // field); where the editor has no such field it is silently skipped. A null name is still set.
+            if (editor.TraitFields.FirstOrDefault(field => field.Source.IsT1 && (nameTraitId is { } nonNullNameTraitId ? field.Source.AsT1 == nonNullNameTraitId : field.IsRequired)) is { } nameTraitField)
+                nameTraitField.Value = name;
+            return await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor);
+        });
+
+        // Without a caption, the entity type's public name is humanized, so "WorkItem" becomes
+        // "Edit Work Item".
+        private async Task<IReadOnlyList<Guid>> ShowEntityEditorDialogAsync(IBlazorFramework blazorFramework, IEntityEditor editor, Func<ValueTask<IEntityEditor>>? startCreatingNextAsync = null, string? caption = null)
+        {
+            caption ??= "Edit " + (editor.Scope is BuiltInEntityScope scope ? scope.BuiltInType.ToString() : "List Value").Humanize(LetterCasing.Title);
+            var dialog = await dialogService.ShowAsync<EntityEditorDialog>(caption, DialogParameters<EntityEditorDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.Editor, editor).Add(d => d.StartCreatingNextAsync, startCreatingNextAsync));
+            var dialogResult = await dialog.Result;
+            // Only a confirmed dialog yields ids: those it created, or else those it modified. The time slice
+            // overloads count any entry as success.
+            return dialogResult?.Data is IReadOnlyList<Guid> entityIds
+                ? entityIds.Count > 0 ? entityIds : editor.EntityIds
+                : [];
+        }
+
+        public Task<IReadOnlyList<Guid>> ShowModifyEntitiesDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IEntityScope scope, IReadOnlyList<Guid> entityIds) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+        {
+            var editor = await clientSession.StartModifyingEntitiesAsync(scope, entityIds);
+            return await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor);
+        });
+
+        public Task<bool> ShowTimeSliceDetailsDialogAsync(IBlazorFramework blazorFramework, ITimeframeEditorTimeSlice timeSlice) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            var editor = await timeSlice.StartEditingTraitValuesAsync();
+            // True when the editor dialog confirmed and yielded at least one id.
+            return editor is not null && (await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor)).Count > 0;
+        });
+
+        // Opening by time slice id allows committing unchanged; the person-and-range overload
+        // below leaves that off.
+        public Task<IReadOnlyList<Guid>> ShowTimeframeEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, Guid timeSliceId, string caption) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+            await dialogService.ShowTimeframeEditorDialogAsync(blazorFramework, clientSession, await clientSession.StartEditingTimeframeAsync(timeSliceId), caption, true));
+
+        public Task<IReadOnlyList<Guid>> ShowTimeframeEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, Guid personId, DateTimeOffsetRange range, string caption) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+            await dialogService.ShowTimeframeEditorDialogAsync(blazorFramework, clientSession, await clientSession.StartEditingTimeframeAsync(personId, range), caption));
+
+        // Not dispatched itself. Returns the time slices the commit wrote when the dialog commits.
+        private async Task<IReadOnlyList<Guid>> ShowTimeframeEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, ITimeframeEditor editor, string caption, bool canCommitUnchanged = false)
+        {
+            var dialog = await dialogService.ShowAsync<TimeframeEditorDialog>(caption, DialogParameters<TimeframeEditorDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.CanCommitUnchanged, canCommitUnchanged).Add(d => d.ClientSession, clientSession).Add(d => d.Editor, editor));
+            var dialogResult = await dialog.Result;
+            return dialogResult?.Data as IReadOnlyList<Guid> ?? [];
+        }
+
         public Task<bool> ShowSupportRequestDialogAsync(IBlazorFramework blazorFramework, SupportRequestKind kind, PendingCrashReport? crashReport = null) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
         {
             // Enhancement gives "Send a Feedback to Support", Crash gives "Send a Crash Report
@@ -318,6 +397,42 @@ public static partial class DialogExtensions
             var dialog = await dialogService.ShowAsync<SupportRequestDialog>($"Send a {(kind is SupportRequestKind.Enhancement ? "Feedback" : kind is SupportRequestKind.Crash ? "Crash Report" : "Query or Issue")} to Support", DialogParameters<SupportRequestDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.CrashReport, crashReport).Add(d => d.Kind, kind));
             var dialogResult = await dialog.Result;
             return dialogResult?.Data is true;
+        });
+
+        public Task<IReadOnlyList<Guid>> ShowFillGapsDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IGapDetector detector, IReadOnlyList<DetectedGap> gaps) => StaticDispatcher.DispatchAsync(async Task<IReadOnlyList<Guid>> () =>
+        {
+            var gapFiller = await detector.StartFillingAsync(gaps);
+            var dialog = await dialogService.ShowAsync<FillGapsDialog>("Fill Detected Gap", DialogParameters<FillGapsDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.ClientSession, clientSession).Add(d => d.Filler, gapFiller));
+            var dialogResult = await dialog.Result;
+            // Data that is not a Guid list, including a dismissal, becomes an empty list.
+            return dialogResult?.Data as IReadOnlyList<Guid> ?? [];
+        });
+
+        public Task ShowGapDetectorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task () =>
+        {
+            var detector = await clientSession.StartDetectingGapsAsync();
+            var dialog = await dialogService.ShowAsync<GapDetectorDialog>("Gap Detector", DialogParameters<GapDetectorDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.ClientSession, clientSession).Add(d => d.Detector, detector));
+            await dialog.Result;
+        });
+
+        public Task<bool> ShowTimeSliceDetailsDialogAsync(IBlazorFramework blazorFramework, IGapFiller gapFiller) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            var editor = await gapFiller.StartEditingTraitValuesAsync();
+            return editor is not null && (await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor)).Count > 0;
+        });
+
+        // The editor is passed in already started, and uncommitted changes may be committed
+        // unchanged.
+        public Task<IReadOnlyList<Guid>> ShowResolveAwayTimeframeDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, ITimeframeEditor editor) => StaticDispatcher.DispatchAsync(() => dialogService.ShowTimeframeEditorDialogAsync(blazorFramework, clientSession, editor, "While You Were Away", true));
+
+        public Task<bool> ShowWelcomeBackDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            // The editor covers the away, from leaving to returning (or to now while not yet back).
+            var timeframeEditor = await clientSession.StartResolvingAwayAsync();
+            var dialog = await dialogService.ShowAsync<WelcomeBackDialog>("Welcome Back", DialogParameters<WelcomeBackDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.ClientSession, clientSession).Add(d => d.Editor, timeframeEditor));
+            var dialogResult = await dialog.Result;
+            // Only a non-canceled dialog returning true counts as accepted.
+            return dialogResult is not null && !dialogResult.Canceled && dialogResult.Data is true;
         });
 
         private async Task<Guid?> ShowViewEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IViewEditor editor, bool isAddingColumn = false)
@@ -329,5 +444,19 @@ public static partial class DialogExtensions
                 ? null
                 : dialogResult.Data as Guid?;
         }
+
+        public Task<bool> ShowStatusesDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            var editor = await clientSession.StartEditingStatusesAsync();
+            await editor.Initialization;
+            var dialog = await dialogService.ShowAsync<StatusesDialog>("Status Editor", DialogParameters<StatusesDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.ClientSession, clientSession).Add(d => d.Editor, editor));
+            var dialogResult = await dialog.Result;
+            // Same rule as the actions editor: anything but an explicit true cancels the statuses
+            // editing session.
+            if (dialogResult is null || dialogResult.Canceled || (dialogResult.Data is not true))
+                editor.Dispose();
+            // The return repeats the test above in positive form and must stay in step with it.
+            return dialogResult is not null && !dialogResult.Canceled && dialogResult.Data is true;
+        });
     }
 }

@@ -6,11 +6,6 @@ namespace Tachyon.Client.Components.Pages {
     public partial class Home {
 
         SelectionLabels? traitSelectionNames;
-        /// <summary>
-        /// Stays null until the timing control has rendered, and the Switch shortcut does nothing
-        /// until then.
-        /// </summary>
-        TimingControl? timingControl;
 
         #region Shortcut Handlers
 
@@ -25,24 +20,7 @@ namespace Tachyon.Client.Components.Pages {
                 ? vpc.CreateAsync()
                 : Task.CompletedTask;
 
-        /// <summary>
-        /// JavaScript interop entry point for the global Task-away-switch shortcut.
-        /// Delegates to <see cref="TimingControl.OpenSwitchAsync"/>; no-ops when the connection
-        /// hasn't been established yet or the timing control isn't rendered.
-        /// </summary>
-        [JSInvokable]
-        public Task SwitchShortcutAsync() =>
-            clientSession is not null && timingControl is { } tc
-                ? tc.OpenSwitchAsync()
-                : Task.CompletedTask;
-
         #endregion Shortcut Handlers
-
-        /// <summary>
-        /// Passes isRequested: true so the prompt reads as opened by the user rather than triggered
-        /// by away detection.
-        /// </summary>
-        Task HandleWelcomeBackOnClickAsync() => ShowWelcomeBackAsync(isRequested: true);
 
     }
 

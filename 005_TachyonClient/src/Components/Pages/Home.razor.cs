@@ -62,6 +62,11 @@ namespace Tachyon.Client.Components.Pages {
         /// </summary>
         IViewPerspective? selectedViewPerspective;
         /// <summary>
+        /// Stays null until the timing control has rendered, and the Switch shortcut does nothing
+        /// until then.
+        /// </summary>
+        TimingControl? timingControl;
+        /// <summary>
         /// Stays null until the view perspective control has rendered, and the Create shortcut does
         /// nothing until then.
         /// </summary>
@@ -165,6 +170,74 @@ namespace Tachyon.Client.Components.Pages {
 
         Task HandleSwitchWorkspaceOnClickAsync() => OpenWorkspaceAsync(allowCancel: true);
 
+        /// <summary>
+        /// JavaScript interop entry point for the global Task-away-switch shortcut.
+        /// Delegates to <see cref="TimingControl.OpenSwitchAsync"/>; no-ops when the connection
+        /// hasn't been established yet or the timing control isn't rendered.
+        /// </summary>
+        [JSInvokable]
+        public Task SwitchShortcutAsync() =>
+            clientSession is not null && timingControl is { } tc
+                ? tc.OpenSwitchAsync()
+                : Task.CompletedTask;
+
+        /// <summary>
+        /// Creates a work item (named as asked, in the entity editor) and times it: the timing control's and the
+        /// stopwatch's Create.
+        /// </summary>
+        async Task CreateWorkItemAndStartTimingAsync(StopwatchWorkItemCreation creation)
+        {
+            if (clientSession is not { } session)
+                return;
+            var scope = new BuiltInEntityScope(BuiltInType.WorkItem);
+            var workItemIds = await DialogService.ShowCreateWorkItemToTimeDialogAsync(BlazorFramework, session, creation.Name, session.TraitFieldNameTraitId);
+            if (workItemIds.Count > 0)
+                await (session.TimingTimeSliceId is null ? session.StartTimingAsync(scope, workItemIds[^1]) : session.ChangeTimingAsync(scope, workItemIds[^1]));
+        }
+
+        /// <summary>
+        /// Passes isRequested: true so the prompt reads as opened by the user rather than triggered
+        /// by away detection.
+        /// </summary>
+        Task HandleWelcomeBackOnClickAsync() => ShowWelcomeBackAsync(isRequested: true);
+
+        /// <summary>
+        /// Shows the welcome-back prompt for the away the session holds, once at a time: when the person returns (as
+        /// the away detection reports it), or when asked for.
+        /// </summary>
+        async Task ShowWelcomeBackAsync(bool isRequested)
+        {
+            if (isWelcomeBackShowing || clientSession is not { Away: not null } session || !(isRequested || session.IsAwayReportPending && session.AwayReturned is not null))
+                return;
+            isWelcomeBackShowing = true;
+            try
+            {
+                if (!await DialogService.ShowWelcomeBackDialogAsync(BlazorFramework, session) && session.Away is not null)
+                    await session.DeferAwayAsync();
+            }
+            finally
+            {
+                isWelcomeBackShowing = false;
+            }
+        }
+
+        void ClientSession_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName is nameof(IClientSession.AwayReturned) or nameof(IClientSession.IsAwayReportPending))
+                InvokeAsync(() => ShowWelcomeBackAsync(isRequested: false)).Forget();
+        }
+
+        /// <summary>
+        /// A status or view alert of the session is shown as a notification, or by the stopwatch where none can be.
+        /// </summary>
+        void ClientSession_Alerted(object? sender, ClientSessionAlertedEventArgs e) =>
+            InvokeAsync(() =>
+            {
+                var alert = new ClientAlert { Source = e.Source, Title = e.Name, Message = TimingFormulaValueControl.Format(e.Value), StatusId = e.StatusId, ViewId = e.ViewId };
+                if (!AlertNotifier.Show(alert))
+                    Stopwatch.ShowAlert(alert);
+            }).Forget();
+
         #endregion Creation
 
         #region Workspace
@@ -222,6 +295,9 @@ namespace Tachyon.Client.Components.Pages {
             workspaceScope = scope;
             BlazorFramework.MainLayoutLifetimeScope = scope;
             Watch(session, out clientSession);
+            Stopwatch.Attach(session, CreateWorkItemAndStartTimingAsync);
+            session.PropertyChanged += ClientSession_PropertyChanged;
+            session.Alerted += ClientSession_Alerted;
             Watch(session.ViewPerspectives, out _);
             workspaceName = name;
             Settings.LastWorkspaceName = name;
@@ -238,6 +314,9 @@ namespace Tachyon.Client.Components.Pages {
             if (clientSession is { } session)
             {
                 clientSession = null;
+                Stopwatch.Detach();
+                session.PropertyChanged -= ClientSession_PropertyChanged;
+                session.Alerted -= ClientSession_Alerted;
                 workspaceName = null;
                 selectedViewPerspective = null;
                 await session.EndSessionAsync();
