@@ -139,6 +139,7 @@ public sealed class ViewManagerTests : IDisposable, IFormulaTextNames
         Assert.Equal("Work", reopened.Name);
         Assert.Equal("Team", reopened.Parameters[teamParameterId].Name);
         Assert.Equal(["Budget", "Cleanup", "Report"], (await RowsAsync()).Select(row => row[0]).Order());
+        Assert.Equal(Views.Views.Count, Views.Views.Select(view => view.Name).Distinct().Count());
     }
 
     [Fact]

@@ -145,14 +145,15 @@ public partial class FolioView
 		InitializeSystemAsync(dataStore.GetActiveAssignmentsViewAsync, id => dataStore.CreateActiveAssignmentsViewAsync(id, "Active assignments"));
 
 	/// <summary>
-	/// A system view is named for the built-in type or the trait of its scope or subject.
+	/// A system view is named for the built-in type or the trait of its scope or subject; the view of a subject's traits
+	/// says so, lest it share its name with the selection view of the same type.
 	/// </summary>
 	static string SystemViewName(object scopeOrSubject) => scopeOrSubject switch
 	{
 		BuiltInEntityScope builtIn => builtIn.BuiltInType.ToString(),
-		BuiltInTraitSubject builtIn => builtIn.BuiltInType.ToString(),
+		BuiltInTraitSubject builtIn => $"{builtIn.BuiltInType} traits",
 		TraitEntityScope trait => trait.TraitId.ToString(),
-		TraitTraitSubject trait => trait.TraitId.ToString(),
+		TraitTraitSubject trait => $"{trait.TraitId} traits",
 		_ => string.Empty
 	};
 
