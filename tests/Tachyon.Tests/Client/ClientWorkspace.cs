@@ -67,7 +67,10 @@ public sealed class ClientWorkspace : IAsyncDisposable
         ], "work", workspace.Session.PerspectivePersonId));
         await workspace.Session.StartSessionAsync();
         // The work items' selection view (the switch picker's) shows their names.
-        var selection = workspace.Session.ViewPerspectives.First(perspective => perspective.View.Kind.Value is SelectionViewKind { EntityScope: BuiltInEntityScope { BuiltInType: BuiltInType.WorkItem } });
+        // It arrives a moment after the session starts.
+        IViewPerspective? selection;
+        while ((selection = workspace.Session.ViewPerspectives.FirstOrDefault(perspective => perspective.View.Kind.Value is SelectionViewKind { EntityScope: BuiltInEntityScope { BuiltInType: BuiltInType.WorkItem } })) is null)
+            await Task.Delay(50);
         await workspace.Scope.Resolve<IViewManager>().CreateColumnAsync(selection.View.Id, Guid.NewGuid(), "Name", new FormulaFunctionCallNode(FormulaFunction.TraitValue, [new FormulaGuidNode(BuiltInType.Trait, workspace.NameTraitId)]));
         return workspace;
     }
