@@ -415,6 +415,20 @@ public static partial class DialogExtensions
             await dialog.Result;
         });
 
+        public Task<bool> ShowMergeTimeDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, IReadOnlyList<Guid> timeSliceIds) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            var merger = await clientSession.StartMergingTimeSlicesAsync(timeSliceIds);
+            var dialog = await dialogService.ShowAsync<MergeTimeDialog>("Merge Time", DialogParameters<MergeTimeDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.ClientSession, clientSession).Add(d => d.Merger, merger));
+            var dialogResult = await dialog.Result;
+            return dialogResult?.Data is true;
+        });
+
+        public Task<bool> ShowTimeSliceDetailsDialogAsync(IBlazorFramework blazorFramework, IMergeEditor merger) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            var editor = await merger.StartEditingTraitValuesAsync();
+            return editor is not null && (await dialogService.ShowEntityEditorDialogAsync(blazorFramework, editor)).Count > 0;
+        });
+
         public Task<bool> ShowTimeSliceDetailsDialogAsync(IBlazorFramework blazorFramework, IGapFiller gapFiller) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
         {
             var editor = await gapFiller.StartEditingTraitValuesAsync();
