@@ -9,8 +9,8 @@ using System.Threading.Tasks;
 using Tachyon.Data;
 using Tachyon.Services;
 using Tachyon.Services.Actions;
+using Tachyon.Client.Components.Controls;
 using Tachyon.Services.Editors;
-using Format = ActionText.V1.Format;
 
 namespace Tachyon.Client.Components.Dialogs;
 
@@ -23,16 +23,11 @@ public partial class ActionsDialog : ReactiveComponentBase
 
     bool isCommitting;
     Tachyon.Client.Components.Controls.FormulaLabels? labels;
-    /// <summary>
-    /// Cached per action: the recognized predicate and writes, and whether the action came from
-    /// action text.
-    /// </summary>
-    readonly Dictionary<IActionsEditorAction, (IFormulaNode? Predicate, IReadOnlyList<(Guid TraitId, bool IsLiteral, IFormulaNode Value)>? Writes, bool IsActionText)> recognitions = [];
 
     /// <summary>
     /// OK needs both an idle dialog and the editor's own permission to commit.
     /// </summary>
-    bool CanCommit => isCommitting is false && Editor!.CommitCommand!.CanExecute(null);
+    bool CanCommit => isCommitting is false && Editor!.IsChanged && Editor.IsValid;
 
     [Parameter]
     public IClientSession? ClientSession { get; set; }
@@ -43,48 +38,12 @@ public partial class ActionsDialog : ReactiveComponentBase
     [CascadingParameter]
     IMudDialogInstance? MudDialog { get; set; }
 
-    async Task HandleAddOnClickAsync()
-    {
-        var editor = Editor!;
-        var result = await ActionPatternForm.OpenDialogAsync(DialogService, ClientSession!);
-        // A cancelled form, or one returning no pattern, adds nothing.
-        if (result?.Pattern is null)
-            return;
-        // The new action's hotkey comes from its position, so with three actions already present
-        // it gets the hotkey for index 3.
-        await editor.AddActionAsync(result.Name, result.Pattern, ActionHotkeys.FromIndex(editor.Actions.Count));
-    }
+    void HandleAddOnClickAsync() =>
+        // No action-pattern form exists: a new action writes to work item rows and is named by its position.
+        Editor!.CreateAction($"Action {Editor.Actions.Count + 1}", new BuiltInEntityScope(BuiltInType.WorkItem), new ActionTarget { Kind = ActionTargetKind.Row });
 
-    async Task HandleAddWriteOnClickAsync(IActionsEditorAction action, Guid traitId)
-    {
-        await action.AddWriteAsync(traitId);
-    }
-
-    async Task HandleChangeAnswersOnClickAsync(IActionsEditorAction action)
-    {
-        var result = await ActionPatternForm.OpenDialogAsync(DialogService, ClientSession!, BuildPattern());
-        if (result?.Pattern is not null)
-            await action.SetPatternAsync(result.Pattern);
-
-        ActionPattern BuildPattern()
-        {
-            var predicate = action.Predicate?.Root is { } p ? Format.Structured(p) : null;
-            var writes = action.Writes.AsEnumerable<ITachyonEditor>()
-                .OfType<IActionsEditorWrite>()
-                .Select(write => new
-                {
-                    write.TraitId,
-                    Node = write.Value ?? new TraitRefFormulaNode(write.TraitId),
-                    write.IsValueLiteral,
-                })
-                .Select(entry => new PatternWriteExpression()
-                    .WithTraitId(entry.TraitId)
-                    .WithIsLiteral(entry.IsValueLiteral)
-                    .WithValue(Format.Structured(entry.Node)))
-                .ToImmutableList();
-            return new ActionPattern().WithWrites(writes).WithPredicate(predicate);
-        }
-    }
+    void HandleAddWriteOnClickAsync(IActionsEditorAction action, Guid traitId) =>
+        action.CreateWrite(traitId, null!);
 
     async Task HandleOkOnClickAsync()
     {
@@ -107,29 +66,24 @@ public partial class ActionsDialog : ReactiveComponentBase
         // The dialog closes only on a successful commit, so a failed one leaves the user's edits
         // open for correction.
         if (result)
-            await MudDialog!.CloseAsync();
+            MudDialog!.Close(true);
     }
 
     async Task HandleSaveAsPatternOnClickAsync(IActionsEditorAction action)
     {
-        var pattern = PatternOf(action);
-        var result = await ActionPatternForm.OpenDialogAsync(DialogService, ClientSession!, pattern);
-        if (result?.Pattern is null)
-            return;
-        await Task.Run(() => ClientSession!.SaveActionPatternAsync(result.Name, result.Pattern));
+        var dialog = await DialogService.ShowAsync<SavePatternDialog>("Save Action Pattern", DialogParameters<SavePatternDialog>.FromConfigurations(BlazorDialog.For(BlazorFramework)).Add(d => d.ActionDraft, Editor!.StartDraftingPattern(action)).Add(d => d.ClientSession, ClientSession).Add(d => d.Labels, labels));
+        await dialog.Result;
     }
 
     protected override async Task OnInitializedAsync()
     {
         await base.OnInitializedAsync();
-        var formulaLabels = await ClientSession!.GetActivetyFormulaLabelsAsync();
-        // Labels and the displayed actions are set on the framework's dispatcher, then one render
-        // shows them together.
-        await BlazorFramework.InvokeAsync(async () =>
+        var formulaLabels = new FormulaLabels(ClientSession!);
+        await formulaLabels.InitializeAsync();
+        // Labels are set on the framework's dispatcher, then one render shows them.
+        await InvokeAsync(() =>
         {
             labels = formulaLabels;
-            foreach (var action in Editor!.Actions)
-                await DisplayActionAsync(action);
             StateHasChanged();
         });
     }

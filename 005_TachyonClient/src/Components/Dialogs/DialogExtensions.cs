@@ -35,6 +35,17 @@ public static partial class DialogExtensions
             return await dialogService.ShowViewEditorDialogAsync(blazorFramework, clientSession, editor, isAddingColumn: true) is { } editedViewId ? [editedViewId] : [];
         });
 
+        public Task<bool> ShowActionsDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession) => StaticDispatcher.DispatchAsync(async Task<bool> () =>
+        {
+            var editor = await clientSession.StartEditingActionsAsync();
+            var dialog = await dialogService.ShowAsync<ActionsDialog>("Actions", DialogParameters<ActionsDialog>.FromConfigurations(BlazorDialog.For(blazorFramework)).Add(d => d.ClientSession, clientSession).Add(d => d.Editor, editor));
+            var dialogResult = await dialog.Result;
+            // Anything but an explicit true cancels the actions editing session.
+            if (dialogResult?.Data is not true)
+                editor.Dispose();
+            return dialogResult?.Data is true;
+        });
+
         // Backdrop clicks and the Escape key are disabled, so the user cannot dismiss the dialog
         // while the work runs. The returned task completes only when the dialog closes.
         public Task ShowBusyDialogAsync(string caption, string text, Func<Task> asyncAction, Color color = Color.Default, string? animationPath = null, string? animationWidth = null, string? animationHeight = null) => StaticDispatcher.DispatchAsync(async Task () =>
