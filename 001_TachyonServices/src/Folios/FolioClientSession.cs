@@ -750,7 +750,9 @@ namespace Tachyon.Services.Folios
                         {
                             // The first non-null id, in the order time slice, assignment, work
                             // item, is compared with the current time slice id. A mismatch clears
-                            // both formula observations so stale values are not shown.
+                            // both formula observations so stale values are not shown; not while a
+                            // refresh is making them again.
+                            using var refreshing = await timingRefreshLock.LockAsync();
                             if ((timingChange.TimeSliceId ?? timingChange.AssignmentId ?? timingChange.WorkItemId) != timingTimeSliceId)
                             {
                                 if (timingLabelFormula?.Observation is not null)

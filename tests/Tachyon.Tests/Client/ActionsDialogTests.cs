@@ -17,6 +17,9 @@ public sealed class ActionsDialogTests
         layout.WaitForElement("button.actions-ok:not([disabled])", TimeSpan.FromSeconds(10)).Click();
 
         Assert.True(await committed.WaitAsync(TimeSpan.FromSeconds(10)));
-        layout.WaitForAssertion(() => Assert.Contains(workspace.Session.Actions, action => action.Name == "Action 1"), TimeSpan.FromSeconds(10));
+        // The session's actions follow the manager's on their own, not on a render.
+        for (var wait = 0; wait < 200 && !workspace.Session.Actions.Any(action => action.Name == "Action 1"); ++wait)
+            await Task.Delay(50);
+        Assert.Contains(workspace.Session.Actions, action => action.Name == "Action 1");
     }
 }

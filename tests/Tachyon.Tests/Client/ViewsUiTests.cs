@@ -90,8 +90,12 @@ public sealed class ViewsUiTests : IAsyncLifetime {
 
 	static async Task<T> WaitForAsync<T> (Func<T?> find) where T : class {
 		for (var attempt = 0; attempt < 100; attempt++) {
-			if (find() is { } found)
-				return found;
+			// The session changes its collections on its own context; a read that meets a change tries again.
+			try {
+				if (find() is { } found)
+					return found;
+			}
+			catch (InvalidOperationException) { }
 			await Task.Delay(50);
 		}
 		throw new TimeoutException();
