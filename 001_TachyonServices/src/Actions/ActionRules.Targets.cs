@@ -24,6 +24,13 @@ static partial class ActionRules
             : valueTypes.TryGetValue(traitDataType, out var valueType) && valueType != typeof(void) && valueType.IsAssignableFrom(resultType));
 
     /// <summary>
+    /// The type a value written to a trait of the data type has: the type that holds it, or for an
+    /// entity data type (or an unknown trait) any type, as <see cref="CanWrite"/> takes ids and list values.
+    /// </summary>
+    internal static Type ValueTypeOf(DataType? traitDataType) =>
+        traitDataType is { } dataType && valueTypes.TryGetValue(dataType, out var valueType) && valueType != typeof(void) ? valueType : typeof(object);
+
+    /// <summary>
     /// The predicate and the writes as one tree, a pattern's or an action's, so the one can be matched
     /// against the other: the predicate, then each write's trait and value.
     /// </summary>

@@ -1,5 +1,6 @@
 using Bunit;
 using Tachyon.Client.Components.Dialogs;
+using Tachyon.Data;
 
 namespace Tachyon.Tests.Client;
 
@@ -7,19 +8,44 @@ namespace Tachyon.Tests.Client;
 public sealed class ActionsDialogTests
 {
     [Fact]
-    public async Task ActionsDialogCommitsACreatedAction()
+    public async Task ActionsDialogCommitsACreatedActionWithATypedValue()
     {
         await using var workspace = await ClientWorkspace.OpenAsync();
         var layout = workspace.Render();
         var committed = workspace.ShowAsync(layout, dialogs => dialogs.ShowActionsDialogAsync(workspace.BlazorFramework, workspace.Session));
+        var typed = workspace.Context.JSInterop.Setup<string>("blazorMonaco.editor.getValue", _ => true);
+        var model = new BlazorMonaco.Editor.TextModel { Id = "formula", Uri = "inmemory://formula.tachyonformula", JsRuntime = workspace.Context.JSInterop.JSRuntime };
+        workspace.Context.JSInterop.Setup<BlazorMonaco.Editor.TextModel>("blazorMonaco.editor.createModel", _ => true).SetResult(model);
+        workspace.Context.JSInterop.Setup<BlazorMonaco.Editor.TextModel>("blazorMonaco.editor.getModel", _ => true).SetResult(model);
 
         layout.WaitForElement("button.actions-add", TimeSpan.FromSeconds(10)).Click();
+        // The write's trait is offered once the dialog's labels name the traits.
+        layout.WaitForElement(".actions-section .mud-menu button", TimeSpan.FromSeconds(10)).Click();
+        layout.WaitForElement(".mud-treeview-item-content", TimeSpan.FromSeconds(10)).Click();
+        layout.WaitForElement(".action-write .mud-input-adornment button", TimeSpan.FromSeconds(10)).Click();
+        if (layout.FindAll(".formula-text-editor").Count is 0)
+            layout.WaitForElement(".formula-typing-switch input", TimeSpan.FromSeconds(10)).Change(true);
+        async Task TypeAsync(string text)
+        {
+            typed.SetResult(text);
+            await layout.InvokeAsync(() => layout.FindComponent<BlazorMonaco.Editor.StandaloneCodeEditor>().Instance.OnDidChangeModelContent.InvokeAsync(new BlazorMonaco.Editor.ModelContentChangedEvent()));
+        }
+
+        // A wrong formula shows its diagnostic, and neither dialog can be confirmed with the value still empty.
+        await TypeAsync("Sum(TimeSlices, \"text\")");
+        Assert.Equal("No matching overload: “TimeSlices”", layout.Find(".formula-diagnostic").TextContent);
+        Assert.NotNull(layout.Find("button.formula-ok").GetAttribute("disabled"));
+        Assert.NotNull(layout.Find("button.actions-ok").GetAttribute("disabled"));
+        await TypeAsync("\"Done\"");
+        layout.WaitForElement("button.formula-ok:not([disabled])", TimeSpan.FromSeconds(10)).Click();
         layout.WaitForElement("button.actions-ok:not([disabled])", TimeSpan.FromSeconds(10)).Click();
 
         Assert.True(await committed.WaitAsync(TimeSpan.FromSeconds(10)));
         // The session's actions follow the manager's on their own, not on a render.
         for (var wait = 0; wait < 200 && !workspace.Session.Actions.Any(action => action.Name == "Action 1"); ++wait)
             await Task.Delay(50);
-        Assert.Contains(workspace.Session.Actions, action => action.Name == "Action 1");
+        var write = Assert.Single(Assert.Single(workspace.Session.Actions, action => action.Name == "Action 1").Writes);
+        Assert.Equal(workspace.NameTraitId, write.TraitId);
+        Assert.Equal("Done", Assert.IsType<FormulaStringNode>(write.Value).Value);
     }
 }

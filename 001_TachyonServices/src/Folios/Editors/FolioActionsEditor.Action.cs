@@ -116,7 +116,7 @@ public partial class FolioActionsEditorAction : SyncDisposable, IActionsEditorAc
 		currentScope = scope;
 		currentTargetKind = isCreated ? null : target.Kind;
 		targetSubject = editor.TargetSubjectOf(scope, target);
-		folioPredicate = new(editor, predicate, DynamoEntityLookupExtensions.EntityTypeOf(scope), false, isCreated);
+		folioPredicate = new(editor, predicate, typeof(bool), false, isCreated);
 		folioTargetFormula = new(editor, target.Formula, DynamoEntityLookupExtensions.EntityTypeOf(scope), target.Kind is ActionTargetKind.Formula, isCreated);
 		this.writes = [.. writes.Select(write => new FolioActionsEditorWrite(editor, this, write.TraitId, write.Value, !isCreated))];
 		writesReadOnly = new(this.writes);

@@ -40,7 +40,7 @@ public class FolioActionsEditorWrite : PropertyChangeNotifier, IActionsEditorWri
 		this.traitId = traitId;
 		this.isStored = isStored;
 		isClearing = isStored && value is null;
-		folioValue = new(editor, value, DynamoEntityLookupExtensions.EntityTypeOf(action.Scope), true, !isStored);
+		folioValue = new(editor, value, Services.Actions.ActionRules.ValueTypeOf(editor.Context.GetTraitDataType(traitId)), true, !isStored);
 	}
 
 	internal void Update() => IsValid = IsClearing || folioValue.IsValid;

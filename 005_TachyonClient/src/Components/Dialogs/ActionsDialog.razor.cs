@@ -75,6 +75,11 @@ public partial class ActionsDialog : ReactiveComponentBase
         await dialog.Result;
     }
 
+    /// <summary>
+    /// The dialog renders again as the editor's state changes, so OK follows the formulas' validity.
+    /// </summary>
+    protected override void OnParametersSet() => Watch(Editor, out _);
+
     protected override async Task OnInitializedAsync()
     {
         await base.OnInitializedAsync();
