@@ -1,7 +1,9 @@
+using Autofac;
 using Bunit;
 using Tachyon.Client.Components.Controls;
 using Tachyon.Client.Components.Dialogs;
 using Tachyon.Data;
+using Tachyon.Services;
 using Tachyon.Services.Dynamo;
 
 namespace Tachyon.Tests.Client;
@@ -28,6 +30,28 @@ public sealed class TimingAndEntityTests
         layout.WaitForElement(".timing-stop").Click();
         layout.WaitForElement(".timing-idle", TimeSpan.FromSeconds(10));
         Assert.Null(workspace.Session.TimingTimeSliceId);
+    }
+
+    [Fact]
+    public async Task TimingFormulaSavedAsAPatternIsOfferedForTimingFormulas()
+    {
+        await using var workspace = await ClientWorkspace.OpenAsync();
+        await workspace.Scope.Resolve<ITimingFormulaManager>().ApplyTimingFormulaChangesAsync(new([new(Guid.NewGuid(), TimingFormulaKind.Readout, "Time", new FormulaFunctionCallNode(FormulaFunction.Sum, [new FormulaSubjectNode(new BuiltInTraitSubject(BuiltInType.TimeSlice)), new FormulaFormulaNode(new FormulaIntrinsicValueNode(IntrinsicValue.TimeSliceRangeLength))])),
+            new(Guid.NewGuid(), TimingFormulaKind.Label, "Name", new FormulaFunctionCallNode(FormulaFunction.TraitValue, [new FormulaGuidNode(BuiltInType.Trait, workspace.NameTraitId)]))], null, null, null));
+        for (var wait = 0; wait < 200 && workspace.Session.TimingFormulas.Count is 0; ++wait)
+            await Task.Delay(50);
+        var layout = workspace.Render();
+        _ = workspace.ShowAsync(layout, dialogs => dialogs.ShowTimingFormulasDialogAsync(workspace.BlazorFramework, workspace.Session));
+
+        layout.WaitForElement(".timing-formula-save-pattern", TimeSpan.FromSeconds(10)).Click();
+        layout.WaitForElement(".save-pattern-dialog .pattern-name input", TimeSpan.FromSeconds(10)).Input("Named");
+        layout.WaitForElement(".save-pattern-dialog button.pattern-save:not([disabled])", TimeSpan.FromSeconds(10)).Click();
+        for (var wait = 0; wait < 200 && !workspace.Session.FormulaPatterns.Any(pattern => pattern.Name == "Named"); ++wait)
+            await Task.Delay(50);
+        // The label's formula is of no pattern, so its answers start from the patterns offered.
+        await layout.InvokeAsync(() => layout.FindAll(".timing-formula-answers").Last().Click());
+
+        Assert.Contains("Named", layout.WaitForElement(".column-pattern-dialog", TimeSpan.FromSeconds(10)).TextContent);
     }
 
     [Fact]
