@@ -123,8 +123,8 @@ namespace Tachyon.Services.Folios
             this.expressionObserver = expressionObserver;
             this.lifetimeScope = lifetimeScope;
             this.viewManager = viewManager;
-            // Without a UI context (a host that registers none), continuations run on the thread pool.
-            this.synchronizationContext = synchronizationContext ?? new SynchronizationContext();
+            // Without a UI context (a host that registers none), continuations run one at a time on the thread pool.
+            this.synchronizationContext = synchronizationContext ?? new SerialSynchronizationContext();
             timingLabelFormula = new(value => TimingLabel = value);
             timingReadoutFormula = new(value => TimingReadout = value);
             ActionPatterns = new(actionPatterns);
