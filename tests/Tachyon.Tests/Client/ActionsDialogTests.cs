@@ -5,6 +5,7 @@ using Tachyon.Data;
 namespace Tachyon.Tests.Client;
 
 /// <summary>The actions dialog, as Home's menu shows it.</summary>
+[Collection(nameof(BrowserHostTests))]
 public sealed class ActionsDialogTests
 {
     [Fact]
@@ -37,6 +38,8 @@ public sealed class ActionsDialogTests
         Assert.NotNull(layout.Find("button.formula-ok").GetAttribute("disabled"));
         Assert.NotNull(layout.Find("button.actions-ok").GetAttribute("disabled"));
         await TypeAsync("\"Done\"");
+        // Back to the builder, which takes the typed formula, so the dialog's shared preference for typing is left off.
+        layout.Find(".formula-typing-switch input").Change(false);
         layout.WaitForElement("button.formula-ok:not([disabled])", TimeSpan.FromSeconds(10)).Click();
         layout.WaitForElement("button.actions-ok:not([disabled])", TimeSpan.FromSeconds(10)).Click();
 
