@@ -1,8 +1,11 @@
 // The parts of ViewPerspectiveControl that create, edit, merge, split and act on entries, show other perspectives
-// and offer example filters; they wait for the entity editor, merge and action dialogs (see README).
-using System.Text.Json;
+// and offer example filters.
 using Humanizer;
 using Microsoft.AspNetCore.Components.Web;
+using Microsoft.JSInterop;
+using MudBlazor;
+using Tachyon.Client.Components.Dialogs;
+using Tachyon.Client.Services;
 using Tachyon.Data;
 using Tachyon.Services;
 using Tachyon.Services.Actions;
@@ -14,11 +17,29 @@ namespace Tachyon.Client.Components.Controls;
 public partial class ViewPerspectiveControl
 {
     /// <summary>
-    /// Gets a value indicating whether the selected entries can be merged.
+    /// Gets a value indicating whether the selected entries can be merged: the session merges time slices.
     /// </summary>
     bool CanMergeSelected
-        => ClientSession?.CanMergeEntities(Perspective?.Scope) == true
+        => ClientSession is not null && IsTimeSliceScope
         && SelectedEntityIds.Count is > 1;
+
+    /// <summary>
+    /// Gets a value indicating whether the selected entry is a time slice that can be split.
+    /// </summary>
+    bool CanSplitSelected
+        => ClientSession is not null && IsTimeSliceScope && selectedEntry is not null;
+
+    /// <summary>
+    /// Gets a value indicating whether the perspective's entries are time slices.
+    /// </summary>
+    bool IsTimeSliceScope
+        => Scope is BuiltInEntityScope { BuiltInType: BuiltInType.TimeSlice };
+
+    /// <summary>
+    /// Gets the session's actions for the perspective's scope.
+    /// </summary>
+    IReadOnlyList<IAction> ScopeActions
+        => ClientSession is { } clientSession && Scope is { } scope ? [.. clientSession.Actions.Where(action => action.Scope.Equals(scope))] : [];
 
     /// <summary>
     /// Adds a new client-created entry for the perspective.
@@ -32,20 +53,14 @@ public partial class ViewPerspectiveControl
     async Task EditAsync(IReadOnlyList<Guid> entityIds)
     {
         var clientSession = ClientSession;
-        var scope = Perspective?.Scope;
+        var scope = Scope;
         if (clientSession is null || scope is null)
             return;
-        var editedEntityIds = await clientSession.EditEntitiesAsync(scope, entityIds);
+        var editedEntityIds = await DialogService.ShowModifyEntitiesDialogAsync(BlazorFramework, clientSession, scope, entityIds);
         if (editedEntityIds is null || editedEntityIds.Count == 0)
             return;
         ReloadEntries();
-        await DialogService.ShowInformationDialogAsync(
-            "Entities Edited",
-            "Edited entities:\n"
-                + string.Join("\n", entityIds
-                    .Select(entityId => TachyonIdentifier.IsClient(entityId, out var scopeId, out var entityKindId, out var localIdentifier)
-                        ? $"• {clientSession.GetEntityKindFullName(scopeId!.Value, entityKindId!.Value)} {localIdentifier}"
-                        : $"• invalid ID {entityId}")));
+        SuperSnacks.Success($"Edited {GetScopeText(scope).ToQuantity(editedEntityIds.Count, ShowQuantityAs.Words)}");
     }
 
     /// <summary>
@@ -66,42 +81,44 @@ public partial class ViewPerspectiveControl
     /// <param name="e">The mouse event arguments.</param>
     async Task FindExampleAsync(IViewEntry entry, MouseEventArgs e)
     {
-        var jsRuntime = JSRuntime;
-        // If the entry has its own identifier, the first script lookup is skipped.
-        var entityId = entry.Identifier ?? await jsRuntime.InvokeAsync<Guid?>("Tachyon.Views.findEntry", e.GetEventPath(jsRuntime), e.ClientX, e.ClientY);
-        if (entityId is null)
-            return;
-        var columnId = await jsRuntime.InvokeAsync<Guid?>("Tachyon.Views.findColumn", e.GetEventPath(jsRuntime), e.ClientX, e.ClientY);
-        var columns = Perspective!.Columns;
+        example = null;
+        exampleFilters = null;
+        exampleParameterValues = null;
+        var columnId = await JSRuntime.InvokeAsync<Guid?>("Tachyon.Views.findColumn", entriesContainer, e.ClientX, e.ClientY);
+        var columns = Perspective!.OrderedColumns;
         // With exactly one column, that column is used no matter where the click landed. With more
-        // columns, the column ID reported by the script must match a column's base entity kind ID
-        // in "D" format.
+        // columns, the column ID reported by the script must match a column's ID.
         var column = columns.Count switch
         {
             0 => null,
             1 => columns.Single(),
             _ => columnId.HasValue
-                ? columns.SingleOrDefault(_ => _.BaseEntityKindId == columnId.Value.ToString("D"))
+                ? columns.SingleOrDefault(_ => _.Id == columnId.Value)
                 : null
         };
-        if (column is null)
+        if (column is null || !entry.Values.TryGetValue(column.Id, out var value) || value is ViewEntryNullValue or ViewEntryFaultValue)
             return;
-        var value = Perspective.GetEntryValue(entry, column);
-        using var preset = await ClientSession!.GetBestPresetAsync(column);
-        // When no preset exists, the text falls back in order: string, then object, then indented
-        // JSON of the element.
-        var text = preset is not null
-            ? await preset.DescribeColumnValueAsync(column, value)
-            : value.AsString()
-            ?? value.AsObject()
-            ?? value.AsJSElement().ToJsonString(new JsonSerializerOptions { WriteIndented = true });
-        example = await column.CreateExampleFilterAsync(ClientSession, value, text);
-        // The example column is updated only when a filter was actually created. A failed attempt
-        // can still leave the previous column in place while the example becomes null.
-        if (example is not null)
-        {
-            exampleColumn = column;
-        }
+        var text = TimingFormulaValueControl.Format(value);
+        // The filters the column's example gives come from a view editor, which is let go unchanged.
+        using (var editor = await ClientSession!.StartModifyingViewAsync(Perspective.View.Id))
+            exampleFilters = editor.Columns.SingleOrDefault(_ => _.Id == column.Id)?.GetExampleFilters(value);
+        exampleParameterValues = [.. Perspective.View.Parameters.Values.Where(parameter => parameter.DataType == column.DisplayDataType).Select(parameter => (parameter, value, $"{parameter.Name}: {text}"))];
+        example = value;
+        exampleColumn = column;
+    }
+
+    /// <summary>
+    /// Finds the other perspectives the selected entry can be shown in: those with a parameter taking its id, and the
+    /// other perspectives of its scope, which let viewers choose.
+    /// </summary>
+    void FindShowTargets()
+    {
+        var perspectives = ClientSession?.ViewPerspectives.Where(perspective => perspective != Perspective).ToList() ?? [];
+        var entityDataType = Scope is BuiltInEntityScope builtInScope && Enum.TryParse<DataType>(builtInScope.BuiltInType.ToString(), out var dataType) ? dataType : DataType.ListValue;
+        showTargets = [.. perspectives.SelectMany(perspective => perspective.View.Parameters.Values
+            .Where(parameter => parameter.DataType is DataType.Id || parameter.DataType == entityDataType)
+            .Select(parameter => (perspective, parameter, $"{perspective.View.Name} ({parameter.Name})")))];
+        showTargetsLettingViewersChoose = [.. perspectives.Where(perspective => Scope is { } scope && perspective.View.Kind.Match(user => user.EntityScope, selection => selection.EntityScope, _ => null, _ => (IEntityScope?)null) is { } targetScope && targetScope.Equals(scope))];
     }
 
     /// <summary>
@@ -111,12 +128,26 @@ public partial class ViewPerspectiveControl
     async Task HandleActionOnClickAsync(IAction action)
     {
         var clientSession = ClientSession;
-        var perspective = Perspective;
-        if (clientSession is null || perspective is null)
+        var scope = Scope;
+        var rowIds = SelectedEntityIds;
+        if (isInvokingAction || clientSession is null || scope is null || rowIds.Count == 0)
             return;
-        var scopeText = await GetScopeTextAsync(clientSession, perspective.Scope);
-        if (await RunActionAsync(new ActionWorkingConfirmation(clientSession, action), perspective) is ActionInvocationResult result)
-            await clientSession.NotifyActionHasBeenInvokedAsync(result);
+        var scopeText = GetScopeText(scope);
+        try
+        {
+            isInvokingAction = true;
+            // The action is prepared first, so the person confirms what it will write before it does.
+            var preparation = await clientSession.PrepareActionAsync(action.Id, rowIds);
+            if (await DialogService.ShowQuestionDialogAsync(action.Name, $"“{action.Name}” will write {preparation.WrittenRowIds.Count} of {scopeText.ToQuantity(rowIds.Count)} and skip {preparation.SkippedRows.Count}. Invoke it?") is not true)
+                return;
+            var result = await clientSession.InvokeActionAsync(action.Id, rowIds);
+            ReloadEntries();
+            await DialogService.ShowActionResultDialogAsync(action.Name, result, rowIds.Count, scopeText);
+        }
+        finally
+        {
+            isInvokingAction = false;
+        }
     }
 
     /// <summary>
@@ -125,40 +156,16 @@ public partial class ViewPerspectiveControl
     async Task HandleCreateOnClickAsync()
     {
         var clientSession = ClientSession;
-        var perspective = Perspective;
-        if (clientSession is null || perspective is null)
+        var scope = Scope;
+        if (clientSession is null || scope is null)
             return;
 
-        var baseEntityKindIds = await clientSession.SelectEntityAsync(perspective.Scope.BaseIdentifier);
-        if (baseEntityKindIds is null || baseEntityKindIds.Count == 0)
+        // The entity editor dialog creates the entity, and can go on creating more of the scope.
+        var newEntityIds = await DialogService.ShowCreateEntityDialogAsync(BlazorFramework, clientSession, scope);
+        if (newEntityIds.Count == 0)
             return;
-
-        // The IDs created so far are passed to each later creation so it can see its predecessors.
-        // If any creation returns null, the loop stops and the entities already created are not
-        // edited.
-        IReadOnlyList<Guid>? tachyonEntityIds = null;
-        foreach (var baseEntityKindId in baseEntityKindIds)
-        {
-            if (await clientSession.CreateEntityAsync(perspective.Scope, baseEntityKindId, priorTachyonEntityIds: tachyonEntityIds) is not IReadOnlyList<Guid> newTachyonEntityId)
-                return;
-
-            if (baseEntityKindId.ToString("D") is string baseEntityKindIdString && clientSession.DescribeBaseIdentifier(baseEntityKindIdString) is (string entityKindName, _))
-                SuperSnacks.Add($"Added new {entityKindName}", Severity.Success);
-
-            ReloadEntries();
-
-            // In single selection each new entity opens for editing at once. In multi-selection
-            // all of them are edited together after the loop.
-            if (!multiSelection)
-                await EditAsync([.. newTachyonEntityId]);
-
-            tachyonEntityIds = (tachyonEntityIds ?? [])
-                .Concat(newTachyonEntityId)
-                .ToArray();
-        }
-
-        if (multiSelection && tachyonEntityIds is not null && tachyonEntityIds.Count > 0)
-            await EditAsync(tachyonEntityIds);
+        SuperSnacks.Success($"Added new {GetScopeText(scope)}");
+        ReloadEntries();
     }
 
     /// <summary>
@@ -168,43 +175,24 @@ public partial class ViewPerspectiveControl
         => EditAsync(SelectedEntityIds);
 
     /// <summary>
+    /// Handles an example filter: the view editor opens with the filter added to the view's predicate.
+    /// </summary>
+    /// <param name="filter">The chosen example filter.</param>
+    async Task HandleExampleFilterOnClickAsync(ViewEditorExampleFilter filter)
+    {
+        if (ClientSession is { } clientSession && Perspective is { } perspective && example is { } value && exampleColumn is { } column)
+            await DialogService.ShowModifyViewDialogAsync(BlazorFramework, clientSession, perspective.View.Id, editor => editor.Columns.Single(_ => _.Id == column.Id).AddExampleFilter(value, filter));
+    }
+
+    /// <summary>
     /// Handles selecting an example parameter value.
     /// </summary>
     /// <param name="parameter">The originating parameter.</param>
     /// <param name="value">The selected option value.</param>
     async Task HandleExampleParameterOnClickAsync(IViewParameter parameter, IViewEntryValue value)
     {
-        using var documentExample = await parameter.OpenEditorSessionAsync();
-        await value.SetValueAsync(parameter.Content, parameter.Column!, parameter.Context!);
-        if (documentExample!.Settables().ToArray() is [Settable presetParameter])
-        {
-            if (exampleFilters is not null)
-            {
-                // Exactly one example filter must match the parameter's type, otherwise Single
-                // throws.
-                var filter = exampleFilters.Single(_ => _.Type.AreParameterTypesSame(parameter.Type));
-                var perspective = Perspective;
-                var row = parameter.Context!.RowIndex is int rowIndex ? perspective!.Entries[rowIndex] : null;
-                if (parameter.Column is IViewColumn column
-                    && column.BaseIdentifier is Guid columnBaseEntityKindId
-                    && await filter.Editor.TryToResetForAsync(presetParameter) is IReadOnlyList<IViewParameter> parameterSet1)
-                    await perspective!.RecordUserActionsAsync(presetParameter.Yield()
-                        .Concat(await perspective.External.GetColumnReferencedSettablesAsync([presetParameter.Transformer], columnBaseEntityKindId.Yield())),
-                        (row switch
-                        {
-                            ElementManagerTreeViewEntry elementManagerEntry => elementManagerEntry.Element,
-                            _ => null
-                        }).Yield());
-                else if (await filter.Editor.TryToResetForAsync(presetParameter) is IReadOnlyList<IViewParameter> parameterSet2)
-                    await perspective!.RecordUserActionsAsync(presetParameter.Yield(), (row switch
-                    {
-                        ColumnManagerElementManagerTreeViewEntry columnManagerEntry => columnManagerEntry.Column.ColumnIndex == 0
-                            ? columnManagerEntry.Element
-                            : perspective.External.ElementManagers[0],
-                        _ => perspective.External.ElementManagers[0]
-                    }).Yield());
-            }
-        }
+        if (Perspective is { } perspective)
+            await perspective.SetParameterValueAsync(parameter, value);
     }
 
     /// <summary>
@@ -213,34 +201,27 @@ public partial class ViewPerspectiveControl
     async Task HandleMergeSelectedOnClickAsync()
     {
         var clientSession = ClientSession;
-        var perspective = Perspective;
-        var scope = perspective?.Scope;
+        var scope = Scope;
         var entityIds = SelectedEntityIds;
-        if (clientSession is null || scope is null || entityIds.Count <= 1)
+        if (isMerging || clientSession is null || scope is null || entityIds.Count <= 1)
             return;
-        var scopeText = await GetScopeTextAsync(clientSession, scope);
-        var translation = new[]
-        {
-            "Merge",
-            entityIds.Count.ToNumberText(),
-            scopeText.Pluralize()
-        }.ToSeparatedWords();
-        if (!await DialogService.ShowMessageBoxAsync(translation, noText: "Cancel"))
-            return;
+        var translation = $"Merge {GetScopeText(scope).ToQuantity(entityIds.Count, ShowQuantityAs.Words)}";
         try
         {
-            // A null merge result counts as cancelled: no success message is shown, but entries
-            // still reload in finally.
-            if (await clientSession.MergeEntitiesAsync(scope, entityIds) is null)
+            isMerging = true;
+            // The merge time dialog confirms the merge. A cancelled merge shows no success message,
+            // but entries still reload in finally.
+            if (!await DialogService.ShowMergeTimeDialogAsync(BlazorFramework, clientSession, entityIds))
                 return;
-            SuperSnacks.Add(translation, Severity.Success);
+            SuperSnacks.Success(translation);
         }
         catch (Exception ex)
         {
-            await DialogService.ShowExceptionDialogAsync(clientSession, translation, ex, _ => { });
+            await DialogService.ShowErrorDialogAsync(translation, ex.Message);
         }
         finally
         {
+            isMerging = false;
             ReloadEntries();
         }
     }
@@ -249,20 +230,8 @@ public partial class ViewPerspectiveControl
     /// Browses to the chosen letting perspective.
     /// </summary>
     /// <param name="target">The perspective to browse to.</param>
-    async Task HandleShowLettingViewersChooseOnClickAsync(IViewPerspective target)
-    {
-        var clientSession = ClientSession;
-        if (clientSession is null)
-            return;
-        if (selectedEntry is not null || CanHighlightPreviousLink)
-            await ClientSession!.PutHighlightPreviousLink(ActiveTaskPaneId, selectedEntry, target.Metadata.Id, error: null);
-        // If the current perspective belongs to the session's open document, it is closed instead
-        // of opening the target.
-        if (Perspective is IViewPerspective perspective && clientSession.Document is IDocument document && perspective.Metadata.Document == document)
-            await clientSession.Views.CloseAsync(perspective.Metadata);
-        else
-            await ShowPerspective.InvokeAsync(target);
-    }
+    Task HandleShowLettingViewersChooseOnClickAsync(IViewPerspective target)
+        => ShowPerspective.InvokeAsync(target);
 
     /// <summary>
     /// Handles showing another perspective from an entry or record entry.
@@ -272,17 +241,9 @@ public partial class ViewPerspectiveControl
     async Task HandleShowOnClickAsync(IViewPerspective target, IViewParameter parameter)
     {
         var clientSession = ClientSession;
-        var perspective = Perspective;
-        var column = parameter.Column;
-        var row = parameter.Context!.RowIndex is not null ? perspective!.Entries[parameter.Context.RowIndex.Value] : null;
-        var entry = row switch
-        {
-            RecordEntry recordEntry when recordEntry.RecordDescendants.Last() is var relationshipEntry && perspective!.GetEntryValue(relationshipEntry, parameter.Column!).AsEntity() is var (entityManagerTachyonEntityId, entityKindId, id) && (await clientSession!.GetEntityAsync(relationshipEntry.Perspective!.Scope, entityManagerTachyonEntityId, entityKindId, id)).Entity is IEntity entity => new TreeViewLocalEntry(clientSession, relationshipEntry.Perspective, entity),
-            _ => row
-        };
-        if (clientSession is null || perspective is null || (row switch { RecordEntry recordEntry => recordEntry.RecordDescendants.Last(), _ => row }).EntityManager?.Identifier is not Guid tachyonEntityId || column is null || entry is null || !entry.Perspective!.Scope.AttachParameter(parameter)!.OnDocument(out var parameterDocument) || column.Metadata.Document != perspective.Metadata.Document || column.MetadataReference.ContextIsValidForDocument(parameterDocument))
+        if (clientSession is null || selectedEntry is not { } entry)
             return;
-        await ShowAsync(clientSession, target, parameter, await AcquireTachyonEntityIdAsync(ClientSession!, entry));
+        await ShowAsync(clientSession, target, parameter, entry.EntityId);
     }
 
     /// <summary>
@@ -291,28 +252,24 @@ public partial class ViewPerspectiveControl
     async Task HandleSplitTimeOnClickAsync()
     {
         var clientSession = ClientSession;
-        var perspective = Perspective;
         var entry = selectedEntry;
-        var metadata = perspective?.Metadata;
-        if (isChangingTiming || clientSession is null || perspective is null || entry is null || metadata is null)
+        if (isChangingTiming || clientSession is null || entry is null || !IsTimeSliceScope)
             return;
         try
         {
             isChangingTiming = true;
 
-            // Each step must succeed and produce exactly one new entity, or the split stops
-            // without labelling or editing anything.
-            if (await clientSession.GetEntityLabelKindIdAsync(perspective.Scope) is not Guid labelKindId
-                || await perspective.GetEntryValueAsync(entry, labelKindId) is not IViewEntryValue value
-                || await perspective.SplitTimeAsync(entry) is not IEntityScope timeScope
-                || await clientSession.GetEntityLabelKindIdAsync(timeScope) is not Guid timeScopeLabelKindId
-                || await ClientSession!.CreateEntityAsync(timeScope, timeScopeLabelKindId) is not IReadOnlyList<Guid> tachyonEntityIds
-                || tachyonEntityIds.Count != 1)
+            // The time slice is split in the middle in a timeframe editor: the new time slice has the
+            // subject of the one it was split from, and the person adjusts both before committing.
+            var editor = await clientSession.StartEditingTimeframeAsync(entry.EntityId);
+            if (editor.TimeSlices.SingleOrDefault(_ => _.Id == entry.EntityId) is not { } timeSlice)
                 return;
-            // The new time entity copies the label value of the entry it was split from.
-            await clientSession.SetEntityLabelAsync(timeScope, tachyonEntityIds[0], value.Content.GetString(value)!);
-            ReloadEntries();
-            await EditAsync([.. tachyonEntityIds]);
+            var range = timeSlice.Range;
+            var middle = range.Start + range.Length / 2;
+            timeSlice.SetEnd(middle);
+            editor.AddTimeSlice(timeSlice.SubjectScope, timeSlice.SubjectId, new(middle, range.End));
+            if ((await DialogService.ShowTimeframeEditorDialogAsync(BlazorFramework, clientSession, editor, "Split Time")).Count > 0)
+                ReloadEntries();
         }
         finally
         {
@@ -329,24 +286,13 @@ public partial class ViewPerspectiveControl
     /// <param name="entityId">The client entry identifier associated with the parameter.</param>
     async Task ShowAsync(IClientSession clientSession, IViewPerspective target, IViewParameter parameter, Guid entityId)
     {
-        // Navigation goes ahead only when exactly one target perspective loads and the parameter
-        // allows the transition for this entity.
-        if ((await clientSession.TryToLoadPerspectivesAsync(target, unobserved: true)).perspectives is not IReadOnlyList<IViewPerspective> perspectives || perspectives.Count != 1 || perspectives[0] is not IViewPerspective newPerspective || !await parameter.CanTransitionAsync(perspectives[0], entityId))
+        // Navigation goes ahead only when the target perspective takes the entity for the parameter.
+        if (!await target.SetParameterValueAsync(parameter, parameter.DataType is DataType.Id ? new ViewEntryGuidValue(entityId) : new ViewEntryEntityValue(entityId, string.Empty)))
             return;
-        if (Perspective.Alias is string alias)
-            SuperSnacks.Add($"Navigated to “{alias}” {target.Metadata.ViewKind.Name}", Severity.Info).MakeStackable();
-        // The target is loaded before the transition, and edit state is allowed to settle both
-        // before and after it, so the navigation state is saved from a steady UI.
-        await (newPerspective.IsLoaded ? (Task)Task.CompletedTask : newPerspective.LoadAsync());
-        await BlazorFramework.WhenEditStateNormalisedAsync();
-        await parameter.TransitionAsync(newPerspective, entityId);
-        await BlazorFramework.WhenEditStateNormalisedAsync();
-        await clientSession.AcquireNavigationViewStateAndPutAsync(ActiveTaskPaneId);
+        SuperSnacks.Info($"Showing “{target.View.Name}”");
+        await ShowPerspective.InvokeAsync(target);
     }
 
-    static async Task<string> GetScopeTextAsync(IClientSession clientSession, IEntityScope scope)
-    {
-        var entityEditor = await scope.EntityUse.Introduction.GetEntityEditorAsync(clientSession, scope);
-        return entityEditor.DescribeScope(scope);
-    }
+    static string GetScopeText(IEntityScope scope)
+        => (scope is BuiltInEntityScope builtInScope ? builtInScope.BuiltInType.ToString() : "List Value").Humanize(LetterCasing.LowerCase);
 }

@@ -391,6 +391,8 @@ public partial class ViewPerspectiveControl : ReactiveComponentBase
         if (selectedEntry is null)
             return;
 
+        FindShowTargets();
+        await FindExampleAsync(selectedEntry, e);
         await (entriesMenu?.OpenMenuAsync(e) ?? Task.CompletedTask);
     }
 

@@ -394,7 +394,7 @@ public static partial class DialogExtensions
             await dialogService.ShowTimeframeEditorDialogAsync(blazorFramework, clientSession, await clientSession.StartEditingTimeframeAsync(personId, range), caption));
 
         // Not dispatched itself. Returns the time slices the commit wrote when the dialog commits.
-        private async Task<IReadOnlyList<Guid>> ShowTimeframeEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, ITimeframeEditor editor, string caption, bool canCommitUnchanged = false)
+        public async Task<IReadOnlyList<Guid>> ShowTimeframeEditorDialogAsync(IBlazorFramework blazorFramework, IClientSession clientSession, ITimeframeEditor editor, string caption, bool canCommitUnchanged = false)
         {
             var dialog = await dialogService.ShowAsync<TimeframeEditorDialog>(caption, DialogParameters<TimeframeEditorDialog>.FromConfigurations(BlazorDialog.For(blazorFramework), DialogConfiguration.Closeable(false)).Add(d => d.CanCommitUnchanged, canCommitUnchanged).Add(d => d.ClientSession, clientSession).Add(d => d.Editor, editor));
             var dialogResult = await dialog.Result;

@@ -1,11 +1,9 @@
-// The parts of Home that the views and timing controls bring, not yet in the build (see README).
+// The parts of Home that the views and timing controls bring.
 using Microsoft.JSInterop;
 using Tachyon.Client.Components.Controls;
 
 namespace Tachyon.Client.Components.Pages {
     public partial class Home {
-
-        SelectionLabels? traitSelectionNames;
 
         #region Shortcut Handlers
 
