@@ -99,9 +99,11 @@ public partial class ViewPerspectiveControl
         if (column is null || !entry.Values.TryGetValue(column.Id, out var value) || value is ViewEntryNullValue or ViewEntryFaultValue)
             return;
         var text = TimingFormulaValueControl.Format(value);
-        // The filters the column's example gives come from a view editor, which is let go unchanged.
-        using (var editor = await ClientSession!.StartModifyingViewAsync(Perspective.View.Id))
-            exampleFilters = editor.Columns.SingleOrDefault(_ => _.Id == column.Id)?.GetExampleFilters(value);
+        // The filters the column's example gives come from a view editor, which is let go unchanged. Only a user
+        // view has a predicate to add them to.
+        if (Perspective.View.Kind.IsT0)
+            using (var editor = await ClientSession!.StartModifyingViewAsync(Perspective.View.Id))
+                exampleFilters = editor.Columns.SingleOrDefault(_ => _.Id == column.Id)?.GetExampleFilters(value);
         exampleParameterValues = [.. Perspective.View.Parameters.Values.Where(parameter => parameter.DataType == column.DisplayDataType).Select(parameter => (parameter, value, $"{parameter.Name}: {text}"))];
         example = value;
         exampleColumn = column;
@@ -260,7 +262,8 @@ public partial class ViewPerspectiveControl
             isChangingTiming = true;
 
             // The time slice is split in the middle in a timeframe editor: the new time slice has the
-            // subject of the one it was split from, and the person adjusts both before committing.
+            // subject of the one it was split from, and the person adjusts both before committing (the dialog sees
+            // the split as where it starts, so it may commit unchanged).
             var editor = await clientSession.StartEditingTimeframeAsync(entry.EntityId);
             if (editor.TimeSlices.SingleOrDefault(_ => _.Id == entry.EntityId) is not { } timeSlice)
                 return;
@@ -268,7 +271,7 @@ public partial class ViewPerspectiveControl
             var middle = range.Start + range.Length / 2;
             timeSlice.SetEnd(middle);
             editor.AddTimeSlice(timeSlice.SubjectScope, timeSlice.SubjectId, new(middle, range.End));
-            if ((await DialogService.ShowTimeframeEditorDialogAsync(BlazorFramework, clientSession, editor, "Split Time")).Count > 0)
+            if ((await DialogService.ShowTimeframeEditorDialogAsync(BlazorFramework, clientSession, editor, "Split Time", canCommitUnchanged: true)).Count > 0)
                 ReloadEntries();
         }
         finally
@@ -286,9 +289,10 @@ public partial class ViewPerspectiveControl
     /// <param name="entityId">The client entry identifier associated with the parameter.</param>
     async Task ShowAsync(IClientSession clientSession, IViewPerspective target, IViewParameter parameter, Guid entityId)
     {
-        // Navigation goes ahead only when the target perspective takes the entity for the parameter.
-        if (!await target.SetParameterValueAsync(parameter, parameter.DataType is DataType.Id ? new ViewEntryGuidValue(entityId) : new ViewEntryEntityValue(entityId, string.Empty)))
-            return;
+        // The target is given the entity, labelled as the entry's first column shows it, and is shown even when it
+        // had the entity already.
+        var label = selectedEntry is { } entry && Perspective?.OrderedColumns.FirstOrDefault() is { } column && entry.Values.TryGetValue(column.Id, out var value) ? TimingFormulaValueControl.Format(value) : string.Empty;
+        await target.SetParameterValueAsync(parameter, new ViewEntryEntityValue(entityId, label));
         SuperSnacks.Info($"Showing “{target.View.Name}”");
         await ShowPerspective.InvokeAsync(target);
     }
