@@ -19,13 +19,16 @@ public sealed class ActionsDialogTests
         workspace.Context.JSInterop.Setup<BlazorMonaco.Editor.TextModel>("blazorMonaco.editor.createModel", _ => true).SetResult(model);
         workspace.Context.JSInterop.Setup<BlazorMonaco.Editor.TextModel>("blazorMonaco.editor.getModel", _ => true).SetResult(model);
 
-        layout.WaitForElement("button.actions-add", TimeSpan.FromSeconds(10)).Click();
+        // Found and clicked again if a render replaces the element in between.
+        void Click(string selector) => layout.WaitForAssertion(() => layout.Find(selector).Click(), TimeSpan.FromSeconds(10));
+        void Type(bool typing) => layout.WaitForAssertion(() => layout.Find(".formula-typing-switch input").Change(typing), TimeSpan.FromSeconds(10));
+
+        Click("button.actions-add");
         // The write's trait is offered once the dialog's labels name the traits.
-        layout.WaitForElement(".actions-section .mud-menu button", TimeSpan.FromSeconds(10)).Click();
-        layout.WaitForElement(".mud-treeview-item-content", TimeSpan.FromSeconds(10)).Click();
-        layout.WaitForElement(".action-write .mud-input-adornment button", TimeSpan.FromSeconds(10)).Click();
-        if (layout.FindAll(".formula-text-editor").Count is 0)
-            layout.WaitForElement(".formula-typing-switch input", TimeSpan.FromSeconds(10)).Change(true);
+        Click(".actions-section .mud-menu button");
+        Click(".mud-treeview-item-content");
+        Click(".action-write .mud-input-adornment button");
+        Type(true);
         async Task TypeAsync(string text)
         {
             typed.SetResult(text);
@@ -39,9 +42,9 @@ public sealed class ActionsDialogTests
         Assert.NotNull(layout.Find("button.actions-ok").GetAttribute("disabled"));
         await TypeAsync("\"Done\"");
         // Back to the builder, which takes the typed formula, so the dialog's shared preference for typing is left off.
-        layout.Find(".formula-typing-switch input").Change(false);
-        layout.WaitForElement("button.formula-ok:not([disabled])", TimeSpan.FromSeconds(10)).Click();
-        layout.WaitForElement("button.actions-ok:not([disabled])", TimeSpan.FromSeconds(10)).Click();
+        Type(false);
+        Click("button.formula-ok:not([disabled])");
+        Click("button.actions-ok:not([disabled])");
 
         Assert.True(await committed.WaitAsync(TimeSpan.FromSeconds(10)));
         // The session's actions follow the manager's on their own, not on a render.

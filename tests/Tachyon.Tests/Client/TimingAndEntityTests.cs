@@ -43,9 +43,9 @@ public sealed class TimingAndEntityTests
         var layout = workspace.Render();
         _ = workspace.ShowAsync(layout, dialogs => dialogs.ShowTimingFormulasDialogAsync(workspace.BlazorFramework, workspace.Session));
 
-        layout.WaitForElement(".timing-formula-save-pattern", TimeSpan.FromSeconds(10)).Click();
-        layout.WaitForElement(".save-pattern-dialog .pattern-name input", TimeSpan.FromSeconds(10)).Input("Named");
-        layout.WaitForElement(".save-pattern-dialog button.pattern-save:not([disabled])", TimeSpan.FromSeconds(10)).Click();
+        layout.WaitForAssertion(() => layout.Find(".timing-formula-save-pattern").Click(), TimeSpan.FromSeconds(10));
+        layout.WaitForAssertion(() => layout.Find(".save-pattern-dialog .pattern-name input").Input("Named"), TimeSpan.FromSeconds(10));
+        layout.WaitForAssertion(() => layout.Find(".save-pattern-dialog button.pattern-save:not([disabled])").Click(), TimeSpan.FromSeconds(10));
         for (var wait = 0; wait < 200 && !workspace.Session.FormulaPatterns.Any(pattern => pattern.Name == "Named"); ++wait)
             await Task.Delay(50);
         // The label's formula is of no pattern, so its answers start from the patterns offered.
