@@ -75,8 +75,8 @@ public sealed class PerspectiveEditingTests
         Click(layout, "button.merge-selected");
         Click(layout, "button.merge-time-ok:not([disabled])");
 
-        await WaitForAsync(() => workspace.Core.TryGetTimeSlice(secondId) is null);
-        Assert.Equal(new DateTimeOffsetRange(start, start.AddHours(2)), workspace.Core.TryGetTimeSlice(firstId)!.Range);
+        // The merge is one transaction; the test reads the graph while it applies.
+        await WaitForAsync(() => workspace.Core.TryGetTimeSlice(secondId) is null && workspace.Core.TryGetTimeSlice(firstId)!.Range == new DateTimeOffsetRange(start, start.AddHours(2)));
     }
 
     [Fact]
