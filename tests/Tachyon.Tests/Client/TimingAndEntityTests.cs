@@ -33,7 +33,7 @@ public sealed class TimingAndEntityTests
     }
 
     [Fact]
-    public async Task TimingFormulaSavedAsAPatternIsOfferedForTimingFormulas()
+    public async Task TimingFormulasDialogTakesALabelOfTextAndOffersItSavedAsAPattern()
     {
         await using var workspace = await ClientWorkspace.OpenAsync();
         await workspace.Scope.Resolve<ITimingFormulaManager>().ApplyTimingFormulaChangesAsync(new([new(Guid.NewGuid(), TimingFormulaKind.Readout, "Time", new FormulaFunctionCallNode(FormulaFunction.Sum, [new FormulaSubjectNode(new BuiltInTraitSubject(BuiltInType.TimeSlice)), new FormulaFormulaNode(new FormulaIntrinsicValueNode(IntrinsicValue.TimeSliceRangeLength))])),
@@ -42,6 +42,9 @@ public sealed class TimingAndEntityTests
             await Task.Delay(50);
         var layout = workspace.Render();
         _ = workspace.ShowAsync(layout, dialogs => dialogs.ShowTimingFormulasDialogAsync(workspace.BlazorFramework, workspace.Session));
+        // The label's formula gives a text, which the formula builder takes for a label.
+        layout.WaitForAssertion(() => layout.FindAll(".timing-formula-row .formula-text button").Last().Click(), TimeSpan.FromSeconds(10));
+        layout.WaitForAssertion(() => layout.Find(".formula-builder-dialog button.formula-ok:not([disabled])").Click(), TimeSpan.FromSeconds(10));
 
         layout.WaitForAssertion(() => layout.Find(".timing-formula-save-pattern").Click(), TimeSpan.FromSeconds(10));
         layout.WaitForAssertion(() => layout.Find(".save-pattern-dialog .pattern-name input").Input("Named"), TimeSpan.FromSeconds(10));
@@ -70,5 +73,24 @@ public sealed class TimingAndEntityTests
         Assert.NotNull(workItem);
         using var name = workspace.Core.QueryTraitValue(workItem, workspace.Core.TryGetTrait(workspace.NameTraitId), scalarMode: QueryScalarMode.First);
         Assert.Equal("Plan the week", name.Value);
+    }
+
+    [Fact]
+    public async Task EntityEditorDialogCreatesATraitOfTheChosenSubjectAndDataType()
+    {
+        await using var workspace = await ClientWorkspace.OpenAsync();
+        var layout = workspace.Render();
+        var created = workspace.ShowAsync(layout, dialogs => dialogs.ShowCreateEntityDialogAsync(workspace.BlazorFramework, workspace.Session, new BuiltInEntityScope(BuiltInType.Trait)));
+
+        foreach (var (field, choice) in new[] { ("Trait subject", "WorkItem"), ("Trait data type", "Integer") })
+        {
+            layout.WaitForAssertion(() => layout.Find($".entity-editor-field[data-field='{field}'] .mud-select .mud-input-control").MouseDown(), TimeSpan.FromSeconds(10));
+            layout.WaitForAssertion(() => layout.FindAll(".mud-popover-open .mud-list-item").First(item => item.TextContent.Trim() == choice).Click(), TimeSpan.FromSeconds(10));
+        }
+        layout.WaitForAssertion(() => layout.Find("button.entity-editor-ok:not([disabled])").Click(), TimeSpan.FromSeconds(10));
+
+        var trait = workspace.Core.TryGetTrait(Assert.Single(await created.WaitAsync(TimeSpan.FromSeconds(10))))!;
+        using var subject = workspace.Core.QueryIntrinsicValue(trait, IntrinsicValue.TraitSubject, scalarMode: QueryScalarMode.First);
+        Assert.Equal((new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.Integer), (subject.Value, trait.DataType));
     }
 }

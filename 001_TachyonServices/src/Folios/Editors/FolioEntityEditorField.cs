@@ -265,6 +265,13 @@ public partial class FolioEntityEditorField : SyncDisposable, IEntityEditorField
         }
         else if (DataType is DataType.DataType)
             choices.AddRange(traitValueDataTypes.Select(dataType => new FolioEntityEditorFieldValueChoice(dataType, null, false)));
+        else if (DataType is DataType.Subject)
+            choices.AddRange(dynamoCore.Read(() =>
+            {
+                // A trait describes a built-in type, or the list values of a list trait.
+                using var traits = dynamoCore.QueryEntities(new BuiltInEntityScope(BuiltInType.Trait));
+                return Enum.GetValues<BuiltInType>().Select(type => (ITraitSubject)new BuiltInTraitSubject(type)).Concat(traits.OfType<IDynamoTrait>().Where(trait => trait.DataType is DataType.ListValue).Select(trait => new TraitTraitSubject(trait.Id))).Select(subject => new FolioEntityEditorFieldValueChoice(subject, null, false)).ToList();
+            }));
         canCreateChoice = readOnlyReason is EntityEditorFieldReadOnlyReason.None && DataType is DataType.Person or DataType.WorkItem or DataType.Trait or DataType.ListValue;
         Initialization = Task.CompletedTask;
         Update();

@@ -263,10 +263,10 @@ public partial class FolioTimingFormulasEditor : SyncDisposable, ITimingFormulas
     }
 
     internal IFormulaBuilder StartBuilding(IFormulaNode? formula, bool isRequired) =>
-        lifetimeScope.Resolve<Func<FormulaBuilderOptions, IFormulaBuilder>>()(new() { Context = Context, Formula = formula, IsRequired = isRequired, Parameters = new Dictionary<Guid, DataType>(), RootType = typeof(IDynamoTimeSlice) });
+        lifetimeScope.Resolve<Func<FormulaBuilderOptions, IFormulaBuilder>>()(new() { Context = Context, Formula = formula, IsRequired = isRequired, Parameters = new Dictionary<Guid, DataType>() });
 
     internal IFormulaText StartTyping(IFormulaTextNames names, bool isRequired) =>
-        lifetimeScope.Resolve<Func<FormulaTextOptions, IFormulaText>>()(new() { Context = Context, IsRequired = isRequired, Names = names, Parameters = new Dictionary<Guid, DataType>(), RootType = typeof(IDynamoTimeSlice) });
+        lifetimeScope.Resolve<Func<FormulaTextOptions, IFormulaText>>()(new() { Context = Context, IsRequired = isRequired, Names = names, Parameters = new Dictionary<Guid, DataType>() });
 
     internal IFormulaPatternApplication? Recognize(FolioTimingFormulasEditorFormula formula) =>
         formulaPatterns.TryRecognize(formula.Formula.Value, BuiltInType.TimeSlice, Context, new Dictionary<Guid, DataType>());

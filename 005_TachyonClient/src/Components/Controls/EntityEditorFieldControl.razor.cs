@@ -101,7 +101,8 @@ namespace Tachyon.Client.Components.Controls
         };
 
         static string ChoiceText(IEntityEditorFieldValueChoice? choice) =>
-            choice is null ? string.Empty : choice.Entry?.Values.Values.FirstOrDefault() is { } value ? TimingFormulaValueControl.Format(value) : choice.Value.ToString() ?? string.Empty;
+            choice is null ? string.Empty : choice.Entry?.Values.Values.FirstOrDefault() is { } value ? TimingFormulaValueControl.Format(value)
+            : choice.Value is BuiltInTraitSubject builtIn ? builtIn.BuiltInType.ToString() : choice.Value is TraitTraitSubject trait ? trait.TraitId.ToString() : choice.Value.ToString() ?? string.Empty;
 
         /// <summary>
         /// Writes a value the person gave back to the field.

@@ -65,13 +65,14 @@ public partial class TimingFormulasDialog : ReactiveComponentBase
     [Inject] IDialogService? DialogService { get; set; }
 
     /// <summary>
-    /// A new formula of a kind starts as a copy of that kind's default formula, to be renamed and made the default.
+    /// A new formula of a kind starts as a copy of that kind's default formula (empty, named for the kind, when there is
+    /// none), to be renamed and made the default.
     /// </summary>
     Task HandleAddOnClickAsync(TimingFormulaKind kind)
     {
         var editor = Editor!;
-        if (editor.Formulas.FirstOrDefault(formula => formula.Kind == kind && formula.IsDefault) is { } defaultFormula)
-            editor.CreateFormula(kind, $"{defaultFormula.Name} (copy)", defaultFormula.Formula.Value);
+        var defaultFormula = editor.Formulas.FirstOrDefault(formula => formula.Kind == kind && formula.IsDefault);
+        editor.CreateFormula(kind, defaultFormula is null ? kind.ToString() : $"{defaultFormula.Name} (copy)", defaultFormula?.Formula.Value!);
         return Task.CompletedTask;
     }
 
