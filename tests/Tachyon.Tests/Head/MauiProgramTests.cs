@@ -25,7 +25,8 @@ public sealed class MauiProgramTests : IDisposable
     public void Dispose()
     {
         SqliteConnection.ClearAllPools();
-        Directory.Delete(appData, recursive: true);
+        // The outbox and the usage tracker the head starts may still be writing their files here.
+        try { Directory.Delete(appData, recursive: true); } catch (IOException) { }
     }
 
     [Fact]
