@@ -1,10 +1,12 @@
+using Microsoft.JSInterop;
 using Tachyon.Client.Services;
 
 namespace Tachyon.BrowserHost.Platform;
 
 /// <summary>
 /// Reports the exceptions nothing caught (unobserved task faults and the process's unhandled exceptions); the tab's
-/// window can't be raised or brought to attention from here.
+/// window can't be raised or brought to attention from here. A fault made only of <see cref="JSDisconnectedException"/>s is
+/// interop left to a tab that went away (its circuit was disposed), not a fault of the program, so it is not reported.
 /// </summary>
 sealed class BrowserAppLifecycleManager : IAppLifecycleManager, IDisposable
 {
@@ -39,6 +41,8 @@ sealed class BrowserAppLifecycleManager : IAppLifecycleManager, IDisposable
     void HandleUnobservedTaskException(object? sender, UnobservedTaskExceptionEventArgs e)
     {
         e.SetObserved();
+        if (e.Exception.Flatten().InnerExceptions is { Count: > 0 } inner && inner.All(exception => exception is JSDisconnectedException))
+            return;
         UnhandledException?.Invoke(this, new AppLifecycleUnhandledExceptionEventArgs { Exception = e.Exception });
     }
 }

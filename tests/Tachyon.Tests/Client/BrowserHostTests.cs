@@ -4,6 +4,7 @@ using Bunit;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using Microsoft.JSInterop;
 using Tachyon.BrowserHost;
 using Tachyon.Client.Services;
 using Tachyon.Data;
@@ -70,6 +71,29 @@ public sealed class BrowserHostTests : IAsyncLifetime {
 		var personNameTraitId = (await workspace.Resolve<IDataStore>().TryGetWorkspaceGuidMetadatum(WorkspaceMetadatumKey.PersonNameTraitId))!.Value;
 		using var name = await core.QueryTraitValueAsync(core.TryGetPerson(session.PerspectivePersonId)!, core.TryGetTrait(personNameTraitId)!);
 		Assert.Equal("Ada Lovelace", name.Value);
+	}
+
+	[Fact]
+	public void OffersACrashReportForAnUnobservedFaultButNotForInteropLeftToAGoneTab () {
+		var marker = Guid.NewGuid().ToString();
+		var reports = new List<string>();
+		var catcher = host.Services.GetRequiredService<IGlobalExceptionCatcher>();
+		catcher.CrashReportRequested += (_, e) => { lock (reports) reports.Add(e.Report.Diagnostics); };
+		LeaveUnobserved(new JSDisconnectedException($"gone {marker}"));
+		LeaveUnobserved(new InvalidOperationException($"real {marker}"));
+		GC.Collect();
+		GC.WaitForPendingFinalizers();
+		lock (reports) {
+			Assert.Contains(reports, report => report.Contains($"real {marker}"));
+			Assert.DoesNotContain(reports, report => report.Contains($"gone {marker}"));
+		}
+	}
+
+	/// <summary>Faults a task and lets go of it without observing its exception, as a disposed component's interop does.</summary>
+	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+	static void LeaveUnobserved (Exception exception) {
+		var task = Task.Run(() => throw exception);
+		SpinWait.SpinUntil(() => task.IsCompleted);
 	}
 
 	/// <summary>A renderer whose services are the host's, as <see cref="BrowserHostApp.ConfigureContainer"/> registers them.</summary>
