@@ -336,6 +336,7 @@ namespace Tachyon.Services.Folios
             // The time slice being timed moves to the subject's assignment.
             var timeSliceId = dynamoCore.TryGetPerson(perspectivePersonId)?.TimedSlice?.Id ?? throw new InvalidOperationException("nothing is being timed");
             await dynamoCore.ApplyTransactionAsync(new DynamoTransaction([new ChangeTiming(perspectivePersonId, timeSliceId, subjectId, assignmentId, builtInType)], reason ?? "change timing", perspectivePersonId));
+            await RefreshAsync();
         }
 
         public async ValueTask<IReadOnlyList<PresetFault>> CheckPresetAsync(Stream preset)

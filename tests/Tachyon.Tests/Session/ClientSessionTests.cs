@@ -125,6 +125,37 @@ public sealed class ClientSessionTests : IDisposable
     }
 
     [Fact]
+    public async Task SwitchingMovesTheTimingLabelToTheNewWorkItem()
+    {
+        var (workspace, session) = await SetUpAsync(NewPath());
+        await session.StartTimingAsync(new BuiltInEntityScope(BuiltInType.WorkItem), reportId);
+        await WhenAsync(session, nameof(IClientSession.TimingLabel), () => session.TimingLabel as ViewEntryStringValue, label => label!.Value == "Report");
+        await session.ChangeTimingAsync(new BuiltInEntityScope(BuiltInType.WorkItem), mailId);
+        Assert.Equal(mailId, session.TimingWorkItemId);
+        await WhenAsync(session, nameof(IClientSession.TimingLabel), () => session.TimingLabel as ViewEntryStringValue, label => label!.Value == "Mail");
+        await CloseAsync(workspace, session);
+    }
+
+    [Fact]
+    public async Task BuiltInPresetNamesWorkItemsAndTimesThem()
+    {
+        var (workspace, session) = await OpenAsync(NewPath());
+        Stream OpenBuiltIn() => typeof(Tachyon.Client.Components.Dialogs.SetupWorkspaceDialog).Assembly.GetManifestResourceStream("Tachyon.Client.Assets.Presets.GeneralTimeTracking.gs5preset")!;
+        await using (var preset = OpenBuiltIn())
+            Assert.Empty(await session.CheckPresetAsync(preset));
+        await using (var preset = OpenBuiltIn())
+            await session.SetupWorkspaceAsync("Dana", preset);
+        var workItemNameTraitId = (await workspace.Resolve<IDataStore>().TryGetWorkspaceGuidMetadatum(WorkspaceMetadatumKey.WorkItemNameTraitId))!.Value;
+        var itemId = Guid.NewGuid();
+        await workspace.Resolve<IDynamoCore>().ApplyTransactionAsync(new DynamoTransaction([new CreateWorkItems([new WorkItem(itemId, new Dictionary<Guid, ITraitValue> { [workItemNameTraitId] = new StringTraitValue(DataType.SingleLineText, "Write report") })])], "work", session.PerspectivePersonId));
+        await session.StartTimingAsync(new BuiltInEntityScope(BuiltInType.WorkItem), itemId);
+        await WhenAsync(session, nameof(IClientSession.TimingLabel), () => session.TimingLabel as ViewEntryStringValue, label => label!.Value == "Write report");
+        time.Advance(TimeSpan.FromMinutes(2));
+        await WhenAsync(session, nameof(IClientSession.TimingReadout), () => session.TimingReadout as ViewEntryTimeSpanValue, readout => readout!.Value >= TimeSpan.FromMinutes(2));
+        await CloseAsync(workspace, session);
+    }
+
+    [Fact]
     public async Task PresetOfAWorkspaceSetsUpAnotherWithItsTraitsAndViews()
     {
         var (workspace, session) = await SetUpAsync(NewPath());

@@ -190,7 +190,7 @@ namespace Tachyon.Client.Components.Pages {
             if (clientSession is not { } session)
                 return;
             var scope = new BuiltInEntityScope(BuiltInType.WorkItem);
-            var workItemIds = await DialogService.ShowCreateWorkItemToTimeDialogAsync(BlazorFramework, session, creation.Name, session.TraitFieldNameTraitId);
+            var workItemIds = await DialogService.ShowCreateWorkItemToTimeDialogAsync(BlazorFramework, session, creation.Name, await workspaceScope!.Resolve<IDataStore>().TryGetWorkspaceGuidMetadatum(WorkspaceMetadatumKey.WorkItemNameTraitId));
             if (workItemIds.Count > 0)
                 await (session.TimingTimeSliceId is null ? session.StartTimingAsync(scope, workItemIds[^1]) : session.ChangeTimingAsync(scope, workItemIds[^1]));
         }
