@@ -2,21 +2,25 @@ using AngleSharp.Dom;
 using Autofac;
 using Autofac.Extensions.DependencyInjection;
 using Bunit;
+using MessagePack;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using MudBlazor;
+using NSubstitute;
 using SupportServer;
 using Tachyon.BrowserHost;
 using Tachyon.Client.Components.Dialogs;
 using Tachyon.Client.Components.Layout;
 using Tachyon.Client.Components.Pages;
 using Tachyon.Client.Services;
+using Tachyon.Data;
+using Tachyon.Services.Dynamo;
 using Tachyon.Services.Epiforge;
 
 namespace Tachyon.Tests.Client;
 
-/// <summary>The jobs Home's menu reaches (settings, support requests, presets, saving a copy), through the components
+/// <summary>The jobs Home's menu and first screen reach (settings, support requests, presets, saving a copy, importing), through the components
 /// as the browser host joins them, on a data folder of their own and with the support stand-in.</summary>
 [Collection(nameof(BrowserHostTests))]
 public sealed class HomeMenuTests : IAsyncLifetime {
@@ -149,6 +153,37 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		layout.WaitForElements(".workspace").First(workspace => workspace.TextContent.Contains("Consulting Copy")).Click();
 		WaitForOpen(layout, "Consulting Copy");
 		Assert.Empty(layout.FindAll(".person-name"));
+	}
+
+	[Fact]
+	public async Task ImportedDatabaseOpensAsANewWorkspaceAndAnotherFileIsRefused () {
+		Guid ada = Guid.NewGuid(), grace = Guid.NewGuid(), report = Guid.NewGuid(), mail = Guid.NewGuid(), gracesPeriod = Guid.NewGuid();
+		var start = new DateTimeOffset(2026, 1, 5, 9, 0, 0, TimeSpan.Zero);
+		var snapshot = new FileInfo(Path.Join(data.FullName, "Team.gs4"));
+		await File.WriteAllBytesAsync(snapshot.FullName, MessagePackSerializer.Serialize(new Grindstone4Database {
+			Attributes = [], AttributeValues = [], EnumerationValues = [], Interests = [], PeriodsTiming = [], Views = [], PersonId = ada,
+			People = [new Grindstone4Person { Id = ada, Name = "Ada" }, new Grindstone4Person { Id = grace, Name = "Grace" }],
+			Items = [new Grindstone4Item { Id = report, Name = "Report" }, new Grindstone4Item { Id = mail, Name = "Mail" }],
+			Periods = [new Grindstone4Period { Id = Guid.NewGuid(), ItemId = report, PersonId = ada, Start = start, End = start.AddHours(1) }, new Grindstone4Period { Id = Guid.NewGuid(), ItemId = mail, PersonId = ada, Start = start.AddHours(1), End = start.AddHours(2) }, new Grindstone4Period { Id = gracesPeriod, ItemId = mail, PersonId = grace, Start = start, End = start.AddHours(3) }],
+		}, KeyedObjectResolver.Options));
+		var notes = new FileInfo(Path.Join(data.FullName, "notes.txt"));
+		await File.WriteAllTextAsync(notes.FullName, "not a database");
+		var picker = Substitute.For<IAppFilePicker>();
+		picker.PickAsync(Arg.Any<string>(), Arg.Any<IReadOnlyList<string>>()).Returns(notes, snapshot);
+		await using var context = Start(container => container.RegisterInstance(picker).As<IAppFilePicker>());
+		var layout = RenderHome(context);
+
+		layout.WaitForElement("button.import-workspace").Click();
+		Assert.Contains("“notes.txt” is not a Grindstone 4 database", layout.WaitForElement(".error-dialog .error-text").TextContent);
+		Assert.Empty(AppDirectories.Workspaces.EnumerateFiles());
+		layout.Find(".error-dialog .mud-button-filled").Click();
+		Click(layout, "button.import-workspace");
+		Assert.Equal("Team", layout.WaitForElement(".folio-name input").GetAttribute("value"));
+		layout.WaitForElement("button.folio-submit:not([disabled])").Click();
+		WaitForOpen(layout, "Team");
+		var core = context.Services.GetRequiredService<IBlazorFramework>().MainLayoutLifetimeScope!.Resolve<IDynamoCore>();
+		Assert.Equal((grace, mail, TimeSpan.FromHours(3)), (core.TryGetTimeSlice(gracesPeriod)!.Assignment.Person.Id, core.TryGetTimeSlice(gracesPeriod)!.Assignment.WorkItem.Id, core.TryGetTimeSlice(gracesPeriod)!.Range.End - start));
+		Assert.NotNull(core.TryGetWorkItem(report));
 	}
 
 	/// <summary>Saves where the person would choose on the Mac: here, beside the other workspaces.</summary>
