@@ -49,4 +49,27 @@ public class ViewEditorTests
         Assert.Equal("Due work", editor.Name);
         Assert.True(editor.IsValid);
     }
+
+    [Fact]
+    public async Task DuplicatingAViewGivesItsParametersNewIdsThatItsFormulasRead()
+    {
+        await using var workspace = await EditorWorkspace.CreateAsync();
+        var open = workspace.Scope.Resolve<Func<ViewEditorOptions, IViewEditor>>();
+        using var source = open(new() { Scope = new BuiltInEntityScope(BuiltInType.WorkItem) });
+        await source.Initialization;
+        source.Name = "Named";
+        var parameter = source.CreateParameter("Name", DataType.SingleLineText, null);
+        source.Predicate!.Value = new FormulaFunctionCallNode(FormulaFunction.Equal, [new FormulaFunctionCallNode(FormulaFunction.TraitValue, [new FormulaGuidNode(BuiltInType.Trait, workspace.NameTraitId)]), new FormulaFunctionCallNode(FormulaFunction.StringParameter, [new FormulaGuidNode(null, parameter.Id)])]);
+        Assert.True(await source.CommitAsync());
+
+        using var copy = open(new() { DuplicateViewId = source.ViewId });
+        await copy.Initialization;
+        Assert.True(await copy.CommitAsync());
+
+        var view = Assert.Single(workspace.Scope.Resolve<IViewManager>().Views, view => view.Id == copy.ViewId);
+        var copiedParameterId = Assert.Single(view.Parameters.Values).Id;
+        Assert.NotEqual(parameter.Id, copiedParameterId);
+        var read = Assert.IsType<FormulaFunctionCallNode>(Assert.IsType<FormulaFunctionCallNode>(view.Predicate).Parameters[1]);
+        Assert.Equal(copiedParameterId, Assert.IsType<FormulaGuidNode>(Assert.Single(read.Parameters)).Guid);
+    }
 }

@@ -363,13 +363,26 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
             columns.Clear();
             parameters.Clear();
         }
+        // The copy's parameters get ids of their own, and its formulas read them.
+        var parameterIds = source.Parameters.Values.ToDictionary(parameter => parameter.Id, _ => Guid.NewGuid());
         foreach (var parameter in source.Parameters.Values)
-            parameters.Add(new FolioViewEditorParameter(this, new ViewParameterDefinition(parameter.Id, parameter.Name, parameter.DataType, parameter.TraitId), BindingKind.CreationRequired));
+            parameters.Add(new FolioViewEditorParameter(this, new ViewParameterDefinition(parameterIds[parameter.Id], parameter.Name, parameter.DataType, parameter.TraitId), BindingKind.CreationRequired));
         foreach (var column in source.Columns.Values)
-            columns.Add(new FolioViewEditorColumn(this, new ViewColumnDefinition(Guid.NewGuid(), column.Name, column.Display), BindingKind.CreationRequired));
-        predicate.Value = source.Predicate;
-        visibility.Value = source.Visibility;
+            columns.Add(new FolioViewEditorColumn(this, new ViewColumnDefinition(Guid.NewGuid(), column.Name, Repoint(column.Display, parameterIds)!), BindingKind.CreationRequired));
+        predicate.Value = Repoint(source.Predicate, parameterIds);
+        visibility.Value = Repoint(source.Visibility, parameterIds);
     }
+
+    /// <summary>
+    /// The formula reading the parameters of the new ids in place of those of the old.
+    /// </summary>
+    static IFormulaNode? Repoint(IFormulaNode? node, IReadOnlyDictionary<Guid, Guid> parameterIds) => node switch
+    {
+        FormulaFunctionCallNode { FormulaFunction: FormulaFunction.DateTimeParameter or FormulaFunction.GuidParameter or FormulaFunction.StringParameter, Parameters: [FormulaGuidNode { Guid: var id } guid] } call when parameterIds.TryGetValue(id, out var newId) => new FormulaFunctionCallNode(call.FormulaFunction, [new FormulaGuidNode(guid.BuiltInType, newId)]),
+        FormulaFunctionCallNode call => new FormulaFunctionCallNode(call.FormulaFunction, [.. call.Parameters.Select(argument => Repoint(argument, parameterIds)!)]),
+        FormulaFormulaNode formula => new FormulaFormulaNode(Repoint(formula.Value, parameterIds)!),
+        _ => node
+    };
 
     /// <summary>
     /// Takes the view as stored now; anything stored other than what was loaded is a conflict.
