@@ -1,4 +1,5 @@
 using Bunit;
+using Tachyon.Client.Components.Controls;
 using Tachyon.Client.Components.Dialogs;
 using Tachyon.Data;
 using Tachyon.Services;
@@ -33,6 +34,19 @@ public sealed class StatusTests
         Assert.True(await editor.CommitAsync());
         await workspace.Session.StartTimingAsync(new BuiltInEntityScope(BuiltInType.WorkItem), workspace.WorkItemId);
         await WaitUntil(() => alerts.Any(alert => alert.Name == "Over budget"));
+    }
+
+    [Fact]
+    public async Task StatusTakesATypedValueOfAnyKindItShows()
+    {
+        await using var workspace = await ClientWorkspace.OpenAsync();
+        using var editor = await workspace.Session.StartEditingStatusesAsync();
+        await editor.Initialization;
+        using var labels = new FormulaLabels(workspace.Session);
+        await labels.InitializeAsync();
+        var text = editor.CreateStatus("Working", new FormulaBooleanNode(false)).Formula.StartTyping(labels);
+        Assert.True(text.Parse("True").IsValid);
+        Assert.True(text.Parse("\"Working\"").IsValid);
     }
 
     static async Task WaitUntil(Func<bool> condition)

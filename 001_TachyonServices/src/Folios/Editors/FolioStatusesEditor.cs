@@ -178,10 +178,10 @@ public partial class FolioStatusesEditor : SyncDisposable, IStatusesEditor
     }
 
     internal IFormulaBuilder StartBuilding(IFormulaNode? formula, bool isRequired) =>
-        lifetimeScope.Resolve<Func<FormulaBuilderOptions, IFormulaBuilder>>()(new() { Context = Context, Formula = formula, IsRequired = isRequired, Parameters = new Dictionary<Guid, DataType>(), RootType = typeof(IDynamoPerson) });
+        lifetimeScope.Resolve<Func<FormulaBuilderOptions, IFormulaBuilder>>()(new() { Context = Context, Formula = formula, IsRequired = isRequired, Parameters = new Dictionary<Guid, DataType>() });
 
     internal IFormulaText StartTyping(IFormulaTextNames names, bool isRequired) =>
-        lifetimeScope.Resolve<Func<FormulaTextOptions, IFormulaText>>()(new() { Context = Context, IsRequired = isRequired, Names = names, Parameters = new Dictionary<Guid, DataType>(), RootType = typeof(IDynamoPerson) });
+        lifetimeScope.Resolve<Func<FormulaTextOptions, IFormulaText>>()(new() { Context = Context, IsRequired = isRequired, Names = names, Parameters = new Dictionary<Guid, DataType>() });
 
     internal IFormulaPatternApplication? Recognize(FolioStatusesEditorStatus status) =>
         formulaPatterns.TryRecognize(status.Formula.Value, BuiltInType.Person, Context, new Dictionary<Guid, DataType>());
