@@ -163,6 +163,10 @@ public sealed class ViewsUiTests : IAsyncLifetime {
 		Click(dialogs, ".column-pattern-dialog button.pattern-customize:not([disabled])");
 		Assert.Equal("Sum", dialogs.WaitForElement(".formula-builder-dialog .formula-function", TimeSpan.FromSeconds(10)).TextContent.Trim());
 		Assert.Equal("TimeSliceRangeLength", dialogs.FindAll(".formula-builder-dialog .formula-leaf").Last().TextContent.Trim());
+		// Choosing again for the function's slot shows the function's help.
+		Click(dialogs, ".formula-builder-dialog .formula-function");
+		Assert.StartsWith("Sum(subject, measure", dialogs.WaitForElement(".formula-choice-dialog .formula-help", TimeSpan.FromSeconds(10)).TextContent.Trim());
+		dialogs.FindAll(".formula-choice-dialog button").Single(button => button.TextContent.Trim() == "Cancel").Click();
 		Click(dialogs, ".formula-builder-dialog button.formula-ok:not([disabled])");
 		Click(dialogs, ".view-editor-dialog button.view-editor-ok:not([disabled])");
 
