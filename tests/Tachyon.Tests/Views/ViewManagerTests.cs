@@ -143,6 +143,19 @@ public sealed class ViewManagerTests : IDisposable, IFormulaTextNames
     }
 
     [Fact]
+    public async Task TraitsViewOfASubjectHoldsOnlyTheTraitsOfThatSubject()
+    {
+        await CreateViewAsync("True");
+        var personTraitId = Guid.NewGuid();
+        await workspace!.Resolve<IDynamoCore>().ApplyTransactionAsync(new([new CreateTraits([new Trait(personTraitId, new BuiltInTraitSubject(BuiltInType.Person), DataType.SingleLineText, none)])], "trait", personId));
+        async Task<IReadOnlyList<Guid>> TraitsOfAsync(BuiltInType builtInType) =>
+            await Views.Views.Single(view => view.Kind.Value is TraitSubjectViewKind { TraitSubject: BuiltInTraitSubject subject } && subject.BuiltInType == builtInType).ViewPerspectives.Single(perspective => perspective.PerspectivePersonId == personId).GetEntityIdsAsync();
+
+        Assert.Equal(new[] { nameTraitId, teamTraitId }.Order(), (await TraitsOfAsync(BuiltInType.WorkItem)).Order());
+        Assert.Equal([personTraitId], await TraitsOfAsync(BuiltInType.Person));
+    }
+
+    [Fact]
     public async Task PagerShowsTheSecondPageInTheOrderingsOrder()
     {
         await CreateViewAsync("""Not(Equal(TraitValue([Team]), ""))""");

@@ -1,5 +1,7 @@
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq.Expressions;
+using System.Reflection;
 using Epiforge.Extensions.Collections.ObjectModel;
 using Epiforge.Extensions.Expressions.Observable.Query;
 using Nito.AsyncEx;
@@ -138,7 +140,7 @@ public partial class FolioViewPerspective
         orderingQuery?.Dispose();
         entityQuery?.Dispose();
         coreEntityQuery?.Dispose();
-        coreEntityQuery = dynamoCore.QueryEntities(((FolioView)view).EntityScope, view.RuntimePredicate?.BuildPredicateExpression(formulaExpressionBuildingOptions));
+        coreEntityQuery = dynamoCore.QueryEntities(((FolioView)view).EntityScope, BuildEntityPredicate());
         entityQuery = coreEntityQuery.ObserveQuery(expressionObserver);
         entityQuery.CollectionChanged += entityQuery_CollectionChanged;
         orderingQuery = RuntimeOrdering.Formula is { } ordering ? entityQuery.ObserveToDictionary(entity => entity, ordering.BuildOrderingExpression(formulaExpressionBuildingOptions, RuntimeOrdering.Descending)) : null;
@@ -146,6 +148,23 @@ public partial class FolioViewPerspective
             orderingQuery.DictionaryChanged += (_, _) => entityQueryCollectionChangeQueue.Enqueue(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         entityQueryCollectionChangeQueue.Enqueue(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
     }
+
+    /// <summary>
+    /// The predicate the view's entities pass: the view's own, and for the view of a trait subject, being a trait of that
+    /// subject (its scope is every trait).
+    /// </summary>
+    private Expression<Func<IDynamoEntity, bool>>? BuildEntityPredicate()
+    {
+        var predicate = view.RuntimePredicate?.BuildPredicateExpression(formulaExpressionBuildingOptions);
+        if (view.Kind.Value is not TraitSubjectViewKind { TraitSubject: { } traitSubject })
+            return predicate;
+        var entity = predicate?.Parameters[0] ?? Expression.Parameter(typeof(IDynamoEntity), "entity");
+        Expression isOfSubject = Expression.Call(typeof(FolioViewPerspective).GetMethod(nameof(IsTraitOfSubject), BindingFlags.NonPublic | BindingFlags.Static)!, entity, Expression.Constant(traitSubject, typeof(ITraitSubject)));
+        return Expression.Lambda<Func<IDynamoEntity, bool>>(predicate is null ? isOfSubject : Expression.AndAlso(isOfSubject, predicate.Body), entity);
+    }
+
+    private static bool IsTraitOfSubject(IDynamoEntity entity, ITraitSubject traitSubject) =>
+        entity is IDynamoTrait trait && trait.Subject.Match(type => traitSubject is BuiltInTraitSubject builtIn && RuntimeFormulaIntrinsicValue.GetEntityInterface(builtIn.BuiltInType) == type, subjectTrait => traitSubject is TraitTraitSubject listTrait && listTrait.TraitId == subjectTrait.Id);
 
     /// <summary>
     /// Follows a change of the view's columns, parameters or predicate.
