@@ -1377,8 +1377,17 @@ namespace Tachyon.Services.Folios
             return editor;
         }
 
-        public ValueTask StartSessionAsync() =>
-            ValueTask.CompletedTask;
+        public async ValueTask StartSessionAsync()
+        {
+            // Timing resumed from before the workspace was closed: when that is asked about, the time since the timing's
+            // end kept from then is an away, left at that end and returned from now, as away detection reports one.
+            if (TimingTimeSliceId is not null && lifetimeScope.ResolveOptional<IAwaySettings>() is { AwayAsksAfterWorkspaceClosed: true } settings && settings.AwayReasons.Contains(AwayReason.WorkspaceClosed)
+                && await dataStore.GetTimingEndAtInitializationAsync(perspectivePersonId) is { } closedAt && lifetimeScope.Resolve<IClock>().Now is var now && now - closedAt > settings.AwayMinimumLength)
+            {
+                await LeaveAsync(closedAt, AwayReason.WorkspaceClosed);
+                await ReturnAsync(now);
+            }
+        }
 
         public async ValueTask StartTimingAsync(IEntityScope scope, Guid entityId, string? reason = null)
         {

@@ -6,12 +6,15 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using MudBlazor;
+using NSubstitute;
 using SupportServer;
 using Tachyon.BrowserHost;
 using Tachyon.Client.Components.Dialogs;
 using Tachyon.Client.Components.Layout;
 using Tachyon.Client.Components.Pages;
 using Tachyon.Client.Services;
+using Tachyon.Data;
+using Tachyon.Services;
 using Tachyon.Services.Epiforge;
 
 namespace Tachyon.Tests.Client;
@@ -149,6 +152,21 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		layout.WaitForElements(".workspace").First(workspace => workspace.TextContent.Contains("Consulting Copy")).Click();
 		WaitForOpen(layout, "Consulting Copy");
 		Assert.Empty(layout.FindAll(".person-name"));
+	}
+
+	[Fact]
+	public async Task OpenedWorkspaceIsWatchedForAway () {
+		var detector = Substitute.For<IAwayDetector>();
+		await using var context = Start(container => container.RegisterInstance(detector).As<IAwayDetector>());
+		var layout = RenderHome(context);
+		CreateWorkspace(layout, "Consulting");
+		Click(layout, "button.setup-finish");
+		WaitForOpen(layout, "Consulting");
+
+		var left = DateTimeOffset.Now;
+		detector.Signaled += Raise.EventWith(new AwayDetectorSignaledEventArgs { At = left, IsBeginning = true, Reason = AwayReason.Locked });
+		var session = context.Services.GetRequiredService<IBlazorFramework>().MainLayoutLifetimeScope!.Resolve<IClientSession>();
+		layout.WaitForAssertion(() => Assert.Equal(new PersonAway { Left = left, Reason = AwayReason.Locked }, session.Away));
 	}
 
 	/// <summary>Saves where the person would choose on the Mac: here, beside the other workspaces.</summary>

@@ -2,6 +2,7 @@ using INotifyPropertyChanged = System.ComponentModel.INotifyPropertyChanged;
 using Autofac;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.Time.Testing;
+using NSubstitute;
 using Tachyon.Data;
 using Tachyon.Data.Sqlite;
 using Tachyon.Services;
@@ -22,6 +23,7 @@ public sealed class ClientSessionTests : IDisposable
     readonly Guid nameTraitId = Guid.NewGuid(), reportId = Guid.NewGuid(), mailId = Guid.NewGuid();
     readonly List<string> paths = [];
     readonly FakeTimeProvider time = new(start);
+    readonly IAwaySettings awaySettings = Substitute.For<IAwaySettings>();
     readonly IContainer container;
 
     public ClientSessionTests()
@@ -29,6 +31,7 @@ public sealed class ClientSessionTests : IDisposable
         var builder = new ContainerBuilder().RegisterTachyonServices();
         builder.RegisterInstance(time).As<TimeProvider>();
         builder.RegisterInstance(new ClockOptions { TimeZone = TimeZoneInfo.Utc });
+        builder.RegisterInstance(awaySettings).As<IAwaySettings>();
         container = builder.Build();
     }
 
@@ -241,6 +244,32 @@ public sealed class ClientSessionTests : IDisposable
         var mail = Assert.Single(core.TryGetPerson(session.PerspectivePersonId)!.Core.QueryEntities(new BuiltInEntityScope(BuiltInType.TimeSlice)).OfType<IDynamoTimeSlice>(), timeSlice => timeSlice.Assignment.WorkItem.Id == mailId);
         Assert.Equal(new DateTimeOffsetRange(start.AddMinutes(10), start.AddMinutes(30)), mail.Range);
         Assert.Equal(reportId, session.TimingWorkItemId);
+        await CloseAsync(workspace, session);
+    }
+
+    [Fact]
+    public async Task TimeTheWorkspaceWasClosedWhileTimingIsAskedAboutOnReturn()
+    {
+        awaySettings.AwayAsksAfterWorkspaceClosed.Returns(true);
+        awaySettings.AwayReasons.Returns(new HashSet<AwayReason> { AwayReason.WorkspaceClosed });
+        awaySettings.AwayMinimumLength.Returns(TimeSpan.FromMinutes(5));
+        var path = NewPath();
+        var (workspace, session) = await SetUpAsync(path);
+        await session.StartTimingAsync(new BuiltInEntityScope(BuiltInType.WorkItem), reportId);
+        // The store takes each tick before this handler does, so the timing's end three minutes in is written.
+        var ticked = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        workspace.Resolve<IDynamoCore>().TimingSlicesTick += (_, e) => { if (e.TimeSlices.Any(timeSlice => timeSlice.Range.End == start.AddMinutes(3))) ticked.TrySetResult(); };
+        time.Advance(TimeSpan.FromMinutes(3));
+        await ticked.Task.WaitAsync(TimeSpan.FromSeconds(60));
+        await CloseAsync(workspace, session);
+        time.Advance(TimeSpan.FromHours(1));
+
+        (workspace, session) = await OpenAsync(path);
+        await session.StartSessionAsync();
+
+        Assert.Equal(new PersonAway { Left = start.AddMinutes(3), Reason = AwayReason.WorkspaceClosed }, session.Away);
+        Assert.Equal(start.AddMinutes(63), session.AwayReturned);
+        Assert.True(session.IsAwayReportPending);
         await CloseAsync(workspace, session);
     }
 }

@@ -298,12 +298,15 @@ namespace Tachyon.Client.Components.Pages {
             Stopwatch.Attach(session, CreateWorkItemAndStartTimingAsync);
             session.PropertyChanged += ClientSession_PropertyChanged;
             session.Alerted += ClientSession_Alerted;
+            AwayDetection.Start(session);
             Watch(session.ViewPerspectives, out _);
             workspaceName = name;
             Settings.LastWorkspaceName = name;
             Settings.SetWorkspaceLastUsed(name, DateTimeOffset.Now);
             AppShell.SetTitle(name);
             StateHasChanged();
+            // An away the session's start reported (the time the workspace was closed) is asked about now.
+            InvokeAsync(() => ShowWelcomeBackAsync(isRequested: false)).Forget();
         }
 
         /// <summary>
@@ -314,6 +317,7 @@ namespace Tachyon.Client.Components.Pages {
             if (clientSession is { } session)
             {
                 clientSession = null;
+                AwayDetection.Stop();
                 Stopwatch.Detach();
                 session.PropertyChanged -= ClientSession_PropertyChanged;
                 session.Alerted -= ClientSession_Alerted;
