@@ -16,6 +16,7 @@ using Tachyon.Client.Components.Pages;
 using Tachyon.Client.Services;
 using Tachyon.Data;
 using Tachyon.Services.Dynamo;
+using Tachyon.Services;
 using Tachyon.Services.Epiforge;
 
 namespace Tachyon.Tests.Client;
@@ -184,6 +185,21 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		var core = context.Services.GetRequiredService<IBlazorFramework>().MainLayoutLifetimeScope!.Resolve<IDynamoCore>();
 		Assert.Equal((grace, mail, TimeSpan.FromHours(3)), (core.TryGetTimeSlice(gracesPeriod)!.Assignment.Person.Id, core.TryGetTimeSlice(gracesPeriod)!.Assignment.WorkItem.Id, core.TryGetTimeSlice(gracesPeriod)!.Range.End - start));
 		Assert.NotNull(core.TryGetWorkItem(report));
+	}
+
+	[Fact]
+	public async Task OpenedWorkspaceIsWatchedForAway () {
+		var detector = Substitute.For<IAwayDetector>();
+		await using var context = Start(container => container.RegisterInstance(detector).As<IAwayDetector>());
+		var layout = RenderHome(context);
+		CreateWorkspace(layout, "Consulting");
+		Click(layout, "button.setup-finish");
+		WaitForOpen(layout, "Consulting");
+
+		var left = DateTimeOffset.Now;
+		detector.Signaled += Raise.EventWith(new AwayDetectorSignaledEventArgs { At = left, IsBeginning = true, Reason = AwayReason.Locked });
+		var session = context.Services.GetRequiredService<IBlazorFramework>().MainLayoutLifetimeScope!.Resolve<IClientSession>();
+		layout.WaitForAssertion(() => Assert.Equal(new PersonAway { Left = left, Reason = AwayReason.Locked }, session.Away));
 	}
 
 	/// <summary>Saves where the person would choose on the Mac: here, beside the other workspaces.</summary>
