@@ -17,6 +17,9 @@ public static class PresetFiles
     /// </summary>
     public static async Task<FileInfo?> FindSavedAsync(string presetName)
     {
+        // Nothing is saved before the first save creates the folder.
+        if (!SavedDirectory.Exists)
+            return null;
         foreach (var file in SavedDirectory.EnumerateFiles())
             if (string.Equals(Path.GetFileNameWithoutExtension(file.Name), presetName, StringComparison.OrdinalIgnoreCase) ||
                 string.Equals((await ReadAsync(file)).Name, presetName, StringComparison.OrdinalIgnoreCase))

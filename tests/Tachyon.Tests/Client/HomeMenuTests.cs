@@ -59,7 +59,7 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 	static void CreateWorkspace (IRenderedComponent<MainLayout> layout, string name) {
 		layout.WaitForElement("button.new-workspace").Click();
 		layout.WaitForElement(".folio-name input").Input(name);
-		layout.WaitForElement("button.folio-submit:not([disabled])").Click();
+		Click(layout, "button.folio-submit:not([disabled])");
 		layout.WaitForElement(".person-name input", TimeSpan.FromSeconds(30)).Input("Ada Lovelace");
 		Click(layout, "button.setup-next");
 	}
@@ -149,6 +149,63 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		layout.WaitForElements(".workspace").First(workspace => workspace.TextContent.Contains("Consulting Copy")).Click();
 		WaitForOpen(layout, "Consulting Copy");
 		Assert.Empty(layout.FindAll(".person-name"));
+	}
+
+	[Fact]
+	public async Task DownloadedPresetSetsUpAWorkspaceFromAFileAndIsSavedForLater () {
+		var downloaded = new FileInfo(Path.Join(data.FullName, "Workspaces", "Consulting Preset.gs5preset"));
+		await using var context = Start(container => {
+			container.RegisterType<WorkspacesFolderSaver>().As<IAppFileSaver>();
+			container.RegisterInstance<IAppFilePicker>(new FilePickerOf(downloaded));
+		});
+		var layout = RenderHome(context);
+		CreateWorkspace(layout, "Consulting");
+		Click(layout, "button.setup-finish");
+		WaitForOpen(layout, "Consulting");
+		ChooseFromMenu(layout, ".menu-create-preset");
+		layout.WaitForElement(".preset-name input", TimeSpan.FromSeconds(30)).Input("Consulting Preset");
+		layout.Find(".preset-saves-for-later input").Change(true);
+		layout.WaitForElement("button.preset-create:not([disabled])").Click();
+		layout.WaitForAssertion(() => Assert.True(File.Exists(downloaded.FullName)), TimeSpan.FromSeconds(30));
+		// Elsewhere, where the preset was never saved.
+		Directory.Delete(Path.Join(data.FullName, "My Presets"), recursive: true);
+
+		ChooseFromMenu(layout, ".mud-menu-item");
+		CreateWorkspace(layout, "Second");
+		layout.WaitForElement(".built-in-preset");
+		layout.WaitForAssertion(() => layout.FindAll(".preset-card")[2].Click());
+		Click(layout, "button:contains('Browse')");
+		layout.WaitForAssertion(() => layout.FindAll("label").Single(label => label.TextContent.Contains("Save this preset for later")).QuerySelector("input")!.Change(true));
+		Click(layout, "button.setup-finish");
+		WaitForOpen(layout, "Second");
+
+		ChooseFromMenu(layout, ".mud-menu-item");
+		CreateWorkspace(layout, "Third");
+		layout.WaitForElement(".built-in-preset");
+		layout.WaitForAssertion(() => layout.FindAll(".preset-card")[1].Click());
+		layout.WaitForAssertion(() => Assert.Contains("Consulting Preset", layout.Find(".preset-summary").TextContent));
+	}
+
+	[Fact]
+	public async Task MalformedPresetFileIsRefusedInTheSetupDialog () {
+		var malformed = new FileInfo(Path.Join(data.FullName, "Malformed.gs5preset"));
+		await File.WriteAllTextAsync(malformed.FullName, "{\"FormatVersion\": 1, \"Name\": 5}");
+		await using var context = Start(container => container.RegisterInstance<IAppFilePicker>(new FilePickerOf(malformed)));
+		var layout = RenderHome(context);
+		CreateWorkspace(layout, "Consulting");
+		layout.WaitForElement(".built-in-preset");
+		layout.WaitForAssertion(() => layout.FindAll(".preset-card")[2].Click());
+		Click(layout, "button:contains('Browse')");
+
+		layout.WaitForAssertion(() => Assert.Contains("The preset is not valid", layout.Find(".mud-alert").TextContent));
+		Click(layout, "button.setup-finish");
+		Assert.NotEmpty(layout.FindAll(".setup-workspace-dialog"));
+		Assert.Empty(layout.FindAll(".workspace-ready"));
+	}
+
+	/// <summary>Hands the person this file whenever they pick one.</summary>
+	sealed class FilePickerOf (FileInfo file) : IAppFilePicker {
+		public Task<FileInfo?> PickAsync (string title, params IReadOnlyList<string> fileExtensions) => Task.FromResult<FileInfo?>(file);
 	}
 
 	/// <summary>Saves where the person would choose on the Mac: here, beside the other workspaces.</summary>

@@ -76,8 +76,12 @@ public partial class CreatePresetDialog : ReactiveComponentBase
                 await Task.Run(() => clientSession.CreatePresetAsync(options, preset).AsTask());
                 // The bytes are copied with ToArray, so the stream stays at whatever position
                 // creation left it when returned. A preset saved for later is offered when a workspace is set up.
+                // It is also handed to the person as a file, to share or to set a workspace up from elsewhere.
                 if (savesForLater)
+                {
                     await PresetFiles.SaveAsync(preset.ToArray());
+                    await FileSaver.SaveAsync(FileSystem.MakeFilenameLegal($"{options.Name}{PresetFiles.Extension}"), new MemoryStream(preset.ToArray()));
+                }
                 MudDialog.Close(DialogResult.Ok(preset));
             }
             finally

@@ -67,7 +67,9 @@ public static partial class DialogExtensions
                     MaxWidth = MaxWidth.Small
                 }
             );
-            await dialog.Result;
+            // An exception the dialog passes back is rethrown, as the generic overload does.
+            if ((await dialog.Result)?.Data is Exception ex)
+                ExceptionDispatchInfo.Capture(ex).Throw();
         });
 
         // Returns the value the dialog passes back, or rethrows an exception it passes back.

@@ -265,10 +265,16 @@ public partial class SetupWorkspaceDialog : ComponentBase
     /// </summary>
     const string GenerativeUIKitHintName = "preset-building";
 
+    /// <summary>
+    /// A malformed preset throws, with what is wrong with it and where, as the message.
+    /// </summary>
     static async Task<PresetDocument> ReadPresetAsync(Stream stream)
     {
         await using (stream)
-            return await PresetSerializer.ReadAsync(stream);
+        {
+            var (document, fault) = await PresetSerializer.TryReadAsync(stream);
+            return fault is null ? document : throw new InvalidDataException($"The preset is not valid{(string.IsNullOrEmpty(fault.Location) ? "" : $" at {fault.Location}")}: {fault.Problem}");
+        }
     }
 
     /// <summary>

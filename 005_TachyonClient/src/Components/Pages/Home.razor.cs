@@ -281,6 +281,9 @@ namespace Tachyon.Client.Components.Pages {
                     var setup = await DialogService.ShowSetupWorkspaceDialogAsync(session);
                     await using var preset = setup.OpenPreset();
                     await DialogService.ShowBusyDialogAsync("Setting Up Workspace", $"Setting **{name}** up for {setup.PersonName}...", async () => await session.SetupWorkspaceAsync(setup.PersonName, preset == Stream.Null ? null : preset));
+                    // A preset file the person keeps for later is saved with the others, in place of one saved under its name.
+                    if (setup.PresetFileToSave is { } presetFileToSave)
+                        await PresetFiles.SaveAsync(await File.ReadAllBytesAsync(presetFileToSave.FullName), await PresetFiles.FindSavedAsync((await PresetFiles.ReadAsync(presetFileToSave)).Name));
                 }
                 await session.StartSessionAsync();
             }
