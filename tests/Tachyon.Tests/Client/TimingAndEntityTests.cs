@@ -93,4 +93,26 @@ public sealed class TimingAndEntityTests
         using var subject = workspace.Core.QueryIntrinsicValue(trait, IntrinsicValue.TraitSubject, scalarMode: QueryScalarMode.First);
         Assert.Equal((new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.Integer), (subject.Value, trait.DataType));
     }
+
+    [Fact]
+    public async Task EntityEditorDialogRefusesAnEndBeforeTheStartOfAnExistingTimeSlice()
+    {
+        await using var workspace = await ClientWorkspace.OpenAsync();
+        var start = new DateTimeOffset(DateTimeOffset.UtcNow.Date.AddDays(-1).AddHours(9), TimeSpan.Zero);
+        Guid assignmentId = Guid.NewGuid(), timeSliceId = Guid.NewGuid();
+        await workspace.Core.ApplyTransactionAsync(new DynamoTransaction(
+        [
+            new CreateAssignments([new Assignment(assignmentId, workspace.WorkItemId, workspace.Session.PerspectivePersonId, new Dictionary<Guid, ITraitValue>())], []),
+            new CreateTimeSlices([new TimeSlice(timeSliceId, assignmentId, new(start, start.AddHours(1)), new Dictionary<Guid, ITraitValue>())]),
+        ], "time", workspace.Session.PerspectivePersonId));
+        var layout = workspace.Render();
+        _ = workspace.ShowAsync(layout, dialogs => dialogs.ShowModifyEntitiesDialogAsync(workspace.BlazorFramework, workspace.Session, new BuiltInEntityScope(BuiltInType.TimeSlice), [timeSliceId]));
+
+        layout.WaitForElement(".range-end input", TimeSpan.FromSeconds(10)).Change(start.AddMinutes(90).ToLocalTime().ToString("g"));
+        layout.WaitForElement("button.entity-editor-ok:not([disabled])", TimeSpan.FromSeconds(10));
+        layout.Find(".range-end input").Change(start.AddMinutes(-90).ToLocalTime().ToString("g"));
+
+        layout.WaitForAssertion(() => Assert.True(layout.Find("button.entity-editor-ok").HasAttribute("disabled")), TimeSpan.FromSeconds(10));
+        Assert.NotEmpty(layout.FindAll(".range-start .mud-input-error"));
+    }
 }

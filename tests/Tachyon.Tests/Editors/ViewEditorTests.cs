@@ -49,4 +49,39 @@ public class ViewEditorTests
         Assert.Equal("Due work", editor.Name);
         Assert.True(editor.IsValid);
     }
+
+    [Fact]
+    public async Task ABuiltInViewOpensAndTakesANewColumn()
+    {
+        await using var workspace = await EditorWorkspace.CreateAsync();
+        var views = workspace.Scope.Resolve<IViewManager>();
+        await views.Initialization;
+        var workItems = views.Views.Single(view => view.Kind.IsT1 && view.Kind.AsT1.EntityScope is BuiltInEntityScope { BuiltInType: BuiltInType.WorkItem });
+        using var editor = workspace.Scope.Resolve<Func<ViewEditorOptions, IViewEditor>>()(new() { ViewId = workItems.Id });
+        await editor.Initialization;
+
+        editor.CreateColumn("Name", new FormulaFunctionCallNode(FormulaFunction.TraitValue, [new FormulaGuidNode(BuiltInType.Trait, workspace.NameTraitId)]));
+
+        Assert.True(await editor.CommitAsync());
+        Assert.Equal("Name", Assert.Single(workItems.Columns.Values).Name);
+    }
+
+    [Fact]
+    public async Task AColumnFromAPatternKeepsAFormulaSetByHand()
+    {
+        await using var workspace = await EditorWorkspace.CreateAsync();
+        var views = workspace.Scope.Resolve<IViewManager>();
+        using var editor = workspace.Scope.Resolve<Func<ViewEditorOptions, IViewEditor>>()(new() { Scope = new BuiltInEntityScope(BuiltInType.WorkItem) });
+        await editor.Initialization;
+        var pattern = editor.ColumnPatterns.Single(pattern => pattern.Name == "Time in a period");
+        var application = editor.StartApplyingColumnPattern(pattern);
+        Assert.Single(application.Answers).Choose(pattern.Holes[0].Options.Single(option => option.Text == "week"));
+        var column = editor.CreateColumn(application);
+        var byHand = new FormulaFunctionCallNode(FormulaFunction.TraitValue, [new FormulaGuidNode(BuiltInType.Trait, workspace.NameTraitId)]);
+        column.Display.Value = byHand;
+
+        Assert.True(await editor.CommitAsync());
+        Assert.Equal(byHand, Assert.Single(views.Views.Single(view => view.Id == editor.ViewId).Columns.Values).Display, FormulaNodeEqualityComparer.Instance);
+        GC.KeepAlive(application);
+    }
 }

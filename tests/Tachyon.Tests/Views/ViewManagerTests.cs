@@ -215,4 +215,15 @@ public sealed class ViewManagerTests : IDisposable, IFormulaTextNames
 
         Assert.Equal("Name\tTime\r\nReport\t3:00:00\r\nBudget\t0:30:00\r\n", ViewTsv.Write(snapshot));
     }
+
+    [Fact]
+    public async Task ABuiltInViewCountsItsEntriesBeforeItIsOpened()
+    {
+        await CreateViewAsync("True");
+        await CloseAsync();
+        await OpenAsync();
+
+        var workItems = Views.Views.Single(view => view.Kind.IsT1 && view.Kind.AsT1.EntityScope is BuiltInEntityScope { BuiltInType: BuiltInType.WorkItem });
+        Assert.Equal(3, workItems.ViewPerspectives.Single(perspective => perspective.PerspectivePersonId == personId).EntityCount);
+    }
 }

@@ -222,8 +222,8 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
             switch (Mode)
             {
                 case ViewEditorMode.Modifying:
-                    predicate.InitializeBaseline(view.Predicate, runtimeFormulaTranscoder.Materialize(view.Predicate));
-                    visibility.InitializeBaseline(view.Visibility, runtimeFormulaTranscoder.Materialize(view.Visibility));
+                    predicate.InitializeBaseline(view.Predicate, view.Predicate is null ? null : runtimeFormulaTranscoder.Materialize(view.Predicate));
+                    visibility.InitializeBaseline(view.Visibility, view.Visibility is null ? null : runtimeFormulaTranscoder.Materialize(view.Visibility));
                     Name = baselineName = currentName = view.Name;
                     CurrentIsAlertingByDefault = baselineIsAlertingByDefault = isAlertingByDefault = view.IsAlertingByDefault;
                     break;
@@ -513,8 +513,19 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
     internal ValueTask SetFormulaValueAsync(FolioViewEditorFormula formula, IFormulaNode? value)
     {
         formula.SetPendingValue(value);
+        ForgetIssuedApplications(formula);
         ObserveChanges();
         return ValueTask.CompletedTask;
+    }
+
+    /// <summary>
+    /// A formula set by hand no longer takes the formula of the pattern application its column was
+    /// created from.
+    /// </summary>
+    void ForgetIssuedApplications(FolioViewEditorFormula formula)
+    {
+        foreach (var application in issuedApplications.Where(kvp => kvp.Value.Formula == formula).Select(kvp => kvp.Key).ToList())
+            issuedApplications.Remove(application);
     }
 
     internal ValueTask SetViewParameterNameAsync(FolioViewEditorParameter parameter, string value)

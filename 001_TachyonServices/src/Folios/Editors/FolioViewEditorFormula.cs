@@ -135,7 +135,8 @@ public class FolioViewEditorFormula : PropertyChangeNotifier, IViewEditorFormula
     internal void Update(IFormulaCheckingContext context)
     {
         Check = pendingValue is null ? null : editor.CheckFormula(pendingValue, context);
-        IsValid = pendingValue is null ? !isRequired : Check!.IsValid;
+        // A stored view with no predicate (a built-in view) shows every entry, and may stay so.
+        IsValid = pendingValue is null ? !isRequired || role is ViewEditorFormulaRole.Predicate && editor.Mode is ViewEditorMode.Modifying && BaselineValue is null : Check!.IsValid;
         IsChanged = !FormulaNodeEqualityComparer.Instance.Equals(pendingValue, BaselineValue);
     }
 

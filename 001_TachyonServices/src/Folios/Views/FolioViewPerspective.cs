@@ -218,6 +218,8 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
             using (await anotherPerspective.LockOrderingAsync().ConfigureAwait(false))
             using (await anotherPerspective.LockOrderedColumnsAsync().ConfigureAwait(false))
                 await InitializeWhileOrderedColumnsAreLockedAsync(anotherPerspective, anotherPerspective.Ordering).ConfigureAwait(false);
+        // Live from the start, so the entity count is right before any pager opens.
+        (await EnsureLiveAsync().ConfigureAwait(false)).Dispose();
     }
 
     private async Task InitializeWhileOrderedColumnsAreLockedAsync(IFolioViewPerspective anotherPerspective, (IFormulaNode Formula, bool Descending) anotherPerspectiveOrdering)

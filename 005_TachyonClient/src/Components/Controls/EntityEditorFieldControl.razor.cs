@@ -117,6 +117,9 @@ namespace Tachyon.Client.Components.Controls
                 SetValue(new DateTimeOffsetRange(rangeStart, rangeEnd));
             else if (start is null && end is null)
                 SetValue(null);
+            // An end before the start leaves the range without a value, so the field shows its error.
+            else if (start > end)
+                SetValue(null);
         }
 
         void SetTimeSpanText(string? text)
