@@ -148,6 +148,9 @@ public sealed class ViewManagerTests : IDisposable, IFormulaTextNames
         await CreateViewAsync("True");
         var personTraitId = Guid.NewGuid();
         await workspace!.Resolve<IDynamoCore>().ApplyTransactionAsync(new([new CreateTraits([new Trait(personTraitId, new BuiltInTraitSubject(BuiltInType.Person), DataType.SingleLineText, none)])], "trait", personId));
+        // Reopened, the views and their person's perspectives are there once the view manager is initialized.
+        await CloseAsync();
+        await OpenAsync();
         async Task<IReadOnlyList<Guid>> TraitsOfAsync(BuiltInType builtInType) =>
             await Views.Views.Single(view => view.Kind.Value is TraitSubjectViewKind { TraitSubject: BuiltInTraitSubject subject } && subject.BuiltInType == builtInType).ViewPerspectives.Single(perspective => perspective.PerspectivePersonId == personId).GetEntityIdsAsync();
 
