@@ -67,7 +67,9 @@ public sealed class ClientWorkspace : IAsyncDisposable
         ], "work", workspace.Session.PerspectivePersonId));
         await workspace.Session.StartSessionAsync();
         // The work items' selection view (the switch picker's) shows their names.
-        // It arrives a moment after the session starts.
+        // The selection views of the six built-in types arrive a moment after the session starts.
+        while (workspace.Session.ViewPerspectives.Count(perspective => perspective.View.Kind.Value is SelectionViewKind { EntityScope: BuiltInEntityScope }) < 6)
+            await Task.Delay(50);
         IViewPerspective? selection;
         while ((selection = workspace.Session.ViewPerspectives.FirstOrDefault(perspective => perspective.View.Kind.Value is SelectionViewKind { EntityScope: BuiltInEntityScope { BuiltInType: BuiltInType.WorkItem } })) is null)
             await Task.Delay(50);

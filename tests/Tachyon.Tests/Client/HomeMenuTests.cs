@@ -38,7 +38,8 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 	public async Task DisposeAsync () {
 		await host.DisposeAsync();
 		await server.DisposeAsync();
-		data.Delete(recursive: true);
+		// A workspace's store may still be finishing its last write here.
+		try { data.Delete(recursive: true); } catch (IOException) { }
 	}
 
 	/// <summary>A start of the program: the host's registration on the data folder, with <paramref name="configure"/>
