@@ -78,6 +78,21 @@ public sealed class ClientWorkspace : IAsyncDisposable
     }
 
     /// <summary>
+    /// An hour's time slice of "Write the report" for the person, from nine yesterday (UTC); returns its id and start.
+    /// </summary>
+    public async Task<(Guid TimeSliceId, DateTimeOffset Start)> CreateTimeSliceAsync()
+    {
+        var start = new DateTimeOffset(DateTimeOffset.UtcNow.Date.AddDays(-1).AddHours(9), TimeSpan.Zero);
+        Guid assignmentId = Guid.NewGuid(), timeSliceId = Guid.NewGuid();
+        await Core.ApplyTransactionAsync(new DynamoTransaction(
+        [
+            new CreateAssignments([new Assignment(assignmentId, WorkItemId, Session.PerspectivePersonId, none)], []),
+            new CreateTimeSlices([new TimeSlice(timeSliceId, assignmentId, new(start, start.AddHours(1)), none)]),
+        ], "time", Session.PerspectivePersonId));
+        return (timeSliceId, start);
+    }
+
+    /// <summary>
     /// Renders the layout the host shows, with the given body in it.
     /// </summary>
     public IRenderedComponent<MainLayout> Render(RenderFragment? body = null) =>

@@ -82,6 +82,21 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		layout.WaitForElement(item).Click();
 	}
 
+	/// <summary>Creates "Consulting Preset" from the open workspace, saved for later.</summary>
+	static void CreatePresetSavedForLater (IRenderedComponent<MainLayout> layout) {
+		ChooseFromMenu(layout, ".menu-create-preset");
+		layout.WaitForElement(".preset-name input", TimeSpan.FromSeconds(30)).Input("Consulting Preset");
+		layout.Find(".preset-saves-for-later input").Change(true);
+		layout.WaitForElement("button.preset-create:not([disabled])").Click();
+	}
+
+	/// <summary>In the setup dialog, Saved offers "Consulting Preset".</summary>
+	static void AssertSavedPresetIsOffered (IRenderedComponent<MainLayout> layout) {
+		layout.WaitForElement(".built-in-preset");
+		layout.WaitForAssertion(() => layout.FindAll(".preset-card")[1].Click());
+		layout.WaitForAssertion(() => Assert.Contains("Consulting Preset", layout.Find(".preset-summary").TextContent));
+	}
+
 	[Fact]
 	public async Task SettingChangedIsKeptAcrossARestart () {
 		await using (var context = Start()) {
@@ -125,17 +140,12 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		Click(layout, "button.setup-finish");
 		WaitForOpen(layout, "Consulting");
 
-		ChooseFromMenu(layout, ".menu-create-preset");
-		layout.WaitForElement(".preset-name input", TimeSpan.FromSeconds(30)).Input("Consulting Preset");
-		layout.Find(".preset-saves-for-later input").Change(true);
-		layout.WaitForElement("button.preset-create:not([disabled])").Click();
+		CreatePresetSavedForLater(layout);
 		layout.WaitForAssertion(() => Assert.Empty(layout.FindAll(".create-preset-dialog")), TimeSpan.FromSeconds(30));
 
 		ChooseFromMenu(layout, ".mud-menu-item");
 		CreateWorkspace(layout, "Second");
-		layout.WaitForElement(".built-in-preset");
-		layout.WaitForAssertion(() => layout.FindAll(".preset-card")[1].Click());
-		layout.WaitForAssertion(() => Assert.Contains("Consulting Preset", layout.Find(".preset-summary").TextContent));
+		AssertSavedPresetIsOffered(layout);
 	}
 
 	[Fact]
@@ -214,10 +224,7 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		CreateWorkspace(layout, "Consulting");
 		Click(layout, "button.setup-finish");
 		WaitForOpen(layout, "Consulting");
-		ChooseFromMenu(layout, ".menu-create-preset");
-		layout.WaitForElement(".preset-name input", TimeSpan.FromSeconds(30)).Input("Consulting Preset");
-		layout.Find(".preset-saves-for-later input").Change(true);
-		layout.WaitForElement("button.preset-create:not([disabled])").Click();
+		CreatePresetSavedForLater(layout);
 		layout.WaitForAssertion(() => Assert.True(File.Exists(downloaded.FullName)), TimeSpan.FromSeconds(30));
 		// Elsewhere, where the preset was never saved.
 		Directory.Delete(Path.Join(data.FullName, "My Presets"), recursive: true);
@@ -233,9 +240,7 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 
 		ChooseFromMenu(layout, ".mud-menu-item");
 		CreateWorkspace(layout, "Third");
-		layout.WaitForElement(".built-in-preset");
-		layout.WaitForAssertion(() => layout.FindAll(".preset-card")[1].Click());
-		layout.WaitForAssertion(() => Assert.Contains("Consulting Preset", layout.Find(".preset-summary").TextContent));
+		AssertSavedPresetIsOffered(layout);
 	}
 
 	[Fact]

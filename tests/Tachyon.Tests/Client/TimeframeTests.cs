@@ -13,13 +13,7 @@ public sealed class TimeframeTests
     public async Task TimeframeEditorDialogMovesATimeSlicesEnd()
     {
         await using var workspace = await ClientWorkspace.OpenAsync();
-        var start = new DateTimeOffset(DateTimeOffset.UtcNow.Date.AddDays(-1).AddHours(9), TimeSpan.Zero);
-        Guid assignmentId = Guid.NewGuid(), timeSliceId = Guid.NewGuid();
-        await workspace.Core.ApplyTransactionAsync(new DynamoTransaction(
-        [
-            new CreateAssignments([new Assignment(assignmentId, workspace.WorkItemId, workspace.Session.PerspectivePersonId, new Dictionary<Guid, ITraitValue>())], []),
-            new CreateTimeSlices([new TimeSlice(timeSliceId, assignmentId, new(start, start.AddHours(1)), new Dictionary<Guid, ITraitValue>())]),
-        ], "time", workspace.Session.PerspectivePersonId));
+        var (timeSliceId, start) = await workspace.CreateTimeSliceAsync();
         var layout = workspace.Render();
         var committed = workspace.ShowAsync(layout, dialogs => dialogs.ShowTimeframeEditorDialogAsync(workspace.BlazorFramework, workspace.Session, timeSliceId, "Edit Time"));
 

@@ -98,13 +98,7 @@ public sealed class TimingAndEntityTests
     public async Task EntityEditorDialogRefusesAnEndBeforeTheStartOfAnExistingTimeSlice()
     {
         await using var workspace = await ClientWorkspace.OpenAsync();
-        var start = new DateTimeOffset(DateTimeOffset.UtcNow.Date.AddDays(-1).AddHours(9), TimeSpan.Zero);
-        Guid assignmentId = Guid.NewGuid(), timeSliceId = Guid.NewGuid();
-        await workspace.Core.ApplyTransactionAsync(new DynamoTransaction(
-        [
-            new CreateAssignments([new Assignment(assignmentId, workspace.WorkItemId, workspace.Session.PerspectivePersonId, new Dictionary<Guid, ITraitValue>())], []),
-            new CreateTimeSlices([new TimeSlice(timeSliceId, assignmentId, new(start, start.AddHours(1)), new Dictionary<Guid, ITraitValue>())]),
-        ], "time", workspace.Session.PerspectivePersonId));
+        var (timeSliceId, start) = await workspace.CreateTimeSliceAsync();
         var layout = workspace.Render();
         _ = workspace.ShowAsync(layout, dialogs => dialogs.ShowModifyEntitiesDialogAsync(workspace.BlazorFramework, workspace.Session, new BuiltInEntityScope(BuiltInType.TimeSlice), [timeSliceId]));
 
