@@ -228,6 +228,9 @@ public partial class FolioView
 			var perspective = await OpenPerspectiveAsync(person.Id).ConfigureAwait(false);
 			viewPerspectives.Add(perspective);
 			await perspective.Initialization.ConfigureAwait(false);
+			// Columns changed while the perspective was being opened reach it only through a refresh.
+			if (!perspective.RuntimeOrderedColumns.Select(column => column.Id).ToHashSet().SetEquals(columns.Keys))
+				await perspective.RefreshAsync().ConfigureAwait(false);
 		}
 	}
 
