@@ -155,6 +155,18 @@ public sealed class ClientSessionTests : IDisposable
         await WhenAsync(session, nameof(IClientSession.TimingLabel), () => session.TimingLabel as ViewEntryStringValue, label => label!.Value == "Write report");
         time.Advance(TimeSpan.FromMinutes(2));
         await WhenAsync(session, nameof(IClientSession.TimingReadout), () => session.TimingReadout as ViewEntryTimeSpanValue, readout => readout!.Value >= TimeSpan.FromMinutes(2));
+        // Each built-in view that has entries names them in its first column, as the session opens its perspectives.
+        var builtIn = await WhenAsync((INotifyPropertyChanged)session.ViewPerspectives, "Count", () => session.ViewPerspectives.Where(perspective => perspective.View.Kind.Value is not UserViewKind).ToList(), perspectives => perspectives!.Count == 12);
+        var names = new Dictionary<string, string?>();
+        foreach (var perspective in builtIn)
+        {
+            using var pager = await perspective.OpenPagerAsync(isFirstColumnOnly: true, new ViewPerspectivePagerPagination(null, 0));
+            foreach (var value in pager.Entries.Select(entry => entry.Values[perspective.OrderedColumns.First().Id]))
+                names[perspective.View.Name] = value is ViewEntryNullValue or ViewEntryFaultValue ? null : value.AsObject!.ToString();
+        }
+        Assert.Equivalent(new[] { "Person", "WorkItem", "Trait", "Assignment", "TimeSlice", "Person traits", "WorkItem traits", "Trait traits" }, names.Keys);
+        Assert.All(names, name => Assert.NotNull(name.Value));
+        Assert.Equal(("Write report", "Name"), (names["Assignment"], names["WorkItem traits"]));
         await CloseAsync(workspace, session);
     }
 

@@ -159,6 +159,26 @@ public sealed class ViewManagerTests : IDisposable, IFormulaTextNames
     }
 
     [Fact]
+    public async Task ColumnAddedWhileAPerspectiveOpensForANewPersonReachesIt()
+    {
+        var view = await CreateViewAsync("True");
+        for (var i = 0; i < 8; i++)
+        {
+            Guid newcomer = Guid.NewGuid(), columnId = Guid.NewGuid();
+            await workspace!.Resolve<IDynamoCore>().ApplyTransactionAsync(new([new CreatePeople([new Person(newcomer, none)])], "hire", personId));
+            // The newcomer's perspectives open in the background; the column comes a little later each time.
+            await Task.Delay(i);
+            Assert.True(await Views.CreateColumnAsync(viewId, columnId, $"Team {i}", Formula("TraitValue([Team])")));
+            var deadline = DateTime.UtcNow.AddSeconds(10);
+            while (view.ViewPerspectives.FirstOrDefault(perspective => perspective.PerspectivePersonId == newcomer)?.OrderedColumns.Any(column => column.Id == columnId) is not true)
+            {
+                Assert.True(DateTime.UtcNow < deadline, $"column {i} did not reach the newcomer's perspective");
+                await Task.Delay(10);
+            }
+        }
+    }
+
+    [Fact]
     public async Task PagerShowsTheSecondPageInTheOrderingsOrder()
     {
         await CreateViewAsync("""Not(Equal(TraitValue([Team]), ""))""");
