@@ -667,6 +667,9 @@ namespace Tachyon.Services.Folios
         public async ValueTask<IViewPerspectivePager> OpenViewPerspectivePagerForDisplayAsync(IViewPerspective viewPerspective, Tachyon.Data.ViewPerspectivePagerPagination pagination)
         {
             await synchronizationContext;
+            // An entity in the view's columns is labelled by the selection view of its scope.
+            if (viewPerspective is FolioViewPerspective folioViewPerspective)
+                return await folioViewPerspective.OpenPagerAsync(isFirstColumnOnly: false, pagination, (await GetSelectionPerspectivesAsync()).Where(pair => pair.Value is IFolioViewPerspective).ToDictionary(pair => pair.Key, pair => (IFolioViewPerspective)pair.Value));
             return await viewPerspective.OpenPagerAsync(isFirstColumnOnly: false, pagination);
         }
 

@@ -167,6 +167,10 @@ public sealed class ClientSessionTests : IDisposable
         Assert.Equivalent(new[] { "Person", "WorkItem", "Trait", "Assignment", "TimeSlice", "Person traits", "WorkItem traits", "Trait traits" }, names.Keys);
         Assert.All(names, name => Assert.NotNull(name.Value));
         Assert.Equal(("Write report", "Name"), (names["Assignment"], names["WorkItem traits"]));
+        // A time slice's assignment is shown by the name the assignment view gives it.
+        var slices = builtIn.Single(perspective => perspective.View.Name == "TimeSlice");
+        using (var pager = await session.OpenViewPerspectivePagerForDisplayAsync(slices, new ViewPerspectivePagerPagination(null, 0)))
+            Assert.Equal("Write report", Assert.IsType<ViewEntryEntityValue>(Assert.Single(pager.Entries).Values[slices.OrderedColumns[1].Id]).Label);
         await CloseAsync(workspace, session);
     }
 
