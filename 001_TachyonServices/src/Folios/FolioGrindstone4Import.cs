@@ -37,19 +37,20 @@ internal static class FolioGrindstone4Import {
         EnsureDistinctIds(database.EnumerationValues, value => value.Id, "enumeration value");
         var none = new Dictionary<Guid, ITraitValue>();
         var traits = new List<Trait>();
-        Guid TraitFor(Guid? presetTraitId, ITraitSubject subject, DataType dataType) {
+        // A new trait is named by its Field Name (the preset's convention), when the preset has one.
+        Guid TraitFor(Guid? presetTraitId, ITraitSubject subject, DataType dataType, string name) {
             if (presetTraitId is Guid id && preset.Traits.Any(trait => trait.Id == id))
                 return id;
-            var trait = new Trait(presetTraitId ?? Guid.NewGuid(), subject, dataType, none);
+            var trait = new Trait(presetTraitId ?? Guid.NewGuid(), subject, dataType, preset.Conventions?.TraitFieldNameTraitId is Guid fieldNameTraitId ? new Dictionary<Guid, ITraitValue> { [fieldNameTraitId] = new StringTraitValue(DataType.SingleLineText, name) } : none);
             traits.Add(trait);
             return trait.Id;
         }
-        var personNameTraitId = TraitFor(preset.Conventions?.PersonNameTraitId, new BuiltInTraitSubject(BuiltInType.Person), DataType.SingleLineText);
-        var workItemNameTraitId = TraitFor(preset.Conventions?.WorkItemNameTraitId, new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.SingleLineText);
-        var workItemNotesTraitId = TraitFor(null, new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.MultiLineText);
-        var timeSliceNotesTraitId = TraitFor(null, new BuiltInTraitSubject(BuiltInType.TimeSlice), DataType.MultiLineText);
-        var attributeTraitIds = database.Attributes.ToDictionary(attribute => attribute.Id, attribute => TraitFor(null, new BuiltInTraitSubject(BuiltInType.WorkItem), attribute.IsEnumerated ? DataType.ListValue : DataType.MultiLineText));
-        var listNameTraitIds = database.Attributes.Where(attribute => attribute.IsEnumerated).ToDictionary(attribute => attribute.Id, attribute => TraitFor(null, new TraitTraitSubject(attributeTraitIds[attribute.Id]), DataType.SingleLineText));
+        var personNameTraitId = TraitFor(preset.Conventions?.PersonNameTraitId, new BuiltInTraitSubject(BuiltInType.Person), DataType.SingleLineText, "Person Name");
+        var workItemNameTraitId = TraitFor(preset.Conventions?.WorkItemNameTraitId, new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.SingleLineText, "Name");
+        var workItemNotesTraitId = TraitFor(null, new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.MultiLineText, "Work Item Notes");
+        var timeSliceNotesTraitId = TraitFor(null, new BuiltInTraitSubject(BuiltInType.TimeSlice), DataType.MultiLineText, "Time Slice Notes");
+        var attributeTraitIds = database.Attributes.ToDictionary(attribute => attribute.Id, attribute => TraitFor(null, new BuiltInTraitSubject(BuiltInType.WorkItem), attribute.IsEnumerated ? DataType.ListValue : DataType.MultiLineText, attribute.Name));
+        var listNameTraitIds = database.Attributes.Where(attribute => attribute.IsEnumerated).ToDictionary(attribute => attribute.Id, attribute => TraitFor(null, new TraitTraitSubject(attributeTraitIds[attribute.Id]), DataType.SingleLineText, $"{attribute.Name} Name"));
         var listValues = database.EnumerationValues.Select(value => new ListValue(value.Id, attributeTraitIds[value.AttributeId], new Dictionary<Guid, ITraitValue> { [listNameTraitIds[value.AttributeId]] = new StringTraitValue(DataType.SingleLineText, value.Name) })).ToList();
         var people = database.People.Select(person => new Person(person.Id, new Dictionary<Guid, ITraitValue> { [personNameTraitId] = new StringTraitValue(DataType.SingleLineText, person.Name) })).ToList();
         var workItems = database.Items.Select(item => {

@@ -2,6 +2,7 @@ using Epiforge.Extensions.Components;
 using Nito.AsyncEx;
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Threading.Tasks;
 using Tachyon.Data;
 using Tachyon.Services.Dynamo;
@@ -30,6 +31,7 @@ namespace Tachyon.Services.Folios
             selectionNameTraitId = options.SelectionNameTraitId;
             dynamoCore.TraitValueCreated += TraitValueChanged;
             dynamoCore.TraitValueUpdated += TraitValueChanged;
+            ((INotifyCollectionChanged)viewManager.Views).CollectionChanged += ViewsChanged;
             workQueueProcessing = Task.Run(ProcessWorkQueueAsync);
             workQueue.Enqueue((null, RenameAllAsync));
         }
@@ -80,6 +82,7 @@ namespace Tachyon.Services.Folios
             {
                 dynamoCore.TraitValueCreated -= TraitValueChanged;
                 dynamoCore.TraitValueUpdated -= TraitValueChanged;
+                ((INotifyCollectionChanged)viewManager.Views).CollectionChanged -= ViewsChanged;
                 workQueue.CompleteAdding();
             }
             return true;
@@ -126,20 +129,33 @@ namespace Tachyon.Services.Folios
         }
 
         /// <summary>
-        /// Names the views of a list value trait's values after the trait.
+        /// Names the views of a list value trait's values after the trait: its values view takes the trait's name, its traits
+        /// view "&lt;name&gt; traits". The name counts as applied once both views have it.
         /// </summary>
         async Task RenameViewsAsync(IDynamoTrait trait)
         {
             if (GetName(trait) is not { } name || (listValueTraitNames.TryGetValue(trait.Id, out var known) && known == name))
                 return;
-            listValueTraitNames[trait.Id] = name;
             await viewManager.Initialization.ConfigureAwait(false);
-            foreach (var view in viewManager.Views.Where(view => view.Kind.Value is TraitSubjectViewKind { TraitSubject: TraitTraitSubject subject } && subject.TraitId == trait.Id && view.Name != name).ToList())
-                await viewManager.UpdateViewAsync(view.Id, name, view.Predicate, view.Visibility).ConfigureAwait(false);
+            var views = viewManager.Views.Select(view => (view, name: view.Kind.Value switch
+            {
+                SelectionViewKind { EntityScope: TraitEntityScope scope } when scope.TraitId == trait.Id => name,
+                TraitSubjectViewKind { TraitSubject: TraitTraitSubject subject } when subject.TraitId == trait.Id => $"{name} traits",
+                _ => null
+            })).Where(named => named.name is not null).ToList();
+            foreach (var (view, viewName) in views)
+            {
+                await view.Initialization.ConfigureAwait(false);
+                if (view.Name != viewName)
+                    await viewManager.UpdateViewAsync(view.Id, viewName!, view.Predicate, view.Visibility).ConfigureAwait(false);
+            }
+            if (views.Count == 2)
+                listValueTraitNames[trait.Id] = name;
         }
 
         public async ValueTask TerminateAsync()
         {
+            ((INotifyCollectionChanged)viewManager.Views).CollectionChanged -= ViewsChanged;
             workQueue.CompleteAdding();
             await workQueueProcessing.ConfigureAwait(false);
         }
@@ -149,6 +165,13 @@ namespace Tachyon.Services.Folios
             // A list value trait's selection or field name changed: its views follow.
             if (e.TraitValue.Entity is IDynamoTrait { DataType: DataType.ListValue } trait && (e.TraitValue.Trait.Id == fieldNameTraitId || e.TraitValue.Trait.Id == selectionNameTraitId))
                 workQueue.Enqueue((trait.Id, () => RenameViewsAsync(trait)));
+        }
+
+        void ViewsChanged(object? sender, NotifyCollectionChangedEventArgs e)
+        {
+            // A list value trait's views are made after the trait: they take its name once they are in.
+            if (e.NewItems?.OfType<IView>().Any(view => view.Kind.Value is SelectionViewKind { EntityScope: TraitEntityScope } or TraitSubjectViewKind { TraitSubject: TraitTraitSubject }) is true)
+                workQueue.Enqueue((null, RenameAllAsync));
         }
 
         #endregion

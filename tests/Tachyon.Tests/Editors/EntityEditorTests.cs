@@ -1,8 +1,10 @@
 using Autofac;
 using Tachyon.Data;
+using Tachyon.Services;
 using Tachyon.Services.Dynamo;
 using Tachyon.Services.Editors;
 using Tachyon.Services.Folios.Editors;
+using Tachyon.Services.Views;
 
 namespace Tachyon.Tests.Editors;
 
@@ -67,5 +69,36 @@ public class EntityEditorTests
         foreach (var id in new[] { workspace.WorkItemId, workspace.OtherWorkItemId })
             Assert.Equal(EditorWorkspace.Monday.AddDays(1), workspace.ValueOf(workspace.Core.TryGetWorkItem(id), workspace.DueTraitId));
         Assert.Equal("Read the mail", workspace.ValueOf(workspace.Core.TryGetWorkItem(workspace.OtherWorkItemId), workspace.NameTraitId));
+    }
+
+    [Fact]
+    public async Task ListFieldOffersItsValuesByTheFirstColumnOfTheListsView()
+    {
+        await using var workspace = await EditorWorkspace.CreateAsync();
+        Guid priorityTraitId = Guid.NewGuid(), levelTraitId = Guid.NewGuid();
+        await workspace.Core.ApplyTransactionAsync(new(
+        [
+            new CreateTraits([new Trait(priorityTraitId, new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.ListValue, new Dictionary<Guid, ITraitValue>()), new Trait(levelTraitId, new TraitTraitSubject(priorityTraitId), DataType.SingleLineText, new Dictionary<Guid, ITraitValue>())]),
+            new CreateListValues([new ListValue(Guid.NewGuid(), priorityTraitId, new Dictionary<Guid, ITraitValue> { [levelTraitId] = new StringTraitValue(DataType.SingleLineText, "High") })]),
+        ], "list", workspace.PersonId));
+        // The choices are named through the selection views of the workspace's running session.
+        await workspace.Store.SetWorkspaceGuidMetadatumAsync(WorkspaceMetadatumKey.PerspectivePersonId, workspace.PersonId);
+        var session = workspace.Scope.Resolve<IClientSession>();
+        await session.InitializeAsync();
+        var viewManager = workspace.Scope.Resolve<IViewManager>();
+        IView? values;
+        while ((values = viewManager.Views.FirstOrDefault(view => view.Kind.Value is SelectionViewKind { EntityScope: TraitEntityScope scope } && scope.TraitId == priorityTraitId)) is null)
+            await Task.Delay(50);
+        await values.Initialization;
+        Assert.True(await viewManager.CreateColumnAsync(values.Id, Guid.NewGuid(), "Level", new FormulaFunctionCallNode(FormulaFunction.TraitValue, [new FormulaGuidNode(BuiltInType.Trait, levelTraitId)])));
+
+        using (var editor = await OpenAsync(workspace, workspace.WorkItemId))
+        {
+            var choice = Assert.Single(Field(editor, priorityTraitId).Choices);
+            for (var wait = 0; wait < 600 && choice.Entry?.Values.Values.FirstOrDefault() is not ViewEntryStringValue; ++wait)
+                await Task.Delay(50);
+            Assert.Equal("High", Assert.IsType<ViewEntryStringValue>(choice.Entry?.Values.Values.FirstOrDefault()).Value);
+        }
+        await session.TerminateAsync();
     }
 }

@@ -139,11 +139,12 @@ public sealed class ClientSessionTests : IDisposable
         await CloseAsync(workspace, session);
     }
 
+    static Stream OpenBuiltIn() => typeof(Tachyon.Client.Components.Dialogs.SetupWorkspaceDialog).Assembly.GetManifestResourceStream("Tachyon.Client.Assets.Presets.GeneralTimeTracking.gs5preset")!;
+
     [Fact]
     public async Task BuiltInPresetNamesWorkItemsAndTimesThem()
     {
         var (workspace, session) = await OpenAsync(NewPath());
-        Stream OpenBuiltIn() => typeof(Tachyon.Client.Components.Dialogs.SetupWorkspaceDialog).Assembly.GetManifestResourceStream("Tachyon.Client.Assets.Presets.GeneralTimeTracking.gs5preset")!;
         await using (var preset = OpenBuiltIn())
             Assert.Empty(await session.CheckPresetAsync(preset));
         await using (var preset = OpenBuiltIn())
@@ -185,6 +186,31 @@ public sealed class ClientSessionTests : IDisposable
     }
 
     [Fact]
+    public async Task ListTraitsViewsAreNamedAfterItAtOnceAndFollowItsRename()
+    {
+        var (workspace, session) = await OpenAsync(NewPath());
+        await using (var preset = OpenBuiltIn())
+            await session.SetupWorkspaceAsync("Dana", preset);
+        var fieldNameTraitId = session.TraitFieldNameTraitId!.Value;
+        var core = workspace.Resolve<IDynamoCore>();
+        var stageId = Guid.NewGuid();
+        async Task ViewsNamedAsync(string name)
+        {
+            var viewManager = workspace.Resolve<IViewManager>();
+            string[] Names() => [.. viewManager.Views.Where(view => view.Kind.Value is SelectionViewKind { EntityScope: TraitEntityScope scope } && scope.TraitId == stageId).Concat(viewManager.Views.Where(view => view.Kind.Value is TraitSubjectViewKind { TraitSubject: TraitTraitSubject subject } && subject.TraitId == stageId)).Select(view => view.Name)];
+            string[] named = [name, $"{name} traits"];
+            for (var wait = 0; wait < 600 && !Names().SequenceEqual(named); ++wait)
+                await Task.Delay(50);
+            Assert.Equal(named, Names());
+        }
+        await core.ApplyTransactionAsync(new DynamoTransaction([new CreateTraits([new Trait(stageId, new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.ListValue, new Dictionary<Guid, ITraitValue> { [fieldNameTraitId] = new StringTraitValue(DataType.SingleLineText, "Stage") })])], "list", session.PerspectivePersonId));
+        await ViewsNamedAsync("Stage");
+        await core.ApplyTransactionAsync(new DynamoTransaction([new UpdateTraitTraitValues(stageId, new Dictionary<Guid, ITraitValueChange> { [fieldNameTraitId] = new StringTraitValueChange(DataType.SingleLineText, "Stage", "Phase") })], "rename", session.PerspectivePersonId));
+        await ViewsNamedAsync("Phase");
+        await CloseAsync(workspace, session);
+    }
+
+    [Fact]
     public async Task PresetViewNamingAMissingTraitIsAFault()
     {
         var (workspace, session) = await OpenAsync(NewPath());
@@ -206,17 +232,17 @@ public sealed class ClientSessionTests : IDisposable
     public async Task Grindstone4DatabaseIsImportedWithItsTime()
     {
         var (workspace, session) = await OpenAsync(NewPath());
-        Guid me = Guid.NewGuid(), colleague = Guid.NewGuid(), item = Guid.NewGuid(), mine = Guid.NewGuid(), theirs = Guid.NewGuid();
+        Guid me = Guid.NewGuid(), colleague = Guid.NewGuid(), item = Guid.NewGuid(), mine = Guid.NewGuid(), theirs = Guid.NewGuid(), fieldNameTraitId = Guid.NewGuid();
         var database = new Grindstone4Database
         {
-            Attributes = [], AttributeValues = [], EnumerationValues = [], Interests = [], PeriodsTiming = [], PersonId = me,
+            Attributes = [new Grindstone4Attribute { Id = Guid.NewGuid(), Name = "Client", IsEnumerated = true }], AttributeValues = [], EnumerationValues = [], Interests = [], PeriodsTiming = [], PersonId = me,
             People = [new Grindstone4Person { Id = me, Name = "Ada" }, new Grindstone4Person { Id = colleague, Name = "Grace" }],
             Items = [new Grindstone4Item { Id = item, Name = "Report" }],
             Periods = [new Grindstone4Period { Id = mine, ItemId = item, PersonId = me, Start = start, End = start.AddHours(1) }, new Grindstone4Period { Id = theirs, ItemId = item, PersonId = colleague, Start = start, End = start.AddHours(2) }],
             Views = [new Grindstone4View { Id = Guid.NewGuid(), Name = "Items", Type = Grindstone4ViewType.Item, Filters = [] }, new Grindstone4View { Id = Guid.NewGuid(), Name = "Values", Type = Grindstone4ViewType.EnumerationValue, Filters = [] }]
         };
         using var preset = new MemoryStream();
-        await PresetSerializer.WriteAsync(preset, new PresetDocument { Name = "Empty" });
+        await PresetSerializer.WriteAsync(preset, new PresetDocument { Name = "Empty", Traits = [new Trait(fieldNameTraitId, new BuiltInTraitSubject(BuiltInType.Trait), DataType.SingleLineText, none)], Conventions = new() { TraitFieldNameTraitId = fieldNameTraitId } });
         preset.Position = 0;
         var result = await session.SetupWorkspaceAsync(database, preset);
         Assert.Equal(["Values"], result.ViewsLeftBehind);
@@ -224,6 +250,9 @@ public sealed class ClientSessionTests : IDisposable
         var core = workspace.Resolve<IDynamoCore>();
         Assert.Equal((colleague, TimeSpan.FromHours(2)), (core.TryGetTimeSlice(theirs)!.Assignment.Person.Id, core.TryGetTimeSlice(theirs)!.Range.End - start));
         Assert.Equal(item, core.TryGetTimeSlice(mine)!.Assignment.WorkItem.Id);
+        // Each trait the import adds has a Field Name: an attribute's is the attribute's own name.
+        using (var traits = await core.QueryEntitiesAsync(new BuiltInEntityScope(BuiltInType.Trait)))
+            Assert.Equal(["Client", "Client Name", "Name", "Person Name", "Time Slice Notes", "Work Item Notes"], traits.Where(trait => trait.Id != fieldNameTraitId).Select(trait => core.QueryTraitValue(trait, core.TryGetTrait(fieldNameTraitId)!).Value as string).Order(StringComparer.Ordinal));
         await CloseAsync(workspace, session);
     }
 

@@ -173,6 +173,7 @@ public partial class FolioEntityEditor : SyncDisposable, IEntityEditor
 				Source = intrinsicValue,
 				Default = defaults.GetValueOrDefault(intrinsicValue),
 				Preset = presets.GetValueOrDefault(intrinsicValue),
+				ChoicesPager = await OpenChoicesPagerAsync(intrinsicValue).ConfigureAwait(false),
 				IsRequired = true
 			})));
 		await SynchronizeTraitFieldsAsync().ConfigureAwait(false);
@@ -192,6 +193,9 @@ public partial class FolioEntityEditor : SyncDisposable, IEntityEditor
 		}).ConfigureAwait(false);
 		var createField = lifetimeScope.Resolve<Func<EntityEditorFieldOptions, FolioEntityEditorField>>();
 		var fields = traitFields.OfType<FolioEntityEditorField>().ToList();
+		var choicesPagers = new Dictionary<IDynamoTrait, IViewPerspectivePager?>();
+		foreach (var trait in traits.Where(trait => !fields.Any(field => field.RuntimeSource.IsT1 && field.RuntimeSource.AsT1.Equals(trait))))
+			choicesPagers[trait] = await OpenChoicesPagerAsync(OneOf.OneOf<IntrinsicValue, IDynamoTrait>.FromT1(trait)).ConfigureAwait(false);
 		var next = traits.Select(trait => fields.FirstOrDefault(field => field.RuntimeSource.IsT1 && field.RuntimeSource.AsT1.Equals(trait)) ?? Observe(createField(new()
 		{
 			Editor = this,
@@ -200,6 +204,7 @@ public partial class FolioEntityEditor : SyncDisposable, IEntityEditor
 			NameTrait = fieldNameTrait,
 			HasSeed = traitValues.ContainsKey(trait.Id),
 			Seed = traitValues.GetValueOrDefault(trait.Id),
+			ChoicesPager = choicesPagers[trait],
 			IsRequired = nameTrait is not null && trait.Equals(nameTrait)
 		}))).OrderBy(field => DisplayOrderOf(field.RuntimeSource.AsT1)).ThenBy(field => field.Name, StringComparer.CurrentCulture).Cast<IEntityEditorField>().ToList();
 		foreach (var departed in traitFields.Except(next).ToList())
@@ -207,6 +212,16 @@ public partial class FolioEntityEditor : SyncDisposable, IEntityEditor
 		traitFields.Reset(next);
 		Update();
 	}
+
+	/// <summary>
+	/// The selection pager of the scope whose entities are the values of a field of the source, opened as the running
+	/// session opens selection pagers, so that the field's choices carry their names (the first column of that scope's
+	/// selection view); none when that scope has no selection view. The field lets go of it.
+	/// </summary>
+	async Task<IViewPerspectivePager?> OpenChoicesPagerAsync(OneOf.OneOf<IntrinsicValue, IDynamoTrait> source) =>
+		FolioEntityEditorField.ChoiceScopeOf(source) is { } choiceScope && lifetimeScope.Resolve<IClientSession>() is { PerspectivePersonId: var personId } session && personId != Guid.Empty
+			&& lifetimeScope.Resolve<IViewManager>().Views.Any(view => view.Kind.Value is SelectionViewKind { EntityScope: var viewScope } && viewScope.Equals(choiceScope))
+			? await session.OpenViewPerspectivePagerForSelectionAsync(choiceScope).ConfigureAwait(false) : null;
 
 	bool IsAboutSubject(IDynamoTrait trait)
 	{

@@ -262,6 +262,7 @@ public partial class FolioEntityEditorField : SyncDisposable, IEntityEditorField
                 SynchronizeChoices(entries.Select(entry => (Value: (object)entry.EntityId, Entry: (IViewEntry?)entry)));
             });
             subscriptions.Add(observation.Dispose);
+            subscriptions.Add(choicesPager.Dispose);
         }
         else if (DataType is DataType.DataType)
             choices.AddRange(traitValueDataTypes.Select(dataType => new FolioEntityEditorFieldValueChoice(dataType, null, false)));
@@ -292,14 +293,16 @@ public partial class FolioEntityEditorField : SyncDisposable, IEntityEditorField
     /// <summary>
     /// The entities that may be chosen for a field of an entity type.
     /// </summary>
-    internal IEntityScope? ChoiceScope => DataType switch
+    internal IEntityScope? ChoiceScope => ChoiceScopeOf(RuntimeSource);
+
+    internal static IEntityScope? ChoiceScopeOf(OneOf<IntrinsicValue, IDynamoTrait> source) => source.Match(DataTypeOf, trait => trait.DataType) switch
     {
         DataType.Person => new BuiltInEntityScope(BuiltInType.Person),
         DataType.WorkItem => new BuiltInEntityScope(BuiltInType.WorkItem),
         DataType.Assignment => new BuiltInEntityScope(BuiltInType.Assignment),
         DataType.TimeSlice => new BuiltInEntityScope(BuiltInType.TimeSlice),
         DataType.Trait => new BuiltInEntityScope(BuiltInType.Trait),
-        DataType.ListValue when RuntimeSource.IsT1 => new TraitEntityScope(RuntimeSource.AsT1.Id),
+        DataType.ListValue when source.IsT1 => new TraitEntityScope(source.AsT1.Id),
         _ => null
     };
 
