@@ -93,6 +93,8 @@ public partial class FolioEntityEditor : SyncDisposable, IEntityEditor
 		this.dynamoCore = dynamoCore;
 		this.dataStore = dataStore;
 		this.lifetimeScope = lifetimeScope;
+		clientSession = lifetimeScope.Resolve<IClientSession>();
+		viewManager = lifetimeScope.Resolve<IViewManager>();
 		choiceFor = options.ChoiceFor;
 		defaults = options.Defaults ?? new Dictionary<IntrinsicValue, object?>();
 		fieldDisplayOrderTraitId = options.FieldDisplayOrderTraitId;
@@ -214,14 +216,22 @@ public partial class FolioEntityEditor : SyncDisposable, IEntityEditor
 	}
 
 	/// <summary>
-	/// The selection pager of the scope whose entities are the values of a field of the source, opened as the running
-	/// session opens selection pagers, so that the field's choices carry their names (the first column of that scope's
-	/// selection view); none when that scope has no selection view. The field lets go of it.
+	/// The selection pager of the scope whose entities are the values of a field of the source, opened once for the
+	/// editor as the running session opens selection pagers, so that the field's choices carry their names (the first
+	/// column of that scope's selection view); none when that scope has no selection view.
 	/// </summary>
-	async Task<IViewPerspectivePager?> OpenChoicesPagerAsync(OneOf.OneOf<IntrinsicValue, IDynamoTrait> source) =>
-		FolioEntityEditorField.ChoiceScopeOf(source) is { } choiceScope && lifetimeScope.Resolve<IClientSession>() is { PerspectivePersonId: var personId } session && personId != Guid.Empty
-			&& lifetimeScope.Resolve<IViewManager>().Views.Any(view => view.Kind.Value is SelectionViewKind { EntityScope: var viewScope } && viewScope.Equals(choiceScope))
-			? await session.OpenViewPerspectivePagerForSelectionAsync(choiceScope).ConfigureAwait(false) : null;
+	async Task<IViewPerspectivePager?> OpenChoicesPagerAsync(OneOf.OneOf<IntrinsicValue, IDynamoTrait> source)
+	{
+		if (FolioEntityEditorField.ChoiceScopeOf(source) is not { } choiceScope || clientSession.PerspectivePersonId == Guid.Empty
+			|| !viewManager.Views.Any(view => view.Kind.Value is SelectionViewKind { EntityScope: var viewScope } && viewScope.Equals(choiceScope)))
+			return null;
+		using (await selectionPagersLock.LockAsync().ConfigureAwait(false))
+		{
+			if (!selectionPagers.TryGetValue(choiceScope, out var pager))
+				selectionPagers[choiceScope] = pager = await clientSession.OpenViewPerspectivePagerForSelectionAsync(choiceScope).ConfigureAwait(false);
+			return pager;
+		}
+	}
 
 	bool IsAboutSubject(IDynamoTrait trait)
 	{
@@ -377,6 +387,8 @@ public partial class FolioEntityEditor : SyncDisposable, IEntityEditor
 				field.Dispose();
 			}
 			traitFieldsMirror.Dispose();
+			foreach (var pager in selectionPagers.Values)
+				pager.Dispose();
 		}
 		return true;
 	}

@@ -262,7 +262,6 @@ public partial class FolioEntityEditorField : SyncDisposable, IEntityEditorField
                 SynchronizeChoices(entries.Select(entry => (Value: (object)entry.EntityId, Entry: (IViewEntry?)entry)));
             });
             subscriptions.Add(observation.Dispose);
-            subscriptions.Add(choicesPager.Dispose);
         }
         else if (DataType is DataType.DataType)
             choices.AddRange(traitValueDataTypes.Select(dataType => new FolioEntityEditorFieldValueChoice(dataType, null, false)));
