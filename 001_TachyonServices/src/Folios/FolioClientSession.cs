@@ -288,6 +288,10 @@ namespace Tachyon.Services.Folios
             {
                 if (!await timingFormulasManager.ApplyTimingFormulaChangesAsync(changes))
                     return false;
+                // The defaults the person leaves chosen ("Use this one") become the person's own choices, which the
+                // refresh puts over the defaults.
+                foreach (var (kind, timingFormulaId) in timingFormulasManager.GetSnapshot().WiredFormulaIds)
+                    await dataStore.SetPersonTimingFormulaAsync(perspectivePersonId, kind, timingFormulaId);
                 // The snapshot is taken after the changes, so the mirror is built from the
                 // manager's new state.
                 await MirrorTimingFormulasAsync(timingFormulasManager.GetSnapshot().Formulas);
@@ -316,7 +320,7 @@ namespace Tachyon.Services.Folios
             using (timingFormulaChoicesGate.EnterScope())
             {
                 foreach (var (kind, choiceId) in wiredFormulaIds)
-                    timingFormulaChoices.TryAdd(kind, choiceId);
+                    timingFormulaChoices[kind] = choiceId;
                 foreach (var (kind, choiceId) in personTimingFormulaIds)
                     timingFormulaChoices[kind] = choiceId;
             }

@@ -82,10 +82,12 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		layout.WaitForElement(item).Click();
 	}
 
-	/// <summary>Creates "Consulting Preset" from the open workspace, saved for later.</summary>
-	static void CreatePresetSavedForLater (IRenderedComponent<MainLayout> layout) {
+	/// <summary>Creates "Consulting Preset" from the open workspace, saved for later, with the description when one is given.</summary>
+	static void CreatePresetSavedForLater (IRenderedComponent<MainLayout> layout, string? description = null) {
 		ChooseFromMenu(layout, ".menu-create-preset");
 		layout.WaitForElement(".preset-name input", TimeSpan.FromSeconds(30)).Input("Consulting Preset");
+		if (description is not null)
+			layout.Find(".preset-description textarea").Change(description);
 		layout.Find(".preset-saves-for-later input").Change(true);
 		layout.WaitForElement("button.preset-create:not([disabled])").Click();
 	}
@@ -142,6 +144,10 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 
 		CreatePresetSavedForLater(layout);
 		layout.WaitForAssertion(() => Assert.Empty(layout.FindAll(".create-preset-dialog")), TimeSpan.FromSeconds(30));
+		// Saved for later again under its name, the newer preset takes the older one's place.
+		CreatePresetSavedForLater(layout, "Newer");
+		layout.WaitForAssertion(() => Assert.Empty(layout.FindAll(".create-preset-dialog")), TimeSpan.FromSeconds(30));
+		Assert.Equal("Newer", (await PresetFiles.ReadAsync(Assert.Single(new DirectoryInfo(Path.Join(data.FullName, "My Presets")).GetFiles()))).Description);
 
 		ChooseFromMenu(layout, ".mud-menu-item");
 		CreateWorkspace(layout, "Second");

@@ -176,6 +176,21 @@ public sealed class ViewsUiTests : IAsyncLifetime {
 	}
 
 	[Fact]
+	public void EmptyArgumentsInTheFormulaBuilderAreNamedForTheirOwnParameters () {
+		var dialogs = context.Render<MudDialogProvider>();
+		_ = dialogs.InvokeAsync(() => context.Services.GetRequiredService<IDialogService>().ShowCreateViewDialogAsync(context.Services.GetRequiredService<IBlazorFramework>(), session, new BuiltInEntityScope(BuiltInType.WorkItem)));
+		dialogs.WaitForElement(".view-editor-dialog .view-name input", TimeSpan.FromSeconds(10)).Input("Work");
+		Click(dialogs, ".view-editor-dialog button.add-column");
+		Click(dialogs, ".column-pattern-dialog .pattern");
+		Click(dialogs, ".column-pattern-dialog button.pattern-customize:not([disabled])");
+
+		// Sum chosen again for the function's slot empties its arguments, each named for Sum's parameter in its place.
+		Click(dialogs, ".formula-builder-dialog .formula-function");
+		dialogs.WaitForAssertion(() => dialogs.FindAll(".formula-choice-dialog .formula-choice").First(choice => choice.TextContent.Trim().StartsWith("Sum")).Click(), TimeSpan.FromSeconds(10));
+		dialogs.WaitForAssertion(() => Assert.Equal(["subject", "measure"], dialogs.FindAll(".formula-builder-dialog .formula-empty").Select(empty => empty.TextContent.Trim())), TimeSpan.FromSeconds(10));
+	}
+
+	[Fact]
 	public async Task ShowsTheDiagnosticOfATypedFormulaWithATypeError () {
 		var editor = await session.StartCreatingViewAsync(new BuiltInEntityScope(BuiltInType.WorkItem));
 		using var labels = new FormulaLabels(session, editor);

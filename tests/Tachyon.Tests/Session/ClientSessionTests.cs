@@ -140,6 +140,30 @@ public sealed class ClientSessionTests : IDisposable
     }
 
     [Fact]
+    public async Task TimingFormulaMadeTheDefaultBecomesTheSessionsChoice()
+    {
+        var (workspace, session) = await OpenAsync(NewPath());
+        await session.SetupWorkspaceAsync("Ada");
+        var readout = new FormulaFunctionCallNode(FormulaFunction.Sum, [new FormulaSubjectNode(new BuiltInTraitSubject(BuiltInType.TimeSlice)), new FormulaFormulaNode(new FormulaIntrinsicValueNode(IntrinsicValue.TimeSliceRangeLength))]);
+        Guid first = Guid.NewGuid(), second = Guid.NewGuid();
+        // A session whose person has chosen no readout follows each new default of the workspace.
+        foreach (var readoutId in new[] { first, second })
+        {
+            await workspace.Resolve<ITimingFormulaManager>().ApplyTimingFormulaChangesAsync(new([new(readoutId, TimingFormulaKind.Readout, "Time", readout)], null, null, new Dictionary<TimingFormulaKind, Guid> { [TimingFormulaKind.Readout] = readoutId }));
+            await WhenAsync(session, nameof(IClientSession.TimingReadoutFormulaId), () => session.TimingReadoutFormulaId, chosen => chosen == readoutId);
+        }
+        // One whose person has chosen a readout takes the one made the default in the timing formulas dialog ("Use this one", then OK).
+        await session.SetTimingFormulaAsync(first);
+        using var editor = await session.StartEditingTimingFormulasAsync();
+        await editor.Initialization;
+        var made = editor.CreateFormula(TimingFormulaKind.Readout, "Time on item", readout);
+        made.MakeDefault();
+        Assert.True(await editor.CommitAsync());
+        await WhenAsync(session, nameof(IClientSession.TimingReadoutFormulaId), () => session.TimingReadoutFormulaId, chosen => chosen == made.Id);
+        await CloseAsync(workspace, session);
+    }
+
+    [Fact]
     public async Task BuiltInPresetNamesWorkItemsAndTimesThem()
     {
         var (workspace, session) = await OpenAsync(NewPath());

@@ -79,7 +79,7 @@ public partial class CreatePresetDialog : ReactiveComponentBase
                 // It is also handed to the person as a file, to share or to set a workspace up from elsewhere.
                 if (savesForLater)
                 {
-                    await PresetFiles.SaveAsync(preset.ToArray());
+                    await PresetFiles.SaveAsync(preset.ToArray(), await PresetFiles.FindSavedAsync(options.Name));
                     await FileSaver.SaveAsync(FileSystem.MakeFilenameLegal($"{options.Name}{PresetFiles.Extension}"), new MemoryStream(preset.ToArray()));
                 }
                 MudDialog.Close(DialogResult.Ok(preset));

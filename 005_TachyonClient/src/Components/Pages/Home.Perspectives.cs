@@ -1,4 +1,5 @@
 using MudBlazor;
+using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Tachyon.Data;
 using Tachyon.Services;
@@ -97,6 +98,33 @@ namespace Tachyon.Client.Components.Pages {
                     await Task.Delay(100);
                 }
             }).Forget();
+        }
+    }
+
+    /// <summary>
+    /// The items of Home's views tree, rendered from this component's second render on. After its first render MudBlazor's
+    /// tree goes through its items and renders each again, which renders whatever waits to render too: Home, when a
+    /// perspective of the session just opened has arrived, and the items Home adds then change the tree's while it goes
+    /// through them. Rendered inside the tree, this renders after it, so the tree has no items yet to go through.
+    /// </summary>
+    public sealed class ViewsTreeItems : ComponentBase {
+        bool isShown;
+
+        [Parameter] public RenderFragment? ChildContent { get; set; }
+
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        {
+            if (isShown)
+                builder.AddContent(0, ChildContent);
+        }
+
+        protected override void OnAfterRender(bool firstRender)
+        {
+            if (firstRender)
+            {
+                isShown = true;
+                StateHasChanged();
+            }
         }
     }
 }
