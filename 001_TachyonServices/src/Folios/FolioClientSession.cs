@@ -286,11 +286,12 @@ namespace Tachyon.Services.Folios
             Trace.TraceInformation("Tachyon Folio timing formulas changed; refreshing timing.");
             try
             {
+                var formerDefaults = timingFormulasManager.GetSnapshot().WiredFormulaIds;
                 if (!await timingFormulasManager.ApplyTimingFormulaChangesAsync(changes))
                     return false;
-                // The defaults the person leaves chosen ("Use this one") become the person's own choices, which the
-                // refresh puts over the defaults.
-                foreach (var (kind, timingFormulaId) in timingFormulasManager.GetSnapshot().WiredFormulaIds)
+                // A default the person changed ("Use this one") becomes the person's own choice, which the refresh puts
+                // over the defaults.
+                foreach (var (kind, timingFormulaId) in timingFormulasManager.GetSnapshot().WiredFormulaIds.Where(pair => !formerDefaults.TryGetValue(pair.Key, out var former) || former != pair.Value))
                     await dataStore.SetPersonTimingFormulaAsync(perspectivePersonId, kind, timingFormulaId);
                 // The snapshot is taken after the changes, so the mirror is built from the
                 // manager's new state.

@@ -78,8 +78,8 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		layout.WaitForAssertion(() => Assert.Contains($"{name} is open", layout.Find(".workspace-ready").TextContent), TimeSpan.FromSeconds(30));
 
 	static void ChooseFromMenu (IRenderedComponent<MainLayout> layout, string item) {
-		layout.Find("button[aria-label='Main menu']").Click();
-		layout.WaitForElement(item).Click();
+		Click(layout, "button[aria-label='Main menu']");
+		Click(layout, item);
 	}
 
 	/// <summary>Creates "Consulting Preset" from the open workspace, saved for later, with the description when one is given.</summary>
