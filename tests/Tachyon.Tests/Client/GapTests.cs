@@ -26,9 +26,9 @@ public sealed class GapTests
 
         var gapText = $"{day.AddHours(10).ToLocalTime():ddd d MMM} {day.AddHours(10).ToLocalTime():t} –";
         layout.WaitForAssertion(() => layout.FindAll(".detected-gap").First(gap => gap.TextContent.Contains(gapText)).QuerySelector("input")!.Change(true), TimeSpan.FromSeconds(10));
-        layout.WaitForElement("button.gap-detector-fill:not([disabled])").Click();
+        layout.WaitForAssertion(() => layout.Find("button.gap-detector-fill:not([disabled])").Click(), TimeSpan.FromSeconds(10));
         layout.WaitForAssertion(() => layout.FindAll(".fill-gaps-subject")[0].Click(), TimeSpan.FromSeconds(10));
-        layout.WaitForElement("button.fill-gaps-ok:not([disabled])").Click();
+        layout.WaitForAssertion(() => layout.Find("button.fill-gaps-ok:not([disabled])").Click(), TimeSpan.FromSeconds(10));
 
         layout.WaitForAssertion(() => Assert.DoesNotContain(layout.FindAll(".detected-gap"), gap => gap.TextContent.Contains(gapText)), TimeSpan.FromSeconds(10));
         using var detector = await workspace.Session.StartDetectingGapsAsync();

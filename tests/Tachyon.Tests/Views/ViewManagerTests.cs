@@ -170,7 +170,7 @@ public sealed class ViewManagerTests : IDisposable, IFormulaTextNames
             await Task.Delay(i);
             Assert.True(await Views.CreateColumnAsync(viewId, columnId, $"Team {i}", Formula("TraitValue([Team])")));
             var deadline = DateTime.UtcNow.AddSeconds(10);
-            while (view.ViewPerspectives.FirstOrDefault(perspective => perspective.PerspectivePersonId == newcomer)?.OrderedColumns.Any(column => column.Id == columnId) is not true)
+            while (view.ViewPerspectives.ToArray().FirstOrDefault(perspective => perspective.PerspectivePersonId == newcomer)?.OrderedColumns.Any(column => column.Id == columnId) is not true)
             {
                 Assert.True(DateTime.UtcNow < deadline, $"column {i} did not reach the newcomer's perspective");
                 await Task.Delay(10);
