@@ -117,6 +117,7 @@ public sealed class ClientWorkspace : IAsyncDisposable
         await Context.DisposeAsync();
         await host.DisposeAsync();
         SqliteConnection.ClearAllPools();
-        data.Delete(recursive: true);
+        // A file a store may still be writing can keep the folder for a moment; it is a temp folder.
+        try { data.Delete(recursive: true); } catch (IOException) { }
     }
 }
