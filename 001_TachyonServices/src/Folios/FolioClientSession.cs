@@ -652,6 +652,9 @@ namespace Tachyon.Services.Folios
             await synchronizationContext;
             try
             {
+                // An entity category is labelled by the selection view of its scope, as in the display pager.
+                if (viewPerspective is FolioViewPerspective folioViewPerspective)
+                    return await folioViewPerspective.OpenChartAsync(definition, (await GetSelectionPerspectivesAsync()).Where(pair => pair.Value is IFolioViewPerspective).ToDictionary(pair => pair.Key, pair => (IFolioViewPerspective)pair.Value));
                 return await viewPerspective.OpenChartAsync(definition);
             }
             catch (Exception exception)

@@ -75,10 +75,11 @@ public class EntityEditorTests
     public async Task ListFieldOffersItsValuesByTheFirstColumnOfTheListsView()
     {
         await using var workspace = await EditorWorkspace.CreateAsync();
-        Guid priorityTraitId = Guid.NewGuid(), levelTraitId = Guid.NewGuid();
+        Guid priorityTraitId = Guid.NewGuid(), levelTraitId = Guid.NewGuid(), fieldNameTraitId = Guid.NewGuid();
         await workspace.Core.ApplyTransactionAsync(new(
         [
-            new CreateTraits([new Trait(priorityTraitId, new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.ListValue, new Dictionary<Guid, ITraitValue>()), new Trait(levelTraitId, new TraitTraitSubject(priorityTraitId), DataType.SingleLineText, new Dictionary<Guid, ITraitValue>())]),
+            new CreateTraits([new Trait(fieldNameTraitId, new BuiltInTraitSubject(BuiltInType.Trait), DataType.SingleLineText, new Dictionary<Guid, ITraitValue>())]),
+            new CreateTraits([new Trait(priorityTraitId, new BuiltInTraitSubject(BuiltInType.WorkItem), DataType.ListValue, new Dictionary<Guid, ITraitValue> { [fieldNameTraitId] = new StringTraitValue(DataType.SingleLineText, "Priority") }), new Trait(levelTraitId, new TraitTraitSubject(priorityTraitId), DataType.SingleLineText, new Dictionary<Guid, ITraitValue>())]),
             new CreateListValues([new ListValue(Guid.NewGuid(), priorityTraitId, new Dictionary<Guid, ITraitValue> { [levelTraitId] = new StringTraitValue(DataType.SingleLineText, "High") })]),
         ], "list", workspace.PersonId));
         // The choices are named through the selection views of the workspace's running session.
@@ -98,6 +99,18 @@ public class EntityEditorTests
             for (var wait = 0; wait < 600 && choice.Entry?.Values.Values.FirstOrDefault() is not ViewEntryStringValue; ++wait)
                 await Task.Delay(50);
             Assert.Equal("High", Assert.IsType<ViewEntryStringValue>(choice.Entry?.Values.Values.FirstOrDefault()).Value);
+        }
+        // A new trait's subject offers the list's values by the list's name, as the trait selection view names it.
+        var traits = viewManager.Views.Single(view => view.Kind.Value is SelectionViewKind { EntityScope: BuiltInEntityScope { BuiltInType: BuiltInType.Trait } });
+        await traits.Initialization;
+        Assert.True(await viewManager.CreateColumnAsync(traits.Id, Guid.NewGuid(), "Name", new FormulaFunctionCallNode(FormulaFunction.TraitValue, [new FormulaGuidNode(BuiltInType.Trait, fieldNameTraitId)])));
+        using (var editor = workspace.Scope.Resolve<Func<EntityEditorOptions, IEntityEditor>>()(new() { EntityIds = [], Scope = new BuiltInEntityScope(BuiltInType.Trait) }))
+        {
+            await editor.Initialization;
+            var choice = editor.IntrinsicFields.Single(field => field.Source.AsT0 is IntrinsicValue.TraitSubject).Choices.Single(choice => Equals(choice.Value, new TraitTraitSubject(priorityTraitId)));
+            for (var wait = 0; wait < 600 && choice.Entry?.Values.Values.FirstOrDefault() is not ViewEntryStringValue; ++wait)
+                await Task.Delay(50);
+            Assert.Equal("Priority", Assert.IsType<ViewEntryStringValue>(choice.Entry?.Values.Values.FirstOrDefault()).Value);
         }
         await session.TerminateAsync();
     }

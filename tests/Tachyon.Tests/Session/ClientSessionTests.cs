@@ -196,6 +196,14 @@ public sealed class ClientSessionTests : IDisposable
         var slices = builtIn.Single(perspective => perspective.View.Name == "TimeSlice");
         using (var pager = await session.OpenViewPerspectivePagerForDisplayAsync(slices, new ViewPerspectivePagerPagination(null, 0)))
             Assert.Equal("Write report", Assert.IsType<ViewEntryEntityValue>(Assert.Single(pager.Entries).Values[slices.OrderedColumns[1].Id]).Label);
+        // So is a chart's category, and its CSV row.
+        using (var chart = await session.OpenChartAsync(slices, new ChartDefinition { CategoryColumnId = slices.OrderedColumns[1].Id }))
+        {
+            Assert.Equal("Write report", Assert.IsType<ViewEntryEntityValue>(Assert.Single(chart.Data.Categories).Value).Label);
+            using var csv = new StringWriter();
+            await chart.WriteCsvAsync(csv);
+            Assert.Contains("Write report,1", csv.ToString());
+        }
         await CloseAsync(workspace, session);
     }
 

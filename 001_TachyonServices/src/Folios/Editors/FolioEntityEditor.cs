@@ -222,7 +222,8 @@ public partial class FolioEntityEditor : SyncDisposable, IEntityEditor
 	/// </summary>
 	async Task<IViewPerspectivePager?> OpenChoicesPagerAsync(OneOf.OneOf<IntrinsicValue, IDynamoTrait> source)
 	{
-		if (FolioEntityEditorField.ChoiceScopeOf(source) is not { } choiceScope || clientSession.PerspectivePersonId == Guid.Empty
+		// A trait's subject names a list's values by its list trait, as the trait selection view names it.
+		if ((FolioEntityEditorField.ChoiceScopeOf(source) ?? (source.IsT0 && source.AsT0 is IntrinsicValue.TraitSubject ? new BuiltInEntityScope(BuiltInType.Trait) : null)) is not { } choiceScope || clientSession.PerspectivePersonId == Guid.Empty
 			|| !viewManager.Views.Any(view => view.Kind.Value is SelectionViewKind { EntityScope: var viewScope } && viewScope.Equals(choiceScope)))
 			return null;
 		using (await selectionPagersLock.LockAsync().ConfigureAwait(false))

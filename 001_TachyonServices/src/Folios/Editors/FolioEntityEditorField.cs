@@ -254,7 +254,7 @@ public partial class FolioEntityEditorField : SyncDisposable, IEntityEditorField
             });
             SynchronizeChoices(choiceQuery);
         }
-        else if (choicesPager is not null)
+        else if (choicesPager is not null && DataType is not DataType.Subject)
         {
             var observation = choicesPager.ObserveEntries(entries =>
             {
@@ -266,12 +266,21 @@ public partial class FolioEntityEditorField : SyncDisposable, IEntityEditorField
         else if (DataType is DataType.DataType)
             choices.AddRange(traitValueDataTypes.Select(dataType => new FolioEntityEditorFieldValueChoice(dataType, null, false)));
         else if (DataType is DataType.Subject)
-            choices.AddRange(dynamoCore.Read(() =>
+        {
+            var subjects = dynamoCore.Read(() =>
             {
                 // A trait describes a built-in type, or the list values of a list trait.
                 using var traits = dynamoCore.QueryEntities(new BuiltInEntityScope(BuiltInType.Trait));
-                return Enum.GetValues<BuiltInType>().Select(type => (ITraitSubject)new BuiltInTraitSubject(type)).Concat(traits.OfType<IDynamoTrait>().Where(trait => trait.DataType is DataType.ListValue).Select(trait => new TraitTraitSubject(trait.Id))).Select(subject => new FolioEntityEditorFieldValueChoice(subject, null, false)).ToList();
-            }));
+                return Enum.GetValues<BuiltInType>().Select(type => (ITraitSubject)new BuiltInTraitSubject(type)).Concat(traits.OfType<IDynamoTrait>().Where(trait => trait.DataType is DataType.ListValue).Select(trait => new TraitTraitSubject(trait.Id))).ToList();
+            });
+            // A list's values carry the list trait's entry in the trait selection view, which names it.
+            void synchronizeSubjects(IReadOnlyList<IViewEntry> entries) =>
+                SynchronizeChoices(subjects.Select(subject => (Value: (object)subject, Entry: subject is TraitTraitSubject { TraitId: var traitId } ? entries.FirstOrDefault(entry => entry.EntityId == traitId) : null)));
+            if (choicesPager is null)
+                synchronizeSubjects([]);
+            else
+                subscriptions.Add(choicesPager.ObserveEntries(synchronizeSubjects).Dispose);
+        }
         canCreateChoice = readOnlyReason is EntityEditorFieldReadOnlyReason.None && DataType is DataType.Person or DataType.WorkItem or DataType.Trait or DataType.ListValue;
         Initialization = Task.CompletedTask;
         Update();
