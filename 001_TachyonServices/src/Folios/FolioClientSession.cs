@@ -456,6 +456,12 @@ namespace Tachyon.Services.Folios
             return selectionPerspectives;
         }
 
+        /// <summary>
+        /// The selection perspectives a Folio pager or chart labels the entities in its columns by.
+        /// </summary>
+        async Task<IReadOnlyDictionary<IEntityScope, IFolioViewPerspective>> GetFolioSelectionPerspectivesAsync() =>
+            (await GetSelectionPerspectivesAsync()).Where(pair => pair.Value is IFolioViewPerspective).ToDictionary(pair => pair.Key, pair => (IFolioViewPerspective)pair.Value);
+
         public async ValueTask<WorkSchedule> GetWorkScheduleAsync(Guid? personId = null)
         {
             // With no person given, the schedule is resolved for the session's perspective person.
@@ -654,7 +660,7 @@ namespace Tachyon.Services.Folios
             {
                 // An entity category is labelled by the selection view of its scope, as in the display pager.
                 if (viewPerspective is FolioViewPerspective folioViewPerspective)
-                    return await folioViewPerspective.OpenChartAsync(definition, (await GetSelectionPerspectivesAsync()).Where(pair => pair.Value is IFolioViewPerspective).ToDictionary(pair => pair.Key, pair => (IFolioViewPerspective)pair.Value));
+                    return await folioViewPerspective.OpenChartAsync(definition, await GetFolioSelectionPerspectivesAsync());
                 return await viewPerspective.OpenChartAsync(definition);
             }
             catch (Exception exception)
@@ -677,7 +683,7 @@ namespace Tachyon.Services.Folios
             await synchronizationContext;
             // An entity in the view's columns is labelled by the selection view of its scope.
             if (viewPerspective is FolioViewPerspective folioViewPerspective)
-                return await folioViewPerspective.OpenPagerAsync(isFirstColumnOnly: false, pagination, (await GetSelectionPerspectivesAsync()).Where(pair => pair.Value is IFolioViewPerspective).ToDictionary(pair => pair.Key, pair => (IFolioViewPerspective)pair.Value));
+                return await folioViewPerspective.OpenPagerAsync(isFirstColumnOnly: false, pagination, await GetFolioSelectionPerspectivesAsync());
             return await viewPerspective.OpenPagerAsync(isFirstColumnOnly: false, pagination);
         }
 
