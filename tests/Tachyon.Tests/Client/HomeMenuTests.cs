@@ -10,6 +10,7 @@ using MudBlazor;
 using NSubstitute;
 using SupportServer;
 using Tachyon.BrowserHost;
+using Tachyon.Client.Components.Controls;
 using Tachyon.Client.Components.Dialogs;
 using Tachyon.Client.Components.Layout;
 using Tachyon.Client.Components.Pages;
@@ -21,7 +22,7 @@ using Tachyon.Services.Epiforge;
 
 namespace Tachyon.Tests.Client;
 
-/// <summary>The jobs Home's menu and first screen reach (settings, support requests, presets, saving a copy, importing), through the components
+/// <summary>The jobs Home's menu and first screen reach (settings, support requests, presets, saving a copy, importing, the views list), through the components
 /// as the browser host joins them, on a data folder of their own and with the support stand-in.</summary>
 [Collection(nameof(BrowserHostTests))]
 public sealed class HomeMenuTests : IAsyncLifetime {
@@ -217,6 +218,31 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		detector.Signaled += Raise.EventWith(new AwayDetectorSignaledEventArgs { At = left, IsBeginning = true, Reason = AwayReason.Locked });
 		var session = context.Services.GetRequiredService<IBlazorFramework>().MainLayoutLifetimeScope!.Resolve<IClientSession>();
 		layout.WaitForAssertion(() => Assert.Equal(new PersonAway { Left = left, Reason = AwayReason.Locked }, session.Away));
+	}
+
+	[Fact]
+	public async Task ShownViewStaysHighlightedWhenAViewIsAddedBeforeItAndTheViewNowInItsPlaceOpens () {
+		await using var context = Start();
+		var layout = RenderHome(context);
+		CreateWorkspace(layout, "Consulting");
+		Click(layout, "button.setup-finish");
+		WaitForOpen(layout, "Consulting");
+		var session = context.Services.GetRequiredService<IBlazorFramework>().MainLayoutLifetimeScope!.Resolve<IClientSession>();
+		var timeSlices = session.ViewPerspectives.Single(perspective => perspective.View.Name == "TimeSlice").View.Id;
+		Click(layout, $"[data-view-id='{timeSlices}'] .mud-treeview-item-content");
+		layout.WaitForAssertion(() => Assert.Equal(timeSlices, layout.FindComponent<ViewPerspectiveControl>().Instance.Perspective.View.Id));
+		var place = layout.FindAll(".views-tree [data-view-id]").Select(item => item.GetAttribute("data-view-id")).ToList().IndexOf(timeSlices.ToString());
+
+		var editor = await session.StartCreatingViewAsync(new BuiltInEntityScope(BuiltInType.WorkItem));
+		editor.Name = "Agenda";
+		Assert.True(await editor.CommitAsync());
+		layout.WaitForAssertion(() => Assert.Contains("Agenda", layout.Find(".views-tree").TextContent));
+
+		Assert.Equal(timeSlices.ToString(), layout.Find(".views-tree [data-view-id]:has(.mud-treeview-item-selected)").GetAttribute("data-view-id"));
+		var inItsPlace = layout.FindAll(".views-tree [data-view-id]")[place];
+		var opened = Guid.Parse(inItsPlace.GetAttribute("data-view-id")!);
+		inItsPlace.QuerySelector(".mud-treeview-item-content")!.Click();
+		layout.WaitForAssertion(() => Assert.Equal(opened, layout.FindComponent<ViewPerspectiveControl>().Instance.Perspective.View.Id));
 	}
 
 	[Fact]
