@@ -228,7 +228,13 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		Click(layout, "button.setup-finish");
 		WaitForOpen(layout, "Consulting");
 		var session = context.Services.GetRequiredService<IBlazorFramework>().MainLayoutLifetimeScope!.Resolve<IClientSession>();
-		var timeSlices = session.ViewPerspectives.Single(perspective => perspective.View.Name == "TimeSlice").View.Id;
+		// The session lists the views as it reads them: the tree is read once it shows the selection views of the six built-in types.
+		var timeSlices = Guid.Empty;
+		layout.WaitForAssertion(() => {
+			Assert.True(session.ViewPerspectives.Count(perspective => perspective.View.Kind.IsT1) >= 6);
+			timeSlices = session.ViewPerspectives.Single(perspective => perspective.View.Name == "TimeSlice").View.Id;
+			Assert.Equal(session.ViewPerspectives.Count, layout.FindAll(".views-tree [data-view-id]").Count);
+		});
 		Click(layout, $"[data-view-id='{timeSlices}'] .mud-treeview-item-content");
 		layout.WaitForAssertion(() => Assert.Equal(timeSlices, layout.FindComponent<ViewPerspectiveControl>().Instance.Perspective.View.Id));
 		var place = layout.FindAll(".views-tree [data-view-id]").Select(item => item.GetAttribute("data-view-id")).ToList().IndexOf(timeSlices.ToString());
