@@ -71,6 +71,13 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		Click(layout, "button.setup-next");
 	}
 
+	/// <summary>Makes a new workspace set up for Ada with the built-in preset, and waits until it is open.</summary>
+	static void OpenNewWorkspace (IRenderedComponent<MainLayout> layout, string name) {
+		CreateWorkspace(layout, name);
+		Click(layout, "button.setup-finish");
+		WaitForOpen(layout, name);
+	}
+
 	/// <summary>Clicks the element as it is once the dialogs have rendered again (as they do while they load).</summary>
 	static void Click (IRenderedComponent<MainLayout> layout, string selector) =>
 		layout.WaitForAssertion(() => layout.Find(selector).Click());
@@ -139,9 +146,7 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 	public async Task CreatedPresetIsOfferedWhenAWorkspaceIsSetUp () {
 		await using var context = Start();
 		var layout = RenderHome(context);
-		CreateWorkspace(layout, "Consulting");
-		Click(layout, "button.setup-finish");
-		WaitForOpen(layout, "Consulting");
+		OpenNewWorkspace(layout, "Consulting");
 
 		CreatePresetSavedForLater(layout);
 		layout.WaitForAssertion(() => Assert.Empty(layout.FindAll(".create-preset-dialog")), TimeSpan.FromSeconds(30));
@@ -159,9 +164,7 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 	public async Task SavedCopyOpensAsAWorkspace () {
 		await using var context = Start(container => container.RegisterType<WorkspacesFolderSaver>().As<IAppFileSaver>());
 		var layout = RenderHome(context);
-		CreateWorkspace(layout, "Consulting");
-		Click(layout, "button.setup-finish");
-		WaitForOpen(layout, "Consulting");
+		OpenNewWorkspace(layout, "Consulting");
 
 		ChooseFromMenu(layout, ".menu-save-copy");
 		Assert.Equal("Consulting Copy", layout.WaitForElement(".folio-name input").GetAttribute("value"));
@@ -210,9 +213,7 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		var detector = Substitute.For<IAwayDetector>();
 		await using var context = Start(container => container.RegisterInstance(detector).As<IAwayDetector>());
 		var layout = RenderHome(context);
-		CreateWorkspace(layout, "Consulting");
-		Click(layout, "button.setup-finish");
-		WaitForOpen(layout, "Consulting");
+		OpenNewWorkspace(layout, "Consulting");
 
 		var left = DateTimeOffset.Now;
 		detector.Signaled += Raise.EventWith(new AwayDetectorSignaledEventArgs { At = left, IsBeginning = true, Reason = AwayReason.Locked });
@@ -224,9 +225,7 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 	public async Task ShownViewStaysHighlightedWhenAViewIsAddedBeforeItAndTheViewNowInItsPlaceOpens () {
 		await using var context = Start();
 		var layout = RenderHome(context);
-		CreateWorkspace(layout, "Consulting");
-		Click(layout, "button.setup-finish");
-		WaitForOpen(layout, "Consulting");
+		OpenNewWorkspace(layout, "Consulting");
 		var session = context.Services.GetRequiredService<IBlazorFramework>().MainLayoutLifetimeScope!.Resolve<IClientSession>();
 		// The session lists the views as it reads them: the tree is read once it shows the selection views of the six built-in types.
 		var timeSlices = Guid.Empty;
@@ -259,9 +258,7 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 			container.RegisterInstance<IAppFilePicker>(new FilePickerOf(downloaded));
 		});
 		var layout = RenderHome(context);
-		CreateWorkspace(layout, "Consulting");
-		Click(layout, "button.setup-finish");
-		WaitForOpen(layout, "Consulting");
+		OpenNewWorkspace(layout, "Consulting");
 		CreatePresetSavedForLater(layout);
 		layout.WaitForAssertion(() => Assert.True(File.Exists(downloaded.FullName)), TimeSpan.FromSeconds(30));
 		// Elsewhere, where the preset was never saved.
