@@ -123,6 +123,25 @@ public sealed class ViewsUiTests : IAsyncLifetime {
 	}
 
 	[Fact]
+	public async Task KeepsAViewsRowsShownAfterAColumnIsAddedToIt () {
+		var perspective = await ViewOfWorkItemsAsync(2);
+		var control = Show(perspective);
+
+		// As the Add Column dialog commits it: the commit returns once the perspective has rebuilt its entity query.
+		var editor = await session.StartModifyingViewAsync(perspective.View.Id);
+		editor.CreateColumn("Again", new FormulaFunctionCallNode(FormulaFunction.TraitValue, [new FormulaGuidNode(BuiltInType.Trait, nameTraitId)]));
+		Assert.True(await editor.CommitAsync());
+		// The pages the rebuild asked for are loaded before the rows are read.
+		await control.InvokeAsync(() => { });
+
+		control.WaitForAssertion(() => {
+			var rows = control.FindAll("tbody tr.entry");
+			Assert.Equal(2, rows.Count);
+			Assert.All(rows, row => Assert.Equal(2, row.QuerySelectorAll("td").Length));
+		}, TimeSpan.FromSeconds(10));
+	}
+
+	[Fact]
 	public async Task CopiesTwoEntriesAsTsv () {
 		var control = Show(await ViewOfWorkItemsAsync(3));
 		var names = control.FindAll("tbody tr.entry").Select(row => row.TextContent.Trim()).ToList();

@@ -146,7 +146,6 @@ public partial class FolioViewPerspective
         orderingQuery = RuntimeOrdering.Formula is { } ordering ? entityQuery.ObserveToDictionary(entity => entity, ordering.BuildOrderingExpression(formulaExpressionBuildingOptions, RuntimeOrdering.Descending)) : null;
         if (orderingQuery is not null)
             orderingQuery.DictionaryChanged += (_, _) => entityQueryCollectionChangeQueue.Enqueue(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
-        entityQueryCollectionChangeQueue.Enqueue(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
     }
 
     /// <summary>

@@ -389,6 +389,8 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
                 await Task.Run(() => entities.Clear()).ConfigureAwait(false);
                 if (entityQuery is not null)
                     entityQuery.CollectionChanged += entityQuery_CollectionChanged;
+                // The new query's entities are read in only after the clear, which would otherwise wipe them.
+                entityQueryCollectionChangeQueue.Enqueue(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
                 return true;
             }
             catch (Exception ex)
