@@ -120,7 +120,10 @@ internal sealed class ClientListMirror<T> : IDisposable
                 return;
             IReadOnlyList<T> next = [.. source];
             if (release is not null)
+            {
                 pendingReleases.AddRange(latest.Except(next));
+                pendingReleases.RemoveAll(item => next.Contains(item));
+            }
             latest = next;
         }
         // As with the dictionary mirror, the update runs inline on the target context and is
