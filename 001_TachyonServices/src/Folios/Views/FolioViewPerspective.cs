@@ -417,9 +417,9 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
 
     public async Task SetAlertingAsync(bool? isAlerting)
     {
-        // Comparing with the effective flag means that passing null while alerting is off returns
+        // Comparing with the stored choice means that only repeating that same choice returns
         // early, leaving the stored choice unchanged.
-        if (isAlerting == IsAlerting)
+        if (isAlerting == alertingChoice)
             return;
         using (await alertingLock.LockAsync().ConfigureAwait(false))
         {
