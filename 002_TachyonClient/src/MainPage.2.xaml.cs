@@ -87,16 +87,16 @@ namespace Tachyon.Client
 
                 // Set up WebUi:
                 WebUiServices.Initialize(scope);
-                // All three backend origins use the same key, Origins:0; in .NET configuration the
-                // last value given for a key wins.
+                // Each backend origin uses its own key; in .NET configuration the last value given
+                // for a key wins.
                 WebUiServices.Default.HostProgramStarter.AspNetArguments = new[]
                 {
                     "--PathBase=/",
                     $"--Tachyon-ApiEnvironment={ApiLaunchSettingsManager.GetNamedUrl(LaunchUrlKeys.ApiEnvironment)}",
                     $"--Services:BackEnd:Origins:0={ApiLaunchSettingsManager.GetNamedUrl(LaunchUrlKeys.ApiHost)}{ApiLaunchSettingsManager.GetNamedUrl(LaunchUrlKeys.ApiCommandsOffset)}",
-                    $"--Services:BackEnd:Origins:0={ApiLaunchSettingsManager.GetNamedUrl(LaunchUrlKeys.ApiHost)}{ApiLaunchSettingsManager.GetNamedUrl(LaunchUrlKeys.ApiQueriesOffset)}",
-                    $"--Services:BackEnd:Origins:0={ApiLaunchSettingsManager.GetNamedUrl(LaunchUrlKeys.ApiHost)}{ApiLaunchSettingsManager.GetNamedUrl(LaunchUrlKeys.ApiWebsocketsOffset)}",
-                    $"--Services:BackEnd:Origins:1={ApiLaunchSettingsManager.GetNamedUrl(LaunchUrlKeys.WebAssemblyHost)}"
+                    $"--Services:BackEnd:Origins:1={ApiLaunchSettingsManager.GetNamedUrl(LaunchUrlKeys.ApiHost)}{ApiLaunchSettingsManager.GetNamedUrl(LaunchUrlKeys.ApiQueriesOffset)}",
+                    $"--Services:BackEnd:Origins:2={ApiLaunchSettingsManager.GetNamedUrl(LaunchUrlKeys.ApiHost)}{ApiLaunchSettingsManager.GetNamedUrl(LaunchUrlKeys.ApiWebsocketsOffset)}",
+                    $"--Services:BackEnd:Origins:3={ApiLaunchSettingsManager.GetNamedUrl(LaunchUrlKeys.WebAssemblyHost)}"
                 };
                 WebUiServices.Default.HostProgramStarter.HostApplicationName = typeof(Tachyon.Api.WebUi.Startup).Assembly.GetName().Name;
                 // The host is started from the DLL extracted into the cache, and its working
