@@ -74,9 +74,9 @@ public class SqliteAssignment {
 	Guid personId;
 	SqlitePerson person;
 
-	readonly ICollection<SqliteTimeSlice> timeSlices;
+	readonly ICollection<SqliteTimeSlice> timeSlices = [];
 
-	readonly ICollection<SqliteTraitValue> traitValues;
+	readonly ICollection<SqliteTraitValue> traitValues = [];
 
 	[Key]
 	public Guid Id { get; set; }
