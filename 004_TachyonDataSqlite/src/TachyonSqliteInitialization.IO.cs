@@ -208,7 +208,7 @@ namespace Tachyon.Data.Sqlite
             try
             {
                 using (var dbContext = new SqliteDbContext(new DbContextOptionsBuilder<SqliteDbContext>().UseSqlite(
-                    new SqliteConnectionStringBuilder() { DataSource = dbFile }.ConnectionString).Options))
+                    new SqliteConnectionStringBuilder() { DataSource = dbFile, Pooling = false }.ConnectionString).Options))
                 {
                     // The schema is created as for a new workspace.
                     await dbContext.Database.EnsureCreatedAsync(cancellationToken).ConfigureAwait(false);
