@@ -102,7 +102,7 @@ public partial class ChartSurface : ReactiveComponentBase {
     var definition = Definition;
     // Reference comparison: a new definition instance reopens the chart even when its contents are
     // equal.
-    if (!ReferenceEquals(definition, displayedDefinition)) {
+    if (!ReferenceEquals(definition, displayedDefinition) || !ReferenceEquals(ClientSession, openedClientSession) || !ReferenceEquals(Perspective, openedPerspective)) {
       displayedDefinition = definition;
       await OpenAsync(definition);
     }
