@@ -111,10 +111,12 @@ public partial class TimingSwitchPicker : ComponentBase, IDisposable
         // duplicate.
         var exactChoice = choices.FirstOrDefault(c => string.Equals(c.Text, searchText, StringComparison.CurrentCultureIgnoreCase));
         if (exactChoice is not null)
+        {
             await HandleChoiceOnClickAsync(exactChoice);
+            isOpen = false;
+        }
         else
             await HandleCreateOnClickAsync();
-        isOpen = false;
     }
 
     async Task HandleSwitchOnClickAsync()
