@@ -51,9 +51,9 @@ public static class PresetFiles
             SavedDirectory.Create();
         // Parsed before any file is touched, so invalid bytes throw without leaving a file behind.
         var presetData = await PresetSerializer.ReadAsync(new MemoryStream(preset.ToArray())) ?? throw new ArgumentException($"The specified {nameof(preset)} is invalid.", nameof(preset));
-        // New saves use the legalized preset name; replacements pass the raw name to
+        // New saves use the legalized preset name; replacements pass the legalized name to
         // FileSystem.GetAlternateFileName.
-        FileInfo file = replacing is null ? new(Path.Join(SavedDirectory.FullName, FileSystem.MakeFilenameLegal($"{presetData.Name}{Extension}"))) : new(FileSystem.GetAlternateFileName(Path.Join(SavedDirectory.FullName, $"{presetData.Name}{Extension}")));
+        FileInfo file = replacing is null ? new(Path.Join(SavedDirectory.FullName, FileSystem.MakeFilenameLegal($"{presetData.Name}{Extension}"))) : new(FileSystem.GetAlternateFileName(Path.Join(SavedDirectory.FullName, FileSystem.MakeFilenameLegal($"{presetData.Name}{Extension}"))));
         // CreateNew throws if the file exists, so an existing file is never overwritten here.
         using var presetFile = file.Open(FileMode.CreateNew, FileAccess.ReadWrite, FileShare.Delete);
         await presetFile.WriteAsync(preset);

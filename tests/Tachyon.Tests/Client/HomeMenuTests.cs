@@ -91,9 +91,9 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 	}
 
 	/// <summary>Creates "Consulting Preset" from the open workspace, saved for later, with the description when one is given.</summary>
-	static void CreatePresetSavedForLater (IRenderedComponent<MainLayout> layout, string? description = null) {
+	static void CreatePresetSavedForLater (IRenderedComponent<MainLayout> layout, string? description = null, string name = "Consulting Preset") {
 		ChooseFromMenu(layout, ".menu-create-preset");
-		layout.WaitForElement(".preset-name input", TimeSpan.FromSeconds(30)).Input("Consulting Preset");
+		layout.WaitForElement(".preset-name input", TimeSpan.FromSeconds(30)).Input(name);
 		if (description is not null)
 			layout.Find(".preset-description textarea").Change(description);
 		layout.Find(".preset-saves-for-later input").Change(true);
@@ -158,6 +158,19 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		ChooseFromMenu(layout, ".mud-menu-item");
 		CreateWorkspace(layout, "Second");
 		AssertSavedPresetIsOffered(layout);
+	}
+
+	[Fact]
+	public async Task PresetNamedWithASlashIsReplacedInTheSavedFolder () {
+		await using var context = Start();
+		var layout = RenderHome(context);
+		OpenNewWorkspace(layout, "Consulting");
+
+		CreatePresetSavedForLater(layout, name: "Client/Project");
+		layout.WaitForAssertion(() => Assert.Empty(layout.FindAll(".create-preset-dialog")), TimeSpan.FromSeconds(30));
+		CreatePresetSavedForLater(layout, "Newer", "Client/Project");
+		layout.WaitForAssertion(() => Assert.Empty(layout.FindAll(".create-preset-dialog")), TimeSpan.FromSeconds(30));
+		Assert.Equal("Newer", (await PresetFiles.ReadAsync(Assert.Single(new DirectoryInfo(Path.Join(data.FullName, "My Presets")).GetFiles()))).Description);
 	}
 
 	[Fact]
