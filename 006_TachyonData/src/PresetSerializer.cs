@@ -39,7 +39,10 @@ public static class PresetSerializer
 	{
 		(PresetDocument document, PresetFault? fault) = await TryReadAsync(stream, cancellationToken).ConfigureAwait(false);
 
-		// A file that fails to read yields an empty document here rather than an exception.
+		// A file that fails to read raises an exception here rather than yielding an empty document.
+		if (fault is not null)
+			throw new InvalidDataException($"{fault.Location}: {fault.Problem}");
+
 		return document;
 	}
 

@@ -58,5 +58,7 @@ public class SerializationTests
         Assert.Equal("$.DashboardTiles[0].Type", fault.Location);
         Assert.Contains("\"Chrat\"", fault.Problem);
         Assert.Equal("Chart", fault.ValidInstead[0]);
+        // Read plainly, the same preset throws rather than giving an empty document.
+        await Assert.ThrowsAsync<InvalidDataException>(() => PresetSerializer.ReadAsync(new MemoryStream(Encoding.UTF8.GetBytes(preset))));
     }
 }
