@@ -76,7 +76,7 @@ public sealed class WorkSchedule : IEquatable<WorkSchedule>
     private readonly IReadOnlyDictionary<DayOfWeek, IReadOnlyList<WorkScheduleWindow>> windows;
 
     /// <summary>
-    /// Saturday and Sunday have no keys, so they are missing, not empty. Each weekday is 8:00 to
+    /// Saturday and Sunday map to empty lists, as days off. Each weekday is 8:00 to
     /// 17:00, which is 9 hours, or 45 hours a week.
     /// </summary>
     private static readonly WorkSchedule defaultSchedule = new(
@@ -87,6 +87,8 @@ public sealed class WorkSchedule : IEquatable<WorkSchedule>
             [DayOfWeek.Wednesday] = [new(TimeSpan.FromHours(8), TimeSpan.FromHours(17))],
             [DayOfWeek.Thursday] = [new(TimeSpan.FromHours(8), TimeSpan.FromHours(17))],
             [DayOfWeek.Friday] = [new(TimeSpan.FromHours(8), TimeSpan.FromHours(17))],
+            [DayOfWeek.Saturday] = [],
+            [DayOfWeek.Sunday] = [],
         });
 
     #endregion
