@@ -13,7 +13,7 @@ public partial class SqliteDataStore
             await using (var dbTransaction = await dbContext.Database.BeginTransactionAsync().ConfigureAwait(false))
             {
                 // Order matters: delete first, then update surviving formulas, then add new ones,
-                // then set start and end pointers, all in one transaction.
+                // then set the Readout and Label defaults, all in one transaction.
                 var deletedFormulaIds = changes.DeletedFormulaIds ?? [];
                 if (deletedFormulaIds.Count > 0)
                     _ = await dbContext.TimingFormulas.Where(a => deletedFormulaIds.Contains(a.Id)).ExecuteDeleteAsync().ConfigureAwait(false);
@@ -28,9 +28,9 @@ public partial class SqliteDataStore
                     foreach (var timingFormula in changes.CreatedFormulas)
                         _ = await dbContext.TimingFormulas.AddAsync(new(timingFormula)).ConfigureAwait(false);
                 }
-                // A null StartTimingFormulaId leaves the stored pointer unchanged; this method
+                // A missing Readout id leaves the stored default unchanged; this method
                 // never clears it.
-                if (changes.DefaultFormulaIds?.TryGetValue(TimingFormulaKind.Readout, out var startTimingFormulaId) is true)
+                if (changes.DefaultFormulaIds?.TryGetValue(TimingFormulaKind.Readout, out var readoutFormulaId) is true)
                 {
                     // Metadata rows are keyed by WorkspaceMetadatumKey, so FindAsync looks up one
                     // row for the key.
@@ -41,15 +41,15 @@ public partial class SqliteDataStore
                         var workspaceMetadatum = new SqliteWorkspaceGuidMetadatum
                         {
                             Key = WorkspaceMetadatumKey.DefaultTimingReadoutId,
-                            Value = startTimingFormulaId
+                            Value = readoutFormulaId
                         };
                         _ = await dbContext.WorkspaceMetadata.AddAsync(workspaceMetadatum).ConfigureAwait(false);
                     }
                     else
-                        gotWorkspaceMetadatum.Value = startTimingFormulaId;
+                        gotWorkspaceMetadatum.Value = readoutFormulaId;
                 }
-                // Same rule as the start pointer: null means no change, never removal.
-                if (changes.DefaultFormulaIds?.TryGetValue(TimingFormulaKind.Label, out var endTimingFormulaId) is true)
+                // Same rule as the Readout default: no id means no change, never removal.
+                if (changes.DefaultFormulaIds?.TryGetValue(TimingFormulaKind.Label, out var labelFormulaId) is true)
                 {
                     var gotWorkspaceMetadatum = await dbContext.FindAsync<SqliteWorkspaceGuidMetadatum>(WorkspaceMetadatumKey.DefaultTimingLabelId).ConfigureAwait(false);
                     if (gotWorkspaceMetadatum is null)
@@ -57,12 +57,12 @@ public partial class SqliteDataStore
                         var workspaceMetadatum = new SqliteWorkspaceGuidMetadatum
                         {
                             Key = WorkspaceMetadatumKey.DefaultTimingLabelId,
-                            Value = endTimingFormulaId
+                            Value = labelFormulaId
                         };
                         _ = await dbContext.WorkspaceMetadata.AddAsync(workspaceMetadatum).ConfigureAwait(false);
                     }
                     else
-                        gotWorkspaceMetadatum.Value = endTimingFormulaId;
+                        gotWorkspaceMetadatum.Value = labelFormulaId;
                 }
                 await dbContext.SaveChangesAsync().ConfigureAwait(false);
                 // The formula rows and both metadata pointers commit together or not at all.

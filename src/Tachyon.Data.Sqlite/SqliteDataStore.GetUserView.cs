@@ -43,7 +43,7 @@ public partial class SqliteDataStore
     }
 
     /// <inheritdoc/>
-    public async ValueTask<(Guid OrderingFormulaId, IFormulaNode OrderingFormula, bool OrderingDescending, IReadOnlyList<Guid> ColumnValueIds)> GetViewPerspectiveAsync(Guid viewId, Guid perspectivePersonId)
+    public async ValueTask<(Guid Id, IFormulaNode OrderingFormula, bool OrderingDescending, IReadOnlyList<Guid> ColumnIds)> GetViewPerspectiveAsync(Guid viewId, Guid perspectivePersonId)
     {
         await using (var dbContext = await dbContextFactory.CreateDbContextAsync().ConfigureAwait(false))
         {

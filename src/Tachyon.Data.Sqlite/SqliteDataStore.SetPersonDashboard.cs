@@ -80,12 +80,12 @@ public partial class SqliteDataStore
                 else
                     _ = dbContext.PersonSwitchViews.Remove(switchView);
             }
-            else if (viewId is Guid guid1)
+            else if (viewId is Guid newViewId)
             {
-                switchView = new() { ViewId = guid1 };
+                switchView = new() { ViewId = newViewId };
                 switchView.Person = gotPerson;
                 // An unknown view ID leaves View null and the save decides.
-                switchView.View = await dbContext.Views.GetByIdAsync(guid1).ConfigureAwait(false);
+                switchView.View = await dbContext.Views.GetByIdAsync(newViewId).ConfigureAwait(false);
                 _ = dbContext.PersonSwitchViews.Add(switchView);
             }
             _ = await dbContext.SaveChangesAsync().ConfigureAwait(false);
@@ -137,13 +137,13 @@ public partial class SqliteDataStore
                 else
                     _ = dbContext.PersonTimingFormulas.Remove(personTimingFormula);
             }
-            else if (timingFormulaId is Guid guid1)
+            else if (timingFormulaId is Guid newFormulaId)
             {
                 personTimingFormula = new()
                 {
                     Person = gotPerson,
                     Kind = kind,
-                    TimingFormula = await dbContext.TimingFormulas.GetByIdAsync(guid1).ConfigureAwait(false)
+                    TimingFormula = await dbContext.TimingFormulas.GetByIdAsync(newFormulaId).ConfigureAwait(false)
                 };
                 _ = dbContext.PersonTimingFormulas.Add(personTimingFormula);
             }

@@ -127,7 +127,7 @@ public partial class SqliteDataStore :
             var guidValue = (traitValue as GuidTraitValue)?.Value;
             if (gotTraitValue is null)
             {
-                var updatedTraitValue = new SqliteTraitValue
+                var newTraitValue = new SqliteTraitValue
                 {
                     OfTraitId = trait.Id,
                     ForEntityId = entityId,
@@ -140,7 +140,7 @@ public partial class SqliteDataStore :
                     Value = traitValue,
                     GuidValue = guidValue
                 };
-                applied.Add(dbContext.TraitValues.Add(updatedTraitValue).Entity);
+                applied.Add(dbContext.TraitValues.Add(newTraitValue).Entity);
             }
             else
             {

@@ -7,9 +7,9 @@ namespace Tachyon.Data;
 /// immediate validation of a program in the editor rather than just at run-time.
 /// </summary>
 [AttributeUsage(AttributeTargets.Field, Inherited = false, AllowMultiple = true)]
-public sealed class FormulaFunctionOverloadParametersMustBeSameTypeAttribute(int overloadIndex, params int[] parameterIndicies) : Attribute
+public sealed class FormulaFunctionOverloadParametersMustBeSameTypeAttribute(int overloadIndex, params int[] parameterIndices) : Attribute
 {
     public int OverloadIndex => overloadIndex;
 
-    public int[] ParameterIndicies => parameterIndicies;
+    public int[] ParameterIndices => parameterIndices;
 }

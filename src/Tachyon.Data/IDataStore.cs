@@ -141,10 +141,10 @@ public interface IDataStore : IDisposable
     ValueTask<bool> GetViewIsAlertingByDefaultAsync(Guid viewId);
 
     /// <summary>
-    /// ColumnValueIds give the person's column order for the view.
+    /// ColumnIds give the person's column order for the view.
     /// </summary>
-    ValueTask<(Guid OrderingFormulaId, IFormulaNode OrderingFormula, bool OrderingDescending,
-            IReadOnlyList<Guid> ColumnValueIds)>
+    ValueTask<(Guid Id, IFormulaNode OrderingFormula, bool OrderingDescending,
+            IReadOnlyList<Guid> ColumnIds)>
         GetViewPerspectiveAsync(Guid viewId, Guid perspectivePersonId);
 
     ValueTask<ChartDefinition?> GetViewPerspectiveChartAsync(Guid id);

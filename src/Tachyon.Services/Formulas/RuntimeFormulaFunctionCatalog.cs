@@ -28,7 +28,7 @@ public class RuntimeFormulaFunctionCatalog : IRuntimeFormulaFunctionCatalog
             {
                 var overloadParameters = parameters.Where(parameter => parameter.OverloadIndex == overload.OverloadIndex).OrderBy(parameter => parameter.ParameterIndex)
                     .Select(parameter => (IRuntimeFormulaFunctionOverloadParameter)new RuntimeFormulaFunctionOverloadParameter(parameter.ParameterIndex, parameter.Type, parameter.ParameterType, parameter.Name)).ToList();
-                var mustBeSameType = sameTypes.Where(sameType => sameType.OverloadIndex == overload.OverloadIndex).SelectMany(sameType => sameType.ParameterIndicies).Select(index => overloadParameters[index]).ToList();
+                var mustBeSameType = sameTypes.Where(sameType => sameType.OverloadIndex == overload.OverloadIndex).SelectMany(sameType => sameType.ParameterIndices).Select(index => overloadParameters[index]).ToList();
                 var returnTypeFromParameter = returnTypes.FirstOrDefault(returnType => returnType.OverloadIndex == overload.OverloadIndex) is { } matches ? overloadParameters[matches.ParameterIndex] : null;
                 var isPolymorphic = mustBeSameType.Count > 0 || returnTypeFromParameter is not null;
                 overloads.Add(new RuntimeFormulaFunctionOverload(formulaFunction, isPolymorphic ? polymorphicIndex++ : overload.OverloadIndex, overload.ReturnType, overload.DataType, overloadParameters, mustBeSameType, returnTypeFromParameter));
