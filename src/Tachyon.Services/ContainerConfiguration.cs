@@ -54,7 +54,7 @@ public static class ContainerConfiguration
     }
 
     /// <summary>The constructors of a type that take what only the program's own parts can give (internal ones included).</summary>
-    static ConstructorInfo[] NonPublicConstructors(Type type) => type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+    static ConstructorInfo[] AllInstanceConstructors(Type type) => type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
     /// <summary>Registers the services of one open workspace; apply it to the workspace's child lifetime scope.</summary>
     public static ContainerBuilder RegisterWorkspace(this ContainerBuilder builder)
@@ -86,14 +86,14 @@ public static class ContainerConfiguration
         builder.RegisterType<FolioSubjectChoices>().InstancePerDependency();
         builder.RegisterType<FolioGapDetector>().As<IGapDetector>().InstancePerDependency();
         builder.RegisterType<FolioMergeEditor>().As<IMergeEditor>().InstancePerDependency();
-        builder.RegisterType<FolioTimeframeEditor>().AsSelf().As<ITimeframeEditor>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
+        builder.RegisterType<FolioTimeframeEditor>().AsSelf().As<ITimeframeEditor>().FindConstructorsWith(AllInstanceConstructors).InstancePerDependency();
         builder.RegisterType<FolioTimeframeEditorTimeSlice>().InstancePerDependency().ExternallyOwned();
         builder.RegisterType<FolioAwayResolver>().InstancePerDependency();
         builder.RegisterType<FolioStatusesEditor>().As<IStatusesEditor>().InstancePerDependency();
         builder.RegisterType<FolioActionsEditor>().As<IActionsEditor>().InstancePerDependency();
         builder.RegisterType<FolioTimingFormulasEditor>().As<ITimingFormulasEditor>().InstancePerDependency();
         builder.RegisterType<FolioViewEditor>().As<IViewEditor>().InstancePerDependency();
-        builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(NonPublicConstructors).InstancePerDependency();
+        builder.RegisterType<FolioGapFiller>().As<IGapFiller>().FindConstructorsWith(AllInstanceConstructors).InstancePerDependency();
         // The workspace's client session, its alerts, and its list value trait conventions (made from their options).
         builder.RegisterType<FolioClientSession>().As<IClientSession>().InstancePerLifetimeScope();
         builder.RegisterType<FolioListValueTraitConventions>().As<IListValueTraitConventions>().InstancePerDependency();

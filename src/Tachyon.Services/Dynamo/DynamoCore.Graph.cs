@@ -253,9 +253,9 @@ public partial class DynamoCore
                 foreach (var id in update.TimeSliceIds)
                 {
                     var timeSlice = (DynamoTimeSlice)timeSliceById[id];
-                    RemoveChild(timeSlicesByAssignment, timeSlice.Assignment, (IDynamoTimeSlice)timeSlice);
+                    RemoveChild(timeSlicesByAssignment, timeSlice.Assignment, timeSlice);
                     timeSlice.Assignment = toAssignment;
-                    AddChild(timeSlicesByAssignment, toAssignment, (IDynamoTimeSlice)timeSlice);
+                    AddChild(timeSlicesByAssignment, toAssignment, timeSlice);
                     mutated = true;
                     Raise(TimeSliceAssignmentChanged, new DynamoCoreTimeSliceEventArgs { TimeSlice = timeSlice });
                 }

@@ -94,7 +94,7 @@ public partial class DynamoCore
         var values = entities.DisposeWhenDependentDisposed(source => source.ObserveSelect(measure));
         // An integer measure read as a float is widened, so the scalars are worked out in floats.
         if (dataType is DataType.Float)
-            values = values.DisposeWhenDependentDisposed(source => source.ObserveSelect(value => value is long ? (object?)(double)(long)value : value));
+            values = values.DisposeWhenDependentDisposed(source => source.ObserveSelect(value => value is long ? (double)(long)value : value));
         return new(this, values.DisposeWhenDependentDisposed(source => source.ObserveAggregate(list => Aggregate(list, scope, scalarMode))));
     }
 

@@ -18,7 +18,7 @@ public partial class DynamoCore
         Task.Run(() => InitializeAsync(changeSets, cancellationToken), cancellationToken).GetAwaiter().GetResult();
 
     /// <inheritdoc/>
-    public (DynamoTransactionRejection Code, int TraitIndex) ValidateTransaction(DynamoTransaction transaction, CancellationToken cancellationToken = default) =>
+    public (DynamoTransactionRejection Code, int ChangeSetIndex) ValidateTransaction(DynamoTransaction transaction, CancellationToken cancellationToken = default) =>
         Read(() => ValidateTransactionIterative(transaction, cancellationToken));
 
     /// <summary>
@@ -54,14 +54,14 @@ public partial class DynamoCore
         await enlistments.ConfigureAwait(false);
     }
 
-    private (DynamoTransactionRejection Code, int TraitIndex) ValidateTransactionIterative(DynamoTransaction transaction, CancellationToken cancellationToken) =>
+    private (DynamoTransactionRejection Code, int ChangeSetIndex) ValidateTransactionIterative(DynamoTransaction transaction, CancellationToken cancellationToken) =>
         ValidateTransactionIterative(new DynamoTransactionOverlay(transaction.ChangeSets, timeProvider.GetUtcNow()), cancellationToken);
 
     /// <summary>
     /// Checks the change sets one after another, each against the graph as the ones before it
     /// leave it, and reports the first that cannot be applied (with index -1 when all can).
     /// </summary>
-    private (DynamoTransactionRejection Code, int TraitIndex) ValidateTransactionIterative(DynamoTransactionOverlay overlay, CancellationToken cancellationToken)
+    private (DynamoTransactionRejection Code, int ChangeSetIndex) ValidateTransactionIterative(DynamoTransactionOverlay overlay, CancellationToken cancellationToken)
     {
         for (overlay.ChangeSetIndex = 0; overlay.ChangeSetIndex < overlay.ChangeSets.Count; ++overlay.ChangeSetIndex)
         {

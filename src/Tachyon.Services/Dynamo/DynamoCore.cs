@@ -156,7 +156,7 @@ public partial class DynamoCore
         ApplyChangeSets(changeSets, suppressEvents: true);
     }
     /// <inheritdoc/>
-    public async Task<(DynamoTransactionRejection Code, int TraitIndex)> ValidateTransactionAsync(DynamoTransaction transaction, CancellationToken cancellationToken)
+    public async Task<(DynamoTransactionRejection Code, int ChangeSetIndex)> ValidateTransactionAsync(DynamoTransaction transaction, CancellationToken cancellationToken)
     {
         using var readerLockHolder = await ReaderWriterLock.ReadLockAsync(cancellationToken);
         return ValidateTransactionIterative(transaction, cancellationToken);
@@ -216,7 +216,7 @@ public partial class DynamoCore
     }
     #endregion Children
 
-    #region Theme Processing
+    #region Scope Plans
     sealed class ScopePlan
     {
         public Expression<Func<IDynamoAssignment, IEnumerable<IDynamoEntityAssociated>>> AssignmentLeaf { get; }
@@ -227,7 +227,7 @@ public partial class DynamoCore
         public IDynamoTrait? Trait { get; }
         public Expression<Func<IDynamoEntity, IEnumerable<IDynamoEntityAssociated>>> Traverse { get; }
     }
-    #endregion Theme Processing
+    #endregion Scope Plans
 
     /// <summary>
     /// Returns a value from the core within a read lock.
@@ -380,7 +380,7 @@ public partial class DynamoCore
     async Task TimeTrackingTimerWorkAsync()
     {
         var cancellationToken = timeTrackingCts.Token;
-        using var timer = new PeriodicTimer(TimeSpan.FromSeconds(1), timeProvider as TimeProvider);
+        using var timer = new PeriodicTimer(TimeSpan.FromSeconds(1), timeProvider);
         while (true)
         {
             try

@@ -10,8 +10,8 @@ public interface IDynamoTransactor
 {
     void ApplyTransaction(DynamoTransaction transaction, CancellationToken cancellationToken = default);
     Task ApplyTransactionAsync(DynamoTransaction transaction, CancellationToken cancellationToken);
-    (DynamoTransactionRejection Code, int TraitIndex) ValidateTransaction(DynamoTransaction transaction, CancellationToken cancellationToken = default);
-    Task<(DynamoTransactionRejection Code, int TraitIndex)> ValidateTransactionAsync(DynamoTransaction transaction, CancellationToken cancellationToken);
+    (DynamoTransactionRejection Code, int ChangeSetIndex) ValidateTransaction(DynamoTransaction transaction, CancellationToken cancellationToken = default);
+    Task<(DynamoTransactionRejection Code, int ChangeSetIndex)> ValidateTransactionAsync(DynamoTransaction transaction, CancellationToken cancellationToken);
 
     /// <summary>
     /// These default members pass no cancellation token, so callers without one can still reach the
@@ -20,6 +20,6 @@ public interface IDynamoTransactor
     Task ApplyTransactionAsync(DynamoTransaction transaction) =>
         ApplyTransactionAsync(transaction, default);
 
-    Task<(DynamoTransactionRejection Code, int TraitIndex)> ValidateTransactionAsync(DynamoTransaction transaction) =>
+    Task<(DynamoTransactionRejection Code, int ChangeSetIndex)> ValidateTransactionAsync(DynamoTransaction transaction) =>
         ValidateTransactionAsync(transaction, default);
 }

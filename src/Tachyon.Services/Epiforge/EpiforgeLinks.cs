@@ -2,10 +2,7 @@ namespace Tachyon.Services.Epiforge;
 
 /// <summary>The Epiforge website's public contact and support addresses.</summary>
 public static class EpiforgeLinks {
-	/// <summary>
-	/// This field backs Contact, and its address is the contact page.
-	/// </summary>
-	static readonly Uri manual = new("https://vendor.example/contact");
+	static readonly Uri contact = new("https://vendor.example/contact");
 	static readonly Uri grindstoneSupport = new("https://vendor.example/grindstone/support");
 	/// <summary>
 	/// Help pages are addressed under this field's address.
@@ -13,7 +10,7 @@ public static class EpiforgeLinks {
 	static readonly Uri tachyonSupport = new("https://vendor.example/tachyon/support");
 
 	/// <summary>The URI for contacting the maintainer through the Epiforge website.</summary>
-	public static Uri Contact => manual;
+	public static Uri Contact => contact;
 
 	/// <summary>The URI of the Grindstone support portal.</summary>
 	public static Uri Support => grindstoneSupport;

@@ -142,7 +142,7 @@ public sealed partial class SupportRequestOutbox : IDisposable {
 				if (outcome == SupportRequestSendOutcome.AbandonedDowntime && settings.IsEpiforgeCommunicationEnabled) {
 					// A dead-letter copy is written before the queued file is removed, so a crash
 					// between the two steps cannot lose the request.
-					File.WriteAllText(DirectoryFor("abandoned", pending), JsonSerializer.Serialize(pending, EpiforgeJson.Options));
+					File.WriteAllText(PathFor("abandoned", pending), JsonSerializer.Serialize(pending, EpiforgeJson.Options));
 					Remove(pending);
 					NotifyAbandoned(pending);
 					return new() { Outcome = outcome };
@@ -197,7 +197,7 @@ public sealed partial class SupportRequestOutbox : IDisposable {
 					if (retryTimers.Remove(id, out var timer))
 						timer.Dispose();
 				}
-				File.WriteAllText(DirectoryFor("abandoned", pending), JsonSerializer.Serialize(pending, EpiforgeJson.Options));
+				File.WriteAllText(PathFor("abandoned", pending), JsonSerializer.Serialize(pending, EpiforgeJson.Options));
 				Remove(pending);
 				NotifyAbandoned(pending);
 			} catch (Exception exception) when (exception is IOException or UnauthorizedAccessException or JsonException) {
@@ -207,7 +207,7 @@ public sealed partial class SupportRequestOutbox : IDisposable {
 	}
 
 	/// <summary>The file that holds <paramref name="pending"/> in one of the outbox's folders.</summary>
-	string DirectoryFor (string folder, PendingSupportRequest pending) =>
+	string PathFor (string folder, PendingSupportRequest pending) =>
 		Path.Join(directory.CreateSubdirectory(folder).FullName, $"{pending.Request.RequestId}.json");
 
 	/// <summary>Stops the checks and the scheduled retries.</summary>
@@ -232,7 +232,7 @@ public sealed partial class SupportRequestOutbox : IDisposable {
 		Delivered?.Invoke(this, new() { Request = pending.Request, Result = result });
 
 	void Remove (PendingSupportRequest pending) =>
-		File.Delete(DirectoryFor("pending", pending));
+		File.Delete(PathFor("pending", pending));
 
 	/// <summary>Attempts a queued request in the background, unless it is already being attempted.</summary>
 	async Task RetryAsync (PendingSupportRequest pending) {
@@ -254,7 +254,7 @@ public sealed partial class SupportRequestOutbox : IDisposable {
 	}
 
 	void Save (PendingSupportRequest pending) =>
-		File.WriteAllText(DirectoryFor("pending", pending), JsonSerializer.Serialize(pending, EpiforgeJson.Options));
+		File.WriteAllText(PathFor("pending", pending), JsonSerializer.Serialize(pending, EpiforgeJson.Options));
 
 	/// <summary>Schedules the next attempt of a queued request at its <see cref="PendingSupportRequest.NextAttemptAt"/>,
 	/// or at once.</summary>

@@ -699,7 +699,7 @@ public class FormulaText : IFormulaText
     /// A single-pass parser. When includeDiagnostic is set, it records the first error. It also
     /// records the frame stack at the caret, which completion uses.
     /// </summary>
-    sealed class Parser(IReadOnlyList<Token> tokens, int caret, bool includeDiagnostic, Func<string, IFormulaNode> runtimeFunctionCall)
+    sealed class Parser(IReadOnlyList<Token> tokens, int caret, bool includeDiagnostic, Func<string, IFormulaNode> decimalLiteral)
     {
         readonly List<CallFrame> calls = [];
         readonly List<Frame> frames = [];
@@ -744,7 +744,7 @@ public class FormulaText : IFormulaText
                 case TokenKind.Identifier:
                     return new WordSyntax { Start = token.Start, End = token.End, Word = token };
                 case TokenKind.Number:
-                    return new NumberSyntax { Start = token.Start, End = token.End, Token = token, Candidates = ReadNumber(token.Value!) is { Count: > 0 } candidates ? [.. candidates.Select(candidate => candidate is FormulaFunctionCallNode ? runtimeFunctionCall(token.Value!) : candidate)] : [] };
+                    return new NumberSyntax { Start = token.Start, End = token.End, Token = token, Candidates = ReadNumber(token.Value!) is { Count: > 0 } candidates ? [.. candidates.Select(candidate => candidate is FormulaFunctionCallNode ? decimalLiteral(token.Value!) : candidate)] : [] };
                 case TokenKind.NegativeInfinity:
                     return new LiteralSyntax { Start = token.Start, End = token.End, Node = new FormulaDoubleNode(double.NegativeInfinity) };
                 case TokenKind.String:

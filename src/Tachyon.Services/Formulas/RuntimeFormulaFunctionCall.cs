@@ -73,9 +73,9 @@ public partial class RuntimeFormulaFunctionCall : RuntimeFormulaNode, IRuntimeFo
         if (argumentExpressions.Count == 2)
         {
             var contextArg = argumentExpressions[0];
-            if (typeof(IDynamoEntity).IsAssignableFrom(contextArg.Type) && argumentExpressions[1] is ConstantExpression { Value: IRuntimeFormulaNode interactionQuery })
+            if (typeof(IDynamoEntity).IsAssignableFrom(contextArg.Type) && argumentExpressions[1] is ConstantExpression { Value: IRuntimeFormulaNode query })
             {
-                var interactionQueryExpression = interactionQuery.BuildExpression(options!);
+                var queryExpression = query.BuildExpression(options!);
                 // The context entity goes through RequireEntity before the query is invoked, so
                 // that check applies before the query sees the entity.
                 var contextEntity = Expression.Invoke
@@ -84,7 +84,7 @@ public partial class RuntimeFormulaFunctionCall : RuntimeFormulaNode, IRuntimeFo
                     contextArg
                 );
                 // The query is built to return object, so its result is converted to T here.
-                return Expression.Convert(Expression.Invoke(interactionQueryExpression, contextEntity), typeof(T));
+                return Expression.Convert(Expression.Invoke(queryExpression, contextEntity), typeof(T));
             }
         }
         throw new NotSupportedException($"formula function {formulaFunction} cannot handle arguments {string.Join(", ", argumentExpressions.Select(e => e.Type.Name))}");
