@@ -98,10 +98,10 @@ public class FolioAwayResolver(
         var now = timeProvider.GetUtcNow();
         // Timing ends with the editor once the person has returned; an ongoing away (or one
         // returning later) leaves it running.
-        var timeframesEnded = options.Returned is { } returned && returned <= now;
+        var hasReturned = options.Returned is { } returned && returned <= now;
         var editor = lifetimeScope.Resolve<FolioTimeframeEditor>(TypedParameter.From(new TimeframeEditorOptions { PersonId = options.PersonId, Away = away, Range = new(away.Left, options.Returned ?? now) }));
         await editor.Initialization.ConfigureAwait(false);
-        editor.StopsTiming = timeframesEnded && dynamoCore.Read(() => dynamoCore.TryGetPerson(options.PersonId).TimedSlice) is not null;
+        editor.StopsTiming = hasReturned && dynamoCore.Read(() => dynamoCore.TryGetPerson(options.PersonId).TimedSlice) is not null;
         return editor;
     }
 }

@@ -556,8 +556,7 @@ namespace Tachyon.Services.Folios
         public async ValueTask<ActionInvocationResult> InvokeActionAsync(Guid actionId, IReadOnlyList<Guid> rowIds)
         {
             ArgumentNullException.ThrowIfNull(rowIds);
-            var result = await (actionManager ?? throw new InvalidOperationException("actions are not available")).InvokeAsync(actionId, perspectivePersonId, rowIds);
-            return result;
+            return await (actionManager ?? throw new InvalidOperationException("actions are not available")).InvokeAsync(actionId, perspectivePersonId, rowIds);
         }
 
         public async ValueTask<bool> IsWorkspaceSetupAsync()
@@ -706,8 +705,7 @@ namespace Tachyon.Services.Folios
         public async ValueTask<ActionPreparation> PrepareActionAsync(Guid actionId, IReadOnlyList<Guid> rowIds)
         {
             ArgumentNullException.ThrowIfNull(rowIds);
-            var preparation = await (actionManager ?? throw new InvalidOperationException("actions are not available")).PrepareAsync(actionId, perspectivePersonId, rowIds);
-            return preparation;
+            return await (actionManager ?? throw new InvalidOperationException("actions are not available")).PrepareAsync(actionId, perspectivePersonId, rowIds);
         }
 
         async Task ProcessViewPerspectivesQueryChangesQueueAsync()
@@ -1289,8 +1287,8 @@ namespace Tachyon.Services.Folios
         public async ValueTask SetViewAlertingAsync(Guid viewId, bool? isAlerting)
         {
             // The person's perspective on the view alerts; without one the choice is stored.
-            if (viewPerspectives.FirstOrDefault(viewPerspective => viewPerspective.View.Id == viewId) is { } alertingViewPersepective)
-                await alertingViewPersepective.SetAlertingAsync(isAlerting);
+            if (viewPerspectives.FirstOrDefault(viewPerspective => viewPerspective.View.Id == viewId) is { } alertingViewPerspective)
+                await alertingViewPerspective.SetAlertingAsync(isAlerting);
             else
                 await dataStore.SetPersonViewAlertingAsync(perspectivePersonId, viewId, isAlerting);
         }
@@ -1391,8 +1389,7 @@ namespace Tachyon.Services.Folios
         public async ValueTask<ITimeframeEditor> StartResolvingAwayAsync()
         {
             var awayToResolve = Away ?? throw new InvalidOperationException("not away");
-            var editor = await StartEditingTimeframeAsync(new TimeframeEditorOptions { Away = awayToResolve, PersonId = perspectivePersonId, Range = new DateTimeOffsetRange(awayToResolve.Left, AwayReturned ?? lifetimeScope.Resolve<IClock>().Now) });
-            return editor;
+            return await StartEditingTimeframeAsync(new TimeframeEditorOptions { Away = awayToResolve, PersonId = perspectivePersonId, Range = new DateTimeOffsetRange(awayToResolve.Left, AwayReturned ?? lifetimeScope.Resolve<IClock>().Now) });
         }
 
         public async ValueTask StartSessionAsync()
@@ -1571,7 +1568,7 @@ namespace Tachyon.Services.Folios
                 else if (timingFormula.Observation is null || !ReferenceEquals(timingFormula.Formula, formula) || !Equals(timingFormula.Subject, timedSlice.Assignment.WorkItem))
                 {
                     timingFormula.RuntimeFormula = lifetimeScope.Resolve<IRuntimeFormulaTranscoder>().Materialize(formula);
-                    var observation = expressionObserver.Observe(timingFormula.RuntimeFormula.BuildExpression(timingFormulaOptions), (IDynamoEntity)timedSlice.Assignment.WorkItem);
+                    var observation = expressionObserver.Observe(timingFormula.RuntimeFormula.BuildExpression(timingFormulaOptions), timedSlice.Assignment.WorkItem);
                     observation.PropertyChanged += (_, _) => timingChangesQueue.Enqueue(timingFormula);
                     timingFormula.Observation = observation;
                     timingFormula.Formula = formula;

@@ -13,15 +13,15 @@ internal static class FolioGrindstone4Import {
     /// <summary>
     /// A duplicated source ID means the database is corrupt, so the records are refused.
     /// </summary>
-    internal static void EnsureDistinctIds<T>(IEnumerable<T> records, Func<T, Guid> id, string kind) {
+    internal static void EnsureDistinctIds<T>(IEnumerable<T> records, Func<T, Guid> idOf, string kind) {
         // HashSet.Add returns false for an ID already seen, so the first repeat is found in one
         // pass.
         var ids = new HashSet<Guid>();
         // The records are enumerated only once, though the failing ID is read again for the
         // message.
         foreach (var record in records)
-            if (!ids.Add(id(record)))
-                throw new System.IO.InvalidDataException($"the database has more than one {kind} {id(record)}");
+            if (!ids.Add(idOf(record)))
+                throw new System.IO.InvalidDataException($"the database has more than one {kind} {idOf(record)}");
     }
     /// <summary>
     /// Plans the import of a database into a workspace set up from the preset: the database's

@@ -88,9 +88,9 @@ static class FolioGrindstone4Views
     /// Translates the older views: item, person and period views with text filters come over; any
     /// other view is left behind by name.
     /// </summary>
-    internal static Translation Translate(Traits traits, IReadOnlyDictionary<Guid, string> gFields, IReadOnlyList<Grindstone4View> views)
+    internal static Translation Translate(Traits traits, IReadOnlyDictionary<Guid, string> attributeNames, IReadOnlyList<Grindstone4View> views)
     {
-        var context = new Context(traits, gFields);
+        var context = new Context(traits, attributeNames);
         var translated = new List<PresetUserView>();
         var viewsLeftBehind = new List<string>();
         var columnsLeftBehind = new List<string>();
@@ -104,7 +104,7 @@ static class FolioGrindstone4Views
         return new Translation { Views = translated, ViewAlerting = translated.ToDictionary(view => view.Id, _ => false), ViewsLeftBehind = viewsLeftBehind, ColumnsLeftBehind = columnsLeftBehind };
     }
 
-    private sealed class Context(Traits traits, IReadOnlyDictionary<Guid, string> gFields)
+    private sealed class Context(Traits traits, IReadOnlyDictionary<Guid, string> attributeNames)
     {
         /// <summary>
         /// The preset view for an older view, or null when it cannot be carried over.
@@ -127,7 +127,7 @@ static class FolioGrindstone4Views
                 // Only an equality with one value on a text attribute of the items can be said as a formula.
                 if (view.Type is not Grindstone4ViewType.Item || !traits.AttributeTraitIds.TryGetValue(filter.AttributeId, out var traitId) || traits.EnumeratedAttributeIds.Contains(filter.AttributeId) || (filter.Operation & ~Grindstone4FilterOperation.CaseInsensitive) is not Grindstone4FilterOperation.EqualTo || filter.Values.Count is not 1)
                 {
-                    columnsLeftBehind.Add(gFields.TryGetValue(filter.AttributeId, out var field) ? $"{view.Name}: {field}" : view.Name);
+                    columnsLeftBehind.Add(attributeNames.TryGetValue(filter.AttributeId, out var field) ? $"{view.Name}: {field}" : view.Name);
                     return null;
                 }
                 conditions.Add(new FormulaFunctionCallNode(FormulaFunction.Equal, [TraitValue(traitId), new FormulaStringNode(filter.Values[0])]));
@@ -168,7 +168,7 @@ static class FolioGrindstone4Views
         private Grindstone4ViewType type;
         private IEntityScope scope = null!;
         private Traits traits = traits;
-        private IReadOnlyDictionary<Guid, string> gFields = gFields;
+        private IReadOnlyDictionary<Guid, string> attributeNames = attributeNames;
         /// <summary>
         /// A fixed instant far past any real time, usable where a date formula needs a value for an
         /// open end.

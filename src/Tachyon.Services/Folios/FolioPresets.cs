@@ -221,10 +221,10 @@ static partial class FolioPresets
             if (node is not null) Check($"{location}.Predicate", node, parameters);
         }
 
-        void CheckStatus(string location, StatusDefinition d)
+        void CheckStatus(string location, StatusDefinition definition)
         {
-            Check($"{location}.Formula", d.Formula, null);
-            if (d.Visibility is not null) Check($"{location}.Visibility", d.Visibility, null);
+            Check($"{location}.Formula", definition.Formula, null);
+            if (definition.Visibility is not null) Check($"{location}.Visibility", definition.Visibility, null);
         }
 
         void CheckTiming(string location, IFormulaNode? formula)

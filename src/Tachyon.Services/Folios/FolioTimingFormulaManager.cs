@@ -258,7 +258,7 @@ public sealed partial class FolioTimingFormulaManager : SyncDisposable, ITimingF
         Expression value = runtimeFormula is null
             ? Expression.Constant(null, typeof(object))
             : Expression.Condition(Expression.Equal(timedSlice, Expression.Constant(null, typeof(IDynamoTimeSlice))), Expression.Constant(null, typeof(object)), Expression.Invoke(runtimeFormula.BuildExpression(new FormulaExpressionBuildingOptions()), workItem));
-        return lifetimeScope.Resolve<IExpressionObserver>().Observe(Expression.Lambda<Func<IDynamoEntity, object?>>(value, person), (IDynamoEntity)dynamoCore.TryGetPerson(personId));
+        return lifetimeScope.Resolve<IExpressionObserver>().Observe(Expression.Lambda<Func<IDynamoEntity, object?>>(value, person), dynamoCore.TryGetPerson(personId));
     }
 
     /// <summary>

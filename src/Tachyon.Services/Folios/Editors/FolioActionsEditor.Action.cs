@@ -139,8 +139,8 @@ public partial class FolioActionsEditorAction : SyncDisposable, IActionsEditorAc
 			write.FolioValue.Update(context);
 			write.Update();
 		}
-		var currentWrites = FolioWrites.Select(write => write.ToActionWrite()).ToList();
-		IsWritesChanged = currentWrites.Count != baselineWrites.Count || currentWrites.Zip(baselineWrites).Any(pair => pair.First.TraitId != pair.Second.TraitId || !FormulaNodeEqualityComparer.Instance.Equals(pair.First.Value, pair.Second.Value));
+		var editedWrites = FolioWrites.Select(write => write.ToActionWrite()).ToList();
+		IsWritesChanged = editedWrites.Count != baselineWrites.Count || editedWrites.Zip(baselineWrites).Any(pair => pair.First.TraitId != pair.Second.TraitId || !FormulaNodeEqualityComparer.Instance.Equals(pair.First.Value, pair.Second.Value));
 		IsChanged = IsCreated || IsDeleted || Name != baselineName || folioPredicate.IsChanged || folioTargetFormula.IsChanged || IsWritesChanged;
 		IsConflicted = IsDeletedElsewhere || !IsCreated && (CurrentName != baselineName || folioPredicate.IsConflicted || folioTargetFormula.IsConflicted || !CurrentWrites.SequenceEqual(baselineWrites));
 		IsValid = IsDeleted || !string.IsNullOrWhiteSpace(Name) && folioPredicate.IsValid && folioTargetFormula.IsValid && FolioWrites.All(write => write.IsValid);

@@ -154,7 +154,7 @@ public partial class FolioStatusesEditor : SyncDisposable, IStatusesEditor
     /// <summary>
     /// Told of every assignment of a formula value.
     /// </summary>
-    internal void Commit(FolioStatusesEditorValue value)
+    internal void UpdateStatusesOf(FolioStatusesEditorValue value)
     {
         foreach (var status in FolioStatuses.Where(status => status.FolioFormula == value || status.FolioVisibility == value).ToList())
             status.Update();

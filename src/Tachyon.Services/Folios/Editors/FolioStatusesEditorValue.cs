@@ -39,7 +39,7 @@ public class FolioStatusesEditorValue : PropertyChangeNotifier, IEditorFormula
 			// equal but distinct node still counts as changed.
 			IsChanged = CurrentValue != Value;
 			// The editor is told on every assignment, even when the value matches the current one.
-			editor.Commit(this);
+			editor.UpdateStatusesOf(this);
 		}
 	}
 
@@ -77,7 +77,7 @@ public class FolioStatusesEditorValue : PropertyChangeNotifier, IEditorFormula
 		pendingValue = null!;
 		RuntimeValue = editor.Materialize(this, CurrentValue);
 		IsChanged = false;
-		editor.Commit(this);
+		editor.UpdateStatusesOf(this);
 	}
 
 	public IFormulaBuilder StartBuilding() => editor.StartBuilding(Value, IsRequired);

@@ -19,7 +19,7 @@ public partial class FolioTimeframeEditor : SyncDisposable, ITimeframeEditor
 	readonly List<FolioTimeframeEditorTimeSlice> allTimeSlices = [];
 	readonly FolioSubjectChoices choices;
 	readonly IClientSession clientSession;
-	readonly HashSet<Guid> deletedSubjectIds = [];
+	readonly HashSet<Guid> deletedTimeSliceIds = [];
 	readonly IDynamoCore dynamoCore;
 	readonly Lock gate = new();
 	bool isChanged;
@@ -120,7 +120,7 @@ public partial class FolioTimeframeEditor : SyncDisposable, ITimeframeEditor
 		using (gate.EnterScope())
 			foreach (var timeSlice in allTimeSlices.Where(timeSlice => timeSlice.Id == e.Entity.Id))
 			{
-				deletedSubjectIds.Add(timeSlice.Id);
+				deletedTimeSliceIds.Add(timeSlice.Id);
 				timeSlice.IsDeletedElsewhere = true;
 			}
 		Update();

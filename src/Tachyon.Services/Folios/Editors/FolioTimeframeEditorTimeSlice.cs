@@ -36,17 +36,14 @@ public class FolioTimeframeEditorTimeSlice : SyncDisposable, ITimeframeEditorTim
 	public Guid Id { get; }
 	internal bool IsActive { get; set; }
 	internal DateTimeOffsetRange OpeningRange { get; }
-	/// <summary>
-	/// Null-coalescing cast keeps the stored flag a plain false for any non-true value.
-	/// </summary>
-	public bool IsChanged { get => isChanged; internal set => Set(ref isChanged, (bool?)value == true); }
-	public bool IsConflicted { get => isConflicted; internal set => Set(ref isConflicted, (bool?)value == true); }
+	public bool IsChanged { get => isChanged; internal set => Set(ref isChanged, value); }
+	public bool IsConflicted { get => isConflicted; internal set => Set(ref isConflicted, value); }
 	/// <summary>
 	/// Created slices are committed as new entities with fresh assignment links, not as change sets
 	/// on an existing entity.
 	/// </summary>
 	public bool IsCreated => Entity is null;
-	public bool IsDeletedElsewhere { get => isDeletedElsewhere; internal set => Set(ref isDeletedElsewhere, (bool?)value == true); }
+	public bool IsDeletedElsewhere { get => isDeletedElsewhere; internal set => Set(ref isDeletedElsewhere, value); }
 	internal IReadOnlyDictionary<Guid, object>? PendingTraitValues { get; set; }
 	public DateTimeOffsetRange Range { get => range; internal set => Set(ref range, value); }
 	internal IReadOnlyDictionary<Guid, object>? StagedTraitBaselines { get; set; }

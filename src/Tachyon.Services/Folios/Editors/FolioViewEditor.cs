@@ -229,7 +229,7 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
                     break;
             }
             ((INotifyCollectionChanged)viewManager.Views).CollectionChanged += HandleViewManagerChanged;
-            view.PropertyChanged += HandleViewManagerParametersChanged;
+            view.PropertyChanged += HandleViewPropertyChanged;
             foreach (var parameter in FolioParameters)
             {
                 if (parameter.ViewParameter is INotifyPropertyChanged notifyParameter)
@@ -272,7 +272,7 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
     /// <summary>
     /// The gate under which the status of columns, formulas and parameters is worked out again.
     /// </summary>
-    internal readonly Lock? statusManager;
+    internal readonly Lock? statusGate;
 
     /// <summary>
     /// Edits a view of the view manager: the one with the options' id, or a new one (for the options'
@@ -287,7 +287,7 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
         this.lifetimeScope = lifetimeScope;
         this.runtimeFormulaTranscoder = runtimeFormulaTranscoder;
         this.logger = logger;
-        statusManager = gate;
+        statusGate = gate;
         TaskManager = new(logger);
         Mode = options.ViewId is null ? ViewEditorMode.Creating : ViewEditorMode.Modifying;
         _ViewId = options.ViewId ?? Guid.NewGuid();
@@ -486,7 +486,7 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
         }
     }
 
-    void HandleViewManagerParametersChanged(object? sender, PropertyChangedEventArgs e) => ObserveChanges();
+    void HandleViewPropertyChanged(object? sender, PropertyChangedEventArgs e) => ObserveChanges();
 
     void HandleViewParameterPropertyChanged(object? sender, PropertyChangedEventArgs e) => ObserveChanges();
 
@@ -609,8 +609,7 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
     /// <inheritdoc/>
     public IFormulaPatternApplication StartApplyingColumnPattern(FormulaPattern pattern)
     {
-        var application = formulaPatterns.StartApplying(pattern, Context, ParameterDataTypes, subject: RequireResolvedKind());
-        return application;
+        return formulaPatterns.StartApplying(pattern, Context, ParameterDataTypes, subject: RequireResolvedKind());
     }
 
     /// <inheritdoc/>
@@ -692,7 +691,7 @@ public partial class FolioViewEditor : SyncDisposable, IViewEditor
         {
             ((INotifyCollectionChanged)viewManager.Views).CollectionChanged -= HandleViewManagerChanged;
             if (view is not null)
-                view.PropertyChanged -= HandleViewManagerParametersChanged;
+                view.PropertyChanged -= HandleViewPropertyChanged;
             foreach (var parameter in FolioParameters)
                 if (parameter.ViewParameter is INotifyPropertyChanged notifyParameter)
                     notifyParameter.PropertyChanged -= HandleViewParameterPropertyChanged;

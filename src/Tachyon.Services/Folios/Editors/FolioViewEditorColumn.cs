@@ -96,7 +96,7 @@ public class FolioViewEditorColumn(FolioViewEditor editor, ViewColumnDefinition 
                 // Runs only on fault, so the exception is reported and column status and change
                 // tracking are refreshed from the current state.
                 editor.TaskManager.ObserveException(task.Exception!);
-                editor.ObserveColumnsStatus(editor.statusManager!);
+                editor.ObserveColumnsStatus(editor.statusGate!);
                 editor.ObserveChanges();
             }, TaskContinuationOptions.ExecuteSynchronously | TaskContinuationOptions.OnlyOnFaulted);
         }

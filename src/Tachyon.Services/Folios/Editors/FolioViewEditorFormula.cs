@@ -81,7 +81,7 @@ public class FolioViewEditorFormula : PropertyChangeNotifier, IViewEditorFormula
         set => editor.SetFormulaValueAsync(this, value).AsTask().ContinueWith(task =>
         {
             editor.TaskManager.ObserveException(task.Exception!);
-            editor.ObserveFormulaStatus(editor.statusManager!);
+            editor.ObserveFormulaStatus(editor.statusGate!);
             editor.ObserveChanges();
         }, TaskContinuationOptions.ExecuteSynchronously | TaskContinuationOptions.OnlyOnFaulted);
     }

@@ -90,7 +90,7 @@ public class FolioViewEditorParameter(FolioViewEditor editor, ViewParameterDefin
             editor.SetViewParameterNameAsync(this, value).AsTask().ContinueWith(task =>
             {
                 editor.TaskManager.ObserveException(task.Exception!);
-                editor.ObserveParametersStatus(editor.statusManager!);
+                editor.ObserveParametersStatus(editor.statusGate!);
                 editor.ObserveChanges();
             }, TaskContinuationOptions.ExecuteSynchronously | TaskContinuationOptions.OnlyOnFaulted);
         }

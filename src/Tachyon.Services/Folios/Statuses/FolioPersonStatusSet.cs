@@ -161,7 +161,7 @@ internal sealed class FolioPersonStatusSet
 
     bool IsTrue(IRuntimeFormulaNode formula, IDynamoPerson person)
     {
-        using var observation = expressionObserver.Observe(formula.BuildPredicateExpression(options), (IDynamoEntity)person);
+        using var observation = expressionObserver.Observe(formula.BuildPredicateExpression(options), person);
         return observation.Evaluation.Result;
     }
 }

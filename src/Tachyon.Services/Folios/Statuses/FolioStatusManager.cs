@@ -71,7 +71,7 @@ public sealed partial class FolioStatusManager : SyncDisposable, IStatusManager
 
     public partial Task<bool> ApplyStatusChangesAsync(StatusChanges changes);
 
-    private partial Task<bool> ApplyUnderLockAsync(StatusChanges changes, IReadOnlyDictionary<Guid, (IRuntimeFormulaNode? ValueFormula, IRuntimeFormulaNode? VisualFormula)> replacedRuntimeFormulas);
+    private partial Task<bool> ApplyUnderLockAsync(StatusChanges changes, IReadOnlyDictionary<Guid, (IRuntimeFormulaNode? ValueFormula, IRuntimeFormulaNode? VisibilityFormula)> replacedRuntimeFormulas);
 
     private partial Task InitializeAsync();
 
@@ -116,7 +116,7 @@ public sealed partial class FolioStatusManager : SyncDisposable, IStatusManager
     /// Stores the changes, then takes them in: statuses deleted, changed (a status whose runtime
     /// formulas are unchanged keeps its people's observations) and created; every person's set follows.
     /// </summary>
-    private async partial Task<bool> ApplyUnderLockAsync(StatusChanges changes, IReadOnlyDictionary<Guid, (IRuntimeFormulaNode? ValueFormula, IRuntimeFormulaNode? VisualFormula)> replacedRuntimeFormulas)
+    private async partial Task<bool> ApplyUnderLockAsync(StatusChanges changes, IReadOnlyDictionary<Guid, (IRuntimeFormulaNode? ValueFormula, IRuntimeFormulaNode? VisibilityFormula)> replacedRuntimeFormulas)
     {
         if ((changes.CreatedStatuses?.Count ?? 0) + (changes.UpdatedStatuses?.Count ?? 0) + (changes.DeletedStatusIds?.Count ?? 0) == 0)
             return false;
@@ -287,7 +287,7 @@ public sealed partial class FolioStatusManager : SyncDisposable, IStatusManager
     /// Adds or updates the status of a definition, with its runtime formulas (the replaced ones where
     /// they are equal, so observations of them can stay) and the data type its formula gives.
     /// </summary>
-    void Load(StatusDefinition definition, (IRuntimeFormulaNode? ValueFormula, IRuntimeFormulaNode? VisualFormula) replaced)
+    void Load(StatusDefinition definition, (IRuntimeFormulaNode? ValueFormula, IRuntimeFormulaNode? VisibilityFormula) replaced)
     {
         if (!folioStatuses.TryGetValue(definition.Id, out var status))
         {
@@ -297,6 +297,6 @@ public sealed partial class FolioStatusManager : SyncDisposable, IStatusManager
         var formula = runtimeFormulaTranscoder.Materialize(definition.Formula);
         var visibility = definition.Visibility is { } visibilityFormula ? runtimeFormulaTranscoder.Materialize(visibilityFormula) : null;
         var check = formulaChecker.Check(definition.Formula, new FolioFormulaCheckingContext(dynamoCore));
-        status.Update(definition, formula.Equals(replaced.ValueFormula) ? replaced.ValueFormula! : formula, visibility is not null && visibility.Equals(replaced.VisualFormula) ? replaced.VisualFormula! : visibility!, check.Overload?.DataType is { } dataType and not DataType.None ? dataType : null);
+        status.Update(definition, formula.Equals(replaced.ValueFormula) ? replaced.ValueFormula! : formula, visibility is not null && visibility.Equals(replaced.VisibilityFormula) ? replaced.VisibilityFormula! : visibility!, check.Overload?.DataType is { } dataType and not DataType.None ? dataType : null);
     }
 }

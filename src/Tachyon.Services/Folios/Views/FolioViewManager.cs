@@ -167,7 +167,6 @@ public partial class FolioViewManager
     {
         _log.CreateColumnStarting(viewId, id, name);
         var snapshots = _views.ToList();
-        var views = snapshots.OfType<IMemberCheckableView>().ToList();
         var targets = snapshots.Where(_ => _.Id == viewId).OfType<IMemberCheckableView>().ToList();
         if (targets.Count == 0)
         {
@@ -209,7 +208,7 @@ public partial class FolioViewManager
             return false;
         }
         parameters ??= new Dictionary<Guid, (string Name, DataType DataType, Guid? TraitId)>();
-        var checkingContext = new FolioView.CheckingContext(parameterId => parameters.TryGetValue(parameterId, out var parameter) ? parameter.DataType : (DataType?)null, _dynamoCore);
+        var checkingContext = new FolioView.CheckingContext(parameterId => parameters.TryGetValue(parameterId, out var parameter) ? parameter.DataType : null, _dynamoCore);
         var formulaCheckingResults = new[] { predicate, visibility }.Where(formula => formula is not null).Select(formula => _formulaChecker.Check(formula, checkingContext).IsValid);
         if (formulaCheckingResults.Any(_ => !_))
         {
@@ -243,7 +242,6 @@ public partial class FolioViewManager
     {
         _log.CreateUserViewParameterStarting(viewId, id, name, dataType, traitId);
         var snapshots = _views.ToList();
-        var views = snapshots.OfType<IMemberCheckableView>().ToList();
         var targets = snapshots.Where(_ => _.Id == viewId).OfType<IMemberCheckableView>().ToList();
         if (targets.Count == 0)
         {
@@ -267,7 +265,6 @@ public partial class FolioViewManager
     {
         _log.DeleteColumnStarting(viewId, id);
         var snapshots = _views.ToList();
-        var views = snapshots.OfType<IMemberCheckableView>().ToList();
         var targets = snapshots.Where(_ => _.Id == viewId).OfType<IMemberCheckableView>().ToList();
         if (targets.Count == 0)
         {
@@ -329,7 +326,6 @@ public partial class FolioViewManager
     {
         _log.DeleteParameterStarting(viewId, id);
         var snapshots = _views.ToList();
-        var views = snapshots.OfType<IMemberCheckableView>().ToList();
         var targets = snapshots.Where(_ => _.Id == viewId).OfType<IMemberCheckableView>().ToList();
         if (targets.Count == 0)
         {
@@ -400,7 +396,7 @@ public partial class FolioViewManager
             CreateView(new UserViewOptions { Id = id, EntityScope = entityScope, CollectionSynchronizationReaderWriterLock = _collectionSynchronizationReaderWriterLock, PeopleQuery = _peopleQuery });
         List<Task> initializationTasks;
         IDisposable d;
-        IReadOnlyList<bool> intializedViewSucceededResults;
+        IReadOnlyList<bool> initializedViewSucceededResults;
         IReadOnlyList<IView> snapshot;
         using (await _collectionSynchronizationReaderWriterLock.ReaderLockAsync())
         {
@@ -410,7 +406,7 @@ public partial class FolioViewManager
             // Builds the distinct set of entity scopes for the people and list-value trait
             // entities. It is disposed only in the finally block below, after every initialization
             // task has finished.
-            d = _peopleEntitiesQuery.Concat(_listValueTraitsEntitiesQuery).Select(_ => FolioViewEntryValue.ScopeOf((IDynamoEntity)_)).Distinct().ToObservableConcurrentSet(out var collection);
+            d = _peopleEntitiesQuery.Concat(_listValueTraitsEntitiesQuery).Select(_ => FolioViewEntryValue.ScopeOf(_)).Distinct().ToObservableConcurrentSet(out var collection);
             _builtInScopes.CollectionChanged += (o, e) => _entityScopesCollectionChangeQueue.Enqueue(e.Clone());
             // Any change to the full scope set resets the built-in scope collection, whose own
             // changes are queued by the handler above.
@@ -427,7 +423,7 @@ public partial class FolioViewManager
         }
         try
         {
-            intializedViewSucceededResults = await Task.WhenAll(snapshot.Select(InitializeSystemViewAsync));
+            initializedViewSucceededResults = await Task.WhenAll(snapshot.Select(InitializeSystemViewAsync));
         }
         finally
         {
@@ -437,7 +433,7 @@ public partial class FolioViewManager
             d.Dispose();
         }
         // Failures of individual views surface only here, after cleanup, as one exception.
-        if (intializedViewSucceededResults.Any(_ => _ is false))
+        if (initializedViewSucceededResults.Any(_ => _ is false))
             throw new InvalidOperationException("One or more system views failed to initialize");
     }
 
@@ -509,7 +505,6 @@ public partial class FolioViewManager
     {
         _log.SetUserViewParameterValueStarting(viewId, perspectivePersonId, parameterId, value);
         var snapshots = _views.ToList();
-        var views = snapshots.OfType<IMemberCheckableView>().ToList();
         var targets = snapshots.Where(_ => _.Id == viewId).OfType<IUserView>().ToList();
         if (targets.Count == 0)
         {
@@ -571,7 +566,6 @@ public partial class FolioViewManager
     {
         _log.UpdateColumnStarting(viewId, id, name);
         var snapshots = _views.ToList();
-        var views = snapshots.OfType<IMemberCheckableView>().ToList();
         var targets = snapshots.Where(_ => _.Id == viewId).OfType<IMemberCheckableView>().ToList();
         if (targets.Count == 0)
         {
@@ -598,7 +592,6 @@ public partial class FolioViewManager
     {
         _log.UpdateUserViewStarting(id, name);
         var snapshots = _views.ToList();
-        var views = snapshots.OfType<IMemberCheckableView>().ToList();
         var targets = snapshots.Where(_ => _.Id == id).OfType<IUserView>().ToList();
         if (targets.Count == 0)
         {
@@ -627,7 +620,6 @@ public partial class FolioViewManager
     {
         _log.UpdateParameterStarting(viewId, id, name);
         var snapshots = _views.ToList();
-        var views = snapshots.OfType<IMemberCheckableView>().ToList();
         var targets = snapshots.Where(_ => _.Id == viewId).OfType<IUserView>().ToList();
         if (targets.Count == 0)
         {
@@ -652,7 +644,6 @@ public partial class FolioViewManager
     {
         _log.UpdateViewPerspectiveOrderingStarting(viewId, perspectivePersonId, formula, descending);
         var snapshots = _views.ToList();
-        var views = snapshots.OfType<IMemberCheckableView>().ToList();
         var targets = snapshots.Where(_ => _.Id == viewId).OfType<IMemberCheckableView>().ToList();
         if (targets.Count == 0)
         {

@@ -246,14 +246,12 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
 
     public async Task<IDisposable> LockOrderedColumnsAsync()
     {
-        IDisposable @lock = await orderedColumnsLock.LockAsync().ConfigureAwait(false);
-        return @lock;
+        return await orderedColumnsLock.LockAsync().ConfigureAwait(false);
     }
 
     public async Task<IDisposable> LockOrderingAsync()
     {
-        IDisposable @lock = await orderingLock.LockAsync().ConfigureAwait(false);
-        return @lock;
+        return await orderingLock.LockAsync().ConfigureAwait(false);
     }
 
     public async Task<bool> MoveColumnAsync(IViewColumn column, int order)
@@ -313,8 +311,7 @@ public partial class FolioViewPerspective : SyncDisposable, IFolioViewPerspectiv
         using (await EnsureLiveAsync().ConfigureAwait(false))
         using (await LockOrderedColumnsAsync().ConfigureAwait(false))
         {
-            FolioViewPerspectivePager pager = lifetimeScope.Resolve<FolioViewPerspectivePager.Factory>()(this, isFirstColumnOnly, pagination, selectionPerspectives);
-            return pager;
+            return lifetimeScope.Resolve<FolioViewPerspectivePager.Factory>()(this, isFirstColumnOnly, pagination, selectionPerspectives);
         }
     }
 
