@@ -1,4 +1,4 @@
-// Stands in for the head's StandardBlazorWebView, a BlazorWebView that the commit uses and defines nowhere: it starts
+// Stands in for the head's StandardBlazorWebView, a BlazorWebView that the head uses and no package defines: it starts
 // the web view and tells when Blazor has started and the UI is ready. With no web view behind it here, starting runs the
 // callback at once and both waits complete at once; on the Mac the real web view does this.
 namespace Microsoft.AspNetCore.Components.WebView.Maui;

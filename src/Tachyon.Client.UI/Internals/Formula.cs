@@ -28,7 +28,7 @@ static class Formula
     /// Registers the language and its completion provider with Monaco (once for each page) and returns the theme
     /// to use.
     /// </summary>
-    public static async Task<string> RegisterThemeAsync(IJSRuntime jsRuntime, string theme)
+    public static async Task<string> RegisterLanguageAsync(IJSRuntime jsRuntime, string theme)
     {
         if (await jsRuntime.InvokeAsync<bool>("Tachyon.Formulas.registerLanguage", Language))
             await BlazorMonaco.Languages.Global.RegisterCompletionItemProvider(jsRuntime, Language, new CompletionItemProvider(["(", "[", "#", "@", ",", " "], (modelUri, position, context) => Task.FromResult(ProvideCompletionItems(modelUri, position, context)), Task.FromResult));

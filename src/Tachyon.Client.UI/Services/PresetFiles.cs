@@ -39,8 +39,8 @@ public static class PresetFiles
         var assembly = typeof(PresetFiles).Assembly;
         // Resource names are dot-separated, e.g. id "Basic" gives
         // Tachyon.Client.Assets.Presets.Basic.gs5preset.
-        var presetName = $"Tachyon.Client.Assets.Presets.{id}{Extension}";
-        await using var resourceStream = assembly.GetManifestResourceStream(presetName) ?? throw new FileNotFoundException($"'{id}' is not a known built-in preset.");
+        var resourceName = $"Tachyon.Client.Assets.Presets.{id}{Extension}";
+        await using var resourceStream = assembly.GetManifestResourceStream(resourceName) ?? throw new FileNotFoundException($"'{id}' is not a known built-in preset.");
         return await PresetSerializer.ReadAsync(resourceStream) ?? throw new InvalidDataException($"'{id}' is not a valid built-in preset.");
     }
 

@@ -241,22 +241,22 @@ public sealed class HomeMenuTests : IAsyncLifetime {
 		OpenNewWorkspace(layout, "Consulting");
 		var session = context.Services.GetRequiredService<IBlazorFramework>().MainLayoutLifetimeScope!.Resolve<IClientSession>();
 		// The session lists the views as it reads them: the tree is read once it shows the selection views of the six built-in types.
-		var timeSlices = Guid.Empty;
+		var timeSliceViewId = Guid.Empty;
 		layout.WaitForAssertion(() => {
 			Assert.True(session.ViewPerspectives.Count(perspective => perspective.View.Kind.IsT1) >= 6);
-			timeSlices = session.ViewPerspectives.Single(perspective => perspective.View.Name == "TimeSlice").View.Id;
+			timeSliceViewId = session.ViewPerspectives.Single(perspective => perspective.View.Name == "TimeSlice").View.Id;
 			Assert.Equal(session.ViewPerspectives.Count, layout.FindAll(".views-tree [data-view-id]").Count);
 		});
-		Click(layout, $"[data-view-id='{timeSlices}'] .mud-treeview-item-content");
-		layout.WaitForAssertion(() => Assert.Equal(timeSlices, layout.FindComponent<ViewPerspectiveControl>().Instance.Perspective.View.Id));
-		var place = layout.FindAll(".views-tree [data-view-id]").Select(item => item.GetAttribute("data-view-id")).ToList().IndexOf(timeSlices.ToString());
+		Click(layout, $"[data-view-id='{timeSliceViewId}'] .mud-treeview-item-content");
+		layout.WaitForAssertion(() => Assert.Equal(timeSliceViewId, layout.FindComponent<ViewPerspectiveControl>().Instance.Perspective.View.Id));
+		var place = layout.FindAll(".views-tree [data-view-id]").Select(item => item.GetAttribute("data-view-id")).ToList().IndexOf(timeSliceViewId.ToString());
 
 		var editor = await session.StartCreatingViewAsync(new BuiltInEntityScope(BuiltInType.WorkItem));
 		editor.Name = "Agenda";
 		Assert.True(await editor.CommitAsync());
 		layout.WaitForAssertion(() => Assert.Contains("Agenda", layout.Find(".views-tree").TextContent));
 
-		Assert.Equal(timeSlices.ToString(), layout.Find(".views-tree [data-view-id]:has(.mud-treeview-item-selected)").GetAttribute("data-view-id"));
+		Assert.Equal(timeSliceViewId.ToString(), layout.Find(".views-tree [data-view-id]:has(.mud-treeview-item-selected)").GetAttribute("data-view-id"));
 		var inItsPlace = layout.FindAll(".views-tree [data-view-id]")[place];
 		var opened = Guid.Parse(inItsPlace.GetAttribute("data-view-id")!);
 		inItsPlace.QuerySelector(".mud-treeview-item-content")!.Click();

@@ -181,7 +181,7 @@ public sealed class ClientSessionTests : IDisposable
         time.Advance(TimeSpan.FromMinutes(2));
         await WhenAsync(session, nameof(IClientSession.TimingReadout), () => session.TimingReadout as ViewEntryTimeSpanValue, readout => readout!.Value >= TimeSpan.FromMinutes(2));
         // Each built-in view that has entries names them in its first column, as the session opens its perspectives.
-        var builtIn = await WhenAsync((INotifyPropertyChanged)session.ViewPerspectives, "Count", () => session.ViewPerspectives.Where(perspective => perspective.View.Kind.Value is not UserViewKind).ToList(), perspectives => perspectives!.Count == 12);
+        var builtIn = await WhenAsync(session.ViewPerspectives, "Count", () => session.ViewPerspectives.Where(perspective => perspective.View.Kind.Value is not UserViewKind).ToList(), perspectives => perspectives!.Count == 12);
         var names = new Dictionary<string, string?>();
         foreach (var perspective in builtIn)
         {

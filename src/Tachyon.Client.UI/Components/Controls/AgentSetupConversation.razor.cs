@@ -111,7 +111,7 @@ public partial class AgentSetupConversation : ComponentBase
             // A faulty preset returns before loading, so no document and no preview exist for it.
             return;
         }
-        // DetectAsync has read the stream to its end; rewinding lets LoadAsync parse the same
+        // CheckPresetAsync has read the stream to its end; rewinding lets PresetSerializer.ReadAsync parse the same
         // bytes from the start, so the document built is exactly the one that was checked.
         buffer.Position = 0;
         var document = await PresetSerializer.ReadAsync(buffer);
@@ -140,9 +140,7 @@ public partial class AgentSetupConversation : ComponentBase
     private async Task HandleCopyInstructionsOnClickAsync() =>
         await RunAsync(async () =>
         {
-            // This local hides the field; GetHandoffAsync has already stored it in the field.
-            var handoff = await GetHandoffAsync();
-            await Clipboard!.SetTextAsync(handoff);
+            await Clipboard!.SetTextAsync(await GetHandoffAsync());
             isInstructionsCopied = true;
         });
 

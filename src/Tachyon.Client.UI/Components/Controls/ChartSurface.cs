@@ -121,7 +121,7 @@ public partial class ChartSurface : ReactiveComponentBase {
       openedPerspective = perspective;
       var createdChart = default(IChart);
       try {
-        // These callbacks can fire before CreateChartAsync returns, so they write straight into
+        // These callbacks can fire before OpenChartAsync returns, so they write straight into
         // fields rather than waiting for chart to be set.
         createdChart = await clientSession.OpenChartAsync(perspective, definition);
         createdChart.PropertyChanged += HandleChartDataChanged;
@@ -163,11 +163,11 @@ public partial class ChartSurface : ReactiveComponentBase {
     // and isEmpty is set instead of drawing empty axes.
     var data = renderedChart.Data;
     invalidity = data.Invalidity is ChartInvalidity.None ? null : data.Invalidity;
-    var shown = this.excludedCount;
+    var previousExcludedCount = this.excludedCount;
     this.excludedCount = data.ExcludedCount;
     // The excluded count is raised only when it actually changes, so repeated equal reports
     // don't notify the parent again; the notification is not awaited.
-    if (excludedCount != shown) this.ExcludedCountChanged.InvokeAsync(excludedCount).Forget();
+    if (excludedCount != previousExcludedCount) this.ExcludedCountChanged.InvokeAsync(excludedCount).Forget();
     var series = data.Series.Count > 0 ? data.Series.Select((group, index) => (Name: group.Value.ToText(), Index: index)).ToArray() : data.Categories.Count > 0 ? [(Name: renderedChart.Definition.Measure.ToString(), Index: 0)] : [];
     isEmpty = series.Length == 0;
     try {

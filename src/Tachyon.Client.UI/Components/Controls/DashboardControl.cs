@@ -86,14 +86,14 @@ public partial class DashboardControl : ReactiveComponentBase {
     var targetTile = tiles[toIndex].Tile;
     return ChangeTilesAsync("Unable to Move Tile", tiles => {
       var changed = tiles.ToList();
-      var offset = changed.FindIndex(tile => tile == movingTile);
-      var slot = changed.FindIndex(tile => tile == targetTile);
-      if (offset < 0 || slot < 0 || offset == slot) return tiles;
+      var movingIndex = changed.FindIndex(tile => tile == movingTile);
+      var targetIndex = changed.FindIndex(tile => tile == targetTile);
+      if (movingIndex < 0 || targetIndex < 0 || movingIndex == targetIndex) return tiles;
       // Removing first and then inserting at the target's old index puts a tile dragged downward
       // after the target and one dragged upward before it; for example, moving index 0 to 2 in
       // A,B,C gives B,C,A.
-      changed.RemoveAt(offset);
-      changed.Insert(slot, movingTile);
+      changed.RemoveAt(movingIndex);
+      changed.Insert(targetIndex, movingTile);
       return changed;
     });
   }

@@ -75,7 +75,7 @@ namespace Tachyon.Client.Components.Controls
             {
                 isPickerOpen = false;
                 await textField.SetText(text);
-                await ((MudFormComponent<string, string>)textField).Validate();
+                await textField.Validate();
             }
         }
 
@@ -128,6 +128,6 @@ namespace Tachyon.Client.Components.Controls
         /// Before the text field has rendered there is nothing to validate and this completes at
         /// once.
         /// </summary>
-        public Task ValidateAsync() => ((MudFormComponent<string, string>)textField)?.Validate() ?? Task.CompletedTask;
+        public Task ValidateAsync() => textField?.Validate() ?? Task.CompletedTask;
     }
 }

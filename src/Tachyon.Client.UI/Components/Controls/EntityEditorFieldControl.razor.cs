@@ -154,7 +154,7 @@ namespace Tachyon.Client.Components.Controls
         /// Resets every typed value, then reloads from the new field. Bumping selectKey gives the
         /// choice select a new key so it is rebuilt rather than keeping a stale selection.
         /// </summary>
-        async Task OnFieldIndexChangedAsync()
+        async Task OnFieldChangedAsync()
         {
             BooleanValue = null;
             DateTimeValue = null;
@@ -180,10 +180,9 @@ namespace Tachyon.Client.Components.Controls
             }
             var value = field.Value;
             var valueType = field.DataType;
-            var isMultiLineText = valueType is DataType.MultiLineText;
             // Multiline text needs no choices, so it returns before the asynchronous choice
             // update.
-            if (isMultiLineText)
+            if (valueType is DataType.MultiLineText)
             {
                 isEditingMultiLineText = false;
                 isMultiLineTextFocusPending = false;
@@ -207,8 +206,7 @@ namespace Tachyon.Client.Components.Controls
                     DecimalValue = value as decimal?;
                     break;
                 case DataType.DateTime:
-                    var dateTime = value as DateTimeOffset?;
-                    DateTimeValue = dateTime;
+                    DateTimeValue = value as DateTimeOffset?;
                     pendingRangeStart = null;
                     pendingRangeEnd = null;
                     break;
@@ -249,7 +247,7 @@ namespace Tachyon.Client.Components.Controls
                 isMultiLineTextFocusPending = false;
                 // Loading runs without being awaited by the parameter pass; cancellations are
                 // swallowed and the component re-renders on the dispatcher when it finishes.
-                OnFieldIndexChangedAsync().ContinueWith(t =>
+                OnFieldChangedAsync().ContinueWith(t =>
                 {
                     if (t.IsCanceled)
                         return;

@@ -101,7 +101,7 @@ public partial class FormulaTextEditor : ComponentBase, IAsyncDisposable
 		await base.OnInitializedAsync();
 		theme = Formula.Theme;
 		// The registered theme name replaces the requested one.
-		theme = await Formula.RegisterThemeAsync(JSRuntime, theme);
+		theme = await Formula.RegisterLanguageAsync(JSRuntime, theme);
 		reference ??= DotNetObjectReference.Create(this); // ??= allows this method to run multiple times while only ever allocating one reference object
 	}
 

@@ -172,9 +172,9 @@ public partial class TimingControl : ReactiveComponentBase
     /// </summary>
     public override Task SetParametersAsync(ParameterView parameters)
     {
-        var currentSession = ClientSession;
+        var previousClientSession = ClientSession;
         parameters.SetParameterProperties(this);
-        if (areParametersSet && ClientSession == currentSession)
+        if (areParametersSet && ClientSession == previousClientSession)
             return Task.CompletedTask;
         areParametersSet = true;
         return base.SetParametersAsync(parameters);

@@ -156,7 +156,7 @@ public partial class TimingSwitchPicker : ComponentBase, IDisposable
         {
             // Subscribed once on first render and the session remembered so that the same instance
             // is the one later unsubscribed.
-            ClientSession.PropertyChanged += ClientSession_ContextPropertyChanged;
+            ClientSession.PropertyChanged += ClientSession_PropertyChanged;
             subscribedClientSession = ClientSession;
         }
 
@@ -277,7 +277,7 @@ public partial class TimingSwitchPicker : ComponentBase, IDisposable
     /// <summary>
     /// The timing, or the switch view, changed: the list shows it while open.
     /// </summary>
-    void ClientSession_ContextPropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
+    void ClientSession_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
         if (e.PropertyName is nameof(IClientSession.SwitchViewId))
             InvokeAsync(ReopenPagerAsync).Forget();
@@ -306,7 +306,7 @@ public partial class TimingSwitchPicker : ComponentBase, IDisposable
             return;
         isDisposed = true;
         if (subscribedClientSession is not null)
-            subscribedClientSession.PropertyChanged -= ClientSession_ContextPropertyChanged;
+            subscribedClientSession.PropertyChanged -= ClientSession_PropertyChanged;
         pagerReleaseCancellationTokenSource?.Cancel();
         pager?.Dispose();
         pager = null;

@@ -159,7 +159,7 @@ public partial class ViewPerspectiveChartControl : ReactiveComponentBase
         // Kinds that colour each category get a default limit of 8 so the palette stays bounded. A
         // limit already set is left alone.
         if (ChartPresentation.ColorsCategories(kind) && changed.CategoryLimit is null)
-            changed = changed with { CategoryLimit = 8 };
+            changed = changed with { CategoryLimit = ChartPresentation.ColorCount };
 
         await ShowAsync(changed);
     }
@@ -208,14 +208,14 @@ public partial class ViewPerspectiveChartControl : ReactiveComponentBase
 
     async Task HandlePinOnClickAsync()
     {
-        // This guards against a second pin starting while RememberAsync is still running.
+        // This guards against a second pin starting while SetDashboardTilesAsync is still running.
         if (isPinning || ClientSession is null || Perspective is null)
             return;
 
         isPinning = true;
         try
         {
-            // The pending flag is cleared only after RememberAsync succeeds. A failure leaves the
+            // The pending flag is cleared only after SetDashboardTilesAsync succeeds. A failure leaves the
             // chart still marked unsaved.
             await ClientSession.SetDashboardTilesAsync([.. ClientSession.DashboardTiles, new DashboardChartTile(Guid.NewGuid(), Perspective.View.Id, ShownDefinition)]);
             isRememberPending = false;

@@ -207,7 +207,7 @@ public partial class ViewPerspectiveControl
         var entityIds = SelectedEntityIds;
         if (isMerging || clientSession is null || scope is null || entityIds.Count <= 1)
             return;
-        var translation = $"Merge {GetScopeText(scope).ToQuantity(entityIds.Count, ShowQuantityAs.Words)}";
+        var mergeText = $"Merge {GetScopeText(scope).ToQuantity(entityIds.Count, ShowQuantityAs.Words)}";
         try
         {
             isMerging = true;
@@ -215,11 +215,11 @@ public partial class ViewPerspectiveControl
             // but entries still reload in finally.
             if (!await DialogService.ShowMergeTimeDialogAsync(BlazorFramework, clientSession, entityIds))
                 return;
-            SuperSnacks.Success(translation);
+            SuperSnacks.Success(mergeText);
         }
         catch (Exception ex)
         {
-            await DialogService.ShowErrorDialogAsync(translation, ex.Message);
+            await DialogService.ShowErrorDialogAsync(mergeText, ex.Message);
         }
         finally
         {

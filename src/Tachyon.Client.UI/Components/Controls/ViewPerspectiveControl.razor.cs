@@ -233,8 +233,7 @@ public partial class ViewPerspectiveControl : ReactiveComponentBase
     {
         IViewEntry? entry = null;
 
-        var jsRuntime = JSRuntime;
-        var entityId = await jsRuntime.InvokeAsync<Guid?>("Tachyon.Views.findEntry", entriesContainer, e.ClientX, e.ClientY);
+        var entityId = await JSRuntime.InvokeAsync<Guid?>("Tachyon.Views.findEntry", entriesContainer, e.ClientX, e.ClientY);
         if (entityId is not null)
         {
             // In multi-selection the entry is looked up among the selected entries.
@@ -348,21 +347,21 @@ public partial class ViewPerspectiveControl : ReactiveComponentBase
         var entityIds = SelectedEntityIds;
         if (clientSession is null || scope is null || entityIds.Count == 0)
             return;
-        string translation;
+        string deleteText;
         // A count with the pluralised entry text, so three gives "Delete three entries".
-        translation = $"Delete {"entry".ToQuantity(entityIds.Count, ShowQuantityAs.Words)}";
+        deleteText = $"Delete {"entry".ToQuantity(entityIds.Count, ShowQuantityAs.Words)}";
         // Nothing is deleted unless the user confirms. Entries reload even after a failure, so the
         // table reflects what was actually removed.
-        if (await DialogService.ShowMessageBox(translation, $"{translation} from “{perspective!.View.Name}”?", yesText: "Delete", cancelText: "Cancel") is not true)
+        if (await DialogService.ShowMessageBox(deleteText, $"{deleteText} from “{perspective!.View.Name}”?", yesText: "Delete", cancelText: "Cancel") is not true)
             return;
         try
         {
             await clientSession.DeleteEntitiesAsync(scope, entityIds);
-            SuperSnacks.OfferRefreshments(new(translation), Severity.Success);
+            SuperSnacks.OfferRefreshments(new(deleteText), Severity.Success);
         }
         catch (Exception ex)
         {
-            await DialogService.ShowErrorDialogAsync(translation, ex.Message);
+            await DialogService.ShowErrorDialogAsync(deleteText, ex.Message);
         }
         finally
         {
@@ -453,14 +452,14 @@ public partial class ViewPerspectiveControl : ReactiveComponentBase
             await streamWriter.DisposeAsync();
             streamWriter = null;
             isExportingCsv = true;
-            var alias = Perspective?.View.Name;
+            var viewName = Perspective?.View.Name;
             memoryStream.Position = 0;
             // The snack is shown only when the save succeeded.
             if (await FileSaver.SaveAsync(
-                                    $"{alias ?? "Tachyon View"}.csv",
+                                    $"{viewName ?? "Tachyon View"}.csv",
                                     memoryStream) is AppFileSaveResult result
                 && result.IsSuccessful)
-                SuperSnacks.OfferRefreshments(new($"{(alias is not null ? $"“{alias}”" : "View")} has been exported to CSV."), Severity.Success);
+                SuperSnacks.OfferRefreshments(new($"{(viewName is not null ? $"“{viewName}”" : "View")} has been exported to CSV."), Severity.Success);
         }
         finally
         {
@@ -624,10 +623,10 @@ public partial class ViewPerspectiveControl : ReactiveComponentBase
         if (Perspective is null)
             return;
         // Entries whose entity was deleted or left the perspective are removed.
-        var tachyonEntityIds = (await Perspective.GetEntityIdsAsync()).ToHashSet();
-        selectedEntries?.RemoveWhere(_ => !tachyonEntityIds.Contains(_.EntityId));
-        selectedEntityIds?.IntersectWith(tachyonEntityIds);
-        if (selectedEntry is not null && !tachyonEntityIds.Contains(selectedEntry.EntityId))
+        var perspectiveEntityIds = (await Perspective.GetEntityIdsAsync()).ToHashSet();
+        selectedEntries?.RemoveWhere(_ => !perspectiveEntityIds.Contains(_.EntityId));
+        selectedEntityIds?.IntersectWith(perspectiveEntityIds);
+        if (selectedEntry is not null && !perspectiveEntityIds.Contains(selectedEntry.EntityId))
             selectedEntry = null;
     }
 

@@ -38,11 +38,11 @@ public partial class ActionsDialog : ReactiveComponentBase
     [CascadingParameter]
     IMudDialogInstance? MudDialog { get; set; }
 
-    void HandleAddOnClickAsync() =>
+    void HandleAddOnClick() =>
         // No action-pattern form exists: a new action writes to work item rows and is named by its position.
         Editor!.CreateAction($"Action {Editor.Actions.Count + 1}", new BuiltInEntityScope(BuiltInType.WorkItem), new ActionTarget { Kind = ActionTargetKind.Row });
 
-    void HandleAddWriteOnClickAsync(IActionsEditorAction action, Guid traitId) =>
+    void HandleAddWriteOnClick(IActionsEditorAction action, Guid traitId) =>
         action.CreateWrite(traitId, null!);
 
     async Task HandleOkOnClickAsync()

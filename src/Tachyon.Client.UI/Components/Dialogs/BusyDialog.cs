@@ -223,7 +223,7 @@ public class BusyDialog<T> : ComponentBase
     {
         builder.OpenComponent<MudBlazor.MudStack>(4);
         builder.AddComponentParameter(5, "Row", true);
-        builder.AddComponentParameter(6, "AlignItems", (MudBlazor.AlignItems?)MudBlazor.AlignItems.Center);
+        builder.AddComponentParameter(6, "AlignItems", MudBlazor.AlignItems.Center);
         builder.AddComponentParameter(7, "Spacing", 2);
         builder.AddAttribute(8, "ChildContent", (RenderFragment)BuildTitleStack);
         builder.CloseComponent();
@@ -246,7 +246,7 @@ public class BusyDialog<T> : ComponentBase
     void BuildDialogContent(RenderTreeBuilder builder)
     {
         builder.OpenComponent<MudBlazor.MudStack>(19);
-        builder.AddComponentParameter(20, "AlignItems", (MudBlazor.AlignItems?)MudBlazor.AlignItems.Center);
+        builder.AddComponentParameter(20, "AlignItems", MudBlazor.AlignItems.Center);
         builder.AddAttribute(21, "ChildContent", (RenderFragment)BuildContentStack);
         builder.CloseComponent();
     }

@@ -73,8 +73,7 @@ public partial class SavePatternDialog : ReactiveComponentBase
                                                                               await clientSession.SaveFormulaPatternAsync(pattern);
                                                                           if (ActionDraft is { } actionDraft)
                                                                           {
-                                                                              var actionPattern = actionDraft.Build();
-                                                                              await clientSession.SaveActionPatternAsync(actionPattern);
+                                                                              await clientSession.SaveActionPatternAsync(actionDraft.Build());
                                                                           }
                                                                           return true;
                                                                       }))

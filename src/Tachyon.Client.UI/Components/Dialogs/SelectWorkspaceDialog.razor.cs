@@ -196,7 +196,7 @@ public partial class SelectWorkspaceDialog : Epiforge.Extensions.Blazor.Reactive
             if (await Task.Run(() =>
                 e.ChangeType is WatcherChangeTypes.Created && File.Exists(e.FullPath)
                     ? new Workspace(new(e.FullPath), Path.GetExtension(e.FullPath) switch { ".tachyoncloud" => WorkspaceType.Cloud, ".tachyonserver" => WorkspaceType.Server, _ => WorkspaceType.Folio }, Settings)
-                    : (Workspace?)null).ConfigureAwait(false) is Workspace workspace)
+                    : null).ConfigureAwait(false) is Workspace workspace)
                 await InvokeAsync(() => workspaces.Add(workspace)).ConfigureAwait(false);
         }
     }

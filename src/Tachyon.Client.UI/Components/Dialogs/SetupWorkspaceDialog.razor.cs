@@ -68,9 +68,8 @@ public partial class SetupWorkspaceDialog : ComponentBase
         }
         catch (Exception ex)
         {
-            var exception = ex.Demystify();
             pickedPreset = null;
-            pickedPresetError = exception.Message;
+            pickedPresetError = ex.Demystify().Message;
         }
     }
 
@@ -94,7 +93,7 @@ public partial class SetupWorkspaceDialog : ComponentBase
 
     async Task HandleBuildOnThisWithAiOnClickAsync()
     {
-        var isProceedingContinue = await DialogService.ShowMessageBox("Have an AI set this workspace up? (preview)",
+        var isBuildChosen = await DialogService.ShowMessageBox("Have an AI set this workspace up? (preview)",
             markupMessage: new MarkupString(Markdig.Markdown.ToHtml($"""
                 This opens **Grindstone Copilot**, your local Grindstone server's assistant — a preview feature, and straightforward to turn off in Settings (under the Copilot category) if you'd rather not use it. Copilot builds a preset specifically for this workspace, following what you describe and guided by the UI's {GenerativeUIKitHintName} skill.
                 
@@ -104,7 +103,7 @@ public partial class SetupWorkspaceDialog : ComponentBase
                 """, MarkdownRendering.Pipeline)),
             "Build it", cancelText: "Keep it simple");
         // ShowMessageBox yields null when dismissed, so only an explicit "Build it" proceeds.
-        if (isProceedingContinue == true)
+        if (isBuildChosen == true)
             GoToCopilot();
     }
 

@@ -152,9 +152,9 @@ public partial class TimeframeEditorDialog : ReactiveComponentBase
         {
             // Falls back to the Editor parameter when the first render has not yet adopted it.
             var editor = openedEditor ?? Editor!;
-            // The work IDs returned by the commit become the dialog's result.
-            var workIds = await BlazorFramework!.ExecuteWithWaitCursorAsync(() => editor.CommitAsync(null));
-            MudDialog?.Close(DialogResult.Ok(workIds));
+            // The time slice IDs returned by the commit become the dialog's result.
+            var timeSliceIds = await BlazorFramework!.ExecuteWithWaitCursorAsync(() => editor.CommitAsync(null));
+            MudDialog?.Close(DialogResult.Ok(timeSliceIds));
         }
         finally
         {

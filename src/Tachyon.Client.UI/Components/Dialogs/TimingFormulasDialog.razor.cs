@@ -23,7 +23,7 @@ public partial class TimingFormulasDialog : ReactiveComponentBase
     /// <summary>
     /// Every kind the enum defines, in enum order.
     /// </summary>
-    static readonly IReadOnlyList<TimingFormulaKind> kinds = (IReadOnlyList<TimingFormulaKind>)Enum.GetValues<TimingFormulaKind>();
+    static readonly IReadOnlyList<TimingFormulaKind> kinds = Enum.GetValues<TimingFormulaKind>();
 
     bool isCommitting;
 

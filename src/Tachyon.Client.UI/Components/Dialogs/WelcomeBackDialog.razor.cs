@@ -154,11 +154,10 @@ namespace Tachyon.Client.Components.Dialogs
                 if (choice == Choice.Complicated && (await DialogService.ShowResolveAwayTimeframeDialogAsync(BlazorFramework, ClientSession, editor)).Count == 0 && !editor.IsCommitted)
                     return;
                 var resolution = new AwayResolution { Outcome = choice switch { Choice.Discard => AwayOutcome.Discard, Choice.Assign => AwayOutcome.Assign, _ => AwayOutcome.Keep }, KeepTiming = keepTiming ?? true, SubjectScope = chosenSubject?.Scope, SubjectId = chosenSubject?.Id ?? Guid.Empty };
-                var result = true;
                 var clientSession = ClientSession;
                 await Task.Run(() => clientSession.ResolveAwayAsync(resolution, null).AsTask());
                 // Closes only after resolution succeeds; if it throws, the dialog stays open.
-                MudDialog?.Close(DialogResult.Ok(result));
+                MudDialog?.Close(DialogResult.Ok(true));
             }
             finally
             {

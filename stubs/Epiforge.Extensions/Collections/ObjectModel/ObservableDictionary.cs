@@ -200,7 +200,7 @@ public class ReadOnlyObservableRangeDictionary<TKey, TValue> : IReadOnlyDictiona
     {
         this.dictionary = dictionary;
         dictionary.DictionaryChanged += (_, e) => events.Raise(this, e);
-        ((INotifyPropertyChanged)dictionary).PropertyChanged += (_, e) => PropertyChanged?.Invoke(this, e);
+        dictionary.PropertyChanged += (_, e) => PropertyChanged?.Invoke(this, e);
     }
 
     /// <summary>
