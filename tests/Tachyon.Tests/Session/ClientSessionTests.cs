@@ -245,7 +245,12 @@ public sealed class ClientSessionTests : IDisposable
         async Task ViewsNamedAsync(string name)
         {
             var viewManager = workspace.Resolve<IViewManager>();
-            string[] Names() => [.. viewManager.Views.Where(view => view.Kind.Value is SelectionViewKind { EntityScope: TraitEntityScope scope } && scope.TraitId == stageId).Concat(viewManager.Views.Where(view => view.Kind.Value is TraitSubjectViewKind { TraitSubject: TraitTraitSubject subject } && subject.TraitId == stageId)).Select(view => view.Name)];
+            // The manager changes its views on its own threads, so a read that meets a change is tried again.
+            string[] Names()
+            {
+                try { return [.. viewManager.Views.Where(view => view.Kind.Value is SelectionViewKind { EntityScope: TraitEntityScope scope } && scope.TraitId == stageId).Concat(viewManager.Views.Where(view => view.Kind.Value is TraitSubjectViewKind { TraitSubject: TraitTraitSubject subject } && subject.TraitId == stageId)).Select(view => view.Name)]; }
+                catch (InvalidOperationException) { return []; }
+            }
             string[] named = [name, $"{name} traits"];
             for (var wait = 0; wait < 600 && !Names().SequenceEqual(named); ++wait)
                 await Task.Delay(50);
